@@ -1,0 +1,886 @@
+using System;
+using System.IO;
+using System.Linq;
+using Firebase;
+#if UNITY_ANDROID
+using Firebase.Messaging;
+#endif
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public partial class gameSystem
+{
+    public float[] layer_zoom = Enumerable.Repeat(0F, 8).ToArray();	// レイヤーの拡大率
+
+    private SHARED_DATA shared_data;// = null;
+
+    private short[][] map_zoom_limit_tbl = new short[][] {
+        new short[]{	// 迷宮おかわり地上
+            // スクリプト上の区域識別、ズーム率制限
+            MAP_ZOOM_LIMIT_SAFE_ID,	8,	// 安全地帯
+            65,	4,	// 5F東部分
+            66,	6,	// 5F西部分（アリ２体部分のみ）
+        },
+        new short[]{	// 大霊堂
+            // スクリプト上の区域識別、ズーム率制限
+            MAP_ZOOM_LIMIT_SAFE_ID,	8,	// 安全地帯
+        },
+    };
+    private sbyte[] opt_idx_cnt = new sbyte[] {-1,1,0,-1,7, 0,2,1,0, 3,-1,-1,-1,-1,4, -1,-1,-1,1,-1, 4,5,4,3,4,};
+
+    private short[] title_bg_y_tbl = new short[]{ -30, -25, 35, 0, };
+    private int[] title_bg_spd_tbl = new int[]{ 1 * 65535, 2 * 65535 / 2, 3 * 65535 / 3, };
+
+    private int[][] top_half_area_tbl = new int[][] {
+        // スクリプト上の識別、使用条件、加算する色、色を加算する割合、加算モード、
+        new int[]{ AREA_ID_BADA_SHINDEN1,0,  0,					50,	0, },	// 迷宮大広間
+
+        new int[]{ AREA_ID_BADA_SHINDEN2,1,  0,					50,	0, },	// 迷宮神殿
+
+        new int[]{ AREA_ID_BADA_SHINSENJOU,1,  0,				30,	0, },	// 迷宮神泉
+        new int[]{ AREA_ID_BADA_DAIGANSENKEI,1,  0,				50,	0, },	// 迷宮大眺望
+
+        new int[]{ AREA_ID_BADA_SENJOU,1,  0,					30,	0, },	// 迷宮泉場
+        new int[]{ AREA_ID_BADA_ISHIBASHIDO,1,  0,				20,	0, },	// 迷宮石橋渡
+    };
+    // 空に飛ぶ木の葉などをセットする
+    // ptnNo(透過情報(bit24-31)＋動き種別(bit16-23)＋パターンNo(bit0-15))
+    // pos_x/pos_y(座標は×65535),spdx/spdy(移動スピードも×65535)
+
+    //  x,         y,        ptn,         spdx,    spdy
+    private int[,] top_obj_make_tbl = new int[,] {
+        { 10 * 2,  -30,    22129590,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st554
+        { 70 * 2,  -30,    22130080,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st555
+        {-40 * 2,  -30,    22130570,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st556
+        {500 * 2,  -20,    22129590,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st554
+        {450 * 2,  -15,    22130080,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st555
+        {960 * 2, -160,    22130570,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st556
+        {600,   90,    22129590,  -2 * 65535, 0 * 65535},	// 透過４０、中央２,objPtn_st554
+        {200,  190,    22130080,  -2 * 65535, 0 * 65535},	// 透過４０、中央２,objPtn_st555
+    };
+    
+    private int[] kumo2_col_tbl = new int[]{ 1, 2, 3, 4, 5, };
+
+    private int[,,] kumo2_ctrl_tbl;
+    
+    private string[][] map_ptn_file_tbl = new string[][]{
+    };
+
+    private void map_top_obj_draw(GameLib app)
+    {
+        int n, kazu;
+        {
+            int tempPos_x = 0;// = 0;
+            int tempPos_y = 0;// = 0;
+            int ptn_no = 0;// = 0;
+            int make_ptn_no = -1;// = -1;
+            int[] wind_sa_tbl = new int[] { -32767, 0, 32767 };
+            int wind_sa_on = 0;// = 0;
+            int i, kumo_no, jump_deg, j, s, f;
+            int[] draw_x = new int[3];
+            if (app.map_top_obj_on != 0 && app.scr_flg[139] == 0)
+            {
+                if (app.rireki_disp_flg == 0)
+                {
+                    app.map_top_obj_make_time++;
+                    if (app.map_top_obj_type == 0 || app.map_top_obj_type == 3)
+                    {
+                        if (app.map_top_obj_make_time % 600 == 0 && app.scr_flg[182] == 0)
+                        {
+                            if (app.map_top_obj_type == 3 && app.map_top_obj_mode == 0 && srnd(app) % 100 < 30 && !Scr_lock_chk(app) && app.scr_msg_wait == 0)
+                            {
+                                app.map_top_obj_mode = 1;
+                            }
+                            if (app.map_top_obj_type == 0 || app.map_top_obj_mode == 0)
+                            {
+                                n = srnd(app) / 8 % 8;
+                                make_ptn_no = top_obj_make_tbl[n, 1] + srnd(app) % 3;
+                                if (layer_zoom[1] != 1F || zoom_normal_flg != 0)
+                                {
+                                    tempPos_x = app.scr_x - screen_width / 2 + top_obj_make_tbl[n, 0] * 2 + srnd(app) % 120 - 60;
+                                    tempPos_y = app.scr_y - 320 - get_ptn_height(app, make_ptn_no) * 2;
+                                }
+                                else
+                                {
+                                    tempPos_x = app.scr_x + top_obj_make_tbl[n, 0] + srnd(app) % 120 - 60;
+                                    tempPos_y = app.scr_y - get_ptn_height(app, make_ptn_no) * 2;
+                                }
+                                map_top_obj_make(app, 0,
+                                    tempPos_x * 65535,
+                                    tempPos_y * 65535,
+                                    make_ptn_no,
+                                    top_obj_make_tbl[n, 2],
+                                    top_obj_make_tbl[n, 3]);
+                            }
+                        }
+
+                        // 葉っぱが舞い込むエリアなら
+                        if (app.map_top_obj_type == 3 && app.map_top_obj_mode >= 1)
+                        {
+                            if (app.map_top_obj_mode == 3)
+                            {
+                                app.map_top_obj_sub_time++;
+                                if (app.map_top_obj_sub_time >= 20)
+                                {
+                                    app.map_top_obj_mode = 0;
+                                    app.map_top_obj_sub_time = 0;
+                                }
+                            }
+                            else if (app.map_top_obj_mode == 1)
+                            {
+                                app.map_top_obj_sub_time++;
+                                if (app.map_top_obj_sub_time >= 10)
+                                {
+                                    app.map_top_obj_mode = 2;
+                                    app.map_top_obj_sub_time = 0;
+                                }
+                            }
+                            else if (app.map_top_obj_mode == 2)
+                            {
+                                if (Scr_lock_chk(app) || app.scr_msg_wait != 0)
+                                {
+                                    app.map_top_obj_mode = 3;
+                                    app.map_top_obj_sub_time = 0;
+                                }
+                                // ストップ中はやめる
+                                else if (app.map_top_obj_make_time % 300 == 0 && srnd(app) % 100 < 40)
+                                {
+                                    app.map_top_obj_mode = 3;
+                                    app.map_top_obj_sub_time = 0;
+                                }
+                                if (app.map_top_obj_make_time % 5 == 0)
+                                {
+                                    for (ptn_no = app.map_top_obj_make_time % 10, kazu = 24, i = 0; i < kazu; i++)
+                                    {
+                                        tempPos_x = -screen_ofx - screen_width / 2 + (screen_width + screen_width / 2) / kazu * i + srnd(app) % 20 - 10 - (screen_width + screen_width / 2) / kazu / 10 * ptn_no;
+                                        tempPos_y = -screen_ofy - 50 + srnd(app) % 30;
+                                        n = map_top_obj_make(app, 3,
+                                            tempPos_x * 65535,
+                                            tempPos_y * 65535,
+                                            -1,
+                                            (20 - (srnd(app) % 20 - 10)) * 65535,
+                                            (40 - (srnd(app) % 20 - 10)) * 65535);
+                                        if (n >= 0)
+                                        {
+                                            app.map_top_obj_work[n] = 330;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else if (app.map_top_obj_type == 2)
+                    {
+                        // 雲
+                        if (app.map_top_obj_make_time % 600 == 0)
+                        {
+                            n = srnd(app) / 8 % 8 + 8;
+                            make_ptn_no = (int)((top_obj_make_tbl[n, 1]) | (srnd(app) & 7) << 24);
+                            if (layer_zoom[1] != 1F || zoom_normal_flg != 0)
+                            {
+                                tempPos_x = app.scr_x - screen_width / 2 + top_obj_make_tbl[n, 0] * 2 + srnd(app) % 120 - 60;
+                                tempPos_y = app.scr_y - 320 - get_ptn_height(app, (make_ptn_no & 0xffffff));
+                            }
+                            else
+                            {
+                                tempPos_x = app.scr_x + top_obj_make_tbl[n, 0] + srnd(app) % 120 - 60;
+                                tempPos_y = app.scr_y - get_ptn_height(app, (make_ptn_no & 0xffffff));
+                            }
+                            map_top_obj_make(app, 2,
+                                tempPos_x * 65535,
+                                tempPos_y * 65535,
+                                make_ptn_no,
+                                top_obj_make_tbl[n, 2],
+                                top_obj_make_tbl[n, 3]);
+                        }
+                    }
+                }
+                wind_sa_on = app.map_top_obj_wind * 65535;
+
+                clip_enable_flg = false;
+                for (n = 0; n < 400; n++)
+                {
+                    if (app.map_top_obj_use[n] >= 0)
+                    {
+                        if (app.map_top_obj_use[n] == 0)
+                        {
+                            // 桜の花びら
+                            app.map_top_obj_x[n] += app.map_top_obj_spdx[n];
+                            app.map_top_obj_y[n] += app.map_top_obj_spdy[n];
+                            tempPos_x = app.map_top_obj_x[n] / 65535 - app.scr_x;
+                            tempPos_y = app.map_top_obj_y[n] / 65535 - app.scr_y;
+
+                            // 消えるなら消す（隠れ葉っぱみたいに使う）
+                            if (app.map_top_obj_mode >= 1)
+                            {
+                                app.map_top_obj_alpha[n] -= 10;
+                                if (app.map_top_obj_alpha[n] <= 0)
+                                {
+                                    app.map_top_obj_alpha[n] = 0;
+                                }
+                            }
+                        }
+                        else if (app.map_top_obj_use[n] == 1)
+                        {
+                            // 葉っぱ
+                            if (app.rireki_disp_flg == 0)
+                            {
+                                app.map_top_obj_x[n] += wind_sa_tbl[srnd(app) % 3];
+                                app.map_top_obj_y[n] += srnd(app) % 3 * 65535 + app.map_top_obj_spdy[n];
+                                if ((app.map_top_obj_x[n] / 65535) >= -screen_ofx && (app.map_top_obj_x[n] / 65535) < (960 + screen_ofx))
+                                {
+                                    // 画面内にいるなら台風の移動分を加算する
+                                    app.map_top_obj_x[n] += wind_sa_on;
+                                }
+                            }
+                            tempPos_x = app.map_top_obj_x[n] / 65535;
+                            tempPos_y = app.map_top_obj_y[n] / 65535;
+                            if (app.map_top_obj_wind != 0)
+                            {
+                                // 移動範囲をはみ出たらループさせる
+                                if ((app.map_top_obj_x[n] / 65535) >= (960 + screen_ofx) && (app.map_top_obj_x[n] / 65535) < (960 + screen_ofx + 10))
+                                {
+                                    app.map_top_obj_x[n] = -screen_ofx * 65535;
+                                }
+                                else if ((app.map_top_obj_x[n] / 65535) < -screen_ofx && (app.map_top_obj_x[n] / 65535) > -screen_ofx - 10)
+                                {
+                                    app.map_top_obj_x[n] = (960 + screen_ofx - 1) * 65535;
+                                }
+                            }
+                        }
+                        else if (app.map_top_obj_use[n] == 2)
+                        {
+                            // 雲
+                            if (app.rireki_disp_flg == 0)
+                            {
+                                app.map_top_obj_x[n] += app.map_top_obj_spdx[n];
+                                app.map_top_obj_y[n] += app.map_top_obj_spdy[n];
+                            }
+                            tempPos_x = app.map_top_obj_x[n] / 65535 - app.scr_x;
+                            tempPos_y = app.map_top_obj_y[n] / 65535 - app.scr_y;
+                        }
+                        else if (app.map_top_obj_use[n] == 3)
+                        {
+                            // 葉っぱが舞い込むエリア
+                            app.map_top_obj_x[n] += app.map_top_obj_spdx[n];
+                            app.map_top_obj_y[n] += app.map_top_obj_spdy[n];
+                            tempPos_x = app.map_top_obj_x[n] / 65535;
+                            tempPos_y = app.map_top_obj_y[n] / 65535;
+                        }
+
+                        if (app.rireki_disp_flg == 0)
+                        {
+                            app.map_top_obj_time[n]++;
+                        }
+
+                        // 画面外に出たら消す
+                        if ((app.map_top_obj_use[n] == 3 && (tempPos_y >= 640 + screen_ofy || tempPos_x >= (960 + screen_ofx))) ||
+                            (tempPos_y >= screen_height + screen_height / 2 || app.map_top_obj_alpha[n] == 0))
+                        {
+                            app.map_top_obj_use[n] = -1;
+                        }
+                        // 表示
+                        else if (app.map_top_obj_ptn[n] >= 0)
+                        {
+                            if (app.map_top_obj_use[n] == 2)
+                            {
+                                kumo_no = (app.map_top_obj_ptn[n] >> 24) & 0xff;
+                                ptn_no = app.map_top_obj_ptn[n] & 0xffffff;
+                                for (i = 0; i < 3; i++)
+                                {
+                                    // ずっとふわふわさせる
+                                    jump_deg = app.map_top_obj_time[n] % kumo2_ctrl_tbl[kumo_no, i, 2];
+                                    j = kumo2_ctrl_tbl[kumo_no, i, 2];
+                                    if (jump_deg < j / 2)
+                                    {
+                                        draw_x[i] = kumo2_ctrl_tbl[kumo_no, i, 0] + (kumo2_ctrl_tbl[kumo_no, i, 1] - kumo2_ctrl_tbl[kumo_no, i, 0]) * jump_deg / (j / 2);
+                                    }
+                                    else
+                                    {
+                                        jump_deg -= j / 2;
+                                        draw_x[i] = kumo2_ctrl_tbl[kumo_no, i, 1] + (kumo2_ctrl_tbl[kumo_no, i, 0] - kumo2_ctrl_tbl[kumo_no, i, 1]) * jump_deg / (j / 2);
+                                    }
+                                }
+                                s = app.all_idx[ptn_no];
+                                f = ptn_no * 4;
+                                j = kumo2_col_tbl[app.scr_hensu[299]];
+                                SprReqSubRGB(
+                                    shared_data.all_img[s],
+                                    tempPos_x - app.all_ptn[f + 2] * draw_x[2] / 100 / 2,
+                                    tempPos_y - app.all_ptn[f + 3] * draw_x[1] / 100 / 2,
+                                    app.all_ptn[f + 0],
+                                    app.all_ptn[f + 1],
+                                    app.all_ptn[f + 2],
+                                    app.all_ptn[f + 3],
+                                    0,
+                                    0,
+                                    draw_x[2] / 100F,
+                                    draw_x[1] / 100F,
+                                    0,
+                                    0,
+                                    0,
+                                    draw_x[0],
+                                    j);
+                            }
+                            else if (app.map_top_obj_use[n] == 0)
+                            {
+                                draw_ptn_sub2(app, app.map_top_obj_ptn[n], tempPos_x, tempPos_y, 200, 200, 0, app.map_top_obj_alpha[n], 100, 0, 0, 0, 0, 0, 0);
+                            }
+                            else
+                            {
+                                draw_ptn(app, app.map_top_obj_ptn[n], tempPos_x, tempPos_y);
+                            }
+                        }
+                    }
+                }
+                clip_enable_flg = true;
+            }
+        }
+    }
+
+
+    private void map_top_obj_draw2(GameLib app)
+    {
+        int n;
+        int st_x = 0;// = 0;
+        int st_y = 0;// = 0;
+
+        if (app.map_top_obj_on != 0 && app.scr_flg[139] == 0)
+        {
+            // ストップに合わせて、全体を白く覆う
+            if (app.map_top_obj_mode == 1)
+            {
+                n = app.map_top_obj_sub_time / 2;
+                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 0 | ((n * 10) * 255 / 100) << 24, 0, 1);
+            }
+            else if (app.map_top_obj_mode == 3)
+            {
+                n = 0;
+                if (app.map_top_obj_sub_time >= 10)
+                {
+                    n = (app.map_top_obj_sub_time - 10) / 2;
+                }
+                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 0 | ((5 - n) * 10) * 255 / 100 << 24, 0, 1);
+            }
+            else if (app.map_top_obj_mode == 2)
+            {
+                fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height, 127 << 24, 0, 1);
+            }
+            clip_enable_flg = false;
+            for (n = 0; n < 400; n++)
+            {
+                if (app.map_top_obj_use[n] >= 0)
+                {
+                    if (app.map_top_obj_use[n] == 3)
+                    {
+                        // 葉っぱが舞い込むエリア
+                        st_x = app.map_top_obj_x[n] / 65535;
+                        st_y = app.map_top_obj_y[n] / 65535;
+                    }
+                }
+            }
+            clip_enable_flg = true;
+        }
+    }
+
+    private void map_top_obj_ofs_add(GameLib app, int ofx, int ofy)
+    {
+        int n;
+
+        if (app.scr_hensu[299] <= 0 && app.map_top_obj_on != 0 && app.scr_flg[139] == 0)
+        {
+            for (n = 0; n < 400; n++)
+            {
+                if (app.map_top_obj_use[n] >= 0)
+                {
+                    if (app.map_top_obj_use[n] == 0)
+                    {
+                        // 桜の花びら
+                        app.map_top_obj_x[n] += ofx * 65535;
+                        app.map_top_obj_y[n] += ofy * 65535;
+                    }
+                }
+            }
+        }
+    }
+
+
+    private void top_half_draw(GameLib app)
+    {
+        int n, i;
+
+        int area_no = map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 0);
+        {
+            int el = top_half_area_tbl.Length;
+            for (n = 0; n < el; n++)
+            {
+                if (top_half_area_tbl[n][1/*stage_no*/] == app.scr_hensu[299])
+                {
+                    if (top_half_area_tbl[n][0/*スクリプトの条件*/] < 0 || app.scr_flg[top_half_area_tbl[n][0]] != 0)
+                    {
+                        int elin = top_half_area_tbl[n].Length;
+                        for (i = 5/*エリア情報*/; i< elin; i++)
+                        {
+                            if (top_half_area_tbl[n][i] == area_no)
+                            {
+                                break;
+                            }
+                        }
+                        if (i < elin)
+                        {
+                            shared_data.alpha_mode =(sbyte)top_half_area_tbl[n][4/*alpha_mode*/];
+                            fillRectRGB(-screen_ofx, -screen_ofy, screen_width, screen_height,  
+                                top_half_area_tbl[n][2/*rgb_col*/] | top_half_area_tbl[n][3/*rgb_per*/] * 255 / 100 << 24, 0, 1);
+                            shared_data.alpha_mode = 0;
+                            break;
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    // キャラクターのパターン定義を取得
+    private short get_ply_ptn(GameLib app, int chr)
+    {
+        short ptn_id = (short)(KEY_DIR_MENU + chr);
+        return ptn_id;
+    }
+    private int item_icon_ptn_get(GameLib app, int item_no)
+    {
+        int ret = get_item_icon(item_no);
+        return ret;
+    }
+
+    private void draw_title_init(GameLib app)
+    {
+        int i, num, n;
+        int[] x_tbl = new int[] { 200, 400, 600, 800, };
+        long x = app.srnd_x[0];
+        long y = app.srnd_y[0];
+        long z = app.srnd_z[0];
+        long w = app.srnd_w[0];
+
+        DateTime d = DateTime.Now;
+
+        app.title_bg_cnt = 0;
+        app.title_bg_cnt2 = 0;
+        app.title_bg_add = 32767;
+        for (i = 0; i < 10; i++)
+        {
+            app.title_bg_use[i] = 0;
+        }
+        num = d.Millisecond % 100;
+        for (i = 0; i < num; i++)
+        {
+            n = srnd(app);
+        }
+        for (i = 0; i < 3; i++)
+        {
+            app.title_bg_use[i] = 1;
+            app.title_bg_x[i] = (x_tbl[srnd(app) % 4] + i * 30) * 65535;
+            app.title_bg_y[i] = title_bg_y_tbl[srnd(app) % 4];
+            app.title_bg_spd[i] = title_bg_spd_tbl[srnd(app) % 3];
+        }
+        app.srnd_x[0] = x;
+        app.srnd_y[0] = y;
+        app.srnd_z[0] = z;
+        app.srnd_w[0] = w;
+    }
+
+
+    private void draw_title(GameLib app)
+    {
+        int temp_a;
+        int temp_i;
+        int temp_y = 28;
+
+        int alpha = 128 * 2 * 2 * 2 * 2;
+
+        int temp_j;
+        int temp_k;
+
+        clip_enable_flg = false;
+
+        SprReqSubF(shared_data.all_img[2], -213,
+            -40,
+            -1, -1, -1, -1, 0, 0, 1386F / Iget_image_width(2), 720F / Iget_image_height(2), 0, -1, 0, 100 /*alpha*/, 100);
+        clip_enable_flg = true;
+
+        if (app.logo_cnt != -1)
+        {
+            temp_i = 263 * 20;
+            app.logo_cnt++;
+            temp_a = 0;
+            for (temp_j = 0; (temp_j < (app.all_ptn[temp_i + 2] + 9) / 10); temp_j++)
+            {
+                if (app.logo_cnt > temp_j)
+                {
+                    temp_k = (app.logo_cnt - temp_j) * 2;
+                    if (temp_k > 100)
+                    {
+                        temp_a = (temp_j + 1);
+                        if ((temp_a * 10) >= app.all_ptn[temp_i + 2])
+                        {
+                            app.logo_cnt = -1;
+                        }
+                    }
+                    else
+                    {
+                        int temp_kazu = 10;
+                        if ((temp_j * 10 + 10) > app.all_ptn[temp_i + 2])
+                        {
+                            temp_kazu = app.all_ptn[temp_i + 2] - temp_j * 10;
+                        }
+                        SprReqSub(shared_data.all_img[app.all_idx[1315]],
+                            480 - app.all_ptn[temp_i + 2] / 2 + temp_j * 10, -screen_ofy + temp_y,
+                            app.all_ptn[temp_i + 0/*ｘ座標*/] + temp_j * 10,
+                            app.all_ptn[temp_i + 1/*ｙ座標*/],
+                            (temp_kazu),
+                            app.all_ptn[temp_i + 3],
+                            0, 0, 100, 100, 0, -1, 0, temp_k, 100);
+                    }
+                }
+            }
+            if (temp_a > 0)
+            {
+                SprReqSub(shared_data.all_img[app.all_idx[1315]],
+                    480 - app.all_ptn[temp_i + 2] / 2, -screen_ofy + temp_y,
+                    app.all_ptn[temp_i + 0/*ｘ座標*/],
+                    app.all_ptn[temp_i + 1/*ｙ座標*/],
+                    temp_a * 10,
+                    app.all_ptn[temp_i + 3],
+                    0, 0, 100, 100, 0, -1, 0, (100), 100);
+            }
+        }
+        else
+        {
+            draw_ptn(app, 1315, 480 - get_ptn_width(app, 1315) / 2, -screen_ofy + temp_y);
+        }
+        _drawImageNum(app, 3, 480 - Iget_image_width(3) / 2, 604 + screen_ofy);
+    }
+
+
+    // ゲームセーブ
+    private int game_save(GameLib app, long timew, int save_no)
+    {
+        int ret = 1;
+        int fn, i;
+        int[] save_no_tbl = new int[] { 0, 5, };
+
+        if (save_no <= 3)
+        {
+            fn = (save_no_tbl[0] + save_no);
+        }
+        else
+        {
+            fn = (save_no_tbl[1] + (save_no - 3 - 1));
+        }
+
+        // プレイ時間記録
+        app.startGameTime = currentTimeMillis();
+        app.scr_hensu[280] = (short)(timew & 65535);
+        app.scr_hensu[281] = (short)((timew >> 16) & 65535);
+        app.scr_hensu[282] = (short)((timew >> 32) & 65535);
+        app.scr_hensu[283] = (short)((timew >> 48) & 65535);
+        timew /= 1000;
+        app.scr_hensu[284] = (short)(timew / 3600);
+        timew %= 3600;
+        app.scr_hensu[285] = (short)(timew);
+
+        sp_chr_save(app, app.scr_hensu[299], app.scr_hensu[300]);
+
+        if (app.yuka_dam_ptn != -1)
+        {
+            app.scr_hensu[1083] = app.yuka_dam_posx;
+            app.scr_hensu[1084] = app.yuka_dam_posy;
+            app.scr_hensu[1082] = app.yuka_dam_ptn;
+        }
+        if (save_no != 3)
+        {
+            app.scr_hensu[765/*QUEST*/] = get_now_quest(app, app.scr_flg, 0);
+        }
+        if (save_no != 3)
+        {
+            app.scr_hensu[5921/*PLAYERLIFT*/] = (short)Project3D.FieldManager.PlayerLiftID;
+        }
+        // タイムリミットの数値記号
+        if (app.scr_hensu[176/*TIM*/] != 0)
+        {
+            byte[] c = BitConverter.GetBytes(app.timelimit);
+            app.scr_hensu[3573] = (short)(((c[1] & 0x00ff) << 8) | (c[0] & 0x00ff));
+            app.scr_hensu[3574] = (short)(((c[3] & 0x00ff) << 8) | (c[2] & 0x00ff));
+        }
+
+        for (i = 0; i < 7000; i++)
+        {
+            app.mem_flg[i] = app.scr_flg[i];
+        }
+        for (i = 0; i < 26409; i++)
+        {
+            app.mem_hensu[i] = app.scr_hensu[i];
+        }
+        if (save_no == 3)
+        {
+            if (app.clr_save_flg == 0)
+            {
+                player_pos_hensu_set(app, app.scr_hensu, Project3D.FieldManager.ObjectPosGet(app.plyIdx),
+                    Project3D.FieldManager.ObjectAngleGet(app.plyIdx));
+                player_pos_hensu_set(app, app.mem_hensu, Project3D.FieldManager.ObjectPosGet(app.plyIdx),
+                    Project3D.FieldManager.ObjectAngleGet(app.plyIdx));
+            }
+        }
+        else
+        {
+            UnityEngine.Vector3 save_pos = new UnityEngine.Vector3(
+                player_pos_hensu_get_f(app, app.scr_hensu, 0),
+                player_pos_hensu_get_f(app, app.scr_hensu, 1),
+                player_pos_hensu_get_f(app, app.scr_hensu, 2));
+            q_save(app, save_pos, player_pos_hensu_get_f(app, app.scr_hensu, 3));
+        }
+        data_move_byte2byte(app.any_buff, app.scr_flg, (0), (0), (7000));
+        data_move_short2byte(app.any_buff, app.scr_hensu, (7000), (0), (26409));
+
+        i = (data_idx_save(app, app.any_buff, (2 + fn), (0), (59818)));
+        if (save_no < 3 || save_no > 3)
+        {
+            if (save_no < 3)
+            {
+                app.sys_save[4/*LAST_SAVE*/] = (sbyte)save_no;
+            }
+            else
+            {
+                app.sys_save[4/*LAST_SAVE*/] = (sbyte)(save_no - 1);
+            }
+            data_idx_save(app, app.sys_save, (0), (0), (256));
+            data_idx_save_short(app, app.kakin_hensu, (6), (0), (app.kakin_hensu.Length));
+            if (kakin_point_henkou)
+            {
+                kakin_point_henkou = false;
+                kakin_point_update(app);
+            }
+        }
+        else if (save_no == 3 && i > 0)
+        {
+            app.sys_save[17/*SYS_SAVE_FROM_CRYSTALEP*/] = 1;	// クリスタルエピソードからのＳＡＶＥ
+            data_idx_save(app, app.sys_save, (0), (0), (256));
+        }
+        if (i < 0 || ret < 0)
+        {
+            i = -1;
+        }
+        return i;
+    }
+
+    // ゲームロード
+    private void game_load(GameLib app, int load_no)
+    {
+        int i, n, fn;
+        int[] save_no_tbl = new int[] { 0, 5, };
+        if (load_no <= 3)
+        {
+            fn = (save_no_tbl[0] + load_no);
+        }
+        else
+        {
+            fn = (save_no_tbl[1] + (load_no - 3 - 1));
+        }
+        for (i = 0; i < 7000; i++)
+        {
+            app.mem_flg[i] = (app.scr_flg[i] = app.mem_flg[i] = 0);
+        }
+        for (i = 0; i < 26409; i++)
+        {
+            app.mem_hensu[i] = (app.scr_hensu[i] = app.mem_hensu[i] = 0);
+        }
+
+        n = (data_idx_load(app, app.any_buff, (2 + fn), (59818)));
+        data_move_byte2byte(app.scr_flg, app.any_buff, 0, 0, 7000);
+        data_move_byte2short(app.scr_hensu, app.any_buff, 0, 7000, 26409);
+
+
+        item_dat_set2(app, 469, GetTicket(app));
+
+        rireki_trophy_housyuu_init(app);
+
+        // クラックしていないなら２９番のフラグを下げる
+        app.scr_flg[29/*YOU_PLAYER_CRACK*/] = (sbyte)((shared_data.crack_flg == 0) ? 0 : 1);
+        app.scr_hensu[59] = 0;
+        // スクリプトの最初でクラッシュデータに対する警告を出す
+        app.scr_flg[185] = 0;
+        if (shared_data.crack_flg != 0)
+        {
+            app.scr_flg[185] = 2;	// クラッシュしていたら
+        }
+        // REGEND受信したが続きで遊ぶを選択した
+        else if (app.sys_save[32] != 0)
+        {
+            app.scr_flg[185] = 1;	// クイック＞＞ロードを選択した場合
+        }
+        // タイムリミットの数値記号
+        if (app.scr_hensu[176/*TIM()*/] != 0)
+        {
+            byte[] c = new byte[4];
+            c[0] = (byte)(app.scr_hensu[3573] & 0xff);
+            c[1] = (byte)((app.scr_hensu[3573] >> 8) & 0xff);
+            c[2] = (byte)(app.scr_hensu[3574] & 0xff);
+            c[3] = (byte)((app.scr_hensu[3574] >> 8) & 0xff);
+            try
+            {
+                app.timelimit = BitConverter.ToSingle(c, 0);
+            }
+            catch (Exception e)
+            {
+                app.timelimit = 0F;
+
+            }
+        }
+
+        set_game_quality(app, 0);
+
+        // クイックセーブ格納ならゲーム中に入る
+        if (load_no < 3 || load_no > 3)
+        {
+            load_set(app, false);
+        }
+        else
+        {
+            // ロードしたフラグと変数を覚えておく
+            for (i = 0; i < 7000; i++)
+            {
+                app.mem_flg[i] = app.scr_flg[i];
+            }
+            for (i = 0; i < 26409; i++)
+            {
+                app.mem_hensu[i] = app.scr_hensu[i];
+            }
+            load_set(app, true);
+        }
+        game_q_save_flg = 1;
+        app.bk_layer_zoom = 0;	// 旧ロード時のみ有効だったが、カーソルのデフォルトがずれるので冗長する	else
+        app.game_load_flg = 1;	// ゲームをロードしたフラグを立てる
+        trophy_data_chk(app, -1);
+        monster_zukan_ctrl_all_init();
+        story_notify_init(app);
+        exp_event_req_flg = 0;
+    }
+
+    // クイックセーブ
+    private int quick_save_chk(GameLib app)
+    {
+        int res = 0;
+        string filename = mem_path + string.Format("savedata{0}", (5));
+        if (File.Exists(filename))
+        {
+            res = 1;
+        }
+        return res;
+    }
+
+    private void cock_half_wait_init(GameLib app)
+    {
+        // アナログスティック設定なら出さない
+        if (sys_ana_touch_set_flg != 0 || (shared_data.key_deg != -1 || icade_move_key_on()))
+        {
+            app.cock_half_wait = 0;
+        }
+        else
+        {
+            app.cock_half_wait = 20;
+            app.cock_draw_alpha = 100;
+        }
+    }
+
+    // レベルデザインマップ（マップデザイン用）
+    private int map_data_read(GameLib app, int type, int idx, sbyte[] data)
+    {
+        int res = -1;
+        if (map_ptn_file_tbl[idx][type].Length > 0)
+        {
+            res = file_read(map_ptn_file_tbl[idx][type], data, 0, 0x80000, 0);
+        }
+        else
+        {
+            res = 1;
+        }
+        return res;
+    }
+
+
+    private int map_zoom_limit_chk(GameLib app)
+    {
+        int i;
+        int n = 10;
+        int area_no;// = 0;
+        if (app.scr_hensu[299/*MODEL*/] > 0)
+        {
+            area_no = map_stop_area_chk(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], 0);
+            for (i = 0; i < map_zoom_limit_tbl[app.scr_hensu[299]].Length; i += 2)
+            {
+                if (map_zoom_limit_tbl[app.scr_hensu[299/*MODEL*/]][i] == area_no)
+                {
+                    n = (map_zoom_limit_tbl[app.scr_hensu[299/*MODEL*/]][i + 1]);
+                    break;
+                }
+            }
+        }
+        return n;
+    }
+
+    private void pad_chg_draw(GameLib app, int alpha)
+    {
+        int aa = 100;
+        int temp_ax, temp_ay;
+        int temp_cx = 0, temp_cy = 0;
+        int xx;
+        int yy, pad_no;
+        int[] tbl = new int[] { 500, 553, 554, 555, 556,  };
+        if (app.key_pad_chg_draw != 0)
+        {
+            xx = 10 - screen_ofx;
+            yy = 98;
+            if (app.sys_save[148/*KEY_PAD_CHANGE_POS*/] != 0)
+            {
+                xx = 872 + screen_ofx;
+            }
+            pad_no = tbl[app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/]];
+            if (app.pad_chg_wait == 0 && (app.joy & key_idx_flg_tbl[KEY_DIR_21]) != 0)
+            {
+                aa = 110;
+                temp_ax = (int)(78 * 1);
+                temp_ay = (int)(89 * 1);
+                temp_cx = ((temp_ax - (temp_ax * aa) / 100) / 2);
+                temp_cy = ((temp_ay - (temp_ay * aa) / 100) / 2);
+            }
+
+            draw_ptn_sub2(app, 455 + 120, (xx) + temp_cx, (yy) + temp_cy, (80 * aa) / 100, (80 * aa) / 100, 0, alpha, 100, 0, 0, 0, 0, 0, 0);
+            draw_ptn_sub2(app, pad_no, (xx) + 15 + (temp_cx), (yy + 15) + temp_cy, (aa), (aa), 0, alpha, 100, 0, 0, 0, 0, 0, 0);
+
+            sys_key_req(KEY_DIR_21, xx - 14, yy - 5, 94, 78, 1, 2);
+        }
+    }
+
+    private void pad_chg_chk(GameLib app)
+    {
+        if (app.key_pad_chg_draw != 0 && (app.joy & _KEY_DIR_21) != 0 && app.pad_chg_wait == 0 &&
+    app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && (app.joyTrg & _KEY_DIR_21) != 0)
+        {
+            snd_req_sub(app, KEY_DIR_11/*se_menu_sonota*/, 1);	// システムメニュー操作音
+            ply_next_pos_init(app);
+            GSYS.route_ctrl_init(1);
+            zoom_tx = zoom_ty = -1;
+            app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/]++;
+            if (app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/] <= 2)
+            {
+                app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/] = 3;
+            }
+            if (app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/] >= opt_idx_cnt[4])
+            {
+                app.sys_save[28/*CHOICE_SENTAKU_PAD_TYPE*/] = 3;
+            }
+            app.pad_chg_wait = 5;
+        }
+    }
+}

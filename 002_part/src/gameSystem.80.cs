@@ -1,0 +1,891 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.PlayerLoop;
+
+public partial class gameSystem
+{
+	public float[] layer_zoom;
+	SHARED_DATA shared_data;
+	short[] eve_btl_esc_tbl;
+	float[] btl_spd_tbl;
+	int[] ply_next_lv;
+	int[] ply_next_lv2;
+	short[] ply_next_skill_lv;
+	short[][] world_ptn_btl_btbg_tbl;
+	short[][] world_ptn_btl_btbg_tbl2;
+	short[][] skill_data_tbl;
+	float[][][] btl_chr_pos_dat_sub;
+	int[] hen_zoku_idx;
+	int[] hen_lim_idx;
+	sbyte[][] bt_map_kousei_dat_sub;
+	sbyte[][] bt_map_kousei_dat_sub2;
+	sbyte[] btl_btbg_tbl;
+
+	int[] skl_start_tbl;
+	int[] skl_max_tbl;
+
+
+	private int party_lvup_ani_end_chk(GameLib app, int time)
+	{
+		int i, flg = 0;
+
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			// A time of -1 asks whether any of the four level tracks still has an animation or a
+			// pending count. Any other value only checks whether track 0's animation equals time.
+			if (time == -1)
+			{
+				//nếu != 0 là đang lên lv
+				if (app.lvup_ani[0][i] > 0 || app.lvup_cnt[0][i] > 0 || app.lvup_ani[1][i] > 0 || app.lvup_cnt[1][i] > 0 ||
+				app.lvup_ani[2][i] > 0 || app.lvup_cnt[2][i] > 0 || app.lvup_ani[3][i] > 0 || app.lvup_cnt[3][i] > 0)
+				{
+					flg = 1;
+					break;
+				}
+			}
+			else
+			{
+				if (app.lvup_ani[0][i] == time)
+				{
+					flg = 1;
+					break;
+				}
+			}
+		}
+
+		return flg;
+	}
+	private int party_skill_get_chk(GameLib app, int mode)
+	{
+		int i, pow = 0;
+
+		// Mode 0 returns 1 if any member learned a skill. Other modes count the members whose
+		// display index has reached their learned-skill count.
+		if (mode == 0)
+		{
+			for (i = 0; i < app.btl_ply_max; i++)
+			{
+				if (now_get_skill_max(app, i) != 0)
+				{
+					pow = 1;
+					break;
+				}
+			}
+		}
+		else
+		{
+			for (i = 0; i < app.btl_ply_max; i++)
+			{
+				if (app.get_skill_tbl_idx[i] >= now_get_skill_max(app, i))
+				{
+					pow++;
+				}
+			}
+		}
+
+		return pow;
+	}
+	private void mov_rol_req_reset(GameLib app)
+	{
+		int i, j;
+
+		for (i = 0; i < KEY_DIR_16; i++)
+		{
+			// -1 marks a slot with no pending move or rotate request.
+			for (j = 0; j < 6; j++) app.btl_chr_trans_req[i, j] = -1;
+			for (j = 0; j < 2; j++)
+			{
+				app.btl_chr_trans_reqf[i, j].x = 0;
+				app.btl_chr_trans_reqf[i, j].y = 0;
+				app.btl_chr_trans_reqf[i, j].z = 0;
+			}
+		}
+
+		for (i = 0; i < KEY_DIR_16; i++)
+		{
+			for (j = 0; j < 4; j++) app.btl_chr_rotate_req[i, j] = -1;
+			for (j = 0; j < 2; j++) app.btl_chr_rotate_reqf[i, j] = Quaternion.identity;
+		}
+	}
+
+	private void act_tbl_copy(GameLib app)
+	{
+		int i;
+		for (i = 0; i < KEY_DIR_SC_UP; i++)
+		{
+			app.keep_act_que_tbl[i, 0] = app.btl_act_que_tbl[i];
+			app.keep_act_que_tbl[i, 1] = 0;
+		}
+	}
+	private int keep_act_tbl_chk(GameLib app, int mode)
+	{
+		int i, flg = 0;
+
+		// In auto battle the kept table is synced at once and no change is reported.
+		if (app.btl_auto_flg)
+		{
+			act_tbl_copy(app);
+			return 0;
+		}
+		for (i = 0; i < KEY_DIR_SC_UP; i++)
+		{
+			if (app.keep_act_que_tbl[i, 0] != app.btl_act_que_tbl[i])
+			{
+				flg = 1;
+				// In mode 1 a changed entry is only taken over after it has differed on 6 calls.
+				if (mode == 1)
+				{
+					app.keep_act_que_tbl[i, 1]++;
+					if (app.keep_act_que_tbl[i, 1] >= 6)
+					{
+						app.keep_act_que_tbl[i, 0] = app.btl_act_que_tbl[i];
+						app.keep_act_que_tbl[i, 1] = 0;
+					}
+				}
+			}
+		}
+
+		return flg;
+	}
+
+	private int keep_act_tbl_idx_get(GameLib app, int dat)
+	{
+		int i;
+
+		for (i = 0; i < KEY_DIR_SC_UP; i++)
+		{
+			if (app.keep_act_que_tbl[i, 0] == dat) break;
+		}
+
+		// Returns KEY_DIR_SC_UP when dat is not found.
+		return i;
+	}
+
+	private int lv_up_cap_chk(GameLib app, int chr, int lv, int mode)
+	{
+		int ret = 0;
+
+		// Returns 1 when lv has reached the cap, which is the character's own limit read through
+		// hen_lim_idx, or 99 when that entry is -1.
+		if (hen_lim_idx[mode] != -1)
+		{
+			if (app.scr_hensu[hen_lim_idx[mode] + chr] <= lv) ret = 1;
+		}
+		else if (lv >= 99) ret = 1;
+
+		return ret;
+	}
+	//get modifier from data table
+	private int bskill_pw_get(GameLib app, int chr, int skl_idx, int pow, int mode, int lv = 0)
+	{
+		int i, idx = 0, mul, t_add, t_ten, sub_exp;
+		int base_pow = pow;
+		int[] lv_tbl = { 10, 25, 50, 100 };
+		int[] lv_add_tbl = { 10, 4, 2, 1 };
+		int[] lv_mul_tbl = { 50, 20, 10, 5 };
+		if (lv <= 0) lv = skill_lv_get(app, chr, skl_idx);
+		// Level 1 or below returns pow unchanged; the scaling below applies only from level 2 up.
+		if (lv > 1)
+		{
+			for (i = 0; i < lv_tbl.Length; i++)
+			{
+				if (lv < lv_tbl[i])
+				{
+					idx = i;
+					break;
+				}
+			}
+			sub_exp = 0;
+			if (idx > 0) sub_exp = lv - lv_tbl[idx - 1];
+			else sub_exp = lv - 1;
+			if (mode == 0)
+			{
+				//Skill damage power
+				mul = 0;
+				t_add = -1;
+				// t_add starts at -1 because level 1 adds nothing, so the first band counts only
+				// levels 2 to 10. Example for lv 30 (idx 2, sub_exp 5): 9*50 + 15*20 = 750, plus
+				// 5*10 gives 800 before the type adjustments.
+				for (i = 0; i < idx; i++)
+				{
+					t_add += lv_tbl[i] - (i <= 0 ? 0 : lv_tbl[i - 1]);
+					mul += lv_mul_tbl[i] * t_add;
+					t_add = 0;
+				}
+				// Each band of lv_tbl adds a fixed amount per level from lv_mul_tbl, so the bonus
+				// grows more slowly at higher levels: 50 per level up to 10, then 20 per level up
+				// to 25, then 10 per level up to 50.
+				pow = mul + sub_exp * lv_mul_tbl[idx];
+
+				if (skill_data_tbl[skl_idx][3] == 10)
+				{
+					pow = pow * 8 / 10;
+				}
+				else if (skill_data_tbl[skl_idx][3] == KEY_DIR_SC_UP)
+				{
+					pow = pow * 6 / 10;
+				}
+
+				if (skill_data_tbl[skl_idx][3] == KEY_DIR_SC_DN ||
+					skill_data_tbl[skl_idx][3] == KEY_DIR_1 ||
+					skill_data_tbl[skl_idx][3] == 11 ||
+					skill_data_tbl[skl_idx][3] == 8 ||
+					skill_data_tbl[skl_idx][3] == 6 ||
+					skill_data_tbl[skl_idx][2] == 2 ||
+					skill_data_tbl[skl_idx][2] == 1)
+				{
+					if (app.battle_flg)
+					{
+						idx = btl_narabi_idx_get(app, chr);
+						i = skl_atk_num_get(app, skl_idx, app.btl_chr_hp_write[idx], get_btl_chr_sp_write(app, idx), 0, idx);
+					}
+					else i = skl_atk_num_get(app, skl_idx, sint_get2(app, app.scr_hensu, 394+chr, 1115+chr), app.scr_hensu[410+chr], 0, btl_narabi_idx_get(app, chr));
+					// For these skill types the bonus is split by the count from skl_atk_num_get,
+					// and it never drops below 1.
+					pow /= i;
+					if (pow <= 0) pow = 1;
+				}
+				pow = base_pow + pow;
+            }
+			else if (mode == 3)
+			{
+				//Buff/debuff effect power
+				mul = 0;
+				t_add = -1;
+				// Same banding as mode 0 but with lv_add_tbl. For lv 30 this gives 9*10 + 15*4 +
+				// 5*2 = 160.
+				for (i = 0; i < idx; i++)
+				{
+					t_add += lv_tbl[i] - (i <= 0 ? 0 : lv_tbl[i - 1]);
+					mul += lv_add_tbl[i] * t_add;
+					t_add = 0;
+				}
+				pow = mul + sub_exp * lv_add_tbl[idx];
+
+				if (btl_com_dat_get(app, skl_idx) == 2 ||
+					btl_com_dat_get(app, skl_idx) == 9 && (skill_data_tbl[skl_idx][2] == 0 ||
+					skill_data_tbl[skl_idx][9] == 121 || skill_data_tbl[skl_idx][12] == -109))
+				{
+					//120%の効果量
+					pow = pow * KEY_ALL_WORK_IDX / 100;
+				}
+
+				// A base power of zero or less stays zero, so an effect with no base never gains a
+				// level bonus.
+				if (base_pow > 0) pow = base_pow + pow;
+				else pow = 0;
+			}
+		}
+
+		return pow;
+	}
+
+	private int skill_lv_get(GameLib app, int chr, int skill_no)
+	{
+		int lv = -1;
+		return lv;
+	}
+
+	private void bskill_exp_add(GameLib app, int idx, int skl_idx)
+	{
+	}
+	private void bskill_master_chk(GameLib app, int idx, int mode)
+	{
+		int i, ply_zoku, k, j;
+		ply_zoku = app.scr_hensu[269 + idx];
+		k = get_wep_type(app, ply_zoku, 0);
+		for (i = skl_start_tbl[4 + k]; i < skl_start_tbl[4 + k] + skl_max_tbl[4 + k]; i++)
+		{
+			// A weapon skill is learned once level + 1 reaches its required level (column 6). Each
+			// skill owns bit i + 1 in the character's 32-word bit block, so it is recorded only
+			// once.
+			if (app.scr_hensu[738 + ply_zoku] + 1 >= skill_data_tbl[i][6])
+			{
+				if (sint_bit_get(app, app.scr_hensu, 3229 + ply_zoku * 32, 32, i + 1) == 0)
+				{
+					sint_bit_set(app, app.scr_hensu, 3229 + ply_zoku * 32, 32, i + 1, 1);
+					if (mode == 0)
+					{
+						j = now_get_skill_max(app, idx);
+						// Only the first 30 entries are recorded for display.
+						if (j < 30) app.btl_get_skill[idx][j] = (short)(i + 1);
+					}
+				}
+			}
+		}
+	}
+	private int magic_lv_up_chk(GameLib app, int chr, int h_zoku, int cnt, int mode)
+	{
+		int ret = 1;
+		// The points are measured against the threshold for the current level plus the levels
+		// already pending (cnt). The return value is the new pending count.
+		while (app.scr_hensu[426 + chr + h_zoku*8] >= ply_next_skill_lv[app.scr_hensu[896 + chr + h_zoku * 8] + cnt])
+		{
+			// The check runs both before and after each level-up, so once level 99 or the cap
+			// would be reached, the leftover points are discarded instead of kept.
+			if(app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1 >= 99 ||
+				lv_up_cap_chk(app, chr, app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1, mode) != 0)
+			{
+				app.scr_hensu[426 + chr + h_zoku * 8] = 0;
+				break;
+			}
+			else
+			{
+				app.scr_hensu[426 + chr + h_zoku * 8] -= ply_next_skill_lv[app.scr_hensu[896 + chr + h_zoku * 8] + cnt];
+				cnt++;
+				if (app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1 >= 99 || lv_up_cap_chk(app, chr, app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1, mode) != 0)
+				{
+					app.scr_hensu[426 + chr + h_zoku * 8] = 0;
+					break;
+				}
+			}
+		}
+
+		return cnt;
+	}
+
+	private void skl_point_dat_set(GameLib app, int idx, int num)
+	{
+		int i, j, chr, t_hz, okay, rand, rand_flg = 0;
+		int rand_p = 0;
+		int[] t_hz_tbl = { 0, 1, 2, 3 };
+		int[] t_z_tbl = { 0, 1, 2, 3 };
+		int[] hen_zoku_idx_def = { 0, 1, 2, -1 };
+		int[] hen_lim_idx_def = { KEY_DIR_ANA_ALL, 99 };
+		int[,] t_lim_tbl = new int[4, 6];
+		chr = app.scr_hensu[269 + idx];
+		if (sint_get2(app, app.scr_hensu, 394 + chr, 1115 + chr) > 0 && (app.btl_chr_flg[idx] & 0x80000) == 0)
+		{
+			t_hz = 0;
+			if (ace_soubi_chk(app, idx, 307) == 0 && ace_soubi_chk(app, idx, 308) == 0)
+			{
+				// Normal path: each level slot the character has set (not -1) gets one point per
+				// iteration of num, unless its cap is reached.
+				for (i = 0; i < 4; i++)
+				{
+					t_hz_tbl[i] = -1;
+					if (app.scr_hensu[hen_zoku_idx[i] + chr * 4] != -1)
+					{
+						t_z_tbl[t_hz] = i;
+						t_hz_tbl[t_hz] = app.scr_hensu[hen_zoku_idx[i] + chr * 4];
+						t_hz++;
+					}
+				}
+			}
+			else
+			{
+				// Accessory 307/308 path: slots 0 to 2 are used as they stand. Each one collects
+				// the limits of matching slots plus the accessory limits into t_lim_tbl, where
+				// zero marks an unused entry.
+				rand_flg = 1;
+				for (i = 0; i < 3; i++)
+				{
+					t_hz_tbl[i] = (int)hen_zoku_idx_def[i];
+					t_z_tbl[i] = i;
+					rand = 0;
+					for (j = 0; j < 4; j++)
+					{
+						if (app.scr_hensu[hen_zoku_idx[j] + chr * 4] != -1)
+						{
+							if (t_hz_tbl[i] == app.scr_hensu[hen_zoku_idx[j] + chr * 4])
+							{
+								t_lim_tbl[i, rand] = app.scr_hensu[hen_lim_idx[j] + chr];
+								rand++;
+							}
+						}
+					}
+					if (ace_soubi_chk(app, idx, 307) != 0)
+					{
+						t_lim_tbl[i, rand] = (int)hen_lim_idx_def[0];
+						rand++;
+					}
+					if (ace_soubi_chk(app, idx, 308) != 0)
+					{
+						t_lim_tbl[i, rand] = (int)hen_lim_idx_def[1];
+						rand++;
+					}
+				}
+			}
+
+			for (j = 0; j < num; j++)
+			{
+				if (rand_flg == 0)
+				{
+					rand_p = 0;
+					for (i = 0; i < t_hz; i++)
+					{
+						if (t_hz_tbl[i] != -1)
+						{
+							okay = app.lvup_cnt[t_z_tbl[i]][idx];
+							if (lv_up_cap_chk(app, chr, app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + 1 + okay, t_z_tbl[i]) == 0)
+							{
+								app.scr_hensu[426 + chr + t_hz_tbl[i] * 8]++;
+								app.lvup_cnt[t_z_tbl[i]][idx] += (sbyte)(magic_lv_up_chk(app, chr, t_hz_tbl[i], okay, t_z_tbl[i]) - okay);
+							}
+							rand_p++;
+						}
+					}
+				}
+				else
+				{
+					for (i = 0; i < 3; i++)
+					{
+						for (rand_p = 0; rand_p < 6; rand_p++)
+						{
+							// Every non-zero limit entry gives its own point, so several limits
+							// for one slot give several points per iteration.
+							if (t_lim_tbl[i, rand_p] != 0)
+							{
+								okay = app.lvup_cnt[t_z_tbl[i]][idx];
+								if (app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + 1 + okay < t_lim_tbl[i, rand_p])
+								{
+									app.scr_hensu[426 + chr + t_hz_tbl[i] * 8]++;
+									// t_hz now counts pending levels for this slot and is no
+									// longer a slot count.
+									t_hz = okay;
+									while (app.scr_hensu[426 + chr + t_hz_tbl[i] * 8] >= ply_next_skill_lv[app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz])
+									{
+										if (app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz + 1 >= 99 ||
+											app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz + 1 >= t_lim_tbl[i, rand_p])
+										{
+											app.scr_hensu[426 + chr + t_hz_tbl[i] * 8] = 0;
+											break;
+										}
+										else
+										{
+											app.scr_hensu[426 + chr + t_hz_tbl[i] * 8] -= ply_next_skill_lv[app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz];
+											t_hz++;
+											if (app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz + 1 >= 99 ||
+												app.scr_hensu[896 + chr + t_hz_tbl[i] * 8] + t_hz + 1 >= t_lim_tbl[i, rand_p])
+											{
+												app.scr_hensu[426 + chr + t_hz_tbl[i] * 8] = 0;
+												break;
+											}
+										}
+									}
+									// lvup_cnt is sbyte, so only the number of new levels is
+									// added.
+									app.lvup_cnt[t_z_tbl[i]][idx] += (sbyte)(t_hz - okay);
+								}
+							}
+						}
+					}
+				}
+			}
+        }
+    }
+
+	//Add experience/level of the character.
+	private int exp_dat_set(GameLib app, int i, int num)
+	{
+		int ply_zoku, ret = 0, t_ln;
+
+		if (i == 11) ply_zoku = 5;
+		else ply_zoku = app.scr_hensu[269 + i];
+        
+        // Equipment effects 171 and 172 raise the gain by a percentage, using integer math, e.g.
+        // 200 with 10 gives 220.
+        t_ln = soubi_kouka_chk(app, i, 171) + soubi_kouka_chk(app, i, 172);
+        if (t_ln != 0)
+        {
+            num += (num * t_ln / 100);
+        }
+        
+		if (sint_get2(app, app.scr_hensu, 394 + ply_zoku, 1115 + ply_zoku) > 0 && (app.btl_chr_flg[i] & 0x80000) == 0)
+		{
+			// The value at 746 is what is still needed for the next level. Levels are gained while
+			// it is zero or below, and each level adds that level's threshold back.
+			sint_add(app, app.scr_hensu, 746 + ply_zoku * 2, -num);
+			while(sint_get(app, app.scr_hensu, 746+ply_zoku*2) <= 0)
+			{
+				// Index 11 raises the stored level at once. Other characters build up pending
+				// levels in lvup_cnt[0] so the level-up can be shown before it is applied.
+				if (i == 11)
+				{
+					if (app.scr_hensu[738+ply_zoku] >= 98)
+					{
+						sint_set(app, app.scr_hensu, 746 + ply_zoku * 2, 0);
+						break;
+					}
+					app.scr_hensu[738 + ply_zoku]++;
+					if (app.scr_hensu[738 + ply_zoku] < 98)
+					{
+						sint_add(app, app.scr_hensu, 746 + ply_zoku * 2, ply_next_lv[app.scr_hensu[738 + ply_zoku]]);
+					}
+					else
+					{
+						// C# division truncates toward zero, so levels just under 99 give index 0.
+						// The index is also clamped to the last entry of ply_next_lv2.
+						t_ln = (app.scr_hensu[738 + ply_zoku] - 99) / 100;
+						if (t_ln < 0) t_ln = 0;
+						else if (t_ln >= ply_next_lv2.Length) t_ln = ply_next_lv2.Length - 1;
+						sint_add(app, app.scr_hensu, 746 + ply_zoku * 2, ply_next_lv2[t_ln]);
+					}
+					ret++;
+				}
+				else
+				{
+					if (app.scr_hensu[738 + ply_zoku] + app.lvup_cnt[0][i] >= 98)
+					{
+						sint_set(app, app.scr_hensu, 746 + ply_zoku * 2, 0);
+						break;
+					}
+					else
+					{
+						app.lvup_cnt[0][i]++;
+						if (app.scr_hensu[738+ply_zoku]+ app.lvup_cnt[0][i] < 98)
+						{
+							sint_add(app, app.scr_hensu, 746 + ply_zoku * 2, ply_next_lv[app.scr_hensu[738 + ply_zoku] + app.lvup_cnt[0][i]]);
+						}
+						else
+						{
+							t_ln = (app.scr_hensu[738 + ply_zoku] + app.lvup_cnt[0][i] - 99) / 100;
+							if (t_ln < 0) t_ln = 0;
+							else if (t_ln >= ply_next_lv2.Length) t_ln = ply_next_lv2.Length - 1;
+							sint_add(app, app.scr_hensu, 746 + ply_zoku * 2, ply_next_lv2[t_ln]);
+						}
+						ret++;
+					}
+				}
+			}
+			sint_add(app, app.scr_hensu, 808 + ply_zoku * 2, num);
+			// Total experience is clamped at 999999999.
+			if (sint_get(app, app.scr_hensu, 808+ply_zoku*2) > 999999999)
+			{
+				sint_set(app, app.scr_hensu, 808 + ply_zoku * 2, 999999999);
+			}
+		}
+
+		// The return value is the number of levels gained in this call.
+		return ret;
+    }
+
+	private void magic_master_chk(GameLib app, int idx, int h_zoku)
+	{
+		int i, ply_zoku, j;
+		int tch2 = 1;
+		ply_zoku = app.scr_hensu[269 + idx];
+		for (i = skl_start_tbl[h_zoku]; i < skl_start_tbl[h_zoku] + skl_max_tbl[h_zoku]; i++)
+		{
+			// A negative required level (column 6) means the skill is never learned this way.
+			if (skill_data_tbl[i][6] >= 0 && skill_data_tbl[i][6] <= app.scr_hensu[896 + ply_zoku + h_zoku * 8] + 1)
+			{
+				if (sint_bit_get(app, app.scr_hensu, 3229 + ply_zoku * 32, 32, i + 1) == 0)
+				{
+					sint_bit_set(app, app.scr_hensu, 3229 + ply_zoku * 32, 32, i + 1, 1);
+					// Only party members in battle get the new skill listed for display.
+					if (idx < app.btl_ply_max)
+					{
+						j = now_get_skill_max(app, idx);
+						if (j < KEY_DIR_16) app.btl_get_skill[idx][j] = (short)(i + 1);
+					}
+				}
+			}
+		}
+	}
+
+	private void get_skill_tbl_clear(GameLib app)
+	{
+		int i, j;
+		for (i = 0; i < 4; i++)
+		{
+			app.get_skill_tbl_idx[i] = 0;
+			for (j = 0; j < KEY_DIR_16; j++) app.btl_get_skill[i][j] = 0;
+		}
+	}
+	private void pha_btl_ini(GameLib app)
+	{
+		btl_chr_obj_layer_reset();
+		GSYS.route_ctrl_init(1);
+        ply_next_pos_init(app);
+		shared_data.sys_window_flg |= 32;
+		shared_data.key_spr_not_draw = 1;
+		btl_retry_data_init(app);
+		ctl_img_free(app);
+		map_chr_img_free(app);
+		keep_read_tex_name_reset();
+		image_delete(app, 11);
+		image_delete(app, KEY_DIR_MOVE);
+		image_delete(app, KEY_DIR_25);
+		image_delete(app, KEY_DIR_30);
+		menu_bup_sub_img_del(app);
+		app_image_delate(app);
+		app.map_op_del_flg = true;
+		GSYS.res_unload_req_flg = 1;
+		// The zoom is saved to bk_layer_zoom and reset to 1 so the battle draws unscaled.
+		if (layer_zoom[1] != 1.0f)
+		{
+			app.bk_layer_zoom = layer_zoom[1];
+			layer_zoom[1] = 1.0f;
+        }
+		draw_now_loading(app, app.sysTim, icade_col_par_get());
+        app.gamPha = KEY_DIR_MOVE;
+        GSYS.res_unload_req_flg = 1;
+        System.GC.Collect();
+
+        Animator[] an;
+        // The number of loaded character objects is brought to sys_save[KEY_DIR_29] by freeing the
+        // extras or loading the missing ones.
+        if (app.def_chr_obj_num > app.sys_save[KEY_DIR_29])
+        {
+            for(int i = app.sys_save[KEY_DIR_29]; i < app.def_chr_obj_num; i++)
+            {
+                deleteGameObjectRec(i);
+            }
+        }
+        else if (app.def_chr_obj_num < app.sys_save[KEY_DIR_29])
+        {
+            for (int i = app.def_chr_obj_num; i < app.sys_save[KEY_DIR_29]; i++)
+            {
+                //Force load game object
+                GSYS.fbx_data_read(i, "3D/Models/cha0" + player_model_tbl[i], "prefab");
+                an = GSYS.cobj_data_obj[i].GetComponentsInChildren<Animator>();
+                // New models must match the current battle speed from the start.
+                foreach (Animator am in an) am.speed = spd_base * ply_speed;
+                btl_animation_gobj_set(i);
+            }
+        }
+        // Recorded last so the next call compares against the objects that actually exist.
+        app.def_chr_obj_num = app.sys_save[KEY_DIR_29];
+    }
+	private void pha_btl_retry_ini(GameLib app)
+	{
+		app.jidou_muki = -1;
+		if (app.scr_hensu[261] == 0) app.scr_hensu[261] = 2;
+		app.scr_flg[59] = 0;
+		app.snow_btl_map_flg = false;
+		app.btl_pause_flg = 0;
+		app.gamPha = KEY_DIR_19;
+		app.sftKeyChg = 0;
+		app.ply_stat_draw_flg = 1;
+		int i;
+		if (app.btl_retry_flg == 0)
+		{
+			btl_chr_img_init(app);
+			btl_voi_all_release();
+		}
+		else
+		{
+			// On retry the limit effects are destroyed through the stored references and also by
+			// their "limit" names.
+			for(i = 0; i < 8; i++)
+			{
+				if (app.limit_efe_obj_id[i] != null)
+				{
+					GameObject.Destroy(app.limit_efe_obj_id[i]);
+					app.limit_efe_obj_id[i] = null;
+				}
+				GameObject obj = GameObject.Find(string.Format("limit{0}", i));
+				if (obj != null)
+				{
+					GameObject.Destroy(obj);
+				}
+			}
+		}
+		__setColor(app, 0);
+		_fillRect(0, 0, 960, 640);
+		draw_now_loading(app, app.sysTim, icade_col_par_get());
+		Animator[] an;
+		GameObject gobj;
+		for (i = 0; i < 6; i++)
+		{
+			if (i < app.sys_save[KEY_DIR_29] && GSYS.cobj_data_obj[i] != null)
+			{
+				chr_btl_animation_all_stop(app, i, -1);
+				GSYS.cobj_data_obj[i].transform.rotation = new Quaternion(0, 0, 0, 0);
+				GSYS.cobj_data_obj[i].transform.position.Set(0, 0, 0);
+				g3d_del_req(GSYS.cobj_data_obj[i]);
+				an = GSYS.cobj_data_obj[i].GetComponentsInChildren<Animator>();
+				foreach (Animator am in an) am.cullingMode = AnimatorCullingMode.CullCompletely;
+				GSYS.cobj_data_obj[i].active = true;
+				g3d_col_set_chr(app, btl_narabi_idx_get(app, i), 1.0f, 1.0f, 1.0f, 1.0f, 0);
+			}
+		}
+		GSYS.res_unload_req_flg = 1;
+		System.GC.Collect();
+	}
+
+	private void pha_btl_ini_map(GameLib app)
+	{
+		app.sftKeyChg2 = 0;
+		if (app.btl_retry_flg != 0) app.sftKeyChg2 = 0;
+		int tch = 1;
+
+		if (app.scr_btl_field < 0)
+		{
+			if (app.scr_hensu[299] < 1)
+			{
+				int ex_dat, i, okay, add;
+				// The position is divided by 60 to get the map cell, e.g. 150 gives column 2.
+				int x = app.gchr_x[app.plyIdx] / 60;
+				int y = app.gchr_y[app.plyIdx] / 60;
+				if (app.scr_flg[KEY_DIR_23] == 1)
+				{
+					if (app.scr_hensu[299] == 0) tch = 6;
+					else tch = 5;
+				}
+				else
+				{
+					// The terrain layer is tried first. Ranges are inclusive, and the first
+					// matching row wins.
+					ex_dat = app.map_ex_data[x][y];	//get world map terrain
+					add = world_ptn_btl_btbg_tbl2.Length;
+					for (i = 0; i < add; i++)
+					{
+						if (ex_dat >= world_ptn_btl_btbg_tbl2[i][0] && ex_dat <= world_ptn_btl_btbg_tbl2[i][1])
+						{
+							tch = world_ptn_btl_btbg_tbl2[i][2];
+							break;
+						}
+					}
+
+					if (i >= add)
+                    {
+						// Only when no terrain range matches are the low 16 bits of the placed
+						// tile checked. If neither matches, background 1 is used.
+						ex_dat = app.map_data_put[x][y] & 0xffff;
+						add = world_ptn_btl_btbg_tbl.Length;
+						for (i = 0; i < add; i++)
+						{
+							if (ex_dat >= world_ptn_btl_btbg_tbl[i][0] && ex_dat <= world_ptn_btl_btbg_tbl[i][1])
+							{
+								tch = world_ptn_btl_btbg_tbl[i][2];
+								break;
+							}
+						}
+						if (i == add) tch = 1;
+                    } 
+				}
+
+				add = bt_map_kousei_dat_sub[tch].Length;
+				add = srnd(app) % add;
+				app.btbg_kousei_tbl_idx = this.bt_map_kousei_dat_sub[tch][add];
+			}
+			else
+			{
+				// If btl_map_num_set returns something other than the map's default background, a
+				// variant comes from the shared table; otherwise it comes from the per-map table.
+				tch = btl_map_num_set(app, app.scr_hensu[299]);
+				if (tch != btl_btbg_tbl[app.scr_hensu[299]]) app.btbg_kousei_tbl_idx = bt_map_kousei_dat_sub[tch][srnd(app) % bt_map_kousei_dat_sub[tch].Length];
+				else app.btbg_kousei_tbl_idx = bt_map_kousei_dat_sub2[app.scr_hensu[299]][srnd(app) % bt_map_kousei_dat_sub2[app.scr_hensu[299]].Length];
+			}
+		}
+		else
+		{
+			tch = app.scr_btl_field;
+			// A forced field is used only once and is then cleared back to -1.
+			app.scr_btl_field = -1;
+			app.btbg_kousei_tbl_idx = bt_map_kousei_dat_sub[tch][app.btbg_kousei_tbl_sub_idx];
+		}
+		app.keep_btl_field = (short)tch;
+
+		if (app.btl_retry_flg == 0)
+		{
+			btl_chr_img_init(app);
+			btl_voi_all_release();
+			if (app.tougijyou_next_flg == 0) btl_map_png_set(app, tch);
+			app.d_light.shadows = LightShadows.None;
+		}
+		else
+		{
+			// tch is reused as a loop counter here, which is why keep_btl_field has to be stored
+			// before this block.
+			for (tch = 0; tch < 8; tch++)
+			{
+				if (app.limit_efe_obj_id[tch] != null)
+				{
+					GameObject.Destroy(app.limit_efe_obj_id[tch]);
+					app.limit_efe_obj_id[tch] = null;
+				}
+				GameObject obj = GameObject.Find(string.Format("limit{0}", tch));
+				if (obj != null)
+				{
+					GameObject.Destroy(obj);
+				}
+			}
+		}
+		app.tougijyou_next_flg = 0;
+		app.gamPha = KEY_DIR_ANA_ALL3;
+		__setColor(app, 0);
+		_fillRect(0, 0, 960, 640);
+		draw_now_loading(app, app.sysTim, icade_col_par_get());
+	}
+
+	private void pha_btl_ini_map2(GameLib app)
+	{
+		req_efe_idx = 0;
+		req_efe_idx2 = 0;
+		req_efe_speed = 1;
+		req_efe_delay = 0;
+		req_efe_size = 1.0f;
+		cam_shake_flg = false;
+		ply_speed = btl_spd_tbl[app.sys_save[152]];
+		app.now_def_cam_type = 0;
+
+		app.mnuFlg = 0;
+		app.selMnu = 0;
+		app.selBtl = 0;
+		app.map_rewrite_flg = 1;
+		app.gamPha = KEY_DIR_20;
+		app.btl_pha = 0;
+		app.joy_wait = 2;
+		app.btl_mst_max = 0;
+		app.efe_draw_flg = 0;
+		app.worpWalk = 0;
+		app.player_max = (sbyte)player_num_get(app);
+		app.btl_jinkei_type = 0;
+		btl_init(app);
+		app.trap_btl_flg = false;
+
+		if (app.trap_btl_set_flg)
+		{
+			app.trap_btl_flg = true;
+			app.trap_btl_set_flg = false;
+		}
+
+		app.btl_esc_flg = false;
+		// btl_esc_flg is set when 276 is zero or 277 is not 0, 2 or 0xb. Otherwise it is set only
+		// for events listed in eve_btl_esc_tbl, and always for trap battles.
+		if ((app.scr_hensu[276] == 0) || (app.scr_hensu[277] != 0 && app.scr_hensu[277] != 2
+			&& app.scr_hensu[277] != 0xb))
+		{
+			app.btl_esc_flg = true;
+		}
+		if (!app.btl_esc_flg)
+		{
+			for (int i = 0; i < eve_btl_esc_tbl.Length; i++)
+			{
+				if (eve_btl_esc_tbl[i] == app.scr_hensu[317])
+				{
+					app.btl_esc_flg = true;
+					break;
+				}
+			}
+		}
+		if (app.trap_btl_flg) app.btl_esc_flg = true;
+		for (int i = 0; i < app.player_max; i++)
+		{
+			if (app.scr_hensu[269 + i] >= 0)
+			{
+				for (int j = 0; j < 6; j++)
+				{
+					// The layout row is chosen by party size, player_max - 1.
+					app.btl_chr_pos_dat[i, j] = btl_chr_pos_dat_sub[app.player_max - 1][i][j];
+				}
+			}
+		}
+
+		app.btl_short_cut_num = 0;
+		app.btl_chr_lv_ave = 0;
+		app.btl_emy_max_lv = 0;
+		app.emy_iwa_num = 0;
+		app.emy_takara_num = 0;
+		app.gamPha = 75;
+		app.ply_fbx_load_idx = 0;
+		__setColor(app, 0);
+		_fillRect(0, 0, 960, 640);
+		btl_no_big_chk(app);
+		draw_now_loading(app, app.sysTim, icade_col_par_get());
+	}
+}
