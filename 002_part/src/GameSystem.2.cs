@@ -6,12 +6,8 @@ using UnityEngine;
 public partial class gameSystem
 {
 	//移動場所情報
-	public int[] e_pos;
 	//レイヤ単位でのズーム率
-	public float[] layer_zoom;
-	gameSystem.SHARED_DATA shared_data;
 	//画像テーブル用データタイプ
-	sbyte[] img_load_type;
 
 	/*****************************************************************/
 	/* */

@@ -2,12 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-	private gameSystem.SHARED_DATA shared_data;
 	private int[][] map_scroll_space_tbl;
 	private short[][] kakusi_yuka_tbl;
 	private short[][][][] map_ani_ofs_tbl;
-	private sbyte[][] shake_pos_tbl;
 	private short[][] map_over_ptn_tbl;
 	private short[] map_null_parts_idx_tbl;
 	private sbyte[] map_kabuse_start_tbl;

@@ -3,9 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	private GameObject[] gcam_tbl;
-	private GameObject[] gobj2d_tbl;
-	public Texture2D[] tex_tbl;
 	private int[] req_tno;
 	private Vector3[][] req_vert;
 	private Vector2[][] req_uv;
@@ -17,6 +14,9 @@ public partial class gameSystem {
 	public short[] cobj_ani_st;
 	public short[] cobj_ani_ed;
 	public short[] cobj_ani_stop;
+	/// <summary>
+	/// The only write shown sets slot 121, the battle map, to true after it is loaded.
+	/// </summary>
 	public bool[] cobj_ani_loop_flg;
 	public int[] cobj_req_cnt;
 	public int[] cobj_req_layer;

@@ -1,5 +1,3 @@
-using Firebase;
-using Firebase.Messaging;
 #if UNITY_ANDROID
 using UnityEngine.Android;
 #endif
@@ -7,7 +5,6 @@ using UnityEngine.Android;
 
 public partial class gameSystem
 {
-	private SHARED_DATA			shared_data;
     private int[][] ply_act_ach_tbl = new int[][] { new int[] { 0, 18, 17, 16, 15, 14, 13, 12, 13, 14, 15, 16, 17, 18, 0, 0, 0, 0, 0, 0, 0, 0 }, new int[] { 0, 25, 24, 23, 22, 21, 20, 19, 20, 21, 22, 23, 24, 25, 0, 0, 0, 0, 0, 0, 0, 0 }, new int[] { 0, 40, 39, 38, 37, 36, 35, 34, 33, 32, 40, 39, 38, 37, 36, 35, 34, 33, 32, 0, 0, 0 }};
 	private int ply_act_go(GameLib app, int num)
 	{

@@ -1,9 +1,5 @@
 public partial class gameSystem
 {
-    public float[] layer_zoom;
-    gameSystem.SHARED_DATA shared_data;
-    int[] col_tbl;
-    short[] item_base_tbl;
     /// <summary>
     /// Adds, removes or checks item itm depending on flg: 1 or 4 add app.item_chk_cnt, 0 removes it
     /// (not weapons 100..219), 2 and 3 only check. It writes 2 (at max), 1 (some held) or 0 (none)

@@ -1,5 +1,3 @@
-using RandMT;
-using ResourceCore;
 /*
  * system.c
  */
@@ -8,17 +6,11 @@ public partial class gameSystem
 	/*
 	 * ローカル変数定義
 	 */
-	public float[] layer_zoom;
 	private short[][] ini_wep_slot_tbl;
-	private short[][] quest_narabi_tbl;
-	private int[] soubi_idx_tbl;
 	private int[] soubi_type_tbl;
 	private int[] item_type_tbl;
 	private int[] hen_zoku_idx;
 	private int[] hen_lim_idx;
-	private short[] item_base_tbl;
-	private short[] wep_str_tbl;
-	private short[] amr_def_tbl;
 
 	/* エフェクト画面制御 */
 	/* リターン TRUE=表示完了 */

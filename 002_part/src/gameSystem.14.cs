@@ -2,17 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-  int[] soubi_idx_tbl;
-  int[] soubi_type_tbl;    //取得武器装備タイプリスト
-  int [] item_type_tbl;    //アイテムタイプテーブル
-  int[] stat_darw_list;    //表示リスト
   short[] stat_darw_icon_tbl2;    //表示リスト
 
-  int[][] item_dat_tbl;    //アイテムデータテーブル
-  int[] soubi_item_narabi_chg_tbl;
 
-  private int[,] menu_face_tbl;
-  private gameSystem.SHARED_DATA shared_data = new SHARED_DATA();
 
   short[] takara_sousuu_minus_chk;		//宝箱個数テーブルチェック
   short[] tbox_data = null;			//宝箱テーブル

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 
 	private string[][] quest_setumei_tbl;
 
@@ -15,11 +14,8 @@ public partial class gameSystem
 
 	private short[,] seisoku_point_tbl;
 
-	private int[] soubi_idx_tbl;
 
-	private int[] soubi_type_tbl;
 
-	private int[] item_type_tbl;
 
 	private short[][] map_bit_tbl;
 
@@ -33,11 +29,8 @@ public partial class gameSystem
 
 	private string[] seisoku_point_name;
 
-	private string[][] menu_sel_str_tbl;
 
-	private string[][] menu_sel_ans_str_tbl;
 
-	private int[][] item_dat_tbl;
 
 	private int[] soubi_item_narabi_chg_tbl;
 

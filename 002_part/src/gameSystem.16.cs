@@ -6,9 +6,6 @@ public partial class gameSystem
     private short[][] map_mon_png_tbl;
     private short[][] map_monster_group_tbl;
     private short[][] map_floor_tbl;
-    private short[] item_base_tbl;
-    private int[][] item_dat_tbl;
-    private int[] soubi_item_narabi_chg_tbl;
 
     /// <summary>
     /// Checks whether the player's position starts a battle, either by contact with a map enemy or

@@ -1,4 +1,3 @@
-using Firebase.Messaging;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -8,14 +7,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private gameSystem.SHARED_DATA shared_data;
     private int[] name_flg_tbl;
-    private short[][] map_bit_tbl;
-    private short[][] map_pos_tbl;
-    private short[][] skill_data_tbl;
-    private int[] skl_start_tbl;
-    private int[] skl_max_tbl;
-    private int[] map_item_max_tbl;
 
     /// <summary>
     /// Checks achievement progress for one counter index, or for the fixed list of sixteen counters

@@ -7,11 +7,9 @@ using UnityEngine.UI;
 /// グラフィック系ライブラリクラス
 /// </summary>
 public partial class gameSystem{
-	private gameSystem.SHARED_DATA shared_data;
 
 	private int[] top_msg_col_tbl;
 	//説明書きで使用するスキルデータテーブル
-	private short[][] skill_data_tbl;
 	//ステータス項目表示でループして表示させる用
 	private int[] stat_darw_list;
 

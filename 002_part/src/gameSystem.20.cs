@@ -4,16 +4,6 @@ using UnityEngine.SceneManagement;
 using System.Runtime.CompilerServices;
 
 public partial class gameSystem{
-	short[] wep_str_tbl={
-	5,10,10,20,20,
-	40,40,80,160,200,
-	40,5
-	};
-	short[] amr_def_tbl={
-		6,10,10,20,20,
-		40,40,80,160,200,
-		40,6
-	};
 	void time_gold_draw(GameLib app,int x,int y){
 		//路銀と時間表示
 		//*******************************************消す時は注意

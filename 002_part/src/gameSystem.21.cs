@@ -7,7 +7,6 @@ using System.Text;
 
 public partial class gameSystem
 {
-	private short[]	item_base_tbl;
 
 
 	///////////

@@ -4,7 +4,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    SHARED_DATA shared_data;
 
     int[] chr_name_col;         //名前ウィンドウの色情報
     short[] hensu_min_max_chk_tbl;

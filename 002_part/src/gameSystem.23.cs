@@ -48,17 +48,11 @@ public partial class gameSystem
 
 	private static int old_last_key_pos_on_y;
 
-	public gameSystem.GameLib gameLibWork;
 
-	private gameSystem.SHARED_DATA shared_data;
 
-	private int[] tbl_make_base;
 
-	private int[] tbl_make_makFlg;
 
-	private int[] col_tbl;
 
-	private short[] tbox_data;
 
 	private static int gchr_tbox_flg;
 

@@ -2,7 +2,6 @@ using System;
 
 public partial class gameSystem
 {
-    gameSystem.SHARED_DATA	shared_data;
 
     /// <summary>
     /// Pages back one screen; from the first page it wraps to the last page and moves the cursor by

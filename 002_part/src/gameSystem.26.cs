@@ -3,13 +3,6 @@ using System.Text;
 
 public partial class gameSystem
 {
-    private int gchr_rinsetu_idx;
-    public GameLib gameLibWork;
-    private SHARED_DATA shared_data;
-    private int[] touch_pos_x;
-    private string[] num_str_large;
-    private string[][] menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
 
     /// <summary>
     /// Each call steps the fade by 10 and the countdowns by 1, so their speed follows the call

@@ -1,13 +1,10 @@
 using UnityEngine;
-using Old;
 
 public partial class gameSystem
 {
-    [SerializeField] gameSystem.SHARED_DATA shared_data;
     [SerializeField] private int[] last_touch_pos_x;
     [SerializeField] private int[] last_touch_pos_y;
     [SerializeField] private int[] monster_image_size;
-    [SerializeField] private short[][] skill_data_tbl;
     [SerializeField] private int[] image_file_size;
     [SerializeField] private int[] skl_start_tbl;
     [SerializeField] private int[] skl_max_tbl;

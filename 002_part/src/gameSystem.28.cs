@@ -2,21 +2,10 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
-	public float[] layer_zoom;
-	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
 	private int[] flick_start_x;
 	private int[] touch_pos_x;
 	private int[] touch_pos_y;
-	private int[] last_touch_pos_x;
-	private int[] last_touch_pos_y;
 	private int[] drag_start_y;
-	private short[] bup00_ptn;
-	private short[] bup01_ptn;
-	private short[] bup02_ptn;
-	private short[] bup03_ptn;
-	private short[] bup04_ptn;
-	private short[] bup05_ptn;
 	private int[][] anime_link_tbl;
 	/// <summary>
 	/// Converts a tap into a target cell and a synthetic direction mask in mjoy. The mask bits are

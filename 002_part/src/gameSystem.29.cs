@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataEditor;
 
 public partial class gameSystem{
     /// <summary>

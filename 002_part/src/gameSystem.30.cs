@@ -333,18 +333,13 @@ public partial class gameSystem {
 		},
 	};
 	
-	private int[,] spe_item_list;
 	
-	/// <summary>
-	/// Defence shown for armour results, indexed by item id - 220.
-	/// </summary>
-	private short[] amr_def_tbl = new short[]{0, 2, 5, 9, 12, 16, 19, 23, 26, 30, 34, 38, 41, 45, 49};
 	
 	/// <summary>
 	/// Indexed by weapon id - 100. Each row holds the (option, level) pairs every drawn weapon of
 	/// that id receives.
 	/// </summary>
-	private sbyte[][] wep_fast_kouka_tbl = new sbyte[][]{
+	private sbyte[][] wep_fast_kouka_tbl2 = new sbyte[][]{
 		new sbyte[]{},
 		new sbyte[]{},
 		new sbyte[]{61, 50, 61, 100},
@@ -573,10 +568,10 @@ public partial class gameSystem {
 			// Fixed effects come first. The row for id - 100 holds (option, level) pairs, and
 			// pairs with option 0 are skipped.
 			k = 0;
-			for( i=0 ; i<wep_fast_kouka_tbl[item_wep_id - 100].Length/2 ; i++ ) {
-				if( wep_fast_kouka_tbl[item_wep_id - 100][i*2] != 0 ) {
-					item_op_ary[k,0] = wep_fast_kouka_tbl[item_wep_id - 100][i*2];
-					item_op_ary[k,1] = wep_fast_kouka_tbl[item_wep_id - 100][i*2 + 1];
+			for( i=0 ; i<wep_fast_kouka_tbl2[item_wep_id - 100].Length/2 ; i++ ) {
+				if( wep_fast_kouka_tbl2[item_wep_id - 100][i*2] != 0 ) {
+					item_op_ary[k,0] = wep_fast_kouka_tbl2[item_wep_id - 100][i*2];
+					item_op_ary[k,1] = wep_fast_kouka_tbl2[item_wep_id - 100][i*2 + 1];
 					k++;
 				}
 			}

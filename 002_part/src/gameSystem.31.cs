@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Firebase;
 #if UNITY_ANDROID
 using Firebase.Messaging;
 #endif
@@ -12,9 +11,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom = Enumerable.Repeat(0F, 8).ToArray();	// レイヤーの拡大率
 
-    private SHARED_DATA shared_data;// = null;
 
     private short[][] map_zoom_limit_tbl = new short[][] {
         new short[]{	// 迷宮おかわり地上

@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	private SHARED_DATA shared_data;
 
 	private short[][] map_escape_tbl;
 

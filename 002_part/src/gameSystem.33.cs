@@ -10,7 +10,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-    public gameSystem.GameLib gameLibWork;
 
     // 討魔の塔用の戦闘カウント
     short[] tougijyou_btl_cnt_tbl = new short[]{

@@ -1,13 +1,10 @@
 using System;
-using Curve;
 
 public partial class gameSystem{
-	SHARED_DATA shared_data;
 	short[] chr_ptn;
 
 	//*****************************************************************
 	//*** シーン終了時 ***
-	int gchr_rinsetu_idx;
 	void gctrl_char_view_change(GameLib app, int num) {
 		//*** マップ停止座標の現マップにセット ***
 		gctrl_map_stop_set(app, app.gchr_x[num], app.gchr_y[num]);

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 
 	/// <summary>
 	/// Starts one move for character num. Direction codes: 0 +x, 1 -y, 2 -x, 3 +y, 4 to 7

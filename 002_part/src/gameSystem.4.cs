@@ -7,7 +7,6 @@ public partial class gameSystem
 	/// </summary>
 	public float[] layer_zoom = new float[32];
 
-	private gameSystem.SHARED_DATA shared_data;
 
 	//海面のオフセットテーブル　横４パターン
 	private sbyte[][] map_sea_ofs_tbl = new sbyte[][] {

@@ -3,7 +3,6 @@ using UnityEngine;
 public partial class gameSystem {
     private sbyte[] sikake_wit;
     private short[] sikake_pos;
-    private short[][] flo_thk_tbl;
     private sbyte[][] mst_think_tbl;
     /// <summary>
     /// Carries riders along with the moving floor num. A character rides when its reference point

@@ -8,7 +8,6 @@ using UnityEditor;
 public partial
 class gameSystem {
 
-	public gameSystem.GameLib gameLibWork;
 
 	bool char_atr_chk(GameLib app, int num,int muki,int chk){
 

@@ -29,8 +29,6 @@ public partial class gameSystem {
         new int[2] { -1, -1 }, new int[2] { -1,  1 }, new int[2] { 1,  1 }, new int[2] { 1, -1 },
     };
 
-    public gameSystem.GameLib gameLibWork;
-    private gameSystem.SHARED_DATA shared_data;
 
     /// <summary>
     /// Indexed by a cobweb area's ptntyp; cobweb_draw reads column 1 for types 2 and up. Row k
@@ -184,66 +182,10 @@ public partial class gameSystem {
         new short[] { bos_war_anime_data.short_anime_chr_idx, 143   },
     };
 
-    private int[] tbl_make_base = {
-        0,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-        64,
-    };
-    /// <summary>
-    /// gctrl_Scr_event_go_chk_sub passes entry 1 of this table and of tbl_make_base.
-    /// </summary>
-    private int[] tbl_make_makFlg = {
-        0,
-        0x0020,
-        0x8000,
-        0x0020,
-        0x8000,
-        0x8000,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x0020,
-        0x8000,
-        0x8000,
-        0x8000,
-        0x8000,
-        0x8000,
-        0x8000,
-    };
 
     private short[][] bos_war_item_stat_tbl;
     private string[] bos_war_item_name_tbl;
     private short[] cobweb_yure_tbl;
-    private int[][] item_dat_tbl;
 
     private bool gctrl_Scr_event_go_chk(gameSystem.GameLib app, short ev_num) {
         return gctrl_Scr_event_go_chk_sub(app, ev_num, 0);

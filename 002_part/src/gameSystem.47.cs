@@ -9,7 +9,6 @@ using System;
 //------------------------------------------------------------
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	private Delegate[][] menu_func_tbl;
 
 	/// <summary>
@@ -85,14 +84,6 @@ public partial class gameSystem
 		
 	};
 	
-	private short[] wep_str_tbl =
-	{
-		30,
-		15,
-		12,
-		3
-		
-	};
 	
 	/// <summary>
 	/// Offsets added to a bust pattern number to reach its face patterns.
@@ -136,7 +127,7 @@ public partial class gameSystem
 	};
 	
 
-	private short[][][] gatya_rare_tbl =
+	private short[][][] gatya_rare_tbl2 =
 	{
 		new short[][]/*N*/ {new short[] {4},new short[] {4},new short[] {4},new short[] {4}},
 		new short[][]/*R*/ {new short[] {1,1,1,1,1},new short[] {1},new short[] {1},new short[] {5}},
@@ -148,7 +139,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Indexed by rarity (N, R, SR, SSR), then by row.
 	/// </summary>
-	private short[][][][] gatya_item_tbl =
+	private short[][][][] gatya_item_tbl2 =
 	{
 		new short[][][]/*N*/ {new short[][] {new short[] {110},new short[] {124},new short[] {1}},
 			new short[][] {new short[] {112},new short[] {114},new short[] {1}},
@@ -176,7 +167,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Indexed by rarity, then by row. Each innermost array is a list of (id, amount) pairs.
 	/// </summary>
-	private short[][][][] gatya_seed_item_tbl =
+	private short[][][][] gatya_seed_item_tbl2 =
 	{
 		new short[][][]/*N*/ {new short[][] {new short[] {1,1,1,3},new short[] {4,1},new short[] {},new short[] {}},
 			new short[][] {new short[] {1,1,2,3},new short[] {4,1},new short[] {},new short[] {}},
@@ -772,25 +763,25 @@ public partial class gameSystem
 		// Collects each distinct id once, keeping the largest amount any row gives. Only rows
 		// whose SSR rate entry is positive are used. Ids beyond the KEY_DIR_ANA_ALL slots of
 		// damyItemId are dropped.
-		for (k = 0; k < gatya_seed_item_tbl[mode].Length; k++)
+		for (k = 0; k < gatya_seed_item_tbl2[mode].Length; k++)
 		{
-			if (gatya_rare_tbl[3][mode][k] > 0)
+			if (gatya_rare_tbl2[3][mode][k] > 0)
 			{
-				for (i = 0; i < gatya_seed_item_tbl[mode][k].Length; i++)
+				for (i = 0; i < gatya_seed_item_tbl2[mode][k].Length; i++)
 				{
 					// Rows are (id, amount) pairs, hence the step of 2.
-					for (j = 0; j < gatya_seed_item_tbl[mode][k][i].Length; j += 2)
+					for (j = 0; j < gatya_seed_item_tbl2[mode][k][i].Length; j += 2)
 					{
 						for (l = 0; l < damyItemId.GetLength(0); l++)
 						{
-							if (damyItemId[l, 0] == gatya_seed_item_tbl[mode][k][i][j] && damyItemId[l, 1] >= gatya_seed_item_tbl[mode][k][i][j + 1])
+							if (damyItemId[l, 0] == gatya_seed_item_tbl2[mode][k][i][j] && damyItemId[l, 1] >= gatya_seed_item_tbl2[mode][k][i][j + 1])
 							{
 								break;
 							}
-							else if (damyItemId[l, 0] == gatya_seed_item_tbl[mode][k][i][j] && damyItemId[l, 1] < gatya_seed_item_tbl[mode][k][i][j + 1] || damyItemId[l, 0] != gatya_seed_item_tbl[mode][k][i][j] && damyItemId[l, 0] == -1)
+							else if (damyItemId[l, 0] == gatya_seed_item_tbl2[mode][k][i][j] && damyItemId[l, 1] < gatya_seed_item_tbl2[mode][k][i][j + 1] || damyItemId[l, 0] != gatya_seed_item_tbl2[mode][k][i][j] && damyItemId[l, 0] == -1)
 							{
-								damyItemId[l, 0] = gatya_seed_item_tbl[mode][k][i][j];
-								damyItemId[l, 1] = gatya_seed_item_tbl[mode][k][i][j + 1];
+								damyItemId[l, 0] = gatya_seed_item_tbl2[mode][k][i][j];
+								damyItemId[l, 1] = gatya_seed_item_tbl2[mode][k][i][j + 1];
 								break;
 							}
 						}
@@ -861,21 +852,21 @@ public partial class gameSystem
 			damyItemId[i] = -1;
 		}
 		
-		for (k = 0; k < gatya_item_tbl[mode][0].Length; k++)
+		for (k = 0; k < gatya_item_tbl2[mode][0].Length; k++)
 		{
-			if (gatya_rare_tbl[3][mode][k] > 0)
+			if (gatya_rare_tbl2[3][mode][k] > 0)
 			{
-				for (i = 0; i < gatya_item_tbl[mode][0][k].Length; i++)
+				for (i = 0; i < gatya_item_tbl2[mode][0][k].Length; i++)
 				{
 					for (l = 0; l < damyItemId.GetLength(0); l++)
 					{
-						if (damyItemId[l] == gatya_item_tbl[mode][0][k][i])
+						if (damyItemId[l] == gatya_item_tbl2[mode][0][k][i])
 						{
 							break;
 						}
 						else if (damyItemId[l] == -1)
 						{
-							damyItemId[l] = gatya_item_tbl[mode][0][k][i];
+							damyItemId[l] = gatya_item_tbl2[mode][0][k][i];
 							break;
 						}
 					}
@@ -1512,8 +1503,8 @@ void set_wep_param(GameLib app, int param_idx, int mode, int value)
 
 /// <summary>
 /// Mode 0 returns base strength plus upgrade level plus the four per-character bonuses. Mode 1
-/// returns the base only, and mode 2 the level only. For weapon 101 (base 15) at level 3, these
-/// give 18 plus bonuses, 15, and 3.
+/// returns the base only, and mode 2 the level only. For weapon 101 (base 20) at level 3, these
+/// give 23 plus bonuses, 20, and 3.
 /// </summary>
 int get_equ_wep_atk(GameLib app,int chr , int mode)
 {

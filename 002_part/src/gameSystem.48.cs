@@ -1,11 +1,9 @@
 public partial class gameSystem
 {
-    gameSystem.SHARED_DATA shared_data;
     private short[][] map_jump_pos_tbl;
     private short[][] ship_jump_pos_tbl;
     private short[][] air_ship_jump_pos_tbl;
     private short[][] rikka_jump_pos_tbl;
-    private short[][] skill_data_tbl;
 
     /// <summary>
     /// Runs once per frame. genCnt counts down before any input is read, and nonzero efe_draw_flg

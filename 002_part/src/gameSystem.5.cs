@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using UnityEngine.EventSystems;
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
     private int[] ptn_top_tbl;
     private int[,] num_size_tbl;
     private int[] ptn_top_tbl_s;

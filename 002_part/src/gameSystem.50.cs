@@ -3,10 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
-	private int[,] menu_face_tbl;
-	private int[] soubi_idx_tbl;
-	private int[] soubi_tbl;
-	private int[,] custom_data_tbl;
 
 	private void menu_custom_ret(gameSystem.GameLib app) {
 		if (app.selSys == 0) {

@@ -7,22 +7,14 @@ using UnityEngine.UI;
 using uGUI;
 
 public partial class gameSystem {
-	public float[] layer_zoom;
 
 	// for menu_stat
 
 	private short[] ply_next_skill_lv;
-	private short[][] skill_data_tbl;
-	private byte[] skill_type_tbl;
-	private int[] skl_start_tbl;
-	private int[] skl_max_tbl;
 	private string[] personal_data_idx;
 	private string[,] personal_data;
-	private int[][]	 item_dat_tbl;
 
-	private short[] amr_def_tbl;
 
-	private byte[][] ace_use_skill_type_tbl;
 
 	private void menu_stat_draw(GameLib app) {
 		if (app.selGrp == 0 || app.selGrp == 2) {

@@ -1079,27 +1079,20 @@ public partial class gameSystem
 		return 1;
 	}
 
-	public float[] layer_zoom;
 
-	public gameSystem.GameLib gameLibWork;
 
 	private sbyte[,] chr_soubi_job_tbl;
 
 	private short[] job_passive_skill_tbl;
 
-	private short[][] skill_data_tbl;
 
 	private byte[] skill_type_tbl;
 
-	private int[] skl_start_tbl;
 
-	private int[] skl_max_tbl;
 
 	private string[] job_str_tbl;
 
-	private int[][] item_dat_tbl;
 
-	private short[] amr_def_tbl;
 
 	private byte[][] ace_use_skill_type_tbl;
 }

@@ -10,7 +10,6 @@ using UnityEngine;
 /// </summary>
 public partial class gameSystem
 {
-    public GameLib gameLibWork;
 
     //処理系
     public int GetSkillLevel(GameLib app, int chr, int id)
@@ -270,6 +269,9 @@ public partial class gameSystem
     //==============================================================================
     //装備メニュー 
 
+    /// <summary>
+    /// When nonzero, a tap on a different confirm answer is taken as a confirm.
+    /// </summary>
     private byte touch_mode = 0;
 
     /// <summary>
@@ -293,6 +295,10 @@ public partial class gameSystem
     /// </summary>
     int[] soubi_tbl = { 0, 1, 3, 4 };
 
+    /// <summary>
+    /// Rows are indexed by skill number. Columns 8 and 9 are both tested for effect codes, and 12
+    /// and 13 hold their parameters.
+    /// </summary>
     private short[][] skill_data_tbl = new short[][]
         {
             //shouki,kaisou,type,level,level3,pad[3],name
@@ -381,24 +387,6 @@ public partial class gameSystem
             new short[] {8,17,11,11, 3,0,0,0, 185,0},
         };
 
-    private string[][] menu_sel_str_tbl = new string[][] 
-        {
-            new string[] {"選択した装備を最強にします"},
-            new string[] {"-", "-"},
-            new string[] 
-                {
-                "パーティメンバーの装備をすべて", 
-                "チェックし最強の装備に変更します。",
-                "最強メニューを使用しても所持品が変更されます。"
-                , "(強い武器がある時)"
-                }
-        };
-    private string[][] menu_sel_ans_str_tbl = new string[][]
-        {
-            new string[] {"はい", "いいえ"},
-            new string[] {"最強メニュー：確認"},
-            new string[] {"最強メニュー"}
-        };
 
     private short[][] equ_up_stat_tbl = new short[][]
         {
@@ -435,6 +423,9 @@ public partial class gameSystem
             10,20,40,60,120,200,380,600,750,900,1200,
             1500,1700,2000,3000,500,750,1000,2000,300,400,600,700,800,700,500,900,600,800,700,1200,1000,1500,
         };
+    /// <summary>
+    ///  防具の防御力テーブル
+    /// </summary>
     private short[] amr_def_tbl = new short[]
         {
             80,50,120,50, 120,60,120,100, 150,100,120,100, 200,250,210,300,

@@ -1,21 +1,14 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Firebase.Messaging;
 
 
 public partial class gameSystem {
 
-	int[] touch_pos_x;
-	int[] touch_pos_y;
-	int[] last_touch_pos_x;
-	int[] last_touch_pos_y;
 	int[] first_touch_pos_x;
 	int[] first_touch_pos_y;
-	byte touch_mode = 0;
 	
 	short[] sys02_ptn = null;
-	short[][] skill_data_tbl = null;
 	short[] skl_iryoku_tbl = null;
 	short[] mag_iryoku_tbl = null;
 	

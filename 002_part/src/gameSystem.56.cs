@@ -8,16 +8,13 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data = new SHARED_DATA(); /*@ PRIVATE@ gameSystem.SHARED_DATA */
     // 依頼
     private string[] quest_name_tbl;
-    private string[][] quest_setumei_tbl;
     private int[][] quest_make_tbl;
     private int[][] quest_chg_set;
-    private short[][] quest_narabi_tbl;
     private short[] mon_zukan_narabi_tbl;
     // ウィンドウ
-    private short[,] sel_btn_pos_tbl = new short[,]
+    private short[,] sel_btn_pos_tbl2 = new short[,]
 {
     { 0, 346, 46 },
     { 0, 376, 46 },
@@ -952,9 +949,9 @@ public partial class gameSystem
                     }
                     // Button touch regions are registered only in the prompt state with no dialog
                     // open.
-                    draw_win_cur_area(app, 146 + sel_btn_pos_tbl[1, 0], 310 + (i * sel_btn_pos_tbl[1, 2]), (int)sel_btn_pos_tbl[1, 1], KEY_DIR_MENU, sel_y, tmpJ, tmpI, ((app.selUse != 1) || (app.dialogFlg != 0)) ? 0 : (14 + i));
+                    draw_win_cur_area(app, 146 + sel_btn_pos_tbl2[1, 0], 310 + (i * sel_btn_pos_tbl2[1, 2]), (int)sel_btn_pos_tbl2[1, 1], KEY_DIR_MENU, sel_y, tmpJ, tmpI, ((app.selUse != 1) || (app.dialogFlg != 0)) ? 0 : (14 + i));
                     tmpJ = 71;
-                    drawString_sub(app, menu_sel_ans_str_tbl[tmpJ][i], 146 + sel_btn_pos_tbl[1, 0] + (sel_btn_pos_tbl[1, 1] / 2), (310 + (i * sel_btn_pos_tbl[1, 2]) + ((KEY_DIR_MENU - font_size) / 2)), 9);
+                    drawString_sub(app, menu_sel_ans_str_tbl[tmpJ][i], 146 + sel_btn_pos_tbl2[1, 0] + (sel_btn_pos_tbl2[1, 1] / 2), (310 + (i * sel_btn_pos_tbl2[1, 2]) + ((KEY_DIR_MENU - font_size) / 2)), 9);
                 }
             }
 

@@ -11,10 +11,6 @@ public partial class gameSystem{
     /// recorded, so a loop at table index 0 is never re-requested.
     /// </summary>
     public byte[] cobj_ani_type;
-    /// <summary>
-    /// The only write shown sets slot 121, the battle map, to true after it is loaded.
-    /// </summary>
-    public bool[] cobj_ani_loop_flg;
 
     //Animation型アニメの登録名
     public string[] anime_name_tbl = {

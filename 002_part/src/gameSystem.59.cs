@@ -4,10 +4,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
-	public Texture2D[] tex_tbl;
-	private SHARED_DATA shared_data;
-	private short[][] skill_data_tbl;
-	public float[,] mon_size_camera_ofs;
 	private float[,] btl_cam_dat;
 	private int[][] chart_chk_tbl;
 	/// <summary>

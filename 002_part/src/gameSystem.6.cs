@@ -1,13 +1,10 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 using Project3D;
 public partial class gameSystem
 {
-    private int gchr_rinsetu_idx;
     private short[] map_bgm_tbl;
     private int[] chr_emy_col_tbl;
-    public string[][][] btl_mon_tex_tbl;
     private int all_warp_use_chk(GameLib app)
     {
         int ret = 0;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private short[][] skill_data_tbl;
 
 
 

@@ -3,14 +3,10 @@ using System.Net.Security;
 using System.Security.Cryptography;
 using UnityEngine.UI;
 using UnityEngine;
-using Firebase;
-using Firebase.Messaging;
 
 
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
-    private int[][] item_dat_tbl;
     
     /// <summary>
     /// Removes idx from both queues by shifting later live entries left. The old last live slot

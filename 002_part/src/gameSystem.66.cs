@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	SHARED_DATA shared_data;
 		
-	float[,] btl_cam_dat;
 	sbyte[] dam_move;
 	sbyte[] up_move;
 	sbyte[] multi_dam_pos;

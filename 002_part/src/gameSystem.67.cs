@@ -1,9 +1,6 @@
 using UnityEngine;
 public partial class gameSystem : MonoBehaviour {
 
-	public byte[] cobj_ani_type;
-	private short[][] skill_data_tbl;
-	public string[] anime_name_tbl;
 
 	void btl_act_end(GameLib app,int mode){
 		int		i;

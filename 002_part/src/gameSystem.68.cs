@@ -4,11 +4,8 @@ public partial class gameSystem {
 
 #region バトル関連
 	short[] btl_mon_atk_efe_dat;
-	short[][] skill_data_tbl;
 	sbyte[] dam_move2;
-	int[] ptn_col_tbl;
 	int[,] num_size_tbl2;
-	int[] tag_idx;
 	short[] buki_effect_no_tbl;
 #endregion
 	

@@ -1,16 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Profiling;
-using Firebase;
-using Firebase.Messaging;
 
 // ゲームシステム
 public partial class gameSystem {
-	/// <summary>
-	/// Rows are indexed by skill number. Columns 8 and 9 are both tested for effect codes, and 12
-	/// and 13 hold their parameters.
-	/// </summary>
-	private short[][] skill_data_tbl;
 
 	/// <summary>
 	/// A skill's position in this array is its bit number in btl_one_skill_flg.

@@ -2,13 +2,10 @@ using System;
 
 public partial class gameSystem
 {
-    Int16[][] skill_data_tbl;
     Int32[] stat_up_flg_list;
     Int32[] stat_down_flg_list;
     Int32[] stat_icon_list;
-    Int32[] stat_darw_list;
     Int16[] stat_darw_icon_tbl;
-    Int32[][] item_dat_tbl;
 
     /// <summary>
     /// Draws the current page of a fighter's status icons and returns the icon count used for

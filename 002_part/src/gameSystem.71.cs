@@ -2,15 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem:MonoBehaviour{
     private short[][] btl_mon_tap_aera_ofs_tbl;
-    private short[][] skill_data_tbl;
     private short[] skl_hatudou_motion_type;
     private short[] emy_skill_chg_model;
     public float[,] mon_size_camera_ofs;
     private int[] mon_zoku_icon_tbl;
     private int[] b_chk_area;
     private short[] emy_ico_ptn_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
     void btl_msg_log_set(GameLib app, string msg, string msg2, int time){
 		app.btl_msg_log_tbl = msg + msg2;
 		// The stored time is cut to short, and a nonzero time gets 5 extra frames, so 60 keeps the

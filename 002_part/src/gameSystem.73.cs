@@ -2,15 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private gameSystem.SHARED_DATA shared_data;
-    private int[,] menu_face_tbl;
-    private short[][] skill_data_tbl;
-    private int[][] anime_link_tbl;
     private int[][] b_key_tbl;
-    private int[] b_chk_area;
     private short[] emy_tag_ptn_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
 
     private void draw_2d_req(GameLib app, int efe_no, int x, int y)
     {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 
 	/// <summary>
 	/// Model size class per image, indexed by img_no. It selects the position table block in
@@ -10,9 +9,7 @@ public partial class gameSystem
 	/// </summary>
 	private sbyte[] btl_mon_model_size;
 
-	public int[] cobj_req_cnt;
 
-	public int[] cobj_req_layer;
 
 	/// <summary>
 	/// Enemy width and height per image, indexed by img_no.

@@ -7,9 +7,6 @@ public partial class gameSystem
     UnityEngine.GameObject[] gobj2d_tbl;
 
     float[]		mon_marukage_scale_tbl;
-    short[][]	skill_data_tbl;
-    short[]		emy_ico_ptn_tbl;
-    int[][]		item_dat_tbl;
 
     //-------------------------------------------------------------------------
     // 敵モデル表示

@@ -1,17 +1,12 @@
 public partial class gameSystem {
-    private SHARED_DATA shared_data;
     private short[] eve_btl_esc_tbl;
-    private short[][] skill_data_tbl;
     private float[,] btl_result_pos_tbl;
     private short[][] ran_efe_draw_tbl;
     private short[][] ran_end_efe_draw_tbl;
     private short[][] ran_dam_draw_wait;
     private int[] non_jaaku_mon_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
     private int[] item_heal_hp_add_tbl;
     private int[] item_heal_mp_add_tbl;
-    private int[][] item_heal_hmp_add_tbl;
     private short[] item_skill_gage_add_tbl;
 
     /// <summary>

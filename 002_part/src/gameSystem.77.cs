@@ -6,7 +6,6 @@ public partial class gameSystem {
     private short[][] monster_group_tbl;
     private short[][] monster_dat_tbl2;
     private short[][] monster_stat_tbl;
-    private short[][] skill_data_tbl;
     private float[] fuyuu_pos_ofs;
     private string[] hako_name_tbl;
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 public partial class gameSystem {
-	private short[][] skill_data_tbl;
 	private int[] tag_idx;
 	private byte[] atk_anim_wait_tbl;
-	private int[][] item_effect_no_tbl;
 
 	/// <summary>
 	/// Fills up to num7 steal messages for one steal skill on target idx. mode 2 takes only the

@@ -5,25 +5,13 @@ using UnityEngine.PlayerLoop;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-	SHARED_DATA shared_data;
-	short[] eve_btl_esc_tbl;
 	float[] btl_spd_tbl;
-	int[] ply_next_lv;
-	int[] ply_next_lv2;
-	short[] ply_next_skill_lv;
 	short[][] world_ptn_btl_btbg_tbl;
 	short[][] world_ptn_btl_btbg_tbl2;
-	short[][] skill_data_tbl;
 	float[][][] btl_chr_pos_dat_sub;
-	int[] hen_zoku_idx;
-	int[] hen_lim_idx;
 	sbyte[][] bt_map_kousei_dat_sub;
 	sbyte[][] bt_map_kousei_dat_sub2;
-	sbyte[] btl_btbg_tbl;
 
-	int[] skl_start_tbl;
-	int[] skl_max_tbl;
 
 
 	private int party_lvup_ani_end_chk(GameLib app, int time)

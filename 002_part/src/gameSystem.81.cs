@@ -6,9 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 public partial class gameSystem {
 
-    private gameSystem.SHARED_DATA shared_data;
     private short[][] btl_mon_thk_tbl;
-    private short[][] skill_data_tbl;
     private short[] un_learning_skl_list;
     /// <summary>
     /// Per background: [0] is the layer count, then 10 values per layer: signed pattern count, base
@@ -16,7 +14,6 @@ public partial class gameSystem {
     /// </summary>
     private short[][] bt_map_kousei_dat;
     private short[] hanten_emy_model_tbl;
-    private int[][] item_effect_no_tbl;
     private int[][] soubi_kouka_tbl;
     
                     private void btl_map_draw(gameSystem.GameLib app,int ofs_x,int ab_col,int mode)

@@ -5,10 +5,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private int old_font_size;
-	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
 
-	private sbyte[] img_load_type;
 	private int[] sin90_tbl;
 
 	private void fillRect(int x1, int y1, int sx, int dankai_sz)

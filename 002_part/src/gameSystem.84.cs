@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Text;
-using TAS;
 using UnityEngine;
 
 public partial class gameSystem
@@ -21,7 +20,6 @@ public partial class gameSystem
 
 	public string nums = "123456789";
 
-	private byte touch_mode;
 
 	private sbyte[] img_load_type = new sbyte[3097];
 

@@ -6,8 +6,6 @@ using System.Text;
 using System.IO;
 using UnityEngine.Analytics;
 using UnityStandardAssets.ImageEffects;
-using Firebase;
-using Firebase.Messaging;
 
 public partial class gameSystem
 {

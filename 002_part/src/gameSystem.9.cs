@@ -2,9 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public GameLib gameLibWork;
 
-	private SHARED_DATA shared_data;
 
 	private void gchr_move(GameLib app, int num, sbyte code, short movesize, int flg, int speed, int chrSiz)
 	{

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 // アプリケーション
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
 
     private int[] lvup_par_tbl;
     private int[][] chr_up_rank;
@@ -15,10 +14,7 @@ public partial class gameSystem
     private int[] ply_next_lv;
     private int[] ply_next_lv2;
     
-    private int[] soubi_idx_tbl;
     private int[] slv_late;
-    private short[][] equ_up_stat_tbl;
-    private short[] amr_def_tbl;
     
     private void id_drawImageNum(GameLib app, int idx, int x, int y)
     {

@@ -1,9 +1,6 @@
-using Firebase;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms.GameCenter;
-using Firebase.Messaging;
-using QRCoder;
 using System.Xml.Serialization;
 /// <summary>
 /// ｹﾞｰﾑｼｽﾃﾑｸﾗｽ
@@ -16,21 +13,9 @@ public partial class gameSystem
 	#region グローバル変数
 
 	/// <summary>
-	///  顔ﾊﾟﾀｰﾝ用の表情開始位置ﾃｰﾌﾞﾙ
-	/// </summary>
-	private int[,] menu_face_tbl;
-	/// <summary>
-	///  装備一覧用の装備インデックスﾃｰﾌﾞﾙ
-	/// </summary>
-	private int[] soubi_idx_tbl;
-	/// <summary>
 	///  装備ﾃﾞｰﾀ用のﾀｲﾌﾟﾃｰﾌﾞﾙ
 	/// </summary>
 	private int[] soubi_type_tbl2;
-	/// <summary>
-	///  スキルデータ
-	/// </summary>
-	private short[][] skill_data_tbl;
 
 	/// <summary>
 	///  スキルアイコンのインデックス＆スキル番号範囲のデータ
@@ -41,20 +26,8 @@ public partial class gameSystem
 	///  スキルアイコンのインデックス切り替えテーブル
 	/// </summary>
 	private int[,] skill_icon_chg_tbl;
-	/// <summary>
-	///  選択メニュー回答文字列
-	/// </summary>
-	private string[][] menu_sel_ans_str_tbl;
 
-	/// <summary>
-	///  アイテム、武器、防具の各情報テーブル
-	/// </summary>
-	private int[][] item_dat_tbl;
 
-	/// <summary>
-	///  防具の防御力テーブル
-	/// </summary>
-	private short[] amr_def_tbl;
 	#endregion
 	private void chr_skill_draw(gameSystem.GameLib app, int m_mode) {
 		int i1, i2, i3, i4, i5;

@@ -3,9 +3,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[,] menu_face_tbl;
 
-	private short[,] sel_btn_pos_tbl;
 
 	private string[] wep_grp_str_tbl;
 

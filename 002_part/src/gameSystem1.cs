@@ -1,15 +1,6 @@
 using UnityEngine;
-using src.game;
-using src.system;
-using src.menu;
-using src.player;
-using src.menu.dungeon;
-using src.map;
-using src.item;
 using System.Security.Cryptography;
-using firebase;
 
-using com.google.zxing;
 
 public partial class gameSystem
 {
@@ -24,11 +15,9 @@ public partial class gameSystem
 	int[] dram_roll_width;
 	int[] dram_roll_height;
 	sbyte[] dram_roll_move_flg;
-	short[][] chr_ptn_idx_tbl;
 	int[][] win_col_tbl;
 	long[] key_def_tbl;
 	string[] zukan_zoku_name_tbl;
-	string[] seisoku_point_name;
 	string[] title_str_tbl;
 
 	int monster_trap_only_chk(GameLib app , int mon_no )
@@ -57,7 +46,6 @@ public partial class gameSystem
 	}
 	///////////////////////////////////////////////////////////
 	#region zukan
-	public float[] layer_zoom;
 	void zukan_emy_status_draw(GameLib app , int mon_no , int x , int y , int mode )
 	{
 		// Mode 1 hides attribute, HP, EXP and MANA behind question marks.
@@ -101,7 +89,6 @@ public partial class gameSystem
 
 
 
-	short[] mon_zukan_narabi_tbl;
 
 
 	
