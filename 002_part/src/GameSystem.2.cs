@@ -736,7 +736,7 @@ public partial class gameSystem
 
 	void __setColor(GameLib app, int col)
 	{
-		_setColor(col);
+		setColor(col);
 		shared_data.now_col = col;
 	}
 

@@ -158,11 +158,11 @@ public partial class gameSystem {
 
 		// The outline is four bold_col copies offset by one pixel, requested before the main text.
 		// bold_col is packed 0xRRGGBB.
-		if (bold_flg && bold_type == 1) {
+		if (gameLibWork.bold_flg != 0 && gameLibWork.bold_flg_type == 1) {
 
-			Color bold_col_col = new Color(((float)((this.bold_col >> 16) & 255)) / 255f,
-				((float)((this.bold_col >> 8) & 255)) / 255f,
-				((float)((this.bold_col >> 0) & 255)) / 255f, 1f);
+			Color bold_col_col = new Color(((float)((gameLibWork.bold_col >> 16) & 255)) / 255f,
+				((float)((gameLibWork.bold_col >> 8) & 255)) / 255f,
+				((float)((gameLibWork.bold_col >> 0) & 255)) / 255f, 1f);
 
 			this.tex_font_req(str, x - 1, y, bold_col_col);
 			this.tex_font_req(str, x + 1, y, bold_col_col);

@@ -1,6 +1,6 @@
+global using GSYS = gameSystem;
 using UnityEngine;
 using UnityEngine.UI;
-using GSYS = gameSystem;
 
 using GAME = gameSystem.GameLib;
 

@@ -727,7 +727,7 @@ public partial class gameSystem{
 				//     1268-> 0-3特定のキャラ4は未使用
 				if(num>=100 && num<400){
 					if(app.scr_hensu[1268]<=-1){
-						if(all_chr_soubi_chk(app,num)!=0){
+						if(all_chr_soubi_chk(app,num,0)!=0){
 							data_ret=num;
 						}
 					}else if(app.scr_hensu[1268]<4){

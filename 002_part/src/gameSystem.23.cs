@@ -22,25 +22,185 @@ public partial class gameSystem
 
 	public const int KEY_DIR_3 = 17;
 
+	public const int KEY_DIR_4 = 18;
+
+	public const int KEY_DIR_5 = 19;
+
+	public const int KEY_DIR_6 = 20;
+
+	public const int KEY_DIR_7 = 21;
+
 	public const int KEY_DIR_8 = 22;
 
+	public const int KEY_DIR_9 = 23;
+
+	public const int KEY_DIR_10 = 24;
+
+	public const int KEY_DIR_11 = 25;
+
+	public const int KEY_DIR_12 = 26;
+
+	public const int KEY_DIR_13 = 27;
+
+	public const int KEY_DIR_14 = 28;
+
+	public const int KEY_DIR_15 = 29;
+
 	public const int KEY_DIR_16 = 30;
+
+	public const int KEY_DIR_17 = 31;
+
+	public const int KEY_DIR_18 = 32;
+
+	public const int KEY_DIR_19 = 33;
+
+	public const int KEY_DIR_20 = 34;
+
+	public const int KEY_DIR_21 = 35;
 
 	public const int KEY_DIR_22 = 36;
 
 	public const int KEY_DIR_23 = 37;
 
+	public const int KEY_DIR_24 = 38;
+
+	public const int KEY_DIR_25 = 39;
+
+	public const int KEY_DIR_26 = 40;
+
+	public const int KEY_DIR_27 = 41;
+
+	public const int KEY_DIR_28 = 42;
+
+	public const int KEY_DIR_29 = 43;
+
+	public const int KEY_DIR_30 = 44;
+
+	public const int KEY_DIR_31 = 45;
+
+	public const int KEY_DIR_MENU = 46;
+
+	public const int KEY_DIR_ASTER = 47;
+
 	public const int KEY_DIR_SHARP = 48;
+
+	public const int KEY_DIR_MOVE = 49;
 
 	public const int KEY_DIR_ANA_ALL = 50;
 
 	public const int KEY_DIR_ANA_ALL2 = 51;
 
+	public const int KEY_DIR_ANA_ALL3 = 52;
+
 	public const int KEY_DIR_ANA_ALL4 = 53;
+
+	public const int KEY_SENSOR_INIT = 54;
 
 	public const int KEY_DIR_ALL = 55;
 
+	public const int KEY_DIR_MAX = 56;
+
+	public const int USER_KEY_BUTTON_MAX = 64;
+
+	public const int KEY_ALL_WORK_IDX = 120;
+
 	public const int SYS_KEY_BUTTON_ON = 256;
+
+	public const int SYS_KEY_BUTTON_OFF = 512;
+
+	public const int SYS_KEY_BUTTON_MOVE = 768;
+
+	public const int SYS_KEY_BUTTON_MOVE_END = 1024;
+
+	public const long DEF_KEY_MOVE = 201L;
+
+	public const long _KEY_DIR_SOFT1 = 256L;
+
+	public const long _KEY_DIR_SELECT = 1024L;
+
+	public const long _KEY_DIR_SC_UP = 4096L;
+
+	public const long _KEY_DIR_SC_DN = 8192L;
+
+	public const long _KEY_DIR_4 = 262144L;
+
+	public const long _KEY_DIR_6 = 1048576L;
+
+	public const long _KEY_DIR_7 = 2097152L;
+
+	public const long _KEY_DIR_8 = 4194304L;
+
+	public const long _KEY_DIR_9 = 8388608L;
+
+	public const long _KEY_DIR_14 = 268435456L;
+
+	public const long _KEY_DIR_15 = 536870912L;
+
+	public const long _KEY_DIR_16 = 1073741824L;
+
+	public const long _KEY_DIR_20 = 17179869184L;
+
+	public const long _KEY_DIR_21 = 34359738368L;
+
+	public const long _KEY_DIR_22 = 68719476736L;
+
+	public const long _KEY_DIR_23 = 137438953472L;
+
+	public const long _KEY_DIR_ANA_ALL3 = 4503599627370496L;
+
+	public const int SYS_TOUCH_MAX = 32;
+
+	public const int TOUCH_CTRL_MAX = 3;
+
+	public const int E_DIR_4DIR = 607;
+
+	public const int E_DIR_8DIR = 417;
+
+	public const int FLDMEN_CHR_SEL = 498;
+
+	public const int FLDMEN_STATUS = 499;
+
+	public const int FLDMEN_SECULE = 500;
+
+	public const int FLDMEN_ITEM = 501;
+
+	public const int FLDMEN_STORE = 502;
+
+	public const int FLDMEN_SKILL = 503;
+
+	public const int FLDMEN_DEVICE = 504;
+
+	public const int FLDMEN_SYSTEM = 505;
+
+	public const int FLDMEN_HIRE = 506;
+
+	public const int FLDMEN_TERA = 507;
+
+	public const int FLDMEN_AIDMIN = 508;
+
+	public const int FLDMEN_PHOTO = 509;
+
+	public const int JIZOKU_QUEST1 = 491;
+
+	public const int JIZOKU_QUEST2 = 492;
+
+	public const int JIZOKU_QUEST3 = 493;
+
+	public const int JIZOKU_QUEST4 = 494;
+
+	public const int AREA_ID_BADA_SHINDEN1 = 77;
+
+	public const int AREA_ID_BADA_SHINDEN2 = 78;
+
+	public const int AREA_ID_BADA_SHINSENJOU = 79;
+
+	public const int AREA_ID_BADA_DAIGANSENKEI = 80;
+
+	public const int AREA_ID_BADA_SENJOU = 81;
+
+	public const int AREA_ID_BADA_ISHIBASHIDO = 82;
+
+	public const int MAP_ZOOM_LIMIT_SAFE_ID = 64;
 
 	public int sys_msg_key_wait;
 

@@ -789,7 +789,7 @@ public partial class gameSystem {
 							// byte and its kind in the next byte.
 							j = (short)(app.scr_hensu[1740 + item.ItemID] & 255) + 100;
 							short kind = (short)((app.scr_hensu[1740 + item.ItemID] >> 8) & 255);
-							item.text = string.Format("{0}を手に入れました！　ＡＴＫ{1}",get_wep_name_code2( app, j,get_wep_param( app, kind, 1 ),get_wep_slot_num( app, kind ), 0 ),get_str_large_num( app, get_wep_atk( app, j, kind, 3 ), 1 ));
+							item.text = string.Format("{0}を手に入れました！　ＡＴＫ{1}",get_wep_name_code2( app, j,get_wep_param( app, kind, 1 ),get_wep_slot_num( app, kind ), 0 ),get_str_large_num( app, get_wep_atk( app, j, kind, 3, 0 ), 1 ));
 			        	}
 						GatyaObject.SetItemList(item);
 						// Only results of tier 2 or more count toward gatya_rare_cnt.

@@ -927,7 +927,7 @@ public partial class gameSystem
 		int flag3gs = this.shared_data.sys_flag_3gs;
 		this.shared_data.sys_flag_3gs = 0;
 		this.shared_data.sys_spc_col_flg = 2;
-		this.mini_map_wait = this.kumo_stop = 0;
+		this.kumo_stop = app.mini_map_wait = 0;
 		int fileIdx = this.map_file_tbl_idx_get(app, map_no, pla_no);
 		int tblOfs = 0;
 		app.map_png_num = (sbyte)fileIdx;

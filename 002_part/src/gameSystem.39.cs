@@ -252,7 +252,7 @@ public partial class gameSystem
 			}
 			else
 			{
-				hitAtr = this.mov_hit_chk(app, num, (int)posX, (int)posY, dirCode, 0);
+				hitAtr = this.mov_hit_chk(app, num, posX, posY, dirCode, 0);
 				// Fast moves also test the cell at the first nuru_chk_tbl offset for the requested
 				// direction. A wall there is marked with bit 8192.
 				if (speed > 60 / (int)gameSystem.cel_move_cnt && hit_pow > app.atrWlk[22] && hitAtr < app.atrWlk[1])
@@ -312,7 +312,7 @@ public partial class gameSystem
 			}
 			if (app.gchr_char_type[num] == 1 && app.gchr_move_type[num] != 14 && (hitAtr & 8192) == 0)
 			{
-				hitChrIdx = this.gctrl_chr_idx_search(app, num, (int)posX, (int)posY, 0);
+				hitChrIdx = this.gctrl_chr_idx_search(app, num, posX, posY, 0);
 				// Type 1 movers treat index 256, or a character of type 2, 5, 9, 11, 12 or 15 at
 				// the target, as a wall.
 				if (hitChrIdx == 256 || (hitChrIdx != -1 && (app.gchr_char_type[hitChrIdx] == 2 || app.gchr_char_type[hitChrIdx] == 9 || app.gchr_char_type[hitChrIdx] == 5 || app.gchr_char_type[hitChrIdx] == 15 || app.gchr_char_type[hitChrIdx] == 11 || app.gchr_char_type[hitChrIdx] == 12)))
@@ -359,14 +359,14 @@ public partial class gameSystem
 					sbyte backDir = (sbyte)((int)(app.gchr_move_muki[num] + 2) & 3);
 					short backX = app.gchr_object_x[num];
 					short backY = app.gchr_object_y[num];
-					while (this.hit_chk(app, (int)backX, (int)backY, (int)backDir, 60) < app.atrWlk[2])
+					while (this.hit_chk(app, backX, backY, backDir, 60) < app.atrWlk[2])
 					{
 						backX = app.hitX;
 						backY = app.hitY;
 					}
 					app.gchr_x[num] = (app.gchr_object_x[num] = backX);
 					app.gchr_y[num] = (app.gchr_object_y[num] = backY);
-					app.genCnt = this.gctrl_chr_idx_search(app, num, (int)backX, (int)backY, 1);
+					app.genCnt = this.gctrl_chr_idx_search(app, num, backX, backY, 1);
 				}
 				else if (app.gchr_move_type[num] == 11)
 				{
@@ -491,7 +491,7 @@ public partial class gameSystem
 					// its target in scr_hensu[11] before starting that character's event. Type 13
 					// then becomes type 1 with 0 hp.
 					app.worp_on_flg = 1;
-					app.genCnt = this.gctrl_chr_idx_search(app, num, (int)posX, (int)posY, 1);
+					app.genCnt = this.gctrl_chr_idx_search(app, num, posX, posY, 1);
 					if (app.genCnt != -1 && app.gchr_hp[app.genCnt] > 0)
 					{
 						app.scr_hensu[11] = (short)app.genCnt;
@@ -853,7 +853,7 @@ public partial class gameSystem
 					}
 					if (!blocked)
 					{
-						atrHit = this.mov_hit_chk(app, num, (int)((short)nextX), (int)((short)nextY), app.ply_fmov_muki[num], 0);
+						atrHit = this.mov_hit_chk(app, num, (short)nextX, (short)nextY, app.ply_fmov_muki[num], 0);
 						if ((app.ply_fmov_muki[num] & 4) != 0 && atrHit < app.atrWlk[1] && (atrHit & 8192) == 0)
 						{
 							sbyte fmovDir = app.ply_fmov_muki[num];
@@ -984,15 +984,15 @@ public partial class gameSystem
 					{
 						// Straight moves probe one granule further along the current move
 						// direction.
-						chkX = this.muki_pos_get(app, 0, (int)app.nuru_xw, (int)app.gchr_move_muki[num], 60 / (int)gameSystem.cel_move_cnt);
-						chkY = this.muki_pos_get(app, 1, (int)app.nuru_yw, (int)app.gchr_move_muki[num], 60 / (int)gameSystem.cel_move_cnt);
+						chkX = this.muki_pos_get(app, 0, app.nuru_xw, app.gchr_move_muki[num], 60 / (int)gameSystem.cel_move_cnt);
+						chkY = this.muki_pos_get(app, 1, app.nuru_yw, app.gchr_move_muki[num], 60 / (int)gameSystem.cel_move_cnt);
 					}
 					if (this.land_hit_chk(app, num, chkX, chkY) != 0)
 					{
 						hitIdx = this.squ_hit_chk(app, num, chkX, chkY, 0);
 						// When squ_hit_chk finds nothing and gctrl_ex_worp_hit_chk returns 0, the
 						// same result that sets now_worp_hit above, there is no slide.
-						if (hitIdx == -1 && this.gctrl_ex_worp_hit_chk(app, num, (int)((short)chkX), (int)((short)chkY)) == 0)
+						if (hitIdx == -1 && this.gctrl_ex_worp_hit_chk(app, num, (short)chkX, (short)chkY) == 0)
 						{
 							return 0;
 						}
@@ -1023,7 +1023,7 @@ public partial class gameSystem
 				{
 					if (hitIdx == 0)
 					{
-						hitIdx = this.mov_hit_chk(app, num, (int)app.nuru_xw, (int)app.nuru_yw, (sbyte)((int)((byte)vec) & 3), 0);
+						hitIdx = this.mov_hit_chk(app, num, app.nuru_xw, app.nuru_yw, (sbyte)((int)((byte)vec) & 3), 0);
 					}
 					if (hitIdx >= 0 && hitIdx < app.atrWlk[1] && (hitIdx & 8192) == 0)
 					{

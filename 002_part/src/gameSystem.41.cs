@@ -318,6 +318,9 @@ public partial class gameSystem {
 		}
 		return ret;
 	}
+	private int talk_chk(gameSystem.GameLib app,int num ,int x ,int y ,int vec ,int mode ) {
+		return talk_chk(app,num,(short)x,(short)y,(sbyte)vec,mode);
+	}
 	
 	private int talk_chk_sub(gameSystem.GameLib app,int num ,short x ,short y ,sbyte vec ,int mode ,int not_chk ,int dist ) {
 		return -1;

@@ -710,7 +710,7 @@ public partial class gameSystem
     }
 
     // 数値を文字列表示（大文字数値=小文字の大きさを指定できる）
-    private void draw_kazu_str_sub(GameLib app, long data, int zketa, int psX, int psY, int mode, int type, int ofs)
+    private void draw_kazu_str_sub(GameLib app, long data, int zketa, int psX, int psY, int mode, int type = 8, int ofs = 12)
     {
         int tmp;
         int minus = 0;

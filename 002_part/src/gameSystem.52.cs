@@ -730,8 +730,8 @@ public partial class gameSystem
 			"防御・回復のみを行う。",
 			"攻撃：ｘ\u3000スキル：○\u3000アイテム：○"
 		};
-		this.window_draw(app, 32, num, 896, 76, true, 0, 100);
-		this.window_draw(app, 32, num + 82, 896, 374, true, 0, 100);
+		this.window_draw(app, 32, num, 896, 76, 1, 0, 100);
+		this.window_draw(app, 32, num + 82, 896, 374, 1, 0, 100);
 		int num2 = 70;
 		int num3 = 26;
 		int num4 = num + 82 + 14;
@@ -777,7 +777,7 @@ public partial class gameSystem
 		this.item_list_draw(app, 354, num + 82 + 14, 550, 66, 0, 70, app.have_item_list, array, ref app.itemIdxSta, 5, (int)app.have_item_list_max, 1, (int)app.itemIdx, num8, 0, -1);
 		if (app.selGrp == 0)
 		{
-			this.fillRectRGB(354, num + 82 + 14, 550, 346, 2130706432, 0, true);
+			this.fillRectRGB(354, num + 82 + 14, 550, 346, 2130706432, 0, 1);
 		}
 	}
 

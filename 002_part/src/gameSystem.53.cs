@@ -61,7 +61,7 @@ public partial class gameSystem
     {
         // Advances one level by clearing the current flag and setting the next, so only one flag
         // is set at a time. Level 3 and any other value fall through, which caps the level.
-        switch (this.GetSkillLevel(chr, id))
+        switch (this.GetSkillLevel(app, chr, id))
         {
             case 0:
                 sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 1, 1);

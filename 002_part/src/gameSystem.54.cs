@@ -194,7 +194,7 @@ public partial class gameSystem
 
     public int GetSkillLevel2(int chr, int index)
     {
-        var lv = GetSkillLevel(chr, index);
+        var lv = GetSkillLevel(gameLibWork, chr, index);
         // Level 0 displays as Lv1.
         if(lv == 0){ lv = 1; }
         return lv;
@@ -212,7 +212,7 @@ public partial class gameSystem
                                                $"{GetSkillName(index)}Lv{GetSkillLevel2(chr, index)}",
                                                GetSkillText(chr, index),
                                                GetSkillMP(chr, index),
-                                               GetSkillIconID(index)));
+                                               GetSKillIconID(index)));
     }
 
     public void SetEquip(int chr, int id, int mode, bool flag = true)

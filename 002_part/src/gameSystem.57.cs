@@ -861,7 +861,7 @@ public partial class gameSystem
     private float[][] monster_pos_hosei;             //キャラの初期位置のエリアが移動。
     public float[,] btl_mon_pos_dat;
 
-    private void dcount_dat_set(GameLib app, int idx, int num, int wait)
+    private void dcount_dat_set(GameLib app, int idx, int num, int wait = 0)
     {
         // When equipment effect 124 is absent, the flag and counter are set. When it is present, a
         // type 14 damage display is drawn instead.

@@ -435,7 +435,7 @@ public partial class gameSystem
                 atk += d;
                 if (skill_data_tbl[app.skillIdxSta][3] != KEY_DIR_SC_DN && skill_data_tbl[app.skillIdxSta][3] != KEY_DIR_1 && skill_data_tbl[app.skillIdxSta][3] != 11 && skill_data_tbl[app.skillIdxSta][3] != 8 && skill_data_tbl[app.skillIdxSta][3] != 6 && skill_data_tbl[app.skillIdxSta][2] != 2 && skill_data_tbl[app.skillIdxSta][2] != 1)
                 {
-                    dam_draw_req(app, target_idx, 0, 3, 4);
+                    dam_draw_req(app, target_idx, 0, 3, 4, 0);
                 }
             }
             else
@@ -670,7 +670,7 @@ public partial class gameSystem
         {
             if (renkei_set(app, target) != 0)
             {
-                item_kouka_msg_set(app, app.kouka_hatudou_soubi);
+                item_kouka_msg_set(app, app.kouka_hatudou_soubi, 0);
             }
         }
 

@@ -332,11 +332,11 @@ public partial class gameSystem{
 											Update_Counter(app,1010, hit_type);	// 受けたダメージ総数更新
 										}
 										if(app.req_dam_tbl[i][2]!=KEY_DIR_10 && app.req_dam_tbl[i][2]!=7 && app.req_dam_tbl[i][2]!=KEY_DIR_16){
-											btl_animation_req(app.scr_hensu[269+app.req_dam_tbl[i][0]],1);
+											btl_animation_req(app.scr_hensu[269+app.req_dam_tbl[i][0]],1,0,0);
 											btl_chr_trans_req_set(app,app.req_dam_tbl[i][0],new Vector3(
 																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],0]-0.2f+app.btl_chr_pos[app.req_dam_tbl[i][0]]*0.21f,
 																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],1],
-																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],2]),btl_cam_dat[11,6],1);
+																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],2]),btl_cam_dat[11,6],1,0);
 											//キャラクタ横移動
 											btl_chr_trans_req_set(app,app.req_dam_tbl[i][0],new Vector3(
 																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],0]+app.btl_chr_pos[app.req_dam_tbl[i][0]]*0.21f,
@@ -344,7 +344,7 @@ public partial class gameSystem{
 																								app.btl_chr_pos_dat[app.req_dam_tbl[i][0],2]),btl_cam_dat[11,6],3,5);
 										}
 									}else{										//敵へのダメージ
-										btl_emy_animation_req(app.req_dam_tbl[i][0]-app.btl_ply_max,1);
+										btl_emy_animation_req(app.req_dam_tbl[i][0]-app.btl_ply_max,1,0,0);
 									}
 									if(app.req_dam_tbl[i][2]!=KEY_DIR_10 && app.req_dam_tbl[i][2]!=KEY_DIR_16 && app.req_dam_tbl[i][2]!=7 && app.req_dam_tbl[i][2]!=8 && app.req_dam_tbl[i][2]!=KEY_DIR_6){
 										app.skl_combo_draw_num_sub ++;//コンボ数

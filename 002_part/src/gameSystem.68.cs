@@ -590,7 +590,7 @@ public partial class gameSystem {
 		return( damage );
 	}
 
-	int damage_counter_stop( gameSystem.GameLib app, int damage, int mode ) {
+	int damage_counter_stop( gameSystem.GameLib app, int damage, int mode = 0 ) {
 		//ダメージ関連
 		if( damage > 999999 ) {
 			damage = 999999;

@@ -570,7 +570,7 @@ public partial class gameSystem
 	//
 	private void gchr_Reset( GameLib app, int num ) {
 		//	現位置の判定消去
-		set_hit_atr( app, (int)app.gchr_object_x[ num ], (int)app.gchr_object_y[ num ], (int)app.gchr_atr_size_x[ num ], (int)app.gchr_atr_size_y[ num ], false );
+		set_hit_atr( app, app.gchr_object_x[ num ], app.gchr_object_y[ num ], (int)app.gchr_atr_size_x[ num ], (int)app.gchr_atr_size_y[ num ], false );
 		//	位置再セット
 		app.gchr_old_x[ num ] =
         app.gchr_object_x[ num ] =

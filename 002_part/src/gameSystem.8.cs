@@ -226,7 +226,7 @@ public partial class gameSystem
             // internal units make one 3D unit.
             if (app.gchr_move_type[num] >= 10 && app.gchr_move_type[num] <= 13)
             {
-                this.gctrl_gchr_move(app, num, (int)app.gchr_move_muki[num], 60, 1, (int)app.gchr_spd[num], 60);
+                this.gctrl_gchr_move(app, num, app.gchr_move_muki[num], 60, 1, (int)app.gchr_spd[num], 60);
             }
             // pshChr is cleared before the event check, so a push is handled only once.
             if (app.pshChr == num)

@@ -20,6 +20,8 @@ public partial class gameSystem
 		new SetumeiWinTbl(new int[]{(int)global_defineitem.item_IDM062, 1, (int)global_defineitem.item_IDM100, 6, (int)global_defineitem.item_IDM094, 37, (int)global_defineitem.item_IDM092, 38, (int)global_defineitem.item_IDM098, 42, (int)global_defineitem.item_IDM104, 42, (int)global_defineitem.item_IDM112, 42, (int)global_defineitem.item_IDM120, 44, -1, 0}),
 		new SetumeiWinTbl(new int[]{(int)global_defineitem.item_IDM066, 6, (int)global_defineitem.item_IDM060, 28, (int)global_defineitem.item_IDM090, 38, (int)global_defineitem.item_IDM082, 42, (int)global_defineitem.item_IDM102, 42, (int)global_defineitem.item_IDM108, 42, (int)global_defineitem.item_IDM118, 42, (int)global_defineitem.item_IDM084, 44, -1, 0}),
 	};
+	private static SetumeiWinTbl battle_get_item;
+	private static SetumeiWinTbl result_battle_get_item;
 	/** アイテム番号対応情報 */
 	private short[] item_base_tbl = {0
 	, 0, 28, 56, 84, 112, 140, 168, 196, 224, 250, 280, 308, 336, 364
@@ -1236,7 +1238,7 @@ public partial class gameSystem
 		// キー押し演出
 		x += cx;
 		y += cy;
-		draw_ptn_sub2(app, li.ptn, x, y, scax, scay, 0, z, aw);
+		draw_ptn_sub2(app, li.ptn, x, y, scax, scay, 0, z, aw, 0, 0, 0, 0, 0, 0);
 
 		if (li.key != 0)
 		{

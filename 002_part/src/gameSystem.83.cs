@@ -545,7 +545,7 @@ public partial class gameSystem
 		// down by fonty, and the colour is reset to now_col between them.
 		if ((type & 8) != 0)
 		{
-			_setColor(app.shadow_col);
+			setColor(app.shadow_col);
 			_drawStringRight(str, x + 1, y + 1 + app.fonty);
 			__setColor(app, shared_data.now_col);
 			_drawStringRight(str, x, y + app.fonty);

@@ -1108,15 +1108,18 @@ public partial class gameSystem
 	}
 
 	public void ResetSepia() {
-		var comp = GetCamera<SepiaTone>();
+		var comp = GetCamera<UnityStandardAssets.ImageEffects.SepiaTone>();
 		comp.enabled = false;
 	}
 
 	public void ResetVortex() {
-		var comp = GetCamera<Vortex>();
+		var comp = GetCamera<UnityStandardAssets.ImageEffects.Vortex>();
 		comp.angle = 0.0f;
 		comp.enabled = false;
 	}
+
+	// Unity 4's Component.camera: the Camera on this object.
+	public Camera camera { get { return GetComponent<Camera>(); } }
 
 	public T GetCamera<T>() {
 		// Image effects such as SepiaTone and Vortex are looked up on camera 1, the one built from

@@ -185,7 +185,7 @@ public partial class gameSystem
 
 	public void deleteGameObjectRec( int no ){
 
-		if( this.GSYS.cobj_data_obj[no] != null ){
+		if( GSYS.cobj_data_obj[no] != null ){
 			this.cobj_data_del_flg[no] = true;
 		}
 	}
@@ -474,7 +474,7 @@ public partial class gameSystem
 			keep_read_tex_name[ tex_idx ] = tex_name;
 			texture_hit_no = tex_idx;
 		}
-		this.GSYS.set_material( obj_idx, texture_hit_no, dblend, flg, reset_mode );
+		GSYS.set_material( obj_idx, texture_hit_no, dblend, flg, reset_mode );
 	}
 
 	private int makeTexture_png( int no, string name, int type ){
@@ -483,8 +483,8 @@ public partial class gameSystem
 		try{
 			this.deleteTexture2( no );
 
-			if (this.GSYS.assetBundleResources != null)
-				this.tex_tbl[no] = this.GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(name) + ".png") as Texture2D;
+			if (GSYS.assetBundleResources != null)
+				this.tex_tbl[no] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(name) + ".png") as Texture2D;
 			else
 				this.tex_tbl[no] = Resources.Load( name ) as Texture2D;
 
@@ -548,8 +548,8 @@ public partial class gameSystem
 		for( int k = 0; k < 1; ++k){
 			this.tex_font_res[k] = null;
 			string resFilename = "font/ume-tgc5_" + k;
-			if (this.GSYS.assetBundleResources != null){
-				this.tex_font_res[k] = this.GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(resFilename)) as Font;
+			if (GSYS.assetBundleResources != null){
+				this.tex_font_res[k] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(resFilename)) as Font;
 				GSYS.setMaterialAssetBundleResources(this.tex_font_res[k].material);
 			}else{
 				this.tex_font_res[k] = Resources.Load(resFilename) as Font;

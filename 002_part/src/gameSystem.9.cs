@@ -500,7 +500,7 @@ public partial class gameSystem
 	/// cod 0 is x, 1 is y. Facing 0 adds to x, 1 subtracts from y, 2 subtracts from x, 3 adds to y,
 	/// matching gchr_move cases 0 to 3.
 	/// </summary>
-	private short muki_pos_get(GameLib app, int cod, short pos, sbyte muki, int size)
+	private short muki_pos_get(GameLib app, int cod, short pos, sbyte muki, int size = 60)
 	{
 		if ((muki & 1) == cod)
 		{

@@ -4,6 +4,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    private GameWork gameWork = new GameWork();
+
     /// <summary>
     /// キーをおした時に呼ぶ関数を分析する。
     /// </summary>

@@ -114,6 +114,13 @@ public partial class gameSystem
         {
         }
 
+        // Item and rate pairs as the 18-argument form takes them, with no titles; the closing -1, 0
+        // pair only ends the row.
+        public SetumeiWinTbl(int[] tbl) : this(string.Empty, string.Empty, tbl[0], tbl[1], tbl[2], tbl[3],
+            tbl[4], tbl[5], tbl[6], tbl[7], tbl[8], tbl[9], tbl[10], tbl[11], tbl[12], tbl[13], tbl[14], tbl[15])
+        {
+        }
+
         /// <summary>
         /// The arguments alternate between item and rnd pairs. The titles go into title[0..1].
         /// </summary>

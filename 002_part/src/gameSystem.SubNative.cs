@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
+using Def = gameSystem;
 
 public partial class gameSystem
 {
@@ -514,6 +515,8 @@ public partial class gameSystem
         int progress = data_download_idx;
         return (progress);
     }
+
+    private VersionData[] ver_data;
 
     /// <summary>
     /// This parses "label=v1,v2,..." lines into ver_data. Both markers only need to appear

@@ -721,7 +721,7 @@ public partial class gameSystem
         }
         else if((type & 4) > 0)
         {
-            _setColor(app.huti_col);
+            setColor(app.huti_col);
 
             j_drawString(app, str, x - 1, y + app.fonty, f);
             j_drawString(app, str, x, y + app.fonty - 1, f);
@@ -736,7 +736,7 @@ public partial class gameSystem
             // No shadow is drawn when the current colour is 0x2C2113.
             if(shared_data.now_col != 0x002C2113)
             {
-                _setColor(app.shadow_col);
+                setColor(app.shadow_col);
                 j_drawString(app, str, x + 1, y + 1 + app.fonty, f);
             }
 
@@ -770,7 +770,7 @@ public partial class gameSystem
             }
             else if((type & 4) > 0)
             { 
-                _setColor(app.huti_col);
+                setColor(app.huti_col);
                 // The outline is 2px here, not the 1px of the other overload.
                 j_drawString(app, str.Substring(i,1), x - 2, y + app.fonty, f);
                 j_drawString(app, str.Substring(i,1), x, y + app.fonty - 2, f);
@@ -784,7 +784,7 @@ public partial class gameSystem
             {
                 if(shared_data.now_col != 0x2C2113)
                 {
-                    _setColor(app.shadow_col);
+                    setColor(app.shadow_col);
                     j_drawString(app, str.Substring(i,1), x + 1, y + 1 + app.fonty, f);
                 }
 

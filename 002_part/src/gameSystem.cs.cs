@@ -229,8 +229,8 @@ public partial class gameSystem
 			shot_pos[1]=(int)0;
 			int i7=(int)0;
 			// item_idx is a scale percentage: 100 normally, KEY_ALL_WORK_IDX while key KEY_DIR_20
-			// is held. The offsets re-center the shrunk image, so width 120 at 90% gives
-			// (120-108)/2 = 6.
+			// is held. The offsets re-center the scaled image, so width 120 at 120% gives
+			// (120-144)/2 = -12.
 			item_idx=(int)100;
 			if( ((app.joy&key_idx_flg_tbl[(int)KEY_DIR_20])!=0L)) {
 				item_idx=(int)KEY_ALL_WORK_IDX;

@@ -249,6 +249,8 @@ public partial class gameSystem
             anime_trg = trg;
         }
     }
+    private static MANIME[] model_anime_tbl;
+    private static MANIME[] model_anime_walk_tbl;
     
     public class MON_MSG
     {

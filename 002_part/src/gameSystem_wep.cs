@@ -923,7 +923,7 @@ public partial class gameSystem
 			// 装備しているものと同じであれば
 			if( app.scr_hensu[514+i] == item_no ){
 				// 装備から外す
-				item_soubi( app, 0, 9999, i, -1 );
+				item_soubi( app, 0, 9999, i, -1, 0 );
 				ace_skill_reset( app, i );
 				break;
 			}

@@ -2,7 +2,8 @@
 // Behaviour, MonoBehaviour with its coroutines, ScriptableObject). Objects keep their names,
 // hierarchy and state; new GameObjects join a scene registry that GameObject.Find searches.
 // Destroy takes effect at once (Unity waits for the end of the frame); a destroyed object
-// compares equal to null, as in Unity. The host steps coroutines with MonoBehaviour.StepCoroutines().
+// compares equal to null, as in Unity. EngineLoop (PlayerLoop.cs) sends the Unity messages and steps
+// the coroutines once per frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -110,7 +111,9 @@ namespace UnityEngine
 			if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
 				throw new ArgumentException("AddComponent asking for invalid type " + componentType.FullName);
 			if (componentType == typeof(Transform)) throw new ArgumentException("A GameObject has one Transform only.");
-			return AttachComponent((Component)Activator.CreateInstance(componentType, true));
+			Component c = AttachComponent((Component)Activator.CreateInstance(componentType, true));
+			EngineLoop.Awake(c);
+			return c;
 		}
 
 		public T GetComponent<T>()
@@ -176,7 +179,10 @@ namespace UnityEngine
 		{
 			foreach (Transform child in transform.children.ToArray()) child.gameObject.OnDestroyObject();
 			transform.DetachFromParent();
-			foreach (Component c in components) c.destroyed = true;
+			foreach (Component c in components) {
+				EngineLoop.Destroyed(c);
+				c.destroyed = true;
+			}
 			scene.Remove(this);
 			destroyed = true;
 		}
@@ -187,6 +193,7 @@ namespace UnityEngine
 			GameObject copy = CloneTree(null);
 			copy.name = name + "(Clone)";
 			copy.AddToScene();
+			foreach (Component c in copy.GetComponentsInChildren<Component>()) EngineLoop.Awake(c);
 			return copy;
 		}
 
@@ -234,6 +241,7 @@ namespace UnityEngine
 				return;
 			}
 			owner?.RemoveComponent(this);
+			EngineLoop.Destroyed(this);
 			destroyed = true;
 		}
 
