@@ -5,6 +5,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private float movie_loop_cnt;
+	private int otoiawase_wait;
+	private int otoiawase_key_wait;
+	private string pack_name;
 	//移動場所情報
 	//レイヤ単位でのズーム率
 	//画像テーブル用データタイプ

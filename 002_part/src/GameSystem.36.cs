@@ -3,6 +3,11 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private int[][] map_scroll_space_tbl;
+	public static int mini_map_on_cnt;
+	public static int mini_map_write_flg;
+	private int mini_map_write_flg_cnt;
+	private int mini_map_posi;
+	private int set_ofs_num;
 	private short[][] kakusi_yuka_tbl;
 	private short[][][][] map_ani_ofs_tbl;
 	private short[][] map_over_ptn_tbl;

@@ -3,13 +3,16 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	private int[] req_tno;
-	private Vector3[][] req_vert;
-	private Vector2[][] req_uv;
-	private Color[][] req_col;
-	private int[] req_vcnt;
-	private int[] req_flg;
-	public Font[] tex_font_res;
+	private int req_cnt;
+	private Color req_col2;
+	private int[] req_tno = new int[5000];
+	private Vector3[][] req_vert = new Vector3[5000][];
+	private Vector2[][] req_uv = new Vector2[5000][];
+	private Color[][] req_col = new Color[5000][];
+	private int[] req_vcnt = new int[5000];
+	private int[] req_flg = new int[5000];
+	private int[] req_mtl = new int[5000];
+	public Font[] tex_font_res = new Font[1];
 	public short[] cobj_ani_tim;
 	public short[] cobj_ani_st;
 	public short[] cobj_ani_ed;

@@ -10,6 +10,9 @@ public partial class gameSystem{
   short[] tbox_data = null;			//宝箱テーブル
   int[] map_item_max_sum = new int[100];		//マップアイテム数累積
   int[] map_item_max_tbl = new int[100];		//マップアイテムテーブル
+  int map_item_max_tbl_cnt;
+  int tbox_all_box_cnt;
+  int party_stat_draw_disable;
 
   private void get_map_item_init(gameSystem.GameLib app) {
     int cnt = 0;

@@ -8,6 +8,10 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
     private int[] name_flg_tbl;
+    private int trppy_data_ana_ach_hidx;
+    private int trppy_data_ana_ach_fidx;
+    private int trppy_data_ana_ach_fmem;
+    public static int screen_shot_timer, screen_shot_timer2;
 
     /// <summary>
     /// Checks achievement progress for one counter index, or for the fixed list of sixteen counters

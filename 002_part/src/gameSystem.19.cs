@@ -6,6 +6,7 @@ using GAME = gameSystem.GameLib;
 
 public partial class gameSystem
 {
+	int twitter_button_flg;
 
 	// no,len,data
 	short[][] MyukaTbl = {

@@ -4,6 +4,10 @@ using UnityEngine.SceneManagement;
 using System.Runtime.CompilerServices;
 
 public partial class gameSystem{
+	int msg_show_flg;
+	int msg_bust_clr_flg;
+	int msg_skip_wait;
+
 	void time_gold_draw(GameLib app,int x,int y){
 		//路銀と時間表示
 		//*******************************************消す時は注意

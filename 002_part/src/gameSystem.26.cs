@@ -3,6 +3,8 @@ using System.Text;
 
 public partial class gameSystem
 {
+    private int rireki_button_draw_cnt;
+    private int rireki_enable_flg;
 
     /// <summary>
     /// Each call steps the fade by 10 and the countdowns by 1, so their speed follows the call

@@ -4,10 +4,18 @@ public partial class gameSystem
 {
     [SerializeField] private int[] last_touch_pos_x;
     [SerializeField] private int[] last_touch_pos_y;
-    [SerializeField] private int[] monster_image_size;
+    // width, height of map monster images 0-28 (26-28 the bosses of map_chr_img_set2), one 60 px cell each
+    [SerializeField] private int[] monster_image_size = new int[]{ 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, };
     [SerializeField] private int[] image_file_size;
-    [SerializeField] private int[] skl_start_tbl;
-    [SerializeField] private int[] skl_max_tbl;
+    // skill groups: 0-3 by zoku (skill_zoku_get), 4 + character 0-7; skills 80-82 are in no group
+    [SerializeField] private int[] skl_start_tbl = new int[]{ 0, 10, 20, 30, 40, 45, 50, 55, 60, 65, 70, 75, };
+    [SerializeField] private int[] skl_max_tbl = new int[]{ 10, 10, 10, 10, 5, 5, 5, 5, 5, 5, 5, 5, };
+    // key n is bit n; the table starts at key 14 and runs to key 55 (KEY_DIR_ALL)
+    private static long[] sc_key_tbl = new long[]{
+        1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18, 1L << 19, 1L << 20, 1L << 21, 1L << 22, 1L << 23, 1L << 24, 1L << 25, 1L << 26, 1L << 27,
+        1L << 28, 1L << 29, 1L << 30, 1L << 31, 1L << 32, 1L << 33, 1L << 34, 1L << 35, 1L << 36, 1L << 37, 1L << 38, 1L << 39, 1L << 40, 1L << 41,
+        1L << 42, 1L << 43, 1L << 44, 1L << 45, 1L << 46, 1L << 47, 1L << 48, 1L << 49, 1L << 50, 1L << 51, 1L << 52, 1L << 53, 1L << 54, 1L << 55,
+    };
 
     /// <summary>
     /// Draws one menu or quick-access button chosen by menu_item. For a nonzero key_req it also

@@ -3,8 +3,10 @@ using System;
 
 public partial class gameSystem {
 	private int[] flick_start_x;
-	private int[] touch_pos_x;
-	private int[] touch_pos_y;
+	private int[] touch_pos_x = new int[3];
+	private int[] touch_pos_y = new int[3];
+	private int zoom_tx, zoom_ty;
+	public static int route_key_wait;
 	private int[] drag_start_y;
 	private int[][] anime_link_tbl;
 	/// <summary>

@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	private bool ticket_zero;
 	
 	/// <summary>
 	/// There is one row per scr_hensu[299] value. Element 0 is the overlay type, and the rest are

@@ -11,6 +11,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+    private int zoom_normal_flg;
 
 
     private short[][] map_zoom_limit_tbl = new short[][] {

@@ -4,6 +4,10 @@ public partial class gameSystem {
 
 
 	private short[][] map_escape_tbl;
+	private int twitter_req_stat;
+	private int twitter_req_mode;
+	private int twitter_req_time;
+	private int twitter_sel_idx;
 
 	private string[] gatya_rare_str_tbl;
 

@@ -2,6 +2,8 @@ using Project3D;
 
 public partial class gameSystem
 {
+	private int selNumMemEula;
+
 	/// <summary>
 	/// Grants tickets once per EVENT version. sys_save[157] records the last EVENT value handled.
 	/// Returns true only when tickets were added, and leaves the amount in ticket_num for the
@@ -915,7 +917,7 @@ public partial class gameSystem
 	private void gctrl_map_png_set(gameSystem.GameLib app, int map_no, int pla_no)
 	{
 		GSYS.route_ctrl_init(1);
-		this.mini_map_on_cnt = 0;
+		mini_map_on_cnt = 0;
 		this.game_q_save_wait = 3L;
 		app.scr_loop_flg = 0;
 		// Map numbers of 0 or below scroll in a loop.

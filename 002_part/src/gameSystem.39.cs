@@ -4,6 +4,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	private int move_time_cnter, move_time_cnter_w;
+	private int player_move_flg;
+	private int player_old_mov;
 
 	/// <summary>
 	/// Starts one move for character num. Direction codes: 0 +x, 1 -y, 2 -x, 3 +y, 4 to 7

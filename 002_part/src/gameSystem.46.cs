@@ -3,6 +3,8 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
+    private int spc_key_st, spc_key_ed;
+
     /// <summary>
     /// An eight-slot ring indexed by spc_key_st (head) and spc_key_ed (end), empty when they are
     /// equal. Each entry holds: 0 key, 1 remaining count, 2 repeat count of a changed direction, 3

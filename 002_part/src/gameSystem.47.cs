@@ -9,7 +9,13 @@ using System;
 //------------------------------------------------------------
 public partial class gameSystem
 {
-	private Delegate[][] menu_func_tbl;
+	private Delegate[][] menu_func_tbl = new Delegate[16][];
+	private int menu_func_exec_idx;
+	private int menu_ret_snd_cancel_flg;
+	private int menu_ret_cancel_flg;
+	private int menu_ret_req_flg;
+	private string sys_dialog_titile = string.Empty;
+	private string sys_dialog_msg = string.Empty;
 
 	/// <summary>
 	/// Bust pattern numbers per character, indexed by chr 0 to 5.

@@ -9,6 +9,7 @@ using uGUI;
 public partial class gameSystem {
 
 	// for menu_stat
+	private sbyte menu_stat_img_set_flg;
 
 	private short[] ply_next_skill_lv;
 	private string[] personal_data_idx;

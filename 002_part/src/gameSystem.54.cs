@@ -6,6 +6,14 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    private int RebornItemID, RebornItemIDMax, ResetStoneID;
+    private Quaternion _rot;
+    // One slot per monster: the encyclopedia flags (scr_flg 1601, 100 bytes of 2 bits) hold 400.
+    private int[] monster_info_req_work = new int[400];
+    private int[] monster_info_req_dat = new int[400];
+    private int monster_info_req_work_cnt;
+    private int monster_zukan_set_flg;
+
     /// <summary>
     /// Lists the carried revival items (RebornItemID up to but excluding RebornItemIDMax) and the
     /// reset stone, in have_item_list order.

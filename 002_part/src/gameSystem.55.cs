@@ -5,6 +5,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
+	int page_window_touch_id;
+	int page_window_touch_idx;
 	int[] first_touch_pos_x;
 	int[] first_touch_pos_y;
 	

@@ -3,6 +3,10 @@ using UnityEngine;
 public partial class gameSystem {
 
 #region バトル関連
+	GameObject now_act_ply_obj, now_tag_obj;
+	byte now_act_ply_obj_idx;
+	Vector3 now_act_ply_pos, now_act_ply_scale, now_tag_pos;
+	string now_ply_motion_name;
 	short[] btl_mon_atk_efe_dat;
 	sbyte[] dam_move2;
 	int[,] num_size_tbl2;

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
     private int[] map_not_set_monster_tbl;
+    private int map_not_set_monster_tbl_cnt;
     private short[][] monster_skill_tbl;
     private short[][] monster_group_tbl;
     private short[][] monster_dat_tbl2;

@@ -6,6 +6,10 @@ using UnityEngine.PlayerLoop;
 public partial class gameSystem
 {
 	float[] btl_spd_tbl;
+	int req_efe_idx, req_efe_idx2;
+	int req_efe_speed;
+	int req_efe_delay;
+	float req_efe_size;
 	short[][] world_ptn_btl_btbg_tbl;
 	short[][] world_ptn_btl_btbg_tbl2;
 	float[][][] btl_chr_pos_dat_sub;

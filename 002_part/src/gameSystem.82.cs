@@ -4,6 +4,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+	private int updateBustupPosion;
+	private int maxTimeHideScrWindow;
+	private int messageGameWaitParaCnt;
 	/** 画面設定 */
 	private SetumeiWinCtrl[] workSetumeiWinCtrl = new SetumeiWinCtrl[2];
 	/** キャラクター立ち絵設定：位置情報 */

@@ -14,6 +14,12 @@ public partial class gameSystem
 
 	public gameSystem.GameLib gameLibWork = new gameSystem.GameLib();
 
+	private string sdcard_path;
+
+	private int storage_mode;
+
+	public static int sjis_set_flg;
+
 	private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
 
 	private Hashtable uni = new Hashtable();

@@ -9,6 +9,22 @@ using UnityStandardAssets.ImageEffects;
 
 public partial class gameSystem
 {
+	private float view_scale;
+	private bool network_act;
+	private int news_flg;
+	private int web_view_ctrl_pha;
+	private string web_view_url;
+	private int web_view_ml, web_view_mt, web_view_mr, web_view_md;
+	private int web_view_window_x, web_view_window_y, web_view_window_w, web_view_window_h;
+	private string[] notify_tit = new string[10];
+	private string[] notify_mes = new string[10];
+	private string notify_draw_tit;
+	private string notify_draw_mes;
+	private int notify_draw_idx, notify_req_idx, notify_req_cnt, notify_pha, notify_wait;
+	private int notify_x, notify_y, notify_dy, notify_spd, notify_w, notify_h, notify_th, notify_mh;
+	private int n_icon_x, n_icon_w;
+	public static string without_string;
+
 	/***************************
 	  初期化
 	 ***************************/

@@ -5,6 +5,19 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private Dictionary<long, int> mtl_dict;
+	private int mtl_idx;
+	private Material[] mtl_tbl = new Material[500];
+	private int[] mtl_tcnt = new int[5000];
+	private int[] mtl_flg = new int[5000];
+	private int[] mtl_tno = new int[5000];
+	private int[] mtl_s = new int[5000];
+	private int[][] save_clip = new int[10][];
+	private int save_clip_idx;
+	private float pofs;
+	private int tex_font_st;
+	private int tex_font_ed;
+	private int text_font_start_flg;
 
 	//描画フレームの一番最初に実行され、初期化処理を行う(req_xxx形式)
 

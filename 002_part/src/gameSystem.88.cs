@@ -2,6 +2,25 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
+	private int[] old_mv_x = new int[3];
+	private int[] old_mv_y = new int[3];
+	private int[] old_mv_x2 = new int[3];
+	private int[] old_mv_y2 = new int[3];
+	private int old_ev_time;
+	private int sys_key_old_cnt;
+	// Two banks of SYS_TOUCH_MAX events of {type, x, y}.
+	private int[,,] sys_touch_on_buff = new int[2, SYS_TOUCH_MAX, 3];
+	private int[] sys_touch_on_cnt = new int[2];
+	private int sys_touch_swap;
+	private int pinch_flg;
+	private float pinch_dist;
+	private float pinch_old_dist = 9999.0f;
+	private int sys_width, sys_height;
+	private int touch_offwidth, touch_offheight;
+	private int touch_screen_width, touch_screen_height;
+	private int not_render_flg;
+	private int taiken_item_buy_chk;
+	private string model_name;
 
     void M_postRotate2(int cobj_num, float x, float y, float z)
     {

@@ -3,6 +3,30 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int screen_ofx, screen_ofy;
+	private int screen_banner_ofy;
+	private int screen_rotate;
+	private int SysScreenSizeX, SysScreenSizeY;
+	private int xplay_flg, xplay_chk_cnt;
+	private int touch_time;
+	private int sys_key_old_cnt_w;
+	private long sys_key_buff_idx;
+	private long[] sys_on_key_buff = new long[2];
+	private long[] sys_off_key_buff = new long[2];
+	private long[] up_sys_key_buff = new long[2];
+	private int sys_touch_ana_off_time;
+	private int sys_key_spd_x, sys_key_spd_y;
+	// Columns are the TOUCH_INDEX values.
+	private int[,] sys_button_key = new int[KEY_ALL_WORK_IDX, 19];
+	private int[,] touch_posi_work = new int[TOUCH_CTRL_MAX, 19];
+	private int[,] sys_key_ana = new int[KEY_ALL_WORK_IDX, 2];
+	private int[,,] sys_button_set_move = new int[KEY_ALL_WORK_IDX, 3, 2];
+	private int[] sys_button_set_idx = new int[KEY_ALL_WORK_IDX];
+	private int[] sys_key_proc = new int[KEY_ALL_WORK_IDX];
+	private int[] sys_key_draw_proc = new int[KEY_ALL_WORK_IDX];
+	private int[] sys_req_release_req = new int[KEY_ALL_WORK_IDX];
+	private int[,] sys_buton_old_posi = new int[TOUCH_CTRL_MAX, 3];
+
 	//-----------------------------------------------------------
 
 	private void set_screen_size(){

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int story_notify_cnt;
+	private string[] story_notify_titile = new string[5];
+	private string[] story_notify_msg = new string[5];
 
 
 	private void gchr_move(GameLib app, int num, sbyte code, short movesize, int flg, int speed, int chrSiz)

@@ -5,6 +5,14 @@ using UnityEngine;
 public partial class gameSystem
 {
     private GameWork gameWork = new GameWork();
+    private int[] sys_touch_off_cnt = new int[2];
+    private int sys_touch_now_idx;
+    private long old_key;
+    private long out_key_work;
+    private long menuKeyTrg;
+    private int sys_ana_touch_set_chk;
+    private int sys_move_key_to_select_flg;
+    private int sys_move_key_to_select_set;
 
     /// <summary>
     /// キーをおした時に呼ぶ関数を分析する。

@@ -10,6 +10,23 @@ using UnityEditor;
 
 public partial class gameSystem
 {
+	public static int sys_key_wait;
+	private int menu_ok_wait;
+	private int sys_key_clr_time;
+	private int sys_key_flg;
+	private int sys_key_req_num, sys_key_req_tag;
+	private int tag_typ_flg;
+	private int real_ana_key, real_ana_key_old, real_ana_key_trg;
+	private long old_gpad_key, new_gpad_key, reset_gpad_key;
+	private int trb_button_ret, map_trb_button_ret;
+	private int not_game_pad_time;
+	private int sys_menu_csr_select, sys_menu_csr_select_idx;
+	private int sys_menu_csr_add_x, sys_menu_csr_add_y;
+	private int sys_menu_csr_add_x_old, sys_menu_csr_add_y_old;
+	private int sys_move_key_timer;
+	private int zoom_up_flg, zoom_down_flg, zoom_up_down_flg_old;
+	private int st_select_key;
+
 	void dim_key_move_ctrl(){
 		int		i;
 		long	scut_joy;

@@ -8,6 +8,11 @@ using Def = gameSystem;
 
 public partial class gameSystem
 {
+    private DateTime photon_www_time_out;
+    private int www_load_size;
+    private int never_sleep;
+    private int map_img_set_cnt;
+
     public IEnumerator coroutine_data_download(GameLib app)
     {
         string url = "https://downloads.example/apk_files/AD01320000/";

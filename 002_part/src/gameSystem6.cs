@@ -5,6 +5,7 @@ public partial class gameSystem
 {
 
     private short[,] sub_quest_mon_cnt;
+    public static int res_unload_req_flg;
     private short[,,] emy_nanido_per_tbl;
     private int[][] skill_point_base_tbl;
     private int[] death_efe_chg_mon_tbl;

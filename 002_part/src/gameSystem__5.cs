@@ -1,5 +1,7 @@
 /* Partial class — contains chk_scr_area, bonus_status_up, char_font_set, win_col_ofs_get. */
 public partial class gameSystem {
+    private short[] sys00_ptn, sys01_ptn, sys03_ptn, sys04_ptn, sys05_ptn;
+    private short[] sys06_ptn, sys07_ptn, sys08_ptn, sys09_ptn;
 
     /// <summary>
     /// Returns true if the character's box, grown by ofs plus a 60-pixel margin, overlaps any view

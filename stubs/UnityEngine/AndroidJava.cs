@@ -18,7 +18,9 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		static readonly Dictionary<string, Type> classes = new Dictionary<string, Type> {
-			{ "com.unity3d.player.UnityPlayer", typeof(AndroidDevice.UnityPlayer) }
+			{ "com.unity3d.player.UnityPlayer", typeof(AndroidDevice.UnityPlayer) },
+			{ "priritec.support.kemcoeulalib.priritecEulaClass", typeof(EulaLibrary.priritecEulaClass) },
+			{ "priritec.support.kemcoeulalib.EulaActivity", typeof(EulaLibrary.EulaActivity) }
 		};
 
 		// Plugs a stand-in Java class in under its Java name.

@@ -1,0 +1,5 @@
+// The prefabs the game hands to uGUI.uGUIObject.Create, by name.
+public static class PrefabData
+{
+	public const string uGUIMenu = "uGUIMenu";
+}
