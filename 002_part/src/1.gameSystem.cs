@@ -549,9 +549,10 @@ public partial class gameSystem {
 		public float[,] btl_chr_scale = new float[12,3];		// ランク：[12][3]
 		/// <summary>
 		/// Same [12,3] shape as btl_chr_scale, so a whole-table copy between the two lines up
-		/// element for element.
+		/// element for element. Each fighter holds the plain scale 1 until its own is kept.
 		/// </summary>
-		public float[,] btl_chr_scale_kp = new float[12,3];		// ランク：[12][3]
+		public float[,] btl_chr_scale_kp = new float[,]{ { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f },
+			{ 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f }, { 1f, 1f, 1f } };		// ランク：[12][3]
 
 		public short[] emy_req_use_item = new short[4];				// ランク：4
 

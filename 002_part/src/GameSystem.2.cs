@@ -9,6 +9,13 @@ public partial class gameSystem
 	private int otoiawase_wait;
 	private int otoiawase_key_wait;
 	private string pack_name;
+	private string app_date_ver;
+	private int app_date_ver_num;
+	public static int application_quit_flg;
+	public static int ev_suspend_resume_flg, ev_suspend_resume_scr_wait;
+	private bool kakin_taiken_flg;
+	private int back_draw_cnt;
+	private int ios_flg;
 	//移動場所情報
 	//レイヤ単位でのズーム率
 	//画像テーブル用データタイプ

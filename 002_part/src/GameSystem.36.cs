@@ -2,17 +2,37 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private int[][] map_scroll_space_tbl;
+	// {map_no, stop_no, u, d, r, l}: no field widens its scroll stops
+	private int[][] map_scroll_space_tbl = new int[][]{
+		new int[]{ 0, 0, 0, 0, 0, 0 },
+	};
 	public static int mini_map_on_cnt;
 	public static int mini_map_write_flg;
 	private int mini_map_write_flg_cnt;
 	private int mini_map_posi;
 	private int set_ofs_num;
-	private short[][] kakusi_yuka_tbl;
-	private short[][][][] map_ani_ofs_tbl;
-	private short[][] map_over_ptn_tbl;
-	private short[] map_null_parts_idx_tbl;
-	private sbyte[] map_kabuse_start_tbl;
+	// tile set 0: {hidden floor tile, tile shown for it}: none (no masked tile is -1)
+	private short[][] kakusi_yuka_tbl = new short[][]{ new short[]{ -1, -1 } };
+	// tile set 0 (the only row of map_png_name_tbl), map modes 0-2: no animated tiles
+	private short[][][][] map_ani_ofs_tbl = new short[][][][]{
+		new short[][][]{ new short[][]{ new short[]{ -1, 1 } }, new short[][]{ new short[]{ -1, 1 } }, new short[][]{ new short[]{ -1, 1 } } },
+	};
+	// by field: pairs of stop area and the tile drawn outside the map; none
+	private short[][] map_over_ptn_tbl = new short[][]{
+		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+	};
+	// by field: the tile for cells with no data; -1 draws none
+	private short[] map_null_parts_idx_tbl = new short[]{
+		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
+		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
+	};
+	// by field: first sheet row (17 tiles a row) drawn in front; row 89 is past tile 1499, so none
+	private sbyte[] map_kabuse_start_tbl = new sbyte[]{
+		89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89,
+		89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89,
+	};
 
 	private void gctrl_scroll_map(
 		gameSystem.GameLib app

@@ -4,7 +4,9 @@ using Project3D;
 
 public partial class gameSystem {
 
-    private sbyte[][] saikoro_ptn_chg_tbl;
+    // dice (gchr_spc 5): the face after each face 1-6
+    private sbyte[][] saikoro_ptn_chg_tbl = new sbyte[][]{ new sbyte[]{ 2, 3, 4, 5, 6, 1 } };
+    public static int field_pause_cnt;
 
     /// <summary>
     /// Syncs one field character's 3D model with its game state each frame. Positions are in 1/60
@@ -590,6 +592,29 @@ public partial class gameSystem {
         else if( (hit <= app.atrWlk[KEY_DIR_5])  && (app.atrWlkCnt[KEY_DIR_5] > 0) )
             hit = app.atrWlk[KEY_DIR_SC_UP];
         return hit;
+    }
+    // 1 while the ship runs under water (submarine_flg; a new map starts it surfaced).
+    private int now_submarine_chk( GameLib app )
+    {
+        return app.submarine_flg;
+    }
+    // 1 when character num can stand with its square at pixel (x, y): every tile under it passes
+    // map_hit_get for that character (on foot, or the vehicle it rides).
+    private int land_hit_chk( GameLib app, int num, int x, int y )
+    {
+        int sx = (app.gchr_atr_size_x[num] > 0) ? app.gchr_atr_size_x[num] : 60;
+        int sy = (app.gchr_atr_size_y[num] > 0) ? app.gchr_atr_size_y[num] : 60;
+        if( x < 0 || y < 0 )
+            return 0;
+        for( int mx = x / 60; mx <= (x + sx - 1) / 60; mx++ )
+        {
+            for( int my = y / 60; my <= (y + sy - 1) / 60; my++ )
+            {
+                if( map_hit_get( app, num, mx, my, 0 ) >= app.atrWlk[1] )
+                    return 0;
+            }
+        }
+        return 1;
     }
     private int ship_oriru_chk( GameLib app )
     {

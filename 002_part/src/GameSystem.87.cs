@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using System.Linq;
 
 public partial class gameSystem {
 
@@ -13,17 +14,24 @@ public partial class gameSystem {
 	private int[] req_flg = new int[5000];
 	private int[] req_mtl = new int[5000];
 	public Font[] tex_font_res = new Font[1];
-	public short[] cobj_ani_tim;
-	public short[] cobj_ani_st;
-	public short[] cobj_ani_ed;
-	public short[] cobj_ani_stop;
+	// frame count, start and end frame, and hold-at-end flag of each object's animation, as cobj_ani_loop_flg
+	public short[] cobj_ani_tim = new short[300];
+	public short[] cobj_ani_st = new short[300];
+	public short[] cobj_ani_ed = new short[300];
+	public short[] cobj_ani_stop = new short[300];
 	/// <summary>
 	/// The only write shown sets slot 121, the battle map, to true after it is loaded.
 	/// </summary>
-	public bool[] cobj_ani_loop_flg;
-	public int[] cobj_req_cnt;
-	public int[] cobj_req_layer;
-	private float[][] btl_chr_amb_light_col_tbl;
+	public bool[] cobj_ani_loop_flg = new bool[300];
+	public int[] cobj_req_cnt = new int[300];
+	public int[] cobj_req_layer = new int[300];
+	private GameObject gcam;
+	private int g3d_req_cnt;
+	private int font_size;
+	private bool cam_shake_flg;
+	private int cam_shake_time, cam_shake_time2, cam_shake_set_id;
+	// r, g, b, a factors of each battle field 0-28 on the characters: all plain white
+	private float[][] btl_chr_amb_light_col_tbl = Enumerable.Range(0, 29).Select(f => new float[]{ 1f, 1f, 1f, 1f }).ToArray();
 
 	private void fillRect_half(int x, int y, int w, int h, int alpha) {
 

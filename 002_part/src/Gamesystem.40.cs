@@ -547,6 +547,18 @@ public partial class gameSystem
 		}
 		return n6;
 	}
+	// Starts action flg of character num for ply_act_go (ply_act_end stops it): a new timeout and arc
+	// count; a character other than the player becomes the acting one.
+	private void ply_act_init(GameLib app, int num, int flg)
+	{
+		app.ply_act_flg = flg;
+		app.ply_act_time_out = 0;
+		app.ply_act_ach_cnt = 0;
+		if(num != app.plyIdx)
+		{
+			app.ply_act_num = num;
+		}
+	}
 	private void ply_act_end(GameLib app, int num)
 	{
 		shared_data.syswindow_key_on_wait += 2;

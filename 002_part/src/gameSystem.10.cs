@@ -1,5 +1,6 @@
 public partial class gameSystem {
-    private int[] win_col_ptn_tbl;
+    // window background pattern by colour 0-13 (col_num up to 11, plus the blink offset up to 2)
+    private int[] win_col_ptn_tbl = new int[]{ 356, 356, 356, 356, 356, 356, 356, 356, 356, 356, 356, 356, 356, 356 };
 
     /// <summary>
     /// Draws one framed box with its top-left at x,y and size wh by ht. Only the first matching
@@ -299,6 +300,25 @@ public partial class gameSystem {
         draw_ptn_sub(app, 0, x, y, num2, 100, 0);
         // The second line sits 4px above the bottom of the bar.
         draw_ptn_sub(app, 0, x, (y + heigth) - 4, num2, 100, 0);
+    }
+
+    /// <summary>
+    /// Plate behind a label or a value, in the message bar's gradient. It is KEY_DIR_12 high, so
+    /// text of font_size sits centred (KEY_DIR_12 - font_size) / 2 below y. Mode 1 is the only
+    /// plate.
+    /// </summary>
+    private void sub_window_draw(GameLib app, int x, int y, int wh, int mode) {
+        fillRectGradationRGB(x, y, wh, KEY_DIR_12, 0x38495a, 0x1e2533, 70, 70, 0);
+    }
+
+    /// <summary>
+    /// Backdrop of the field menus: frame pieces 592, 593 (stretched to 770) and 594 from y 70,
+    /// the pieces the battle item and skill lists draw squashed under their lower layout.
+    /// </summary>
+    private void draw_menu_back(GameLib app) {
+        draw_ptn_sub2(app, 592, KEY_DIR_4, 70, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+        draw_ptn_sub2f(app, 593, 96, 70, 770f / get_ptn_width(app, 593), 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+        draw_ptn_sub2(app, 594, 866, 70, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
     }
 
     private void sel_window_draw(GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int sel_max, int sel, int key_start, int key_add, int str_ofs = 0) {

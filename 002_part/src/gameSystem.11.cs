@@ -161,6 +161,15 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// 背景を初期化する: no event background (bg_num 0, as a new game starts).
+	/// </summary>
+	/// <param name="app">App.</param>
+	void bg_init(GameLib app)
+	{
+		app.bg_num = 0;
+	}
+
+	/// <summary>
 	/// 立ち絵の顔を初期化する
 	/// </summary>
 	/// <param name="app">App.</param>

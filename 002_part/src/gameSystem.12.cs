@@ -334,6 +334,51 @@ public partial class gameSystem
         return bdat_get2(app, app.scr_flg, b, c);
     }
     /// <summary>
+    /// Medals are items 96 (type 0) and 97 (type 1), held like other items but up to 9999.
+    /// </summary>
+    void medal_add(gameSystem.GameLib app, int num, int type)
+    {
+        int itm = 96 + type;
+        if (num > 0 && (item_get(app, itm) == 0 || have_item_list_chk(app, itm) == 0))
+        {
+            have_item_list_add(app, itm);
+        }
+        num += item_get(app, itm);
+        if (num > 9999)
+        {
+            num = 9999;
+        }
+        item_set(app, itm, num);
+    }
+    /// <summary>
+    /// Returns the medals held minus num, so 0 or more means at least num are held.
+    /// </summary>
+    int medal_compare(gameSystem.GameLib app, int num, int type)
+    {
+        return (item_get(app, 96 + type) - num);
+    }
+    /// <summary>
+    /// Custom materials 93 (type 0) and 94 (type 1) are counted in scr_hensu[3575] and [3576],
+    /// kept within 0..9999.
+    /// </summary>
+    void custom_sozai_add(gameSystem.GameLib app, int num, int type)
+    {
+        num += app.scr_hensu[3575 + type];
+        if (num > 9999)
+        {
+            num = 9999;
+        }
+        else if (num < 0)
+        {
+            num = 0;
+        }
+        app.scr_hensu[3575 + type] = (short)num;
+    }
+    int custom_sozai_compare(gameSystem.GameLib app, int num, int type)
+    {
+        return (app.scr_hensu[3575 + type] - num);
+    }
+    /// <summary>
     /// Ids below 100 give 0, below 220 give 1, below 400 give 2 and below 481 give 5. For example,
     /// 450 gives 5. Ids of 481 and up fall back to 0.
     /// </summary>

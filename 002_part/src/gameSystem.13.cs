@@ -6,11 +6,22 @@ public partial class gameSystem
 	/*
 	 * ローカル変数定義
 	 */
-	private short[][] ini_wep_slot_tbl;
-	private int[] soubi_type_tbl;
-	private int[] item_type_tbl;
-	private int[] hen_zoku_idx;
-	private int[] hen_lim_idx;
+	// (type, level) slot pairs of each character's first weapon, characters 0-7
+	private short[][] ini_wep_slot_tbl = new short[][]{
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+		new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 }, new short[]{ 0, 0 },
+	};
+	// item_type_tbl index of each equipment slot 0-12 (soubi_idx_tbl)
+	private int[] soubi_type_tbl = new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
+	// kind bit (item_dat_tbl column 0) of each slot: 1 weapon, 8 the six missile slots 3-8 (item_soubi_sub)
+	private int[] item_type_tbl = new int[]{ 1, 2, 4, 8, 8, 8, 8, 8, 8, 0x100, 0x200, 0x400, 0x800 };
+	// scr_hensu bases: four elements per character at 864 + chr * 4 (game_data_init fills 864-867),
+	// and the level cap of each in runs of eight no other code uses
+	private int[] hen_zoku_idx = new int[]{ 864, 865, 866, 867 };
+	private int[] hen_lim_idx = new int[]{ 816, 840, 848, 856 };
+	private int efe_wait_set_pha, efe_wait_set_center, efe_wait_set_wait;
+	private bool isLockFadeOut, isEnableLockFadeOut;
+	private short[][][] eve_field_map_tbl;
 
 	/* エフェクト画面制御 */
 	/* リターン TRUE=表示完了 */
@@ -173,6 +184,14 @@ public partial class gameSystem
                 efe_set(app, 12, 4, x, y, 0);
                 break;
         }
+    }
+
+    bool isLockJoy;
+
+    /* キー入力ロックの初期化: ロックなしで始める */
+    void initLockJoy()
+    {
+        isLockJoy = false;
     }
 
     /* ロックフェードアウトの初期化 */
@@ -798,6 +817,69 @@ public partial class gameSystem
         app.itemIdxSta = csr[1];
     }
 
+    /* セレクトカーソルの初期化: vec 0 は縦、1 は横、2 は xlen 列の升目 */
+    void sel_ctrl_init(GameLib app, int vec, int num, int max)
+    {
+        sel_ctrl_sub_init(app, vec, num, max, 1, 1);
+    }
+
+    /* loop_mode 0 は端で止まり、1 は反対の端へ回る */
+    void sel_ctrl_sub_init(GameLib app, int vec, int num, int max, int xlen, int loop_mode)
+    {
+        app.selVec = vec;
+        app.selNum = num;
+        app.selMax = max;
+        app.selXlen = xlen;
+        app.selLoopMode = loop_mode;
+    }
+
+    /* セレクトカーソル制御: joyCnt で selNum を動かして返す */
+    int sel_ctrl(GameLib app)
+    {
+        int num = app.selNum;
+        int add = 0;
+        long prev = (app.selVec == 1) ? 0x80L : 0x01L;
+        long next = (app.selVec == 1) ? 0x40L : 0x08L;
+
+        if ((app.joyCnt & prev) != 0)
+        {
+            add = -1;
+        }
+        else if ((app.joyCnt & next) != 0)
+        {
+            add = 1;
+        }
+        // On the grid, up and down move a whole row of xlen, and left and right move one.
+        if (app.selVec == 2)
+        {
+            add *= app.selXlen;
+            if ((app.joyCnt & 0x80L) != 0)
+            {
+                add = -1;
+            }
+            else if ((app.joyCnt & 0x40L) != 0)
+            {
+                add = 1;
+            }
+        }
+        if (add == 0 || app.selMax <= 0)
+        {
+            return app.selNum;
+        }
+        num += add;
+        if (num < 0 || num >= app.selMax)
+        {
+            if (app.selLoopMode == 0)
+            {
+                return app.selNum;
+            }
+            num = (num % app.selMax + app.selMax) % app.selMax;
+        }
+        snd_req_sub(app, KEY_DIR_10, 1);
+        app.selNum = num;
+        return num;
+    }
+
     /* アイテムカーソル制御サブ
      * csr[0]: カーソル位置
      * csr[1]: カーソル開始位置
@@ -1269,6 +1351,22 @@ public partial class gameSystem
         }
 
         return ret_num;
+    }
+
+    /// <summary>
+    /// The type is the row of quest_narabi_tbl that lists the quest; a quest in no row gives 0.
+    /// </summary>
+    int get_quest_type(GameLib app, int quest_no)
+    {
+        int i;
+        for (i = 0; i < quest_narabi_tbl.Length; i++)
+        {
+            if (System.Array.IndexOf<short>(quest_narabi_tbl[i], (short)quest_no) >= 0)
+            {
+                return i;
+            }
+        }
+        return 0;
     }
 
     /* アイテム表示数の取得 */

@@ -2,12 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-  short[] stat_darw_icon_tbl2;    //表示リスト
+  short[] stat_darw_icon_tbl2 = new short[]{ 168, 169, 170, 171, 172, 173, 174, 175, 176, 177, 178, 179 };    //表示リスト
 
 
 
-  short[] takara_sousuu_minus_chk;		//宝箱個数テーブルチェック
-  short[] tbox_data = null;			//宝箱テーブル
+  short[] takara_sousuu_minus_chk = new short[]{};		//宝箱個数テーブルチェック
+  // rows of 15 ending at -1: no map has a chest
+  short[] tbox_data = new short[]{ -1 };			//宝箱テーブル
   int[] map_item_max_sum = new int[100];		//マップアイテム数累積
   int[] map_item_max_tbl = new int[100];		//マップアイテムテーブル
   int map_item_max_tbl_cnt;
@@ -151,6 +152,15 @@ public partial class gameSystem{
       app.scr_hensu[800 + chr] = 0;
   }
 
+  /// <summary>
+  /// An action charges the skill gauge of the party member in battle slot idx by num (attack and
+  /// item 2, defence 10). Enemies have no gauge.
+  /// </summary>
+  private void ply_charge(GameLib app, int idx, int num) {
+    if(idx < app.btl_ply_max)
+      chr_bskill_gauge_add(app, app.scr_hensu[269 + idx], num);
+  }
+
   private void stat_gage_draw(gameSystem.GameLib app, long num, long num_max, int x, int y, int col) {
     stat_gage_draw_sub(app, num, num_max, x, y, col, 100, 100);
   }
@@ -237,6 +247,11 @@ public partial class gameSystem{
         draw_ptn_sub2f(app, gg[col,1] , x+3, y, 1f, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
       }
     }
+  }
+  // Progress bar of the start and download screens: len is the progress in percent, drawn 600
+  // wide across the lower middle of the screen.
+  private void draw_gage(gameSystem.GameLib app, int len) {
+    stat_gage_draw2(app, len, 100, 180, 560, 0, 600);
   }
   private void stat_gage_draw3(gameSystem.GameLib app, long num, long num_max, int x, int y, int col, int width, int height) {
     float x2;

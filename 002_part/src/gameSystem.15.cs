@@ -1,38 +1,114 @@
+using System.Linq;
 using Project3D;
 using UnityEngine;
 
 public partial class gameSystem
 {
 
-	private string[][] quest_setumei_tbl;
+	// by quest number 0-494: lines 0-2 the text, 3 the requester, 4 the place, 5-6 the reward
+	private string[][] quest_setumei_tbl = Enumerable.Range(0, 495).Select(n => new string[] { "依頼" + n + "の内容", "", "", "依頼人", "場所", "報酬", "" }).ToArray();
 
-	private short[] worldmap_ptn;
+	// the one pattern 1303 of the world map image set_011: x, y, w, h
+	private short[] worldmap_ptn = new short[]{ 0, 0, 600, 600 };
 
-	private int[][] map_jump_btn_pos;
+	// the 14 destination buttons of the warp selection, 2 columns of 7: x, y, w, h
+	private int[][] map_jump_btn_pos = new int[][]{
+		new int[]{ 620, 0, 150, 40 }, new int[]{ 620, 46, 150, 40 }, new int[]{ 620, 92, 150, 40 }, new int[]{ 620, 138, 150, 40 },
+		new int[]{ 620, 184, 150, 40 }, new int[]{ 620, 230, 150, 40 }, new int[]{ 620, 276, 150, 40 }, new int[]{ 776, 0, 150, 40 },
+		new int[]{ 776, 46, 150, 40 }, new int[]{ 776, 92, 150, 40 }, new int[]{ 776, 138, 150, 40 }, new int[]{ 776, 184, 150, 40 },
+		new int[]{ 776, 230, 150, 40 }, new int[]{ 776, 276, 150, 40 },
+	};
 
-	private int[] world_map_img_tbl;
+	// image set of each world's map; world 0 is set_011, as map_img_set loads for the world map
+	private int[] world_map_img_tbl = new int[]{ 11 };
 
-	private short[,] seisoku_point_tbl;
+	// habitat points, one per field: world cell x, y, world
+	private short[,] seisoku_point_tbl = new short[,]{
+		{ 0, 0, 0 }, { 15, 15, 0 }, { 40, 15, 0 }, { 65, 15, 0 }, { 90, 15, 0 }, { 115, 15, 0 },
+		{ 140, 15, 0 }, { 165, 15, 0 }, { 15, 55, 0 }, { 40, 55, 0 }, { 65, 55, 0 }, { 90, 55, 0 },
+		{ 115, 55, 0 }, { 140, 55, 0 }, { 165, 55, 0 }, { 15, 95, 0 }, { 40, 95, 0 }, { 65, 95, 0 },
+		{ 90, 95, 0 }, { 115, 95, 0 }, { 140, 95, 0 }, { 165, 95, 0 }, { 15, 135, 0 }, { 40, 135, 0 },
+		{ 65, 135, 0 }, { 90, 135, 0 }, { 115, 135, 0 }, { 140, 135, 0 }, { 165, 135, 0 },
+	};
+
+	// World points are the fields 0-28 (0 is the world map itself and has no point): the map
+	// ids of each point, whose bits (id + 1) in scr_hensu[312] mark it visited.
+	private static short[][] map_bit_tbl = new short[][]{
+		new short[]{ -1, -1 }, new short[]{ 1, -1 }, new short[]{ 2, -1 }, new short[]{ 3, -1 }, new short[]{ 4, -1 }, new short[]{ 5, -1 }, new short[]{ 6, -1 }, new short[]{ 7, -1 },
+		new short[]{ 8, -1 }, new short[]{ 9, -1 }, new short[]{ 10, -1 }, new short[]{ 11, -1 }, new short[]{ 12, -1 }, new short[]{ 13, -1 }, new short[]{ 14, -1 }, new short[]{ 15, -1 },
+		new short[]{ 16, -1 }, new short[]{ 17, -1 }, new short[]{ 18, -1 }, new short[]{ 19, -1 }, new short[]{ 20, -1 }, new short[]{ 21, -1 }, new short[]{ 22, -1 }, new short[]{ 23, -1 },
+		new short[]{ 24, -1 }, new short[]{ 25, -1 }, new short[]{ 26, -1 }, new short[]{ 27, -1 }, new short[]{ 28, -1 },
+	};
+
+	// x, y on the world map image (map_pos_tbl cells x 60 x map_scale_f), marker (point_col_tb), label on, world
+	private static int[][] world_point_tbl = new int[][]{
+		new int[]{ -1, -1, -1, 0, 0 }, new int[]{ 49, 48, 0, 1, 0 }, new int[]{ 130, 48, 0, 1, 0 }, new int[]{ 212, 48, 0, 1, 0 }, new int[]{ 294, 48, 0, 1, 0 },
+		new int[]{ 376, 48, 0, 1, 0 }, new int[]{ 457, 48, 0, 1, 0 }, new int[]{ 539, 48, 0, 1, 0 }, new int[]{ 49, 179, 0, 1, 0 }, new int[]{ 130, 179, 0, 1, 0 },
+		new int[]{ 212, 179, 0, 1, 0 }, new int[]{ 294, 179, 0, 1, 0 }, new int[]{ 376, 179, 0, 1, 0 }, new int[]{ 457, 179, 0, 1, 0 }, new int[]{ 539, 179, 0, 1, 0 },
+		new int[]{ 49, 309, 0, 1, 0 }, new int[]{ 130, 309, 0, 1, 0 }, new int[]{ 212, 309, 0, 1, 0 }, new int[]{ 294, 309, 0, 1, 0 }, new int[]{ 376, 309, 0, 1, 0 },
+		new int[]{ 457, 309, 0, 1, 0 }, new int[]{ 539, 309, 0, 1, 0 }, new int[]{ 49, 440, 0, 1, 0 }, new int[]{ 130, 440, 0, 1, 0 }, new int[]{ 212, 440, 0, 1, 0 },
+		new int[]{ 294, 440, 0, 1, 0 }, new int[]{ 376, 440, 0, 1, 0 }, new int[]{ 457, 440, 0, 1, 0 }, new int[]{ 539, 440, 0, 1, 0 },
+	};
+
+	// marker patterns: 0 town (113), 1 dungeon (114), as the legend of world_map_show draws them
+	private static int[] point_col_tb = new int[]{ 113, 114 };
+
+	// label offset from the point
+	private static int[,] world_point_str_pos_tbl = new int[,]{
+		{ 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 },
+		{ 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 },
+		{ 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 },
+	};
+
+	// world map cell of each field's entrance, by field
+	private short[][] map_pos_tbl = new short[][]{
+		new short[]{ 0, 0 }, new short[]{ 15, 15 }, new short[]{ 40, 15 }, new short[]{ 65, 15 }, new short[]{ 90, 15 }, new short[]{ 115, 15 },
+		new short[]{ 140, 15 }, new short[]{ 165, 15 }, new short[]{ 15, 55 }, new short[]{ 40, 55 }, new short[]{ 65, 55 }, new short[]{ 90, 55 },
+		new short[]{ 115, 55 }, new short[]{ 140, 55 }, new short[]{ 165, 55 }, new short[]{ 15, 95 }, new short[]{ 40, 95 }, new short[]{ 65, 95 },
+		new short[]{ 90, 95 }, new short[]{ 115, 95 }, new short[]{ 140, 95 }, new short[]{ 165, 95 }, new short[]{ 15, 135 }, new short[]{ 40, 135 },
+		new short[]{ 65, 135 }, new short[]{ 90, 135 }, new short[]{ 115, 135 }, new short[]{ 140, 135 }, new short[]{ 165, 135 },
+	};
+
+	private string[] seisoku_point_name = new string[]{ "マップ0", "マップ1", "マップ2", "マップ3", "マップ4", "マップ5", "マップ6", "マップ7", "マップ8", "マップ9", "マップ10", "マップ11", "マップ12", "マップ13", "マップ14", "マップ15", "マップ16", "マップ17", "マップ18", "マップ19", "マップ20", "マップ21", "マップ22", "マップ23", "マップ24", "マップ25", "マップ26", "マップ27", "マップ28" };
+
+	// names of the world points (fields)
+	private static string[] mini_map_str = new string[]{ "マップ0", "マップ1", "マップ2", "マップ3", "マップ4", "マップ5", "マップ6", "マップ7", "マップ8", "マップ9", "マップ10", "マップ11", "マップ12", "マップ13", "マップ14", "マップ15", "マップ16", "マップ17", "マップ18", "マップ19", "マップ20", "マップ21", "マップ22", "マップ23", "マップ24", "マップ25", "マップ26", "マップ27", "マップ28" };
+
+	// the points of each world's warp list
+	private static short[][] mini_map_town_point = new short[][]{
+		new short[]{ 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28 },
+	};
+
+	// warp target of each map id: cell x, y on arrival, area (= field), facing
+	private static short[][] world_map_jmp_tbl = new short[][]{
+		new short[]{ 0, 0, 0, 0 }, new short[]{ 2, 2, 1, 0 }, new short[]{ 2, 2, 2, 0 }, new short[]{ 2, 2, 3, 0 }, new short[]{ 2, 2, 4, 0 }, new short[]{ 2, 2, 5, 0 },
+		new short[]{ 2, 2, 6, 0 }, new short[]{ 2, 2, 7, 0 }, new short[]{ 2, 2, 8, 0 }, new short[]{ 2, 2, 9, 0 }, new short[]{ 2, 2, 10, 0 }, new short[]{ 2, 2, 11, 0 },
+		new short[]{ 2, 2, 12, 0 }, new short[]{ 2, 2, 13, 0 }, new short[]{ 2, 2, 14, 0 }, new short[]{ 2, 2, 15, 0 }, new short[]{ 2, 2, 16, 0 }, new short[]{ 2, 2, 17, 0 },
+		new short[]{ 2, 2, 18, 0 }, new short[]{ 2, 2, 19, 0 }, new short[]{ 2, 2, 20, 0 }, new short[]{ 2, 2, 21, 0 }, new short[]{ 2, 2, 22, 0 }, new short[]{ 2, 2, 23, 0 },
+		new short[]{ 2, 2, 24, 0 }, new short[]{ 2, 2, 25, 0 }, new short[]{ 2, 2, 26, 0 }, new short[]{ 2, 2, 27, 0 }, new short[]{ 2, 2, 28, 0 },
+	};
+
+	// battle areas of the world map, 4 cells each (x0, y0, x1, y1): one over the whole map
+	private static int[] world_btl_area_tbl = new int[]{ 0, 0, 256, 256 };
+
+	// by field, then FieldManager area: gain of the yodomi gauge (scr_hensu[3498]) per win, 1 everywhere
+	private static int[][] yodomi_add_tbl = new int[][]{
+		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+	};
+
+	// {gauge percent, scr_hensu/scr_flg index or -1, kind}: a talk when the gauge is full
+	private static int[] yodomi_event_tbl = new int[]{ 100, -1, 0 };
+
+	// habitat heading -v-2 of mon_zukan_narabi_tbl -> world point
+	private short[] seisoku_point_narabi_tbl = new short[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28 };
 
 
 
 
-	private short[][] map_bit_tbl;
-
-	private int[][] world_point_tbl;
-
-	private int[] point_col_tb;
-
-	private int[,] world_point_str_pos_tbl;
-
-	private short[][] map_pos_tbl;
-
-	private string[] seisoku_point_name;
-
-
-
-
-	private int[] soubi_item_narabi_chg_tbl;
+	// list order of the equipment 100-399: number order
+	private int[] soubi_item_narabi_chg_tbl = Enumerable.Range(100, 300).ToArray();
 
 	/// <summary>
 	/// Builds have_item_list for equip slot 'mode' of character soubi_chr. Entry 0 is always 9999,

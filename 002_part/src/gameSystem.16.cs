@@ -3,9 +3,65 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[][] map_mon_png_tbl;
-    private short[][] map_monster_group_tbl;
-    private short[][] map_floor_tbl;
+    private int all_kaifuku_chk;
+    private int last_encount_idx;
+    // by field: triplets of map monster image, put value, palette ending at -1; no field has one
+    private short[][] map_mon_png_tbl = new short[][]{
+        new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 },
+        new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 },
+        new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 },
+        new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 }, new short[]{ -1 },
+    };
+    // monster groups of each field's map group: group f holds monster_group_tbl row f, and its last entry (the level row) is f too
+    private short[][] map_monster_group_tbl = new short[][]{
+        new short[]{ 0, 0 }, new short[]{ 1, 1 }, new short[]{ 2, 2 }, new short[]{ 3, 3 }, new short[]{ 4, 4 }, new short[]{ 5, 5 }, new short[]{ 6, 6 }, new short[]{ 7, 7 },
+        new short[]{ 8, 8 }, new short[]{ 9, 9 }, new short[]{ 10, 10 }, new short[]{ 11, 11 }, new short[]{ 12, 12 }, new short[]{ 13, 13 }, new short[]{ 14, 14 }, new short[]{ 15, 15 },
+        new short[]{ 16, 16 }, new short[]{ 17, 17 }, new short[]{ 18, 18 }, new short[]{ 19, 19 }, new short[]{ 20, 20 }, new short[]{ 21, 21 }, new short[]{ 22, 22 }, new short[]{ 23, 23 },
+        new short[]{ 24, 24 }, new short[]{ 25, 25 }, new short[]{ 26, 26 }, new short[]{ 27, 27 }, new short[]{ 28, 28 },
+    };
+    // area names by area (scr_hensu[260]: the field number, 99 included)
+    private string[] map_str = new string[]{
+        "マップ0", "マップ1", "マップ2", "マップ3", "マップ4", "マップ5", "マップ6", "マップ7", "マップ8", "マップ9",
+        "マップ10", "マップ11", "マップ12", "マップ13", "マップ14", "マップ15", "マップ16", "マップ17", "マップ18", "マップ19",
+        "マップ20", "マップ21", "マップ22", "マップ23", "マップ24", "マップ25", "マップ26", "マップ27", "マップ28", "マップ29",
+        "マップ30", "マップ31", "マップ32", "マップ33", "マップ34", "マップ35", "マップ36", "マップ37", "マップ38", "マップ39",
+        "マップ40", "マップ41", "マップ42", "マップ43", "マップ44", "マップ45", "マップ46", "マップ47", "マップ48", "マップ49",
+        "マップ50", "マップ51", "マップ52", "マップ53", "マップ54", "マップ55", "マップ56", "マップ57", "マップ58", "マップ59",
+        "マップ60", "マップ61", "マップ62", "マップ63", "マップ64", "マップ65", "マップ66", "マップ67", "マップ68", "マップ69",
+        "マップ70", "マップ71", "マップ72", "マップ73", "マップ74", "マップ75", "マップ76", "マップ77", "マップ78", "マップ79",
+        "マップ80", "マップ81", "マップ82", "マップ83", "マップ84", "マップ85", "マップ86", "マップ87", "マップ88", "マップ89",
+        "マップ90", "マップ91", "マップ92", "マップ93", "マップ94", "マップ95", "マップ96", "マップ97", "マップ98", "マップ99",
+    };
+    private string[] eng_map_str = new string[]{
+        "Map0", "Map1", "Map2", "Map3", "Map4", "Map5", "Map6", "Map7", "Map8", "Map9",
+        "Map10", "Map11", "Map12", "Map13", "Map14", "Map15", "Map16", "Map17", "Map18", "Map19",
+        "Map20", "Map21", "Map22", "Map23", "Map24", "Map25", "Map26", "Map27", "Map28", "Map29",
+        "Map30", "Map31", "Map32", "Map33", "Map34", "Map35", "Map36", "Map37", "Map38", "Map39",
+        "Map40", "Map41", "Map42", "Map43", "Map44", "Map45", "Map46", "Map47", "Map48", "Map49",
+        "Map50", "Map51", "Map52", "Map53", "Map54", "Map55", "Map56", "Map57", "Map58", "Map59",
+        "Map60", "Map61", "Map62", "Map63", "Map64", "Map65", "Map66", "Map67", "Map68", "Map69",
+        "Map70", "Map71", "Map72", "Map73", "Map74", "Map75", "Map76", "Map77", "Map78", "Map79",
+        "Map80", "Map81", "Map82", "Map83", "Map84", "Map85", "Map86", "Map87", "Map88", "Map89",
+        "Map90", "Map91", "Map92", "Map93", "Map94", "Map95", "Map96", "Map97", "Map98", "Map99",
+    };
+    private string[] quest_map_str = new string[]{
+        "マップ0", "マップ1", "マップ2", "マップ3", "マップ4", "マップ5", "マップ6", "マップ7", "マップ8", "マップ9",
+        "マップ10", "マップ11", "マップ12", "マップ13", "マップ14", "マップ15", "マップ16", "マップ17", "マップ18", "マップ19",
+        "マップ20", "マップ21", "マップ22", "マップ23", "マップ24", "マップ25", "マップ26", "マップ27", "マップ28", "マップ29",
+        "マップ30", "マップ31", "マップ32", "マップ33", "マップ34", "マップ35", "マップ36", "マップ37", "マップ38", "マップ39",
+        "マップ40", "マップ41", "マップ42", "マップ43", "マップ44", "マップ45", "マップ46", "マップ47", "マップ48", "マップ49",
+        "マップ50", "マップ51", "マップ52", "マップ53", "マップ54", "マップ55", "マップ56", "マップ57", "マップ58", "マップ59",
+        "マップ60", "マップ61", "マップ62", "マップ63", "マップ64", "マップ65", "マップ66", "マップ67", "マップ68", "マップ69",
+        "マップ70", "マップ71", "マップ72", "マップ73", "マップ74", "マップ75", "マップ76", "マップ77", "マップ78", "マップ79",
+        "マップ80", "マップ81", "マップ82", "マップ83", "マップ84", "マップ85", "マップ86", "マップ87", "マップ88", "マップ89",
+        "マップ90", "マップ91", "マップ92", "マップ93", "マップ94", "マップ95", "マップ96", "マップ97", "マップ98", "マップ99",
+    };
+    // by area: floor of each stop area for the name banner; no area has floors
+    private short[][] map_floor_tbl = new short[][]{
+        new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+        new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+        new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
+    };
 
     /// <summary>
     /// Checks whether the player's position starts a battle, either by contact with a map enemy or
@@ -166,6 +222,15 @@ public partial class gameSystem
     }
 
     /// <summary>
+    /// Picks the floor row of area idx for the banner: map_floor_tbl is indexed by area, and -1 (no
+    /// row, or 999) shows the name alone.
+    /// </summary>
+    private void map_name_floor_chk(GameLib app, int idx)
+    {
+        app.map_name_floor_flg = (idx >= 0 && idx < map_floor_tbl.Length && map_floor_tbl[idx] != null && map_floor_tbl[idx].Length > 0) ? idx : -1;
+    }
+
+    /// <summary>
     /// Per-frame banner animation. It is frozen while an effect wait is active and runs only while
     /// eveChrCnt is above 0. scr_flg[71] and then map_name_wait are delay counters spent before any
     /// phase advances.
@@ -206,7 +271,7 @@ public partial class gameSystem
                 }
                 else
                 {
-                    app.map_name_x = app.map_name_x + 30;
+                    app.map_name_x = (short)(app.map_name_x + 30);
                     if (app.map_name_x > app.map_name_pos_x)
                     {
                         app.map_name_x = app.map_name_pos_x;
@@ -221,7 +286,7 @@ public partial class gameSystem
                     col_r = level;
                     app.map_disp_col = col_r << 16 | col_g << 8 | col_b;
                     app.map_disp_col_time++;
-                    app.map_name_alpha = app.map_name_alpha + 10;
+                    app.map_name_alpha = (sbyte)(app.map_name_alpha + 10);
                     if (app.map_name_alpha > 100)
                     {
                         app.map_name_alpha = 100;
@@ -250,7 +315,7 @@ public partial class gameSystem
                 {
                     // Mirror of phase 1: time counts back down from 14 so the letters pull back
                     // toward the centre. Alpha drops 10 per frame only once cnt is below 10.
-                    app.map_name_x = app.map_name_x - 30;
+                    app.map_name_x = (short)(app.map_name_x - 30);
                     app.map_name_cnt--;
                     int level = 18 * app.map_disp_col_time;
                     col_b = level;
@@ -260,7 +325,7 @@ public partial class gameSystem
                     app.map_disp_col_time--;
                     if (app.map_name_cnt < 10)
                     {
-                        app.map_name_alpha = app.map_name_alpha - 10;
+                        app.map_name_alpha = (sbyte)(app.map_name_alpha - 10);
                         if (app.map_name_alpha < 0)
                         {
                             app.map_name_alpha = 0;

@@ -7,11 +7,18 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private int[] name_flg_tbl;
+    // by character 0-7: scr_flg offset of the name (count byte, then up to 31 UTF-8 bytes), 6000-6255 used by nothing else
+    private int[] name_flg_tbl = new int[]{ 6000, 6032, 6064, 6096, 6128, 6160, 6192, 6224 };
+    // names of characters 0-13: 0-6 the player's to change, the others fixed (spe_item_list names 8, 11, 13)
+    private static string[] chr_name_tbl = new string[]{
+        "キャラ0", "キャラ1", "キャラ2", "キャラ3", "キャラ4", "キャラ5", "キャラ6",
+        "キャラ7", "キャラ8", "キャラ9", "キャラ10", "キャラ11", "キャラ12", "キャラ13",
+    };
     private int trppy_data_ana_ach_hidx;
     private int trppy_data_ana_ach_fidx;
     private int trppy_data_ana_ach_fmem;
     public static int screen_shot_timer, screen_shot_timer2;
+    public static int iphoneX;
 
     /// <summary>
     /// Checks achievement progress for one counter index, or for the fixed list of sixteen counters
@@ -127,6 +134,74 @@ public partial class gameSystem
 
             // Mode 1 marks the batch pass and mode 0 marks a single-index check.
             this.tropy_data_analytics_achivement_exec(app, idx != -1 ? 0 : 1);
+        }
+    }
+
+    /// <summary>
+    /// Trophies go three to a record, in the order Update_Counter checks them: 0-2 counter 1097,
+    /// 3-5 1099, 6-8 1085, 9-11 1101, 12-14 3490, 15-17 1103, 18-20 1012, 21-23 1009, 24-26 1078,
+    /// 27-29 1048, 30-32 1077, 33-35 quests 400-450 cleared (state 2 or 3), 36-38 quests 460-479
+    /// cleared, 39-41 1105. Returns 1 once the record reaches the trophy's goal in
+    /// trophy_jyouken_tbl, else 0.
+    /// </summary>
+    private int[] trophy_jyouken_tbl = {
+        10, 50, 100,  10, 50, 100,  10, 50, 100,  10, 50, 100,  10, 50, 100,  10, 50, 100,  10, 50, 100,
+        10, 50, 100,  10, 50, 100,  10, 50, 100,  10, 50, 100,  5, 20, 40,  5, 10, 20,  10, 50, 100,
+    };
+    private int trophy_jyouken_clear_chk(gameSystem.GameLib app, int trophy)
+    {
+        int[] hensu_tbl = new int[] { 1097, 1099, 1085, 1101, 3490, 1103, 1012, 1009, 1078, 1048, 1077, 400, 460, 1105 };
+        int idx = hensu_tbl[trophy / 3];
+        long value = 0;
+        switch (idx)
+        {
+            case 400:
+            case 460:
+                for (int i = idx; i <= (idx == 400 ? 450 : 479); i++)
+                {
+                    if (app.scr_flg[i] == 2 || app.scr_flg[i] == 3)
+                        ++value;
+                }
+                break;
+            case 1097:
+            case 1099:
+            case 1085:
+            case 1101:
+            case 1103:
+                value = (long)sint_get(app, app.scr_hensu, idx);
+                break;
+            default:
+                value = (long)app.scr_hensu[idx];
+                break;
+        }
+        return value >= trophy_jyouken_tbl[trophy] ? 1 : 0;
+    }
+
+    /// <summary>
+    /// Returns how many trophies are won (scr_flg[1730 + n] is 1) whose reward the records menu has
+    /// not yet handed out; the field menu marks the records icon while this is not 0.
+    /// </summary>
+    private int rireki_trophy_chk(gameSystem.GameLib app)
+    {
+        int count = 0;
+        for (int i = 0; i < trophy_jyouken_tbl.Length; ++i)
+        {
+            if (app.scr_flg[1730 + i] == 1)
+                ++count;
+        }
+        return count;
+    }
+
+    /// <summary>
+    /// After a new game or a load, every trophy whose goal the records already reach but which was
+    /// never marked is marked won, so its reward can be collected. No analytics event is sent.
+    /// </summary>
+    private void rireki_trophy_housyuu_init(gameSystem.GameLib app)
+    {
+        for (int i = 0; i < trophy_jyouken_tbl.Length; ++i)
+        {
+            if (app.scr_flg[1730 + i] == 0 && trophy_jyouken_clear_chk(app, i) == 1)
+                app.scr_flg[1730 + i] = 1;
         }
     }
 
@@ -616,7 +691,7 @@ public partial class gameSystem
                     {
                         for (int bit = 0; bit < 2; ++bit)
                         {
-                            if ((int)this.map_bit_tbl[pos_idx][bit] >= 0 && sint_bit_get(app, app.scr_hensu, 312, 3, (int)this.map_bit_tbl[pos_idx][bit] + 1) == 0)
+                            if ((int)map_bit_tbl[pos_idx][bit] >= 0 && sint_bit_get(app, app.scr_hensu, 312, 3, (int)map_bit_tbl[pos_idx][bit] + 1) == 0)
                             {
                                 visible = 0;
                                 break;

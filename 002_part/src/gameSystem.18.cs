@@ -8,10 +8,12 @@ using UnityEngine.UI;
 /// </summary>
 public partial class gameSystem{
 
-	private int[] top_msg_col_tbl;
+	// colours of the top messages by kind: white, yellow, red, green, blue, cyan, magenta, grey
+	private int[] top_msg_col_tbl = new int[]{ 0xffffff, 0xffff00, 0xff0000, 0x00ff00, 0x0000ff, 0x00ffff, 0xff00ff, 0x949494 };
 	//説明書きで使用するスキルデータテーブル
 	//ステータス項目表示でループして表示させる用
-	private int[] stat_darw_list;
+	// status bits of the ailments 8-19 (btl_status_set sets 1 << ailment)
+	private int[] stat_darw_list = new int[]{ 256, 512, 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288 };
 
 	/// <summary>
 	/// ミニマップを描画する
@@ -876,6 +878,17 @@ public partial class gameSystem{
 			s += str.Substring(bpos, i - bpos);
 		}
 		return s;
+	}
+
+	/// <summary>
+	/// The text of a "$n$" marker: column n of the skill's row of skill_data_tbl as a number, or
+	/// nothing when the row has no such column.
+	/// </summary>
+	private string spe_skill_setumei_add(gameSystem.GameLib app,int skl_no,int dat) {
+		if (dat < 0 || dat >= skill_data_tbl[skl_no].Length) {
+			return string.Empty;
+		}
+		return get_str_large_num(app, skill_data_tbl[skl_no][dat], 1);
 	}
 
 	/// <summary>

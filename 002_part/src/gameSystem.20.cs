@@ -213,6 +213,16 @@ public partial class gameSystem{
 
 		return num;
 	}
+	int get_chr_sp(GameLib app,int chr){
+		return chr_para_get(app,chr,7);
+	}
+	// Adds to the character's SP, kept within 0 and its SP max.
+	void add_chr_sp(GameLib app,int chr,int add){
+		int num=app.scr_hensu[410+chr]+add;
+		if(num>chr_para_get(app,chr,9))num=chr_para_get(app,chr,9);
+		if(num<0)num=0;
+		app.scr_hensu[410+chr]=(short)num;
+	}
     int sys_stat_ico_draw(GameLib app, int x, int y, int stat)
     {
         return sys_stat_ico_draw_sub(app, x, y, stat, 0, 100);

@@ -662,6 +662,16 @@ public partial class gameSystem
 		app.sftKeyChg2	= 0;
 	}
 
+	private int msg_game_ctrl(GameLib app)
+	{
+		throw new NotImplementedException("msg_game_ctrl");
+	}
+
+	private void scr_go(GameLib app, int mode)
+	{
+		throw new NotImplementedException("scr_go");
+	}
+
 
 	/// <summary>
 	/// Flag 1 searches for a label, 2 searches from scr_hensu[306], 3 uses the label as an index, 4

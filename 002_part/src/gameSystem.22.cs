@@ -5,8 +5,10 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-    int[] chr_name_col;         //名前ウィンドウの色情報
-    short[] hensu_min_max_chk_tbl;
+    int[] chr_name_col = new int[]{ 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xffffff };         //名前ウィンドウの色情報
+    // (script variable, min, max) triples: no variable is clamped
+    short[] hensu_min_max_chk_tbl = new short[]{};
+    int code_analytics_value;
 
 
     void scr_name_draw(GameLib app)
@@ -1008,6 +1010,92 @@ public partial class gameSystem
         }
 
         return hiki;
+    }
+
+    /// <summary>
+    /// Draws str from sta up to end at x,y. put_flg packs as in get_put_flg: bit 0 centres each
+    /// line on x, bits 8-11 pick the colour and bits 12-14 the bold style of code_string_draw.
+    /// "%C" with a one- or two-digit colour, closed by '%' or not, switches the colour; any other
+    /// '%' code of a capital letter and digits is skipped. '\n' starts a line line_h lower
+    /// (font_size when 0). Only the first moji_max characters are drawn, which lets a message
+    /// appear letter by letter; the count drawn is returned.
+    /// </summary>
+    int _code_drawString(GameLib app, string str, int sta, int end, int x, int y, int put_flg, int moji_max, int line_h, int line_y, int mode)
+    {
+        var seg = new StringBuilder();
+        int col = (put_flg >> 8) & 15;
+        int bold = (put_flg >> KEY_DIR_SC_UP) & 7;
+        int put = 0;
+        int i, j, k, d, px, pass, lcol, lput;
+        int w = 0;
+
+        if (end > str.Length)
+        {
+            end = str.Length;
+        }
+        if (line_h == 0)
+        {
+            line_h = font_size;
+        }
+        for (i = sta; i < end && put < moji_max; i = k + 1, y += line_h)
+        {
+            k = str.IndexOf('\n', i, end - i);
+            if (k < 0)
+            {
+                k = end;
+            }
+            lcol = col;
+            lput = put;
+            // Pass 0 only measures the whole line, so a centred line starts at x - w / 2.
+            for (pass = 0; pass < 2; pass++)
+            {
+                col = lcol;
+                put = lput;
+                px = ((put_flg & 1) != 0 && pass != 0) ? x - w / 2 : x;
+                for (j = i; j <= k; j++)
+                {
+                    bool code = j < k && str[j] == '%' && j + 1 < k && str[j + 1] >= 'A' && str[j + 1] <= 'Z';
+                    if (j < k && !code && (pass == 0 || put < moji_max))
+                    {
+                        seg.Append(str[j]);
+                        put++;
+                        continue;
+                    }
+                    if (seg.Length > 0)
+                    {
+                        if (pass != 0)
+                        {
+                            code_string_draw(app, seg.ToString(), px, y, col, 0, bold);
+                        }
+                        px += get_str_width(seg.ToString());
+                        seg.Length = 0;
+                    }
+                    if (!code)
+                    {
+                        break;
+                    }
+                    d = j + 2;
+                    while (d < k && d < j + 4 && str[d] >= '0' && str[d] <= '9')
+                    {
+                        d++;
+                    }
+                    if (str[j + 1] == 'C' && d > j + 2)
+                    {
+                        col = int.Parse(str.Substring(j + 2, d - j - 2));
+                    }
+                    if (d < k && str[d] == '%')
+                    {
+                        d++;
+                    }
+                    j = d - 1;
+                }
+                if (pass == 0)
+                {
+                    w = px - x;
+                }
+            }
+        }
+        return put;
     }
 
 

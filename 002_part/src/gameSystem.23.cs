@@ -218,7 +218,7 @@ public partial class gameSystem
 
 	private static int tbox_item;
 
-	public static int[] itemNumTbxTbl;
+	public static int[] itemNumTbxTbl = new int[USER_KEY_BUTTON_MAX];
 
 	private static int sys_ana_touch_on_flg;
 
@@ -230,7 +230,11 @@ public partial class gameSystem
 
 	private static int sys_ana_touch_set_y;
 
-	public static int[] gim_se_tbl;
+	// gimmick sound tracks: track n plays sound n (snd_req_sub numbers, 10-33 in use)
+	public static int[] gim_se_tbl = new int[]{
+		0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16,
+		17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 29, 30, 31, 32, 33,
+	};
 
 	private bool isCheckViewLine()
 	{

@@ -5,6 +5,7 @@ public partial class gameSystem
 {
     private int rireki_button_draw_cnt;
     private int rireki_enable_flg;
+    private string[] ask_str2;
 
     /// <summary>
     /// Each call steps the fade by 10 and the countdowns by 1, so their speed follows the call

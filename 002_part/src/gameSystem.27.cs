@@ -2,11 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    [SerializeField] private int[] last_touch_pos_x;
-    [SerializeField] private int[] last_touch_pos_y;
+    [SerializeField] private int[] last_touch_pos_x = new int[3];
+    [SerializeField] private int[] last_touch_pos_y = new int[3];
     // width, height of map monster images 0-28 (26-28 the bosses of map_chr_img_set2), one 60 px cell each
     [SerializeField] private int[] monster_image_size = new int[]{ 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, 60, };
-    [SerializeField] private int[] image_file_size;
+    // width, height of system images 0-2, one 60 px cell each
+    [SerializeField] private int[] image_file_size = new int[]{ 60, 60, 60, 60, 60, 60 };
     // skill groups: 0-3 by zoku (skill_zoku_get), 4 + character 0-7; skills 80-82 are in no group
     [SerializeField] private int[] skl_start_tbl = new int[]{ 0, 10, 20, 30, 40, 45, 50, 55, 60, 65, 70, 75, };
     [SerializeField] private int[] skl_max_tbl = new int[]{ 10, 10, 10, 10, 5, 5, 5, 5, 5, 5, 5, 5, };

@@ -2,13 +2,24 @@ using UnityEngine;
 using System;
 
 public partial class gameSystem {
-	private int[] flick_start_x;
+	private int[] flick_start_x = new int[4];
+	private int[] flick_start_y = new int[4];
+	private int[] flick_time = new int[4];
+	private int flick_end_flg;
+	public static int draw_pause, draw_pause_camera, focus_pause;
 	private int[] touch_pos_x = new int[3];
 	private int[] touch_pos_y = new int[3];
 	private int zoom_tx, zoom_ty;
 	public static int route_key_wait;
-	private int[] drag_start_y;
-	private int[][] anime_link_tbl;
+	// The tap route: its corner points in pixels, walked in turn, and the last grid point stood on.
+	private static int[] route_x = new int[0], route_y = new int[0];
+	private static int route_cnt, route_idx;
+	private static int route_old_x = -1, route_old_y = -1;
+	private int[] drag_start_y = new int[3];
+	// linked effects 5100-5106, the lottery reveal of rarity 0-6: (effect, delay) pairs ending at -1; none plays one
+	private int[][] anime_link_tbl = new int[][]{
+		new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 },
+	};
 	/// <summary>
 	/// Converts a tap into a target cell and a synthetic direction mask in mjoy. The mask bits are
 	/// 128 left, 64 right, 1 up and 8 down. col carries the hit code: -1 none, 1000+idx warp point,
@@ -158,6 +169,112 @@ public partial class gameSystem {
 		} else {
 			app.ply_next_pos_key = mjoy;
 		}
+	}
+	// Whether the player's 60-pixel square fits one 30-pixel step (dx, dy) from grid point (x, y), by the
+	// quarter-tile test of land_hit_chk4: 0 blocked.
+	public static int easy_map_chk(int x, int y, int dx, int dy) {
+		GameLib app = Glb.Wk.game_system.gameLibWork;
+		x += dx * 30;
+		y += dy * 30;
+		if(x < 0 || y < 0) {
+			return 0;
+		}
+		return Glb.Wk.game_system.land_hit_chk4(app, app.plyIdx, x, y);
+	}
+	// Mode 0 drops the route; 1 also forgets the last grid point (new map, menu, event).
+	public static void route_ctrl_init(int mode) {
+		route_cnt = route_idx = 0;
+		if(mode != 0) {
+			route_old_x = route_old_y = -1;
+		}
+	}
+	// The last grid point stood on, given in 30-pixel cells or as the pixel position nearest it.
+	public static void next_map_posi_set_old(int cx, int cy) {
+		route_old_x = cx * 30;
+		route_old_y = cy * 30;
+	}
+	public static void next_map_old_set(int x, int y) {
+		route_old_x = (x + 15) / 30 * 30;
+		route_old_y = (y + 15) / 30 * 30;
+	}
+	/// <summary>
+	/// Finds the way from (x, y) to the tapped cell (tx, ty) by a breadth-first search over the 30-pixel
+	/// grid points where the player's square fits (easy_map_chk). It starts at the grid point nearest
+	/// (x, y), or at the last one stood on when that one is blocked; when the target cannot be reached
+	/// the reached point nearest to it is the goal. The corners of the way are kept for
+	/// next_map_posi_ctrl and the goal is returned; -1 when no step can be made. col (the tap's hit
+	/// code) does not change the way.
+	/// </summary>
+	public static Pnt.Point2D next_map_posi_get(int x, int y, int tx, int ty, int col) {
+		GameLib app = Glb.Wk.game_system.gameLibWork;
+		int w = app.map_size_x * 2 - 1;
+		int h = app.map_size_y * 2 - 1;
+		int sx = (x + 15) / 30, sy = (y + 15) / 30;
+		route_cnt = route_idx = 0;
+		if(x < 0 || y < 0 || sx >= w || sy >= h || easy_map_chk(sx * 30, sy * 30, 0, 0) == 0) {
+			sx = route_old_x / 30;
+			sy = route_old_y / 30;
+			if(route_old_x < 0 || sx >= w || sy >= h || easy_map_chk(route_old_x, route_old_y, 0, 0) == 0) {
+				return new Pnt.Point2D(-1, -1);
+			}
+		}
+		int[] dx = { 1, -1, 0, 0 }, dy = { 0, 0, 1, -1 };
+		int[] from = new int[w * h];
+		int[] queue = new int[w * h];
+		for(int i = 0; i < from.Length; i++) {
+			from[i] = -1;
+		}
+		int gx = tx / 30, gy = ty / 30;
+		int start = sy * w + sx, best = start;
+		int best_d = Math.Abs(sx - gx) + Math.Abs(sy - gy);
+		int head = 0, tail = 0;
+		from[start] = start;
+		queue[tail++] = start;
+		while(head < tail && best_d > 0) {
+			int p = queue[head++];
+			for(int k = 0; k < 4; k++) {
+				int nx = p % w + dx[k], ny = p / w + dy[k];
+				if(nx < 0 || ny < 0 || nx >= w || ny >= h || from[ny * w + nx] != -1 || easy_map_chk(p % w * 30, p / w * 30, dx[k], dy[k]) == 0) {
+					continue;
+				}
+				from[ny * w + nx] = p;
+				queue[tail++] = ny * w + nx;
+				if(Math.Abs(nx - gx) + Math.Abs(ny - gy) < best_d) {
+					best = ny * w + nx;
+					best_d = Math.Abs(nx - gx) + Math.Abs(ny - gy);
+				}
+			}
+		}
+		if(best == start) {
+			return new Pnt.Point2D(-1, -1);
+		}
+		// The way is walked back from the goal; a point is a corner where the direction changes.
+		int n = 0;
+		for(int p = best; p != start; p = from[p]) {
+			queue[n++] = p;
+		}
+		route_x = new int[n];
+		route_y = new int[n];
+		for(int i = n - 1; i >= 0; i--) {
+			int prev = (i == n - 1) ? start : queue[i + 1];
+			if(i == 0 || queue[i] - prev != queue[i - 1] - queue[i]) {
+				route_x[route_cnt] = queue[i] % w * 30;
+				route_y[route_cnt++] = queue[i] / w * 30;
+			}
+		}
+		return new Pnt.Point2D(best % w * 30, best / w * 30);
+	}
+	// The next corner of the route for a player at (x, y), passing over those already reached; -1 when the
+	// route is done.
+	public static Pnt.Point2D next_map_posi_ctrl(int x, int y) {
+		while(route_idx < route_cnt && route_x[route_idx] == x && route_y[route_idx] == y) {
+			route_idx++;
+		}
+		if(route_idx >= route_cnt) {
+			route_cnt = route_idx = 0;
+			return new Pnt.Point2D(-1, -1);
+		}
+		return new Pnt.Point2D(route_x[route_idx], route_y[route_idx]);
 	}
 	private void ply_next_pos_set2(GameLib app, int x, int y, int talk_id) {
 		app.ply_next_pos_x = (short)x;

@@ -4,6 +4,23 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem{
+    // lottery page category of store rows 0-1, pages 0-2: 0 weapon creation, 1 ace creation, 2 the ticket lottery
+    private int[,] gatya_category_tbl = new int[,]{ { 0, 1, 2 }, { 0, 1, 2 } };
+    // help lines of each category
+    private string[] gatya_help = new string[]{ "武器創生の説明" };
+    private string[] gatya_ace_help = new string[]{ "エース創生の説明" };
+    private string[] gatya_free_help = new string[]{ "ふくびきの説明" };
+    // the three message blocks of the store's first page
+    private string[] kakinShopMessageTable = new string[]{ "ショップ案内1", "ショップ案内2", "ショップ案内3" };
+    // names of the added effects 1-66 of gatya_op_tbl, at effect - 1
+    private string[] add_para_name = new string[]{
+        "効果1", "効果2", "効果3", "効果4", "効果5", "効果6", "効果7", "効果8", "効果9", "効果10", "効果11",
+        "効果12", "効果13", "効果14", "効果15", "効果16", "効果17", "効果18", "効果19", "効果20", "効果21", "効果22",
+        "効果23", "効果24", "効果25", "効果26", "効果27", "効果28", "効果29", "効果30", "効果31", "効果32", "効果33",
+        "効果34", "効果35", "効果36", "効果37", "効果38", "効果39", "効果40", "効果41", "効果42", "効果43", "効果44",
+        "効果45", "効果46", "効果47", "効果48", "効果49", "効果50", "効果51", "効果52", "効果53", "効果54", "効果55",
+        "効果56", "効果57", "効果58", "効果59", "効果60", "効果61", "効果62", "効果63", "効果64", "効果65", "効果66",
+    };
     /// <summary>
     /// Draws one frame of the store menu for the state held in app.selSys, selGrp and selItm. It is
     /// not only a renderer: during the lottery it also reads app.joyTrg, moves the result cursor,
@@ -1865,5 +1882,21 @@ public partial class gameSystem{
                     setFont(0, KEY_DIR_10);
                 }
             }
+    }
+
+    /// <summary>
+    /// The button to buy SEP on the gacha screen, in the top corner away from the back button
+    /// (side 1 is the right). sel lights it for the pad cursor. Its touch key is KEY_DIR_4.
+    /// </summary>
+    private void drawButtonKakinPointShop(GameLib app, bool sel, int side)
+    {
+        int w = 240;
+        int h = 62;
+        int x = (side != 0) ? 960 - 8 - w : 8;
+        int y = 8;
+        __setColor(app, (sel && app.sys_save[KEY_DIR_17] != 0) ? 0x00ffff00 : 0x002c2113);
+        setShadowColor(app, 0x00000000);
+        draw_button(app, x, y, w, h, KEY_DIR_2, (app.dialogFlg != 0) ? 0 : KEY_DIR_4, sel, 100);
+        drawString_sub(app, "SEPを購入する", x + w / 2, y + (h - font_size) / 2, 9);
     }
 }

@@ -6,7 +6,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class gameSystem {
+	private Gatya.Object GatyaObject;
 	private bool ticket_zero;
+	private int kakin_point_add_req;
+	private bool kakin_point_henkou;
 	
 	/// <summary>
 	/// There is one row per scr_hensu[299] value. Element 0 is the overlay type, and the rest are
@@ -447,6 +450,19 @@ public partial class gameSystem {
 			menu_save_init( app );
 			app.kakin_shop_flg = 2;
 		}
+	}
+	
+	/// <summary>
+	/// kakin_shop_flg is 0 outside the shop; kakin_menu_save_init sets 2 for the save screen it opens.
+	/// </summary>
+	void initKakinShop( GameLib app, int mode )
+	{
+		app.kakin_shop_flg = (byte)mode;
+	}
+	
+	bool isKakinShop( GameLib app )
+	{
+		return app.kakin_shop_flg != 0;
 	}
 	
 	/// <summary>

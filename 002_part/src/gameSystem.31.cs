@@ -12,6 +12,8 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
     private int zoom_normal_flg;
+    private int exp_event_req_flg;
+    private int game_q_save_flg;
 
 
     private short[][] map_zoom_limit_tbl = new short[][] {
@@ -61,9 +63,101 @@ public partial class gameSystem
     
     private int[] kumo2_col_tbl = new int[]{ 1, 2, 3, 4, 5, };
 
-    private int[,,] kumo2_ctrl_tbl;
+    // cloud kinds 0-1 (bits 24-31 of the pattern in top_obj_make_tbl): {from, to, period} of the three sway values;
+    // the size (1, 2) swings between 100% and 110% over 60 frames
+    private int[,,] kumo2_ctrl_tbl = new int[,,]{
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+    };
     
+    // Map files by map index (gctrl_map_idx_get: one place per field, so fields 0-28, and index
+    // 29 for field 99, past its KEY_DIR_15 fields): read by map_data_read with the types 0 tiles,
+    // 3 scroll stops, 4 warps, 7 heights; 1, 2, 5, 6 unused.
     private string[][] map_ptn_file_tbl = new string[][]{
+        new string[]{ "map_000_0", "", "", "map_000_3", "map_000_4", "", "", "map_000_7" },
+        new string[]{ "map_001_0", "", "", "map_001_3", "map_001_4", "", "", "map_001_7" },
+        new string[]{ "map_002_0", "", "", "map_002_3", "map_002_4", "", "", "map_002_7" },
+        new string[]{ "map_003_0", "", "", "map_003_3", "map_003_4", "", "", "map_003_7" },
+        new string[]{ "map_004_0", "", "", "map_004_3", "map_004_4", "", "", "map_004_7" },
+        new string[]{ "map_005_0", "", "", "map_005_3", "map_005_4", "", "", "map_005_7" },
+        new string[]{ "map_006_0", "", "", "map_006_3", "map_006_4", "", "", "map_006_7" },
+        new string[]{ "map_007_0", "", "", "map_007_3", "map_007_4", "", "", "map_007_7" },
+        new string[]{ "map_008_0", "", "", "map_008_3", "map_008_4", "", "", "map_008_7" },
+        new string[]{ "map_009_0", "", "", "map_009_3", "map_009_4", "", "", "map_009_7" },
+        new string[]{ "map_010_0", "", "", "map_010_3", "map_010_4", "", "", "map_010_7" },
+        new string[]{ "map_011_0", "", "", "map_011_3", "map_011_4", "", "", "map_011_7" },
+        new string[]{ "map_012_0", "", "", "map_012_3", "map_012_4", "", "", "map_012_7" },
+        new string[]{ "map_013_0", "", "", "map_013_3", "map_013_4", "", "", "map_013_7" },
+        new string[]{ "map_014_0", "", "", "map_014_3", "map_014_4", "", "", "map_014_7" },
+        new string[]{ "map_015_0", "", "", "map_015_3", "map_015_4", "", "", "map_015_7" },
+        new string[]{ "map_016_0", "", "", "map_016_3", "map_016_4", "", "", "map_016_7" },
+        new string[]{ "map_017_0", "", "", "map_017_3", "map_017_4", "", "", "map_017_7" },
+        new string[]{ "map_018_0", "", "", "map_018_3", "map_018_4", "", "", "map_018_7" },
+        new string[]{ "map_019_0", "", "", "map_019_3", "map_019_4", "", "", "map_019_7" },
+        new string[]{ "map_020_0", "", "", "map_020_3", "map_020_4", "", "", "map_020_7" },
+        new string[]{ "map_021_0", "", "", "map_021_3", "map_021_4", "", "", "map_021_7" },
+        new string[]{ "map_022_0", "", "", "map_022_3", "map_022_4", "", "", "map_022_7" },
+        new string[]{ "map_023_0", "", "", "map_023_3", "map_023_4", "", "", "map_023_7" },
+        new string[]{ "map_024_0", "", "", "map_024_3", "map_024_4", "", "", "map_024_7" },
+        new string[]{ "map_025_0", "", "", "map_025_3", "map_025_4", "", "", "map_025_7" },
+        new string[]{ "map_026_0", "", "", "map_026_3", "map_026_4", "", "", "map_026_7" },
+        new string[]{ "map_027_0", "", "", "map_027_3", "map_027_4", "", "", "map_027_7" },
+        new string[]{ "map_028_0", "", "", "map_028_3", "map_028_4", "", "", "map_028_7" },
+        new string[]{ "map_099_0", "", "", "map_099_3", "map_099_4", "", "", "map_099_7" },
+    };
+    // slot in map_worp of each of the 11 bytes of a warp in a type 4 map file (x, y, facing, w, h, height, target x, target y, -, target w, h)
+    private int[] worp_data_get_tbl = new int[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+    // places of each field
+    private int[] map_pla_cnt_tbl = new int[]{
+        1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1,
+        1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1,
+    };
+    // {field << 2 | place, file index} ending at -1: field 99 uses file index 29
+    private int[][] map_file_chg_tbl = new int[][]{
+        new int[]{ 99 << 2, 29 },
+        new int[]{ -1, -1 },
+    };
+    // by file index: attribute file (bytes from 123), map image, tile sheet
+    private string[][] map_atr_file_table = new string[][]{
+        new string[]{ "map_000_atr", "map_000_img", "map_000_chip" },
+        new string[]{ "map_001_atr", "map_001_img", "map_001_chip" },
+        new string[]{ "map_002_atr", "map_002_img", "map_002_chip" },
+        new string[]{ "map_003_atr", "map_003_img", "map_003_chip" },
+        new string[]{ "map_004_atr", "map_004_img", "map_004_chip" },
+        new string[]{ "map_005_atr", "map_005_img", "map_005_chip" },
+        new string[]{ "map_006_atr", "map_006_img", "map_006_chip" },
+        new string[]{ "map_007_atr", "map_007_img", "map_007_chip" },
+        new string[]{ "map_008_atr", "map_008_img", "map_008_chip" },
+        new string[]{ "map_009_atr", "map_009_img", "map_009_chip" },
+        new string[]{ "map_010_atr", "map_010_img", "map_010_chip" },
+        new string[]{ "map_011_atr", "map_011_img", "map_011_chip" },
+        new string[]{ "map_012_atr", "map_012_img", "map_012_chip" },
+        new string[]{ "map_013_atr", "map_013_img", "map_013_chip" },
+        new string[]{ "map_014_atr", "map_014_img", "map_014_chip" },
+        new string[]{ "map_015_atr", "map_015_img", "map_015_chip" },
+        new string[]{ "map_016_atr", "map_016_img", "map_016_chip" },
+        new string[]{ "map_017_atr", "map_017_img", "map_017_chip" },
+        new string[]{ "map_018_atr", "map_018_img", "map_018_chip" },
+        new string[]{ "map_019_atr", "map_019_img", "map_019_chip" },
+        new string[]{ "map_020_atr", "map_020_img", "map_020_chip" },
+        new string[]{ "map_021_atr", "map_021_img", "map_021_chip" },
+        new string[]{ "map_022_atr", "map_022_img", "map_022_chip" },
+        new string[]{ "map_023_atr", "map_023_img", "map_023_chip" },
+        new string[]{ "map_024_atr", "map_024_img", "map_024_chip" },
+        new string[]{ "map_025_atr", "map_025_img", "map_025_chip" },
+        new string[]{ "map_026_atr", "map_026_img", "map_026_chip" },
+        new string[]{ "map_027_atr", "map_027_img", "map_027_chip" },
+        new string[]{ "map_028_atr", "map_028_img", "map_028_chip" },
+        new string[]{ "map_099_atr", "map_099_img", "map_099_chip" },
+    };
+    // tile set groups by map image; group 0 has no belts or ice (MyukaTbl[0], KyukaTbl[0])
+    private string[][] map_png_name_tbl = new string[][]{
+        new string[]{
+            "map_000_img", "map_001_img", "map_002_img", "map_003_img", "map_004_img", "map_005_img", "map_006_img", "map_007_img",
+            "map_008_img", "map_009_img", "map_010_img", "map_011_img", "map_012_img", "map_013_img", "map_014_img", "map_015_img",
+            "map_016_img", "map_017_img", "map_018_img", "map_019_img", "map_020_img", "map_021_img", "map_022_img", "map_023_img",
+            "map_024_img", "map_025_img", "map_026_img", "map_027_img", "map_028_img", "map_099_img",
+        },
     };
 
     private void map_top_obj_draw(GameLib app)
@@ -558,6 +652,26 @@ public partial class gameSystem
             draw_ptn(app, 1315, 480 - get_ptn_width(app, 1315) / 2, -screen_ofy + temp_y);
         }
         _drawImageNum(app, 3, 480 - Iget_image_width(3) / 2, 604 + screen_ofy);
+    }
+
+    private void title_menu_back(GameLib app)
+    {
+        throw new NotImplementedException("title_menu_back");
+    }
+
+    private void title_menu_back_end(GameLib app)
+    {
+        throw new NotImplementedException("title_menu_back_end");
+    }
+
+    private void menu_load_draw(GameLib app)
+    {
+        throw new NotImplementedException("menu_load_draw");
+    }
+
+    private void menu_save_init(GameLib app)
+    {
+        throw new NotImplementedException("menu_save_init");
     }
 
 

@@ -1,15 +1,29 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	private int coroutine_pha;
 
 
-	private short[][] map_escape_tbl;
+	// by area 0-99: [0] below 0 bars the escape item, 9999 keeps scr_hensu[268]; every area allows it
+	private short[][] map_escape_tbl = new short[][]{
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+		new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 }, new short[]{ 0 },
+	};
 	private int twitter_req_stat;
 	private int twitter_req_mode;
 	private int twitter_req_time;
 	private int twitter_sel_idx;
 
-	private string[] gatya_rare_str_tbl;
+	// rarity names 0-6 (six rarities, shown from 0 or from 1)
+	private string[] gatya_rare_str_tbl = new string[]{ "レア0", "レア1", "レア2", "レア3", "レア4", "レア5", "レア6" };
 
 	//========================================================================
 	// 履歴表示

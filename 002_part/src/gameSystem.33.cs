@@ -33,7 +33,7 @@ public partial class gameSystem {
 	//
 	//   敵キャラ画像の高さ補正
 	//
-	short[] emy_chr_img_tbl = new short[]{
+	static short[] emy_chr_img_tbl = new short[]{
 		0,
 		0,
 		100,
@@ -46,6 +46,15 @@ public partial class gameSystem {
 		-800,
 		100,
 		-800,
+	};
+	
+	// shadow scale of the field objects of enemy images 0-3: 1 leaves the shadow as it is
+	public static float[] emy_obj_shadow_scale = new float[]{ 1f, 1f, 1f, 1f };
+	// quarters (0,0), (1,0), (0,1), (1,1) of a tile of hit groups 0-11 (map_hit_grp_chk); '#' blocks the quarter
+	public static char[,] char_map_hit_tbl = new char[,]{
+		{ '#', '.', '.', '.' }, { '.', '#', '.', '.' }, { '.', '.', '#', '.' }, { '.', '.', '.', '#' },
+		{ '#', '#', '.', '.' }, { '.', '.', '#', '#' }, { '#', '.', '#', '.' }, { '.', '#', '.', '#' },
+		{ '#', '#', '#', '.' }, { '#', '#', '.', '#' }, { '#', '.', '#', '#' }, { '.', '#', '#', '#' },
 	};
 	
 	//
@@ -531,6 +540,28 @@ public partial class gameSystem {
         }
 
         return 1;
+    }
+
+    // Whole-tile answer for the quarter test at tile (x, y): 0 walkable, 2 blocked, 1 a partly walkable
+    // tile (an attribute group of char_map_hit_tbl) whose quarters decide. Fences and fixed floors
+    // override the map, as in map_hit_get.
+    int spc_land_hit_chk(GameLib app, int mode, int x, int y)
+    {
+        int k = kakoi_wlk_chk(app, x, y);
+        if (k != -1)
+        {
+            return (k != 0) ? 0 : 2;
+        }
+        if (kotei_flo_chk(app, x, y) != 0)
+        {
+            return 0;
+        }
+        int hit = map_data_get(app, x, y);
+        if (map_hit_grp_chk(app, hit) != -1)
+        {
+            return 1;
+        }
+        return (hit < app.atrWlk[1]) ? 0 : 2;
     }
 	
 	//

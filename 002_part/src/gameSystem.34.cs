@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int coroutine_make_flg;
+	private int final_gage_len;
+
 	private void emy_pos_data_set(GameLib app, int idx, int[] pos)
 	{
 		int i;
@@ -313,7 +316,7 @@ public partial class gameSystem
 			{
 				foreach (Transform t in obj.GetComponentsInChildren<Transform>())
 				{
-					t.gameObject.layer = gameSystem.cam_layer;
+					t.gameObject.layer = cam_layer;
 				}
 				Project3D.FieldManager.SetShadowScale(5000 + idx, gameSystem.emy_obj_shadow_scale[app.emy_chr_img[idx]]);
 
@@ -504,7 +507,7 @@ public partial class gameSystem
 		app.sftKeyChg2 = 0;
 		app.sftKeyChg = 0;
 		app.player_max = (sbyte)player_num_get(app);
-		app.show_chr = app.selCurPos = 0;
+		app.show_chr = (sbyte)(app.selCurPos = 0);
 
 		image_ptn_set_name_png(app, "set", 1, null, -1, 11, KEY_ALL_WORK_IDX);
 		
@@ -545,6 +548,70 @@ public partial class gameSystem
 
 		app.scr_hensu[161] = 0;
 }
+
+	// The world the party is in: scr_hensu[1114] keeps the last world map entered (worp_hit_para_set). Any
+	// other value there (a new game stores its start area) counts as world 0.
+	private int get_now_world(GameLib app)
+	{
+		int w = app.scr_hensu[1114];
+		return (w >= 0 && w < world_map_img_tbl.Length) ? w : 0;
+	}
+
+	// Lists the open points of this world into list and returns their count. Mode 0 takes every point in
+	// table order, as world_point_draw shows them; mode 1 only the world's towns (mini_map_town_point).
+	private int warp_list_make(GameLib app, short[] list, int mode = 0)
+	{
+		int w = get_now_world(app);
+		int max = (mode == 0) ? world_point_tbl.Length : mini_map_town_point[w].Length;
+		int n = 0;
+		for(int i = 0; i < max; i++)
+		{
+			int j = (mode == 0) ? i : mini_map_town_point[w][i];
+			if((world_point_tbl[j][0] >= 0) && (world_point_tbl[j][1] >= 0)
+				&& (w == world_point_tbl[j][4])
+				&& (map_bit_tbl[j][0] != -1)
+				&& (sint_bit_get(app, app.scr_hensu, 312, 3, (map_bit_tbl[j][0] + 1)) != 0)
+			)
+			{
+				list[n++] = (short)j;
+			}
+		}
+		return n;
+	}
+
+	// Whether vehicle ride (1 ship, 2 airship, 3 rikka) waits on the world map: scr_flg 54, 58, 65.
+	private int world_flg_ride_map_get(GameLib app, int ride)
+	{
+		return (app.scr_flg[new int[] { 0, KEY_SENSOR_INIT, 58, 65 }[ride]] != 0) ? 1 : 0;
+	}
+
+	private void world_flg_ride_map_set(GameLib app, int ride, int data)
+	{
+		app.scr_flg[new int[] { 0, KEY_SENSOR_INIT, 58, 65 }[ride]] = (sbyte)data;
+	}
+
+	// Where vehicle idx (0 ship, 1 airship, 2 rikka) waits: item 0 x and 1 y in scr_hensu (pixels), 2 the
+	// facing in scr_flg.
+	private short world_ride_pos_get(GameLib app, int idx, int item)
+	{
+		if(item == 2)
+		{
+			return app.scr_flg[new int[] { KEY_DIR_25, KEY_DIR_26, KEY_DIR_17 }[idx]];
+		}
+		return app.scr_hensu[new int[] { 253, 93, 95 }[idx] + item];
+	}
+
+	private void world_ride_pos_set(GameLib app, int idx, int item, int data)
+	{
+		if(item == 2)
+		{
+			app.scr_flg[new int[] { KEY_DIR_25, KEY_DIR_26, KEY_DIR_17 }[idx]] = (sbyte)data;
+		}
+		else
+		{
+			app.scr_hensu[new int[] { 253, 93, 95 }[idx] + item] = (short)data;
+		}
+	}
 
 	private void player_world_main(GameLib app)
 	{
@@ -740,7 +807,7 @@ public partial class gameSystem
 
 		__setColor(app, 0xffffff);
 		drawString_sub(app, "移動したい場所を選択してください",
-				480, (554 + ((KEY_DIR_ANA_ALL3 - gameSystem.font_size) / 2)),
+				480, (554 + ((KEY_DIR_ANA_ALL3 - font_size) / 2)),
 				9);
 		__setColor(app, 0xf1e1c7);
 		setShadowColor(app, 0);
@@ -819,7 +886,7 @@ public partial class gameSystem
 						px = gameSystem.world_point_str_pos_tbl[j, 0] & 0x07ff;
 						py = gameSystem.world_point_str_pos_tbl[j, 1] & 0x07ff;
 
-						sub_window_draw(app, px - (col / 2), py - ((KEY_DIR_12 - gameSystem.font_size) / 2), col, 1);
+						sub_window_draw(app, px - (col / 2), py - ((KEY_DIR_12 - font_size) / 2), col, 1);
 
 						drawString_sub(app, gameSystem.mini_map_str[j],
 							px,
@@ -829,7 +896,7 @@ public partial class gameSystem
 					else
 					{
 						sub_window_draw(app, x + gameSystem.world_point_str_pos_tbl[j, 0] - 81,
-							y + gameSystem.world_point_str_pos_tbl[j, 1] - ((KEY_DIR_12 - gameSystem.font_size) / 2),
+							y + gameSystem.world_point_str_pos_tbl[j, 1] - ((KEY_DIR_12 - font_size) / 2),
 							162, 1);
 
 						drawString_sub(app, gameSystem.mini_map_str[j],

@@ -3,6 +3,14 @@ using Project3D;
 public partial class gameSystem
 {
 	private int selNumMemEula;
+	private long game_q_save_wait;
+	private int kumo_stop;
+	// One slot per registered name (KEY_DIR_ANA_ALL of them).
+	private int[] def_face_name = new int[KEY_DIR_ANA_ALL], def_face_chr = new int[KEY_DIR_ANA_ALL], def_face_posi = new int[KEY_DIR_ANA_ALL];
+	private int[] def_face_type = new int[KEY_DIR_ANA_ALL], def_face_mouth = new int[KEY_DIR_ANA_ALL], def_face_tere = new int[KEY_DIR_ANA_ALL];
+	private int[] def_face_sub_type = new int[KEY_DIR_ANA_ALL], def_face_mouth_sub_type = new int[KEY_DIR_ANA_ALL];
+	private int[] def_face_opt1 = new int[KEY_DIR_ANA_ALL], def_face_opt1_x = new int[KEY_DIR_ANA_ALL], def_face_opt1_y = new int[KEY_DIR_ANA_ALL];
+	private int[] def_face_opt2 = new int[KEY_DIR_ANA_ALL], def_face_opt2_x = new int[KEY_DIR_ANA_ALL], def_face_opt2_y = new int[KEY_DIR_ANA_ALL];
 
 	/// <summary>
 	/// Grants tickets once per EVENT version. sys_save[157] records the last EVENT value handled.
@@ -409,6 +417,19 @@ public partial class gameSystem
 	}
 
 	/// <summary>
+	/// Rebuilds the party work after the lineup changed. Mode 1 makes the lineup top again the
+	/// script's top character (scr_hensu[5821] 0); mode 0 keeps the one chosen in scr_hensu[5821].
+	/// </summary>
+	public void narabi_top_hensu_set(gameSystem.GameLib app, int mode)
+	{
+		if (mode != 0)
+		{
+			app.scr_hensu[5821] = 0;
+		}
+		set_party_work(app, (int)app.scr_hensu[5821]);
+	}
+
+	/// <summary>
 	/// Returns 0 for a larger +x, 2 for -x, 3 for +y and 1 for -y. Equal distances, including the
 	/// same point, return dir2. From (0,0) to (3,-5) the result is 1.
 	/// </summary>
@@ -715,7 +736,7 @@ public partial class gameSystem
 		{
 			// Layout is a count byte, then four 2-byte tile values per area: x0, y0, x1, y1. They
 			// are scaled by 60 to pixels, so 5 becomes 300.
-			app.scr_stop_cnt = (int)app.any_buff[0];
+			app.scr_stop_cnt = (sbyte)app.any_buff[0];
 			if (app.scr_stop_cnt <= KEY_DIR_ANA_ALL)
 			{
 				int pos = 1;
@@ -779,7 +800,7 @@ public partial class gameSystem
 		app.map_worp_cnt = 0;
 		if (size > 0)
 		{
-			app.map_worp_cnt = (int)app.any_buff[0];
+			app.map_worp_cnt = (sbyte)app.any_buff[0];
 			if (app.map_worp_cnt <= 102)
 			{
 				int pos = 1;
@@ -792,7 +813,7 @@ public partial class gameSystem
 						int slot = worp_data_get_tbl[j];
 						if (slot >= 0)
 						{
-							app.map_worp[i][slot] = (int)app.any_buff[pos];
+							app.map_worp[i][slot] = (sbyte)app.any_buff[pos];
 						}
 						pos++;
 					}
@@ -893,6 +914,84 @@ public partial class gameSystem
 				}
 				i++;
 				pos += 2;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The upper layers: map file type 1 (map_ex_data, its attributes through chgWlk into
+	/// map_ex_data_hit) and type 2 (map_ex2_data), each laid out as type 0. 65535 (-1) is an empty cell,
+	/// and a map without the file has empty layers.
+	/// </summary>
+	private void map_ex_ptn_tbl_get(gameSystem.GameLib app, int map_no, int pla_no)
+	{
+		for (int i = 0; i < SYS_KEY_BUTTON_ON; i++)
+		{
+			for (int j = 0; j < SYS_KEY_BUTTON_ON; j++)
+			{
+				app.map_ex_data[i][j] = app.map_ex2_data[i][j] = -1;
+				app.map_ex_data_hit[i][j] = 0;
+			}
+		}
+		for (int type = 1; type <= 2; type++)
+		{
+			int size = this.map_data_read(app, type, this.gctrl_map_idx_get(app, map_no, pla_no), app.any_buff);
+			if (size <= 4)
+			{
+				continue;
+			}
+			int pos = 4;
+			for (int j = 0; j < (int)(app.any_buff[2] & 255); j++)
+			{
+				for (int i = 0; i < (int)(app.any_buff[0] & 255); i++)
+				{
+					int put = (int)(app.any_buff[pos + 1] & 255) << 8 | (int)(app.any_buff[pos] & 255);
+					pos += 2;
+					if (type == 2)
+					{
+						app.map_ex2_data[i][j] = (short)put;
+						continue;
+					}
+					app.map_ex_data[i][j] = (short)put;
+					if (put < 1500)
+					{
+						app.map_ex_data_hit[i][j] = app.chgWlk[put];
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The monster group of each cell (map_emy_data, -1 none) from map file type 5: byte 0 width, byte 2
+	/// height, then one signed byte per cell from byte 4, row by row. map_emy_flg tells whether any cell
+	/// has a group.
+	/// </summary>
+	private void map_emy_tbl_get(gameSystem.GameLib app, int map_no, int pla_no)
+	{
+		app.map_emy_flg = 0;
+		for (int i = 0; i < SYS_KEY_BUTTON_ON; i++)
+		{
+			for (int j = 0; j < SYS_KEY_BUTTON_ON; j++)
+			{
+				app.map_emy_data[i][j] = -1;
+			}
+		}
+		int size = this.map_data_read(app, 5, this.gctrl_map_idx_get(app, map_no, pla_no), app.any_buff);
+		if (size <= 4)
+		{
+			return;
+		}
+		int pos = 4;
+		for (int j = 0; j < (int)(app.any_buff[2] & 255); j++)
+		{
+			for (int i = 0; i < (int)(app.any_buff[0] & 255); i++)
+			{
+				app.map_emy_data[i][j] = app.any_buff[pos++];
+				if (app.map_emy_data[i][j] >= 0)
+				{
+					app.map_emy_flg = 1;
+				}
 			}
 		}
 	}

@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
 
 public partial class gameSystem{
-	short[] chr_ptn;
+	// character sprite cuts: draw_chr reads six entries a pattern (x, y, w, h, origin x, y), draw_chr_sub_sub four
+	// stored halved; every entry is 30, so either way a pattern is one cell; patterns 0-433 (cobweb_draw uses 433)
+	short[] chr_ptn = Enumerable.Repeat((short)30, 434 * 6).ToArray();
+	int cntPlayMoveStop;
 
 	//*****************************************************************
 	//*** シーン終了時 ***
@@ -148,9 +152,9 @@ public partial class gameSystem{
 		app.add_scr_x = app.add_scr_y = 0;
 
 		app.ply_sub_jmp_flg_wait	= 0;
-		app.ply_buf_chk	= app.ply_sub_num = app.ply_sub_jmp_flg =
+		app.ply_buf_chk	= (sbyte)(app.ply_sub_num = app.ply_sub_jmp_flg =
 		app.ply_sub_mov_flg = app.ply_sub_jmp_vec = app.ply_chg_flg =
-		app.ply_ent_flg = app.ply_srp_flg = app.ply_sub_srp_flg = 0;
+		app.ply_ent_flg = app.ply_srp_flg = app.ply_sub_srp_flg = 0);
 
 		app.ply_act_flg	= app.ply_act_num = -1;	//こうしないとGAME２戦闘後、障害物に引っかかる
 		app.old_ply_act_num = -1;
@@ -346,6 +350,55 @@ public partial class gameSystem{
 		}
 
 		return a+b;
+	}
+
+	//*** 距離(直線)
+	int sub_dis_get(GameLib app, int x1, int y1, int x2, int y2) {
+		long a = x1 - x2;
+		long b = y1 - y2;
+
+		return get_sqrt(app, a*a + b*b);
+	}
+
+	// A cheaper straight distance: the longer side plus half the shorter (at most about 12% over).
+	int sub_dis_get_light(GameLib app, int x1, int y1, int x2, int y2) {
+		int a = Math.Abs(x1 - x2);
+		int b = Math.Abs(y1 - y2);
+
+		return (a > b) ? a + b/2 : b + a/2;
+	}
+
+	/// <summary>
+	/// Straight-line distance, truncated: (0,0) to (3,-4) gives 5.
+	/// </summary>
+	int get_distance(int x1, int y1, int x2, int y2) {
+		long a = x2 - x1;
+		long b = y2 - y1;
+
+		return (int)Math.Sqrt(a * a + b * b);
+	}
+
+	/// <summary>
+	/// Direction from (x1,y1) to (x2,y2) in 4096 steps per turn: 0 is +x and 1024 is +y, so on
+	/// the screen it turns clockwise. -1 when the points are the same. mode is not used.
+	/// </summary>
+	int search_deg4096(int x1, int y1, int x2, int y2, int mode) {
+		if(x1 == x2 && y1 == y2) {
+			return -1;
+		}
+		int deg = (int)(Math.Atan2(y2 - y1, x2 - x1) * 2048 / Math.PI);
+		if(deg < 0) {
+			deg += 4096;
+		}
+
+		return deg % 4096;
+	}
+
+	/// <summary>
+	/// Multiplies by a 16.16 fixed-point value such as cos_get: mulFX(app, 10, 32768) gives 5.
+	/// </summary>
+	int mulFX(GameLib app, int a, int b) {
+		return (int)((long)a * b / 65536L);
 	}
 
 	//*** speed set

@@ -7,6 +7,21 @@ public partial class gameSystem
 	private int move_time_cnter, move_time_cnter_w;
 	private int player_move_flg;
 	private int player_old_mov;
+	// Frames to cross one 60-unit cell: 60 / 10 = 6 is the base speed gchr_Chara gives (gchr_bas_spd).
+	public static int cel_move_cnt = 10;
+	// By direction code 0-7 (gctrl_gchr_move): rows {x, y, direction} with markers {-1, -2} (test the
+	// candidate) and {-1, -1} (end). Row 0, for fast moves, and row 2, for slow ones, are the cell
+	// ahead, so a blocked move slides nowhere else.
+	private short[][][] nuru_chk_tbl = new short[][][]{
+		new short[][]{ new short[]{ 60, 0, 0 }, new short[]{ -1, -2, 0 }, new short[]{ 60, 0, 0 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ 0, -60, 1 }, new short[]{ -1, -2, 0 }, new short[]{ 0, -60, 1 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ -60, 0, 2 }, new short[]{ -1, -2, 0 }, new short[]{ -60, 0, 2 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ 0, 60, 3 }, new short[]{ -1, -2, 0 }, new short[]{ 0, 60, 3 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ 60, -60, 4 }, new short[]{ -1, -2, 0 }, new short[]{ 60, -60, 4 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ -60, -60, 5 }, new short[]{ -1, -2, 0 }, new short[]{ -60, -60, 5 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ -60, 60, 6 }, new short[]{ -1, -2, 0 }, new short[]{ -60, 60, 6 }, new short[]{ -1, -1, 0 } },
+		new short[][]{ new short[]{ 60, 60, 7 }, new short[]{ -1, -2, 0 }, new short[]{ 60, 60, 7 }, new short[]{ -1, -1, 0 } },
+	};
 
 	/// <summary>
 	/// Starts one move for character num. Direction codes: 0 +x, 1 -y, 2 -x, 3 +y, 4 to 7
@@ -917,13 +932,29 @@ public partial class gameSystem
 		if (result == 255 && num == app.plyIdx && (app.scr_hensu[3700] & 130) == 130)
 		{
 			app.chr_ind_spd = spd;
-			app.chr_ind_muki = (int)app.ply_fmov_muki[num];
+			app.chr_ind_muki = (sbyte)app.ply_fmov_muki[num];
 		}
 		if (app.gchr_move_type[num] == 0 && num == app.plyIdx)
 		{
 			app.ply_buf_chk = 0;
 		}
 		return result;
+	}
+
+	/// <summary>
+	/// One step of at most speed toward a distance dis on one axis: -7 at speed 4 gives -4, 3 gives 3.
+	/// </summary>
+	private int ply_mov_add_get(gameSystem.GameLib app, int dis, int speed)
+	{
+		if (dis > speed)
+		{
+			return speed;
+		}
+		if (dis < -speed)
+		{
+			return -speed;
+		}
+		return dis;
 	}
 
 	/// <summary>

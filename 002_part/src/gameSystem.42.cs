@@ -1,7 +1,16 @@
 public partial class gameSystem
 {
-	private sbyte[][] map_flo_max_tbl;
-	private short[][] flo_thk_tbl;
+	// by field, place 0-3: moving floors whose positions are saved; none
+	private sbyte[][] map_flo_max_tbl = new sbyte[][]{
+		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
+		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
+		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
+		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
+		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
+	};
+	// moving floors {map key, index, axis, end tile, end tile, wait, speed, scr_flg that starts it (999: none)}
+	// ending at -1: none, as map_flo_max_tbl
+	private short[][] flo_thk_tbl = new short[][]{ new short[]{ -1, 0, 0, 0, 0, 0, 0, 999 } };
 
 	private int chr_hit_chk_sub(GameLib app, int num, short x, short y, int mod, int chk_mode, int not_chk)
 	{
@@ -294,6 +303,25 @@ public partial class gameSystem
 		return -1;
 	}
 	
+	//四角あたり判定
+	// The live characters whose square (at their target position) overlaps num's square put at (x, y):
+	// returns the last one found, -1 for none, and leaves how many in squ_hit_cnt.
+	private int squ_hit_chk(GameLib app, int num, int x, int y, int mode) {
+		int ret = -1;
+		app.squ_hit_cnt = 0;
+		for (int i = 0; i < app.eveChrCnt; i++) {
+			if (i == num || !gchr_chk_life(app, i) || (app.gchr_flg[i] & 32) != 0) {
+				continue;
+			}
+			if (x < app.gchr_object_x[i] + app.gchr_atr_size_x[i] && x + app.gchr_atr_size_x[num] > app.gchr_object_x[i]
+					&& y < app.gchr_object_y[i] + app.gchr_atr_size_y[i] && y + app.gchr_atr_size_y[num] > app.gchr_object_y[i]) {
+				ret = i;
+				app.squ_hit_cnt++;
+			}
+		}
+		return ret;
+	}
+
 	//壁抜けできない当たり判定(箱無視版) 移動床{ws5]移動用
 	public int chr_hit_chk3(GameLib app, int num, int x, int y) {
 		int x_end = x + 60;

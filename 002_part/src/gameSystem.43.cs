@@ -1,9 +1,15 @@
 using UnityEngine;
 
 public partial class gameSystem {
-    private sbyte[] sikake_wit;
-    private short[] sikake_pos;
-    private sbyte[][] mst_think_tbl;
+    // weight of a character on the plates by the last digit of its weight
+    private sbyte[] sikake_wit = new sbyte[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+    // rest y of the two plates; with the KEY_DIR_4 weight on them both stand at the midpoint 360
+    private short[] sikake_pos = new short[]{ 342, 378 };
+    // move type by think value 0-15
+    private sbyte[][] mst_think_tbl = new sbyte[][]{
+        new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 },
+        new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 }, new sbyte[]{ 0 },
+    };
     /// <summary>
     /// Carries riders along with the moving floor num. A character rides when its reference point
     /// lies in the floor's 60×60 tile (floor x..x+59, y..y+59). With a nonzero mode, the first

@@ -7,6 +7,7 @@ using UnityEditor;
 
 public partial
 class gameSystem {
+	int last_quality;
 
 
 	bool char_atr_chk(GameLib app, int num,int muki,int chk){
@@ -233,6 +234,17 @@ class gameSystem {
 			GSYS.set_fps(-2,0,1);
 			last_quality = gameLibWork.sys_save[142];
 		}
+	}
+
+	static int game_fps = 30;
+
+	// Asks Unity for fps frames a second; -2 asks again for the rate set last (30 at first), as
+	// a quality change may have reset it. vsync and mode are not used.
+	public static void set_fps(int fps, int vsync, int mode){
+		if(fps != -2){
+			game_fps = fps;
+		}
+		Application.targetFrameRate = game_fps;
 	}
 
 }

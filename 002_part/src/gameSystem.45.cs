@@ -18,6 +18,11 @@ public partial class gameSystem
         return 0;
     }
 
+    private void gctrl_player_main_3d(GameLib app)
+    {
+        throw new System.NotImplementedException("gctrl_player_main_3d");
+    }
+
     /// <summary>
     /// Returns the first in-range pattern number for this map, or -1. Rows for one map must be
     /// contiguous, because the scan stops at the first row after the matching run.
@@ -1206,7 +1211,17 @@ public partial class gameSystem
     /// Rows hold map number, lowest and highest pattern, and the argument for map_ptn_no_get. A -1
     /// in column 0 ends the table.
     /// </summary>
-    private short[,] map_dmg_ptn_tbl;
-    private int[][] fall_area_tbl;
-    private int[][] fall_worp_tbl;
+    private short[,] map_dmg_ptn_tbl = new short[,]{
+        { -1, 0, 0, 0 },
+    };
+    // by field, then FieldManager area: the darkness put in scr_hensu[161]; no area is dark
+    private int[][] map_kurayami_tbl = new int[][]{
+        new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 },
+        new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 },
+        new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 }, new int[]{ 0 },
+    };
+    // pit areas {x0, y0, x1, y1, area key, flag} ending at -1: none, so a fallen character goes back to its
+    // saved spot through the no-match row of fall_worp_tbl (warp parameter count 0)
+    private int[][] fall_area_tbl = new int[][]{ new int[]{ -1, 0, 0, 0, 0, 0 } };
+    private int[][] fall_worp_tbl = new int[][]{ new int[]{ 0, 0, 0, 0, 0 } };
 }

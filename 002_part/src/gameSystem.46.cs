@@ -4,6 +4,8 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
     private int spc_key_st, spc_key_ed;
+    private int cobweb_ctrl_cnt;
+    private gameSystem.COBWEB_TCB cobweb_mag_lock;
 
     /// <summary>
     /// An eight-slot ring indexed by spc_key_st (head) and spc_key_ed (end), empty when they are
@@ -185,9 +187,18 @@ public partial class gameSystem {
     };
 
 
-    private short[][] bos_war_item_stat_tbl;
-    private string[] bos_war_item_name_tbl;
-    private short[] cobweb_yure_tbl;
+    // items 0-4: damage modifiers (columns 0-6, none), HP and SP restored in percent, duration, icon cell,
+    // effect, name; each restores 25% HP and shows its gauge for 300 ticks
+    private short[][] bos_war_item_stat_tbl = new short[][]{
+        new short[]{ 0, 0, 0, 0, 0, 0, 0, 25, 0, 300, 0, 0, 0 },
+        new short[]{ 0, 0, 0, 0, 0, 0, 0, 25, 0, 300, 1, 0, 1 },
+        new short[]{ 0, 0, 0, 0, 0, 0, 0, 25, 0, 300, 2, 0, 2 },
+        new short[]{ 0, 0, 0, 0, 0, 0, 0, 25, 0, 300, 3, 0, 3 },
+        new short[]{ 0, 0, 0, 0, 0, 0, 0, 25, 0, 300, 4, 0, 4 },
+    };
+    private string[] bos_war_item_name_tbl = new string[]{ "ボス戦アイテム0", "ボス戦アイテム1", "ボス戦アイテム2", "ボス戦アイテム3", "ボス戦アイテム4" };
+    // sway of a shaking cobweb on even and odd frames
+    private short[] cobweb_yure_tbl = new short[]{ -1, 1 };
 
     private bool gctrl_Scr_event_go_chk(gameSystem.GameLib app, short ev_num) {
         return gctrl_Scr_event_go_chk_sub(app, ev_num, 0);

@@ -11,6 +11,7 @@ public partial class gameSystem
 {
 	private Delegate[][] menu_func_tbl = new Delegate[16][];
 	private int menu_func_exec_idx;
+	private int delegate_idx;
 	private int menu_ret_snd_cancel_flg;
 	private int menu_ret_cancel_flg;
 	private int menu_ret_req_flg;
@@ -327,6 +328,11 @@ public partial class gameSystem
 			
 			menu_func_tbl[delegate_idx - 1][idx](app);
 		}
+	}
+
+	void menu_ctrl(GameLib app)
+	{
+		throw new NotImplementedException("menu_ctrl");
 	}
 
 	void kill_menu_all()

@@ -1,9 +1,30 @@
 public partial class gameSystem
 {
-    private short[][] map_jump_pos_tbl;
-    private short[][] ship_jump_pos_tbl;
-    private short[][] air_ship_jump_pos_tbl;
-    private short[][] rikka_jump_pos_tbl;
+    // by map id (world point): the world map cell landed on, one below the point's map_pos_tbl cell; the vehicles land there too
+    private short[][] map_jump_pos_tbl = new short[][]{
+        new short[]{ 0, 1 }, new short[]{ 15, 16 }, new short[]{ 40, 16 }, new short[]{ 65, 16 }, new short[]{ 90, 16 }, new short[]{ 115, 16 }, new short[]{ 140, 16 }, new short[]{ 165, 16 },
+        new short[]{ 15, 56 }, new short[]{ 40, 56 }, new short[]{ 65, 56 }, new short[]{ 90, 56 }, new short[]{ 115, 56 }, new short[]{ 140, 56 }, new short[]{ 165, 56 }, new short[]{ 15, 96 },
+        new short[]{ 40, 96 }, new short[]{ 65, 96 }, new short[]{ 90, 96 }, new short[]{ 115, 96 }, new short[]{ 140, 96 }, new short[]{ 165, 96 }, new short[]{ 15, 136 }, new short[]{ 40, 136 },
+        new short[]{ 65, 136 }, new short[]{ 90, 136 }, new short[]{ 115, 136 }, new short[]{ 140, 136 }, new short[]{ 165, 136 },
+    };
+    private short[][] ship_jump_pos_tbl = new short[][]{
+        new short[]{ 0, 1 }, new short[]{ 15, 16 }, new short[]{ 40, 16 }, new short[]{ 65, 16 }, new short[]{ 90, 16 }, new short[]{ 115, 16 }, new short[]{ 140, 16 }, new short[]{ 165, 16 },
+        new short[]{ 15, 56 }, new short[]{ 40, 56 }, new short[]{ 65, 56 }, new short[]{ 90, 56 }, new short[]{ 115, 56 }, new short[]{ 140, 56 }, new short[]{ 165, 56 }, new short[]{ 15, 96 },
+        new short[]{ 40, 96 }, new short[]{ 65, 96 }, new short[]{ 90, 96 }, new short[]{ 115, 96 }, new short[]{ 140, 96 }, new short[]{ 165, 96 }, new short[]{ 15, 136 }, new short[]{ 40, 136 },
+        new short[]{ 65, 136 }, new short[]{ 90, 136 }, new short[]{ 115, 136 }, new short[]{ 140, 136 }, new short[]{ 165, 136 },
+    };
+    private short[][] air_ship_jump_pos_tbl = new short[][]{
+        new short[]{ 0, 1 }, new short[]{ 15, 16 }, new short[]{ 40, 16 }, new short[]{ 65, 16 }, new short[]{ 90, 16 }, new short[]{ 115, 16 }, new short[]{ 140, 16 }, new short[]{ 165, 16 },
+        new short[]{ 15, 56 }, new short[]{ 40, 56 }, new short[]{ 65, 56 }, new short[]{ 90, 56 }, new short[]{ 115, 56 }, new short[]{ 140, 56 }, new short[]{ 165, 56 }, new short[]{ 15, 96 },
+        new short[]{ 40, 96 }, new short[]{ 65, 96 }, new short[]{ 90, 96 }, new short[]{ 115, 96 }, new short[]{ 140, 96 }, new short[]{ 165, 96 }, new short[]{ 15, 136 }, new short[]{ 40, 136 },
+        new short[]{ 65, 136 }, new short[]{ 90, 136 }, new short[]{ 115, 136 }, new short[]{ 140, 136 }, new short[]{ 165, 136 },
+    };
+    private short[][] rikka_jump_pos_tbl = new short[][]{
+        new short[]{ 0, 1 }, new short[]{ 15, 16 }, new short[]{ 40, 16 }, new short[]{ 65, 16 }, new short[]{ 90, 16 }, new short[]{ 115, 16 }, new short[]{ 140, 16 }, new short[]{ 165, 16 },
+        new short[]{ 15, 56 }, new short[]{ 40, 56 }, new short[]{ 65, 56 }, new short[]{ 90, 56 }, new short[]{ 115, 56 }, new short[]{ 140, 56 }, new short[]{ 165, 56 }, new short[]{ 15, 96 },
+        new short[]{ 40, 96 }, new short[]{ 65, 96 }, new short[]{ 90, 96 }, new short[]{ 115, 96 }, new short[]{ 140, 96 }, new short[]{ 165, 96 }, new short[]{ 15, 136 }, new short[]{ 40, 136 },
+        new short[]{ 65, 136 }, new short[]{ 90, 136 }, new short[]{ 115, 136 }, new short[]{ 140, 136 }, new short[]{ 165, 136 },
+    };
 
     /// <summary>
     /// Runs once per frame. genCnt counts down before any input is read, and nonzero efe_draw_flg

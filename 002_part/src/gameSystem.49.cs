@@ -3,6 +3,8 @@ using UnityEngine.UI;
 #pragma warning disable 0219, 0414
 public partial class gameSystem
 {
+	// slot types the weapon list filter steps through after "all" (selUse 1-4)
+	private int[] wep_para_use_tbl = new int[]{ 1, 2, 3, 4 };
 	/// <summary>
 	/// Runs every frame. selEqu steps from group and character choice (0) to the weapon list (1)
 	/// and then to customisation. Inside customisation, selSys is the dialog state.

@@ -4,11 +4,15 @@ using System.Runtime.InteropServices;
 using UnityEngine.EventSystems;
 public partial class gameSystem
 {
-    private int[] ptn_top_tbl;
-    private int[,] num_size_tbl;
-    private int[] ptn_top_tbl_s;
-    private int[] ptn_col_tbl;
-    private string[] num_str_large;
+    // first of the ten digit patterns by colour / size: the digits are patterns 0-9, as draw_btl_kazu_img draws digit d as pattern d
+    private int[] ptn_top_tbl = new int[]{ 0, 0, 0, 0 };
+    // by size: scale %, step to the next digit
+    private int[,] num_size_tbl = new int[,]{ { 100, 20 }, { 100, 20 }, { 100, 20 } };
+    private int[] ptn_top_tbl_s = new int[]{ 0, 0, 0 };
+    // digit tints: white, yellow, red, green, blue, cyan, magenta, grey
+    private int[] ptn_col_tbl = new int[]{ 0xffffff, 0xffff00, 0xff0000, 0x00ff00, 0x0000ff, 0x00ffff, 0xff00ff, 0x949494 };
+    // full-width digit glyphs 0-9
+    private string[] num_str_large = new string[]{ "０", "１", "２", "３", "４", "５", "６", "７", "８", "９" };
 
     /// <summary>
     /// Returns the first area index from 0 to scr_hensu[290] inclusive whose rectangle overlaps the

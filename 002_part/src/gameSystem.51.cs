@@ -11,9 +11,28 @@ public partial class gameSystem {
 	// for menu_stat
 	private sbyte menu_stat_img_set_flg;
 
-	private short[] ply_next_skill_lv;
-	private string[] personal_data_idx;
-	private string[,] personal_data;
+	// skill points to the next skill level, for levels 0-98
+	private short[] ply_next_skill_lv = new short[]{
+		10, 20, 30, 40, 50, 60, 70, 80, 90, 100, 110, 120, 130, 140, 150,
+		160, 170, 180, 190, 200, 210, 220, 230, 240, 250, 260, 270, 280, 290, 300,
+		310, 320, 330, 340, 350, 360, 370, 380, 390, 400, 410, 420, 430, 440, 450,
+		460, 470, 480, 490, 500, 510, 520, 530, 540, 550, 560, 570, 580, 590, 600,
+		610, 620, 630, 640, 650, 660, 670, 680, 690, 700, 710, 720, 730, 740, 750,
+		760, 770, 780, 790, 800, 810, 820, 830, 840, 850, 860, 870, 880, 890, 900,
+		910, 920, 930, 940, 950, 960, 970, 980, 990,
+	};
+	private string[] personal_data_idx = new string[]{ "項目1", "項目2", "項目3" };
+	// by character 0-7: the three profile texts, height (cm), weight
+	private string[,] personal_data = new string[,]{
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+		{ "項目1の内容", "項目2の内容", "項目3の内容", "160", "50kg" },
+	};
 
 
 
@@ -579,6 +598,10 @@ public partial class gameSystem {
 		app.genFlg = 0;
 		app.menu_title = "MENU";
 		kill_menu();
+	}
+
+	private void menu_skill_init(GameLib app) {
+		throw new NotImplementedException("menu_skill_init");
 	}
 
 	private void menu_stat_skill_init(GameLib app) {

@@ -538,6 +538,11 @@ public partial class gameSystem
 		}
 	}
 
+	private void menu_bcombo_ctrl(gameSystem.GameLib app)
+	{
+		throw new NotImplementedException("menu_bcombo_ctrl");
+	}
+
 	private void menu_stat_skill_draw(gameSystem.GameLib app)
 	{
 		if (app.battle_flg)
@@ -937,6 +942,16 @@ public partial class gameSystem
 		return (int)app.scr_hensu[2178];
 	}
 
+	/// <summary>
+	/// 1 for a growth board listed in spe_board_tbl, which the gacha gives three at a time; else 0.
+	/// No growth board data ships, so no board is listed.
+	/// </summary>
+	private int[] spe_board_tbl = { };
+	private int spe_board_chk(gameSystem.GameLib app, int board_id)
+	{
+		return (Array.IndexOf(this.spe_board_tbl, board_id) >= 0) ? 1 : 0;
+	}
+
 	private string GetBoardName(int groupID, int boardID)
 	{
 		return string.Empty;
@@ -1081,18 +1096,28 @@ public partial class gameSystem
 
 
 
-	private sbyte[,] chr_soubi_job_tbl;
+	// by job 0-15 (scr_hensu[3504 + chr]; scr_hensu[3500 + chr] holds a bit per job): weapon kind 1, 2, 4 or 8;
+	// every job takes kind 1
+	private sbyte[,] chr_soubi_job_tbl = new sbyte[,]{ { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 }, { 1 } };
 
-	private short[] job_passive_skill_tbl;
-
-
-	private byte[] skill_type_tbl;
-
-
-
-	private string[] job_str_tbl;
+	// passive skill of jobs 0-15: skill k for job k
+	private short[] job_passive_skill_tbl = new short[]{ 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 };
 
 
+	// by skill 0-82: type 0 for every skill
+	private byte[] skill_type_tbl = new byte[83];
+	// by skill 0-82: the name, and two description lines at 2 * skill and 2 * skill + 1
+	private static string[] skill_name_tbl = Enumerable.Range(0, 83).Select(n => "スキル" + n).ToArray();
+	private static string[] skill_setumei_tbl = Enumerable.Range(0, 166).Select(n => (n & 1) == 0 ? "スキル" + (n >> 1) + "の説明" : "").ToArray();
 
-	private byte[][] ace_use_skill_type_tbl;
+
+
+	// three names of each job 0-15, by level tier
+	private string[] job_str_tbl = Enumerable.Range(0, 48).Select(n => "ジョブ" + n / 3 + "-" + (n % 3 + 1)).ToArray();
+
+
+
+	// by ace item 300-399: (kind, skill_data_tbl column 6, skill type) triples of the skills it allows;
+	// each allows kind 0 skills of type 0 with column 6 at 0
+	private byte[][] ace_use_skill_type_tbl = Enumerable.Range(0, 100).Select(i => new byte[]{ 0, 0, 0 }).ToArray();
 }

@@ -10,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public partial class gameSystem
 {
+    private Func<short, int, int> hv;
+    private Func<int, bool> hw;
 
     //処理系
     public int GetSkillLevel(GameLib app, int chr, int id)
@@ -435,6 +437,9 @@ public partial class gameSystem
             550,175,100,375, 250,300,400,350, 330,200,300,250, 350,200,375,330,
             650,350,300,330, 300,300,400,350,
         };
+    // by item id 0-480 (have_item_list_err_chk): the name, and two description lines at 2 * id and 2 * id + 1
+    private static string[] item_nam_tbl = Enumerable.Range(0, 481).Select(n => "アイテム" + n).ToArray();
+    private static string[] item_setumei_tbl = Enumerable.Range(0, 962).Select(n => (n & 1) == 0 ? "アイテム" + (n >> 1) + "の説明" : "").ToArray();
 
 
     //==============================================================================

@@ -7,7 +7,18 @@ using UnityEngine;
 public partial class gameSystem
 {
     private int RebornItemID, RebornItemIDMax, ResetStoneID;
+    // per revival item RebornItemID..RebornItemIDMax-1: none while both stay 0
+    private uGUI.POINT[] RebornItemType = new uGUI.POINT[0];
+    private bool[] RebornItemKakinFlag = new bool[0];
+    private int[] RebornItemPosNum = new int[0];
     private Quaternion _rot;
+    // monster book camera: x, y, z, rotation x, y, z, field of view
+    private float[,] zukan_cam_tbl = new float[,]{ { 0f, 1f, -5f, 0f, 0f, 0f, 60f } };
+    // by monster image 0-3: camera x, y, and the model's scale
+    private float[,] zukan_mon_cam_tbl = new float[,]{ { 0f, 1f }, { 0f, 1f }, { 0f, 1f }, { 0f, 1f } };
+    private float[] zukan_mon_scale_tbl = new float[]{ 1f, 1f, 1f, 1f };
+    private Vector3 _cam;
+    private float field_of_view;
     // One slot per monster: the encyclopedia flags (scr_flg 1601, 100 bytes of 2 bits) hold 400.
     private int[] monster_info_req_work = new int[400];
     private int[] monster_info_req_dat = new int[400];

@@ -7,12 +7,19 @@ public partial class gameSystem {
 
 	int page_window_touch_id;
 	int page_window_touch_idx;
-	int[] first_touch_pos_x;
-	int[] first_touch_pos_y;
+	int[] first_touch_pos_x = new int[3];
+	int[] first_touch_pos_y = new int[3];
 	
-	short[] sys02_ptn = null;
-	short[] skl_iryoku_tbl = null;
-	short[] mag_iryoku_tbl = null;
+	// patterns 413-441 of set_018 (up to sys05_ptn's 442): x, y, w, h of 64 px cells, 8 a row
+	short[] sys02_ptn = new short[] {
+		0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64, 192, 0, 64, 64, 256, 0, 64, 64, 320, 0, 64, 64, 384, 0, 64, 64, 448, 0, 64, 64,
+		0, 64, 64, 64, 64, 64, 64, 64, 128, 64, 64, 64, 192, 64, 64, 64, 256, 64, 64, 64, 320, 64, 64, 64, 384, 64, 64, 64, 448, 64, 64, 64,
+		0, 128, 64, 64, 64, 128, 64, 64, 128, 128, 64, 64, 192, 128, 64, 64, 256, 128, 64, 64, 320, 128, 64, 64, 384, 128, 64, 64, 448, 128, 64, 64,
+		0, 192, 64, 64, 64, 192, 64, 64, 128, 192, 64, 64, 192, 192, 64, 64, 256, 192, 64, 64,
+	};
+	// power thresholds of the stars shown for a skill (skills, magic)
+	short[] skl_iryoku_tbl = new short[]{ 100, 200, 300, 400, 500 };
+	short[] mag_iryoku_tbl = new short[]{ 100, 200, 300, 400, 500 };
 	
 	void skill_data_draw(GameLib app, int xw, int yw, int show_chr, int skill_no, int rgb_col) {
 		int have_sp = app.scr_hensu[ 269 + show_chr ];
@@ -269,6 +276,73 @@ public partial class gameSystem {
 		} else {
 			page_window_touch_init( app );
 		}
+	}
+	
+	void menu_flick_init( GameLib app ) {
+		app.menu_pos_add_x = 0;
+		app.menu_pos_spd_x = 0;
+		app.menu_flick_jump_idx = -1;
+		app.menu_flick_jump_csr = -1;
+	}
+	
+	int menu_flick_chk( GameLib app, int now_start_idx, int last_start_idx ) {
+		int add_x, add_y, key_on, ofs_x, ofs_y, ret;
+		// A sideways flick in drag area 0 turns the page: a slide starts (menu_pos_spd_x -1 to the
+		// next page, 1 to the one before) and 1 is returned. Past the last page it returns 2 and
+		// before the first 3, for the caller to wrap round. 0: no flick, or a slide is running.
+		if ( app.menu_pos_spd_x != 0 || last_start_idx <= 0 ) {
+			return 0;
+		}
+		ret = drag_ctrl( 0, out add_x, out add_y, out key_on, out ofs_x, out ofs_y, true, 10, 6 );
+		if ( ret >= 10 && ret < 14 ) {
+			if ( now_start_idx >= last_start_idx ) {
+				return 2;
+			}
+			app.menu_pos_add_x = 0;
+			app.menu_pos_spd_x = -1;
+			return 1;
+		}
+		if ( ret >= 2 && ret < 6 ) {
+			if ( now_start_idx <= 0 ) {
+				return 3;
+			}
+			app.menu_pos_add_x = 0;
+			app.menu_pos_spd_x = 1;
+			return 1;
+		}
+		return 0;
+	}
+	
+	void menu_flick_set( GameLib app, int jump_page_idx, int now_start_idx, int disp_max, int loop, int page = 1 ) {
+		int now_page = now_start_idx / disp_max / page;
+		// Slides to page jump_page_idx (in groups of page pages); the next menu_flick_ctrl to end
+		// hands the caller its start in menu_flick_jump_idx. The slide goes the way of the page
+		// order, or the other way for a wrap round (loop 1).
+		app.menu_flick_jump_idx = jump_page_idx * disp_max * page;
+		app.menu_flick_jump_csr = -1;
+		app.menu_pos_add_x = 0;
+		app.menu_pos_spd_x = ( jump_page_idx > now_page ) ? -1 : 1;
+		if ( loop != 0 ) {
+			app.menu_pos_spd_x = -app.menu_pos_spd_x;
+		}
+	}
+	
+	int menu_flick_ctrl( GameLib app, ref int start_idx, int pitch ) {
+		// Runs the page slide 120 dots a frame. When a whole page (960) has passed the slide ends,
+		// start_idx moves one page unless a jump is pending, and 1 is returned once.
+		if ( app.menu_pos_spd_x == 0 ) {
+			return 0;
+		}
+		app.menu_pos_add_x += app.menu_pos_spd_x * 120;
+		if ( app.menu_pos_add_x > -960 && app.menu_pos_add_x < 960 ) {
+			return 0;
+		}
+		if ( app.menu_flick_jump_idx < 0 ) {
+			start_idx += ( app.menu_pos_spd_x < 0 ) ? pitch : -pitch;
+		}
+		app.menu_pos_add_x = 0;
+		app.menu_pos_spd_x = 0;
+		return 1;
 	}
 	
 	void draw_page_allow( GameLib app, int y,int[] key_ofs = null) {

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,11 +9,39 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
+    private int last_accept_quest_no;
     // 依頼
-    private string[] quest_name_tbl;
-    private int[][] quest_make_tbl;
-    private int[][] quest_chg_set;
-    private short[] mon_zukan_narabi_tbl;
+    // by quest number, 0-494 (JIZOKU_QUEST4)
+    private string[] quest_name_tbl = Enumerable.Range(0, 495).Select(n => "依頼" + n).ToArray();
+    // by position in quest_narabi_tbl[1]: the one condition scr_flg[400 + quest] >= 0 (type 0x40000000), so every quest is offered
+    private int[][] quest_make_tbl = new int[][]{
+        new int[]{ 0x40000000 | (400 + 463) << 16 }, new int[]{ 0x40000000 | (400 + 464) << 16 }, new int[]{ 0x40000000 | (400 + 465) << 16 }, new int[]{ 0x40000000 | (400 + 466) << 16 },
+        new int[]{ 0x40000000 | (400 + 467) << 16 }, new int[]{ 0x40000000 | (400 + 468) << 16 }, new int[]{ 0x40000000 | (400 + 469) << 16 }, new int[]{ 0x40000000 | (400 + 217) << 16 },
+        new int[]{ 0x40000000 | (400 + 218) << 16 }, new int[]{ 0x40000000 | (400 + 219) << 16 }, new int[]{ 0x40000000 | (400 + 220) << 16 }, new int[]{ 0x40000000 | (400 + 221) << 16 },
+        new int[]{ 0x40000000 | (400 + 222) << 16 }, new int[]{ 0x40000000 | (400 + 223) << 16 }, new int[]{ 0x40000000 | (400 + 224) << 16 }, new int[]{ 0x40000000 | (400 + 225) << 16 },
+        new int[]{ 0x40000000 | (400 + 226) << 16 }, new int[]{ 0x40000000 | (400 + 227) << 16 }, new int[]{ 0x40000000 | (400 + 228) << 16 }, new int[]{ 0x40000000 | (400 + 229) << 16 },
+        new int[]{ 0x40000000 | (400 + 230) << 16 }, new int[]{ 0x40000000 | (400 + 231) << 16 }, new int[]{ 0x40000000 | (400 + 232) << 16 }, new int[]{ 0x40000000 | (400 + 233) << 16 },
+        new int[]{ 0x40000000 | (400 + 234) << 16 }, new int[]{ 0x40000000 | (400 + 235) << 16 }, new int[]{ 0x40000000 | (400 + 236) << 16 }, new int[]{ 0x40000000 | (400 + 237) << 16 },
+        new int[]{ 0x40000000 | (400 + 238) << 16 }, new int[]{ 0x40000000 | (400 + 239) << 16 }, new int[]{ 0x40000000 | (400 + 240) << 16 }, new int[]{ 0x40000000 | (400 + 241) << 16 },
+        new int[]{ 0x40000000 | (400 + 242) << 16 }, new int[]{ 0x40000000 | (400 + 243) << 16 }, new int[]{ 0x40000000 | (400 + 244) << 16 }, new int[]{ 0x40000000 | (400 + 245) << 16 },
+        new int[]{ 0x40000000 | (400 + 246) << 16 }, new int[]{ 0x40000000 | (400 + 247) << 16 }, new int[]{ 0x40000000 | (400 + 248) << 16 }, new int[]{ 0x40000000 | (400 + 249) << 16 },
+        new int[]{ 0x40000000 | (400 + 250) << 16 }, new int[]{ 0x40000000 | (400 + 251) << 16 }, new int[]{ 0x40000000 | (400 + 252) << 16 }, new int[]{ 0x40000000 | (400 + 253) << 16 },
+        new int[]{ 0x40000000 | (400 + 254) << 16 }, new int[]{ 0x40000000 | (400 + 255) << 16 }, new int[]{ 0x40000000 | (400 + 256) << 16 }, new int[]{ 0x40000000 | (400 + 257) << 16 },
+        new int[]{ 0x40000000 | (400 + 258) << 16 }, new int[]{ 0x40000000 | (400 + 259) << 16 }, new int[]{ 0x40000000 | (400 + 260) << 16 }, new int[]{ 0x40000000 | (400 + 261) << 16 },
+        new int[]{ 0x40000000 | (400 + 262) << 16 }, new int[]{ 0x40000000 | (400 + 263) << 16 }, new int[]{ 0x40000000 | (400 + 264) << 16 }, new int[]{ 0x40000000 | (400 + 265) << 16 },
+    };
+    // by position in quest_narabi_tbl[1]: accepting changes nothing else
+    private int[][] quest_chg_set = new int[][]{
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+    };
+    // monsters 0-301 in number order, no habitat headings
+    private short[] mon_zukan_narabi_tbl = Enumerable.Range(0, 302).Select(m => (short)m).ToArray();
     // ウィンドウ
     private short[,] sel_btn_pos_tbl2 = new short[,]
 {
@@ -20,7 +49,7 @@ public partial class gameSystem
     { 0, 376, 46 },
 };
     // 汎用メニュー
-    private string[][] menu_sel_str_tbl = new string[][]
+    private static string[][] menu_sel_str_tbl = new string[][]
 {
     new string[] {"【強化剤】を１個消費して",	//[0]
                   "リーフを強化しますか？"},
@@ -35,12 +64,76 @@ public partial class gameSystem
     new string[] {"%s使って","スピードアップしますか？"},	//[7]	畑機械早送り
     new string[] {"%s使って目印が見つかりますか？",""},	//[8]	簡易三角測量
     new string[] {"%sを，%s枚使って","スピードアップしますか？",""},	//[9]	トロリー早送り
+    new string[] {"よろしいですか？"},	//[10]
+    new string[] {"よろしいですか？"},	//[11]
+    new string[] {"よろしいですか？"},	//[12]
+    new string[] {"装備をすべて外しますか？"},	//[13]
+    new string[] {"この装備に変更しますか？"},	//[14]
+    new string[] {"よろしいですか？"},	//[15]
+    new string[] {"{0}へ移動しますか？", ""},	//[16]
+    new string[] {"よろしいですか？"},	//[17]
+    new string[] {"よろしいですか？"},	//[18]
+    new string[] {"よろしいですか？"},	//[19]
+    new string[] {"よろしいですか？"},	//[20]
+    new string[] {"よろしいですか？"},	//[21]
+    new string[] {"よろしいですか？"},	//[22]
+    new string[] {"よろしいですか？"},	//[23]
+    new string[] {"この武器を捨てますか？"},	//[24]
+    new string[] {"だれを選びますか？"},	//[25]
+    new string[] {"よろしいですか？"},	//[26]
+    new string[] {"よろしいですか？"},	//[27]
+    new string[] {"よろしいですか？"},	//[28]
+    new string[] {"よろしいですか？"},	//[29]
+    new string[] {"よろしいですか？"},	//[30]
+    new string[] {"よろしいですか？"},	//[31]
+    new string[] {"よろしいですか？"},	//[32]
+    new string[] {"だれを選びますか？"},	//[33]
+    new string[] {"よろしいですか？"},	//[34]
+    new string[] {"よろしいですか？"},	//[35]
+    new string[] {"よろしいですか？"},	//[36]
+    new string[] {"よろしいですか？"},	//[37]
+    new string[] {"よろしいですか？"},	//[38]
+    new string[] {"よろしいですか？"},	//[39]
+    new string[] {"結果をシェアしますか？"},	//[40]
+    new string[] {"よろしいですか？"},	//[41]
+    new string[] {"よろしいですか？"},	//[42]
+    new string[] {"よろしいですか？"},	//[43]
+    new string[] {"よろしいですか？"},	//[44]
+    new string[] {"よろしいですか？"},	//[45]
+    new string[] {"よろしいですか？"},	//[46]
+    new string[] {""},	//[47]
+    new string[] {"ふくびきに挑戦しますか？"},	//[48]
+    new string[] {"よろしいですか？"},	//[49]
+    new string[] {"よろしいですか？"},	//[50]
+    new string[] {"戦闘を始めますか？"},	//[51]
+    new string[] {"このアイテムを使いますか？"},	//[52]
+    new string[] {"{0}個使って", "スピードアップしますか？"},	//[53]
+    new string[] {"{0}ポイント使ってガーデンを増設しますか？"},	//[54]
+    new string[] {"ＡＮＰを100消費して", "装備枠を開放しますか？"},	//[55]
+    new string[] {"よろしいですか？"},	//[56]
+    new string[] {"よろしいですか？"},	//[57]
+    new string[] {"よろしいですか？"},	//[58]
+    new string[] {"よろしいですか？"},	//[59]
+    new string[] {"よろしいですか？"},	//[60]
+    new string[] {"よろしいですか？"},	//[61]
+    new string[] {"よろしいですか？"},	//[62]
+    new string[] {"よろしいですか？"},	//[63]
+    new string[] {"よろしいですか？"},	//[64]
+    new string[] {"よろしいですか？"},	//[65]
+    new string[] {"{0}へ移動しますか？", ""},	//[66]
+    new string[] {"よろしいですか？"},	//[67]
+    new string[] {"よろしいですか？"},	//[68]
+    new string[] {"よろしいですか？"},	//[69]
+    new string[] {"よろしいですか？"},	//[70]
+    new string[] {"クエストを受けますか？"},	//[71]
+    new string[] {"よろしいですか？"},	//[72]
+    new string[] {"潜水しますか？"},	//[73]
 };
     /// <summary>
     /// Button captions for the prompts in menu_sel_str_tbl, matched by the same index. Entry [3] is
     /// empty in both tables.
     /// </summary>
-    private string[][] menu_sel_ans_str_tbl = new string[][]
+    private static string[][] menu_sel_ans_str_tbl = new string[][]
 {
     new string[] {"強化する", "キャンセル"},//[0]
     new string[] {"自動発掘する", "キャンセル"},//[1]
@@ -52,6 +145,70 @@ public partial class gameSystem
     new string[] {"使いますか", "使わない"},					//[7]
     new string[] {"使います", "使わない"},						//[8]
     new string[] {"使いますか", "使わない"},					//[9]
+    new string[] {"はい", "いいえ"},	//[10]
+    new string[] {"はい", "いいえ"},	//[11]
+    new string[] {"はい", "いいえ"},	//[12]
+    new string[] {"外す", "キャンセル"},	//[13]
+    new string[] {"変更する", "キャンセル"},	//[14]
+    new string[] {"はい", "いいえ"},	//[15]
+    new string[] {"移動する", "キャンセル"},	//[16]
+    new string[] {"はい", "いいえ"},	//[17]
+    new string[] {"はい", "いいえ"},	//[18]
+    new string[] {"はい", "いいえ"},	//[19]
+    new string[] {"はい", "いいえ"},	//[20]
+    new string[] {"はい", "いいえ"},	//[21]
+    new string[] {"はい", "いいえ"},	//[22]
+    new string[] {"はい", "いいえ"},	//[23]
+    new string[] {"捨てる", "キャンセル"},	//[24]
+    new string[] {"%P"},	//[25]
+    new string[] {"はい", "いいえ"},	//[26]
+    new string[] {"はい", "いいえ"},	//[27]
+    new string[] {"はい", "いいえ"},	//[28]
+    new string[] {"はい", "いいえ"},	//[29]
+    new string[] {"はい", "いいえ"},	//[30]
+    new string[] {"はい", "いいえ"},	//[31]
+    new string[] {"はい", "いいえ"},	//[32]
+    new string[] {"%P"},	//[33]
+    new string[] {"はい", "いいえ"},	//[34]
+    new string[] {"はい", "いいえ"},	//[35]
+    new string[] {"はい", "いいえ"},	//[36]
+    new string[] {"はい", "いいえ"},	//[37]
+    new string[] {"はい", "いいえ"},	//[38]
+    new string[] {"はい", "いいえ"},	//[39]
+    new string[] {"シェアする", "閉じる"},	//[40]
+    new string[] {"はい", "いいえ"},	//[41]
+    new string[] {"はい", "いいえ"},	//[42]
+    new string[] {"はい", "いいえ"},	//[43]
+    new string[] {"はい", "いいえ"},	//[44]
+    new string[] {"はい", "いいえ"},	//[45]
+    new string[] {"はい", "いいえ"},	//[46]
+    new string[] {"挑戦する", "やめる"},	//[47]
+    new string[] {"挑戦する", "やめる"},	//[48]
+    new string[] {"はい", "いいえ"},	//[49]
+    new string[] {"はい", "いいえ"},	//[50]
+    new string[] {"はい", "いいえ"},	//[51]
+    new string[] {"使う", "キャンセル"},	//[52]
+    new string[] {"使う", "使わない"},	//[53]
+    new string[] {"増設する", "キャンセル"},	//[54]
+    new string[] {"戻る", "開放する"},	//[55]
+    new string[] {"はい", "いいえ"},	//[56]
+    new string[] {"はい", "いいえ"},	//[57]
+    new string[] {"はい", "いいえ"},	//[58]
+    new string[] {"はい", "いいえ"},	//[59]
+    new string[] {"はい", "いいえ"},	//[60]
+    new string[] {"はい", "いいえ"},	//[61]
+    new string[] {"はい", "いいえ"},	//[62]
+    new string[] {"はい", "いいえ"},	//[63]
+    new string[] {"はい", "いいえ"},	//[64]
+    new string[] {"はい", "いいえ"},	//[65]
+    new string[] {"移動する", "キャンセル"},	//[66]
+    new string[] {"はい", "いいえ"},	//[67]
+    new string[] {"はい", "いいえ"},	//[68]
+    new string[] {"はい", "いいえ"},	//[69]
+    new string[] {"はい", "いいえ"},	//[70]
+    new string[] {"受ける", "受けない"},	//[71]
+    new string[] {"選択する", "キャンセル"},	//[72]
+    new string[] {"はい", "いいえ"},	//[73]
 };
     /// <summary>
     /// Growth times, indexed by a planted plot's scr_hensu[3201 + i] minus KEY_DIR_11. That offset

@@ -77,6 +77,43 @@ public partial class gameSystem
             app.btl_gcam_type = type;
         }
     }
+    int btl_cam_idx_get(GameLib app, int type)
+    {
+        // Each camera type has its own row of btl_cam_dat; a type past the table uses row 0.
+        if (type < 0 || type >= btl_cam_dat.GetLength(0))
+        {
+            return 0;
+        }
+        return type;
+    }
+    void btl_cam_anime_req(GameLib app, int idx, int wait, Vector3 ofs_tvec)
+    {
+        // The camera leaves any move still pending and, after wait, glides from where it is over 8
+        // steps to row idx of btl_cam_dat: columns 0 to 2 the position (plus ofs_tvec), 3 to 5
+        // the Euler angles and 6 the field of view.
+        btl_cam_anime_ini_state_reset(app);
+        app.kp_cam = _cam;
+        app.kp_qua = _rot;
+        btl_chr_trans_req_set(app, KEY_DIR_8, new Vector3(btl_cam_dat[idx, 0], btl_cam_dat[idx, 1], btl_cam_dat[idx, 2]) + ofs_tvec, btl_cam_dat[idx, 6], 8, wait);
+        btl_chr_rotate_req_set(app, KEY_DIR_8, new Vector3(btl_cam_dat[idx, 3], btl_cam_dat[idx, 4], btl_cam_dat[idx, 5]), 8, wait);
+    }
+    void btl_cam_anime_ini_state_reset(GameLib app)
+    {
+        // Drops the camera's pending moves and forgets its type, so the next set_3d_camera moves
+        // it again even to the same type.
+        for (int i = 0; i < KEY_DIR_16; i++)
+        {
+            if (app.btl_chr_trans_req[i, 0] == KEY_DIR_8)
+            {
+                app.btl_chr_trans_req[i, 0] = -1;
+            }
+            if (app.btl_chr_rotate_req[i, 0] == KEY_DIR_8)
+            {
+                app.btl_chr_rotate_req[i, 0] = -1;
+            }
+        }
+        app.btl_gcam_type = -1;
+    }
     void area_emy_idx_set(GameLib app, int area, int idx, int size)
     {
         // Battle areas are numbered from 5, so subtracting 5 gives an index into the 9-entry
@@ -858,8 +895,17 @@ public partial class gameSystem
 
         return xf;
     }
-    private float[][] monster_pos_hosei;             //キャラの初期位置のエリアが移動。
-    public float[,] btl_mon_pos_dat;
+    // x, y, z correction by monster image 0-3: none
+    private float[][] monster_pos_hosei = new float[][]{ new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f } };             //キャラの初期位置のエリアが移動。
+    // x, y, z of enemy areas 0-8, a grid of three by three facing the party, in six blocks (plain, then sizes 1, 3, 4, 2, 8)
+    public float[,] btl_mon_pos_dat = new float[,]{
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+    };
 
     private void dcount_dat_set(GameLib app, int idx, int num, int wait = 0)
     {

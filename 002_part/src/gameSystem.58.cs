@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 using System.Text;
 using Project3D;
 using System.Runtime.InteropServices;
@@ -10,7 +11,8 @@ public partial class gameSystem{
     /// anime_name_tbl and the rest index emy_anime_name_tbl. chr_ani_chg_chk treats 0 as no loop
     /// recorded, so a loop at table index 0 is never re-requested.
     /// </summary>
-    public byte[] cobj_ani_type;
+    public byte[] cobj_ani_type = new byte[300];
+    public static GameObject[] cobj_data_obj = new GameObject[300];
 
     //Animation型アニメの登録名
     public string[] anime_name_tbl = {
@@ -607,45 +609,53 @@ public partial class gameSystem{
     /// <summary>
     /// Per field, X/Y/Z angles in degrees passed to Transform.Rotate when the battle map is placed.
     /// </summary>
-    private float[][] btbg_rotate_tbl;
+    private float[][] btbg_rotate_tbl = Enumerable.Range(0, 29).Select(f => new float[]{ 0f, 0f, 0f }).ToArray();
     /// <summary>
     /// Per field, one entry per Renderer, in the order GetComponentsInChildren returns them. Each
     /// row must be at least as long as the map has renderers.
     /// </summary>
-    private bool[][] btbg_layer_cast_shadows_tbl;
+    // fields 0-28 (map_fbx_name_tbl), up to 8 renderers each
+    private bool[][] btbg_layer_cast_shadows_tbl = Enumerable.Range(0, 29).Select(f => Enumerable.Repeat(true, 8).ToArray()).ToArray();
     /// <summary>
     /// Same layout and length rule as btbg_layer_cast_shadows_tbl.
     /// </summary>
-    private bool[][] btbg_layer_receive_shadows_tbl;
+    private bool[][] btbg_layer_receive_shadows_tbl = Enumerable.Range(0, 29).Select(f => Enumerable.Repeat(true, 8).ToArray()).ToArray();
     /// <summary>
     /// Per field, the base name used for both the model path (with "_0" appended) and the MapData
     /// path.
     /// </summary>
-    private string[] map_fbx_name_tbl;
+    private string[] map_fbx_name_tbl = new string[]{
+        "map_000", "map_001", "map_002", "map_003", "map_004", "map_005", "map_006", "map_007", "map_008", "map_009",
+        "map_010", "map_011", "map_012", "map_013", "map_014", "map_015", "map_016", "map_017", "map_018", "map_019",
+        "map_020", "map_021", "map_022", "map_023", "map_024", "map_025", "map_026", "map_027", "map_028",
+    };
     /// <summary>
     /// anime_name_tbl indexes that chr_ani_chg_chk stops on an ally whenever they differ from that
     /// ally's recorded loop.
     /// </summary>
-    private int[] chk_ani_name_tbl_idx_list;
+    private int[] chk_ani_name_tbl_idx_list = new int[]{};
     /// <summary>
     /// Default background number per map, used when btl_btbg_chg_tbl has no match.
     /// </summary>
-    private sbyte[] btl_btbg_tbl;
+    // maps 0-29: each fights on the field of its own number, map 29 (field 99) on field 0
+    private sbyte[] btl_btbg_tbl = new sbyte[]{
+        0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 0,
+    };
     /// <summary>
     /// Per map, groups laid out as {background, rect index, rect index, ..., -1}. A first entry
     /// below 0 disables the lookup. Every group must end with -1, or the scan reads past the row.
     /// </summary>
-    private sbyte[][] btl_btbg_chg_tbl;
+    private sbyte[][] btl_btbg_chg_tbl = Enumerable.Range(0, 30).Select(m => new sbyte[]{ -1 }).ToArray();
     /// <summary>
     /// Effect numbers that enemies do not snap to their "center" bone. Effects not listed here do
     /// snap.
     /// </summary>
-    private short[] non_center_mov_efe_tbl;
+    private short[] non_center_mov_efe_tbl = new short[]{};
     /// <summary>
     /// Effect numbers that allies do snap to their "center" bone. For allies this list is
     /// inclusive, the opposite of non_center_mov_efe_tbl.
     /// </summary>
-    private short[] chr_center_mov_efe_tbl;
+    private short[] chr_center_mov_efe_tbl = new short[]{};
 
     /// <summary>
     /// Puts every visible ally and every enemy back at its base battle position after FBX movement.

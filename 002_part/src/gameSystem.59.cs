@@ -4,8 +4,23 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
-	private float[,] btl_cam_dat;
-	private int[][] chart_chk_tbl;
+	// battle camera by type 0-11 (type 11 is read directly): position, angles, field of view; every type
+	// looks on the party's row (z 0) and the enemies beyond it from behind and above
+	private float[,] btl_cam_dat = new float[,]{
+		{ 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f },
+		{ 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f },
+		{ 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f }, { 0f, 3f, -6f, 15f, 0f, 0f, 45f },
+	};
+	// tutorial charts 0-4: scr_flg index (no other code uses 6900-6904), its value before the chart, image set1_<n>
+	private int[][] chart_chk_tbl = new int[][]{
+		new int[]{ 6900, 0, 100 }, new int[]{ 6901, 0, 101 }, new int[]{ 6902, 0, 102 }, new int[]{ 6903, 0, 103 }, new int[]{ 6904, 0, 104 },
+	};
+	public static GameObject[] gobj3d_tbl = new GameObject[300];
+	public static string[] keep_read_fbx_name = new string[300];
+	public static string[] cobj_ply_motion_name = new string[300];
+	public static bool btl_release_tex_flg, btl_release_tex_flg2;
+	public static bool emy_tex_png_flg;
+	public static bool game_btl_flg;
 	/// <summary>
 	/// Restores character fades, player positions and the default camera after an action. mode 1
 	/// keeps alphas, mode 0 skips the camera-state reset, and mode 2 also reacts to a change of

@@ -3,8 +3,14 @@ using UnityEngine;
 using Project3D;
 public partial class gameSystem
 {
-    private short[] map_bgm_tbl;
-    private int[] chr_emy_col_tbl;
+    private int kp_3dcam_layer;
+    // by field: the BGM track of its map, track f for field f
+    private short[] map_bgm_tbl = new short[]{
+        0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14,
+        15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28,
+    };
+    // monster colour of field colour 0
+    private int[] chr_emy_col_tbl = new int[]{ 0 };
     private int all_warp_use_chk(GameLib app)
     {
         int ret = 0;
@@ -105,6 +111,17 @@ public partial class gameSystem
         app.efe_end_next_pha = 0;
         app.tbox_wep_idx = 0;
         app.scr_flg[66] = 0;
+    }
+    // Empties the kept eating data: its six entries, their count and the gem shown.
+    private void eat_data_init(GameLib app)
+    {
+        for (int i = 0; i < 6; i++)
+        {
+            app.eat_keep_data[i, 0] = 0;
+            app.eat_keep_data[i, 1] = 0;
+        }
+        app.eat_keep_max = 0;
+        app.eat_gem_no = 0;
     }
     /// <summary>
     /// キャラ・モデル生成処理

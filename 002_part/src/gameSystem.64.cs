@@ -426,4 +426,36 @@ public partial class gameSystem
 		}
 		return num2;
 	}
+
+	/// <summary>
+	/// A failed steal shows the drop effect of the item's kind while the slot still held one
+	/// (empty 0), and no effect (-1) when it was empty or already taken.
+	/// </summary>
+	int steal_item_efe_no_get(GameLib app, int item_no, int empty)
+	{
+		if (empty != 0 || item_no < 0)
+		{
+			return -1;
+		}
+		return drop_item_efe_no_get(app, item_no, 0);
+	}
+
+	/// <summary>
+	/// The element (1 to 3, 0 for none) of battle character idx: btl_ply_zoku for the party,
+	/// btl_mst_zoku for enemies.
+	/// </summary>
+	int get_btl_chr_zoku(GameLib app, int idx)
+	{
+		if (idx < app.btl_ply_max)
+		{
+			return app.btl_ply_zoku[idx];
+		}
+		return app.btl_mst_zoku[idx - app.btl_ply_max];
+	}
+
+	// The one caller passes a battle index with mode 0.
+	int get_chr_zoku(GameLib app, int idx, int mode)
+	{
+		return get_btl_chr_zoku(app, idx);
+	}
 }

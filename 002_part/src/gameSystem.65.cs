@@ -462,6 +462,33 @@ public partial class gameSystem
     }
 
     /// <summary>
+    /// Returns 2 when the attack's element beats the target's, 1 when the target's element is the
+    /// same or beats it, and 0 when either has none. The attack's element is the skill's (column 1
+    /// bits 1, 2 and 4 are elements 1, 2 and 3) for commands 9 and 2, and the attacker's own for a
+    /// plain attack (command 1). Elements go round as in btl_status_rnd_get: 1 beats 3, 2 beats 1
+    /// and 3 beats 2.
+    /// </summary>
+    private int weak_zoku_action_chk(GameLib app, int use_idx, int target_idx)
+    {
+        int atk = 0;
+        int def = get_btl_chr_zoku(app, target_idx);
+        if (app.btl_com_dat == 9 || app.btl_com_dat == 2)
+        {
+            int bit = skill_data_tbl[app.skillIdxSta][1];
+            atk = (bit == 1) ? 1 : (bit == 2) ? 2 : (bit == 4) ? 3 : 0;
+        }
+        else if (app.btl_com_dat == 1)
+        {
+            atk = get_btl_chr_zoku(app, use_idx);
+        }
+        if (atk == 0 || def == 0)
+        {
+            return 0;
+        }
+        return (def == (atk + 1) % 3 + 1) ? 2 : 1;
+    }
+
+    /// <summary>
     /// Allies with effect 79 may join the attack on tag, each with a 50% chance or always with
     /// effect 108. Returns how many joined.
     /// </summary>

@@ -3,9 +3,12 @@ using UnityEngine.UI;
 
 public partial class gameSystem{
 		
-	sbyte[] dam_move;
-	sbyte[] up_move;
-	sbyte[] multi_dam_pos;
+	// rise of a damage figure by 14 - count (count 14-0): a hop and a small bounce, as dam_move2
+	sbyte[] dam_move = new sbyte[]{ 0, 8, 14, 18, 20, 18, 14, 8, 0, 4, 6, 4, 0, 0, 0 };
+	// rise of a block mark by counter 10-0
+	sbyte[] up_move = new sbyte[]{ 0, 2, 4, 6, 8, 10, 12, 14, 16, 18, 20 };
+	// x, y offset of the damage figure by dam_draw_position 0-1
+	sbyte[] multi_dam_pos = new sbyte[]{ 0, 0, 0, -32 };
 
 
 	// ダメージ発生-----------------------------

@@ -7,13 +7,22 @@ public partial class gameSystem {
 	byte now_act_ply_obj_idx;
 	Vector3 now_act_ply_pos, now_act_ply_scale, now_tag_pos;
 	string now_ply_motion_name;
-	short[] btl_mon_atk_efe_dat;
-	sbyte[] dam_move2;
-	int[,] num_size_tbl2;
-	short[] buki_effect_no_tbl;
+	// (effect, wait) of the attack of monster images 0-3: effect 104, the one auto battle uses
+	short[] btl_mon_atk_efe_dat = new short[]{ 104, 0, 104, 0, 104, 0, 104, 0 };
+	// rise of a damage digit by frame 0-14: a hop and a small bounce
+	sbyte[] dam_move2 = new sbyte[]{ 0, 8, 14, 18, 20, 18, 14, 8, 0, 4, 6, 4, 0, 0, 0 };
+	int[,] num_size_tbl2 = new int[,]{ { 100, 20 }, { 100, 20 }, { 100, 20 } };
+	// attack effect of weapon types 0-5: 8, the one get_btl_atk_efe_no gives the others
+	short[] buki_effect_no_tbl = new short[]{ 8, 8, 8, 8, 8, 8 };
 #endregion
 	
 	//2015.02.xx ↓ 選択可能キャラを見つける
+
+	// How often target idx has fallen in the ranges the enemy actor weighs this turn, this time
+	// included (emy_chk_think_target is cleared at the start of its turn).
+	int get_chk_think_target_cnt( gameSystem.GameLib app, int actor, int idx ) {
+		return app.emy_chk_think_target[actor-app.btl_ply_max,0,idx] + 1;
+	}
 
 	void skl_target_set_sub( gameSystem.GameLib app, int idx, int tag, int mode ) {
 		//エフェクト選択（対象指定）

@@ -8,13 +8,15 @@ public partial class gameSystem {
 	/// <summary>
 	/// A skill's position in this array is its bit number in btl_one_skill_flg.
 	/// </summary>
-	private int[] btl_one_skill_tbl;
+	// skills usable once a battle: none
+	private int[] btl_one_skill_tbl = new int[]{};
 
 	// 物理のダメージ計算用の配列です。
-	private byte[] buturi_dam_bairitu;
+	// percent of the damage characters 0-7 take
+	private byte[] buturi_dam_bairitu = new byte[]{ 100, 100, 100, 100, 100, 100, 100, 100 };
 
 	// 魔法のダメージ計算用の配列です。
-	private byte[] mahou_dam_bairitu;
+	private byte[] mahou_dam_bairitu = new byte[]{ 100, 100, 100, 100, 100, 100, 100, 100 };
 
 	private void revival_set(gameSystem.GameLib app, int idx, int dat)
 	{

@@ -4,6 +4,7 @@ using Project3D;
 
 public partial class gameSystem
 {
+    private int chr_draw_scale_half_flg;
     //------------------------.
     //	主人公作成	   .
     //------------------------.
@@ -272,7 +273,7 @@ public partial class gameSystem
 		//	モーションブラー
         app.gchr_add_pru_cnt[ num ] = app.gchr_rot_add[ num ] = app.gchr_rot_add_frame[ num ] = (sbyte)( 0 );
 		//	会話中
-        app.gchr_talk_flg[ num ] = (short)( -1 );
+        app.gchr_talk_flg[ num ] = (sbyte)( -1 );
 		//	回転方向データ決定
         app.gchr_ang_idx[ num ] = 0;
 		//	ブレンド残像

@@ -2,10 +2,12 @@ using System;
 
 public partial class gameSystem
 {
-    Int32[] stat_up_flg_list;
-    Int32[] stat_down_flg_list;
-    Int32[] stat_icon_list;
-    Int16[] stat_darw_icon_tbl;
+    // agl, str, def, mnd: the up and down bits para_chg_dat_set keeps, and their icons
+    Int32[] stat_up_flg_list = new Int32[]{ 1, 2, 4, 8 };
+    Int32[] stat_down_flg_list = new Int32[]{ 16, 32, 64, 128 };
+    Int32[] stat_icon_list = new Int32[]{ 164, 165, 166, 167 };
+    // icon of each stat_darw_list ailment
+    Int16[] stat_darw_icon_tbl = new Int16[]{ 168, 169, 170, 171, 172, 173, 174, 175, 176, 177, 178, 179 };
 
     /// <summary>
     /// Draws the current page of a fighter's status icons and returns the icon count used for

@@ -1,13 +1,20 @@
 using UnityEngine;
 
 public partial class gameSystem:MonoBehaviour{
-    private short[][] btl_mon_tap_aera_ofs_tbl;
-    private short[] skl_hatudou_motion_type;
-    private short[] emy_skill_chg_model;
-    public float[,] mon_size_camera_ofs;
-    private int[] mon_zoku_icon_tbl;
-    private int[] b_chk_area;
-    private short[] emy_ico_ptn_tbl;
+    // x, y offset and width, height of the touch area of monster images 0-3 (as btl_mon_size_tbl)
+    private short[][] btl_mon_tap_aera_ofs_tbl = new short[][]{ new short[]{ 0, 0, 100, 200 }, new short[]{ 0, 0, 100, 200 }, new short[]{ 0, 0, 100, 200 }, new short[]{ 0, 0, 100, 200 } };
+    // by skill: 0 picks the actor's motion from its state
+    private short[] skl_hatudou_motion_type = new short[83];
+    // (skill, model) pairs of enemies that change model for a skill: none
+    private short[] emy_skill_chg_model = new short[]{};
+    // camera offset by big boss (btl_no_big_boss_idx): none
+    public float[,] mon_size_camera_ofs = new float[,]{ { 0f, 0f, 0f } };
+    // icon of each monster attribute 1-4 (0 draws pattern 0)
+    private int[] mon_zoku_icon_tbl = new int[]{ 0, 180, 181, 182, 183 };
+    // the four enemy areas (5-13) that get a status panel
+    private int[] b_chk_area = new int[]{ 5, 6, 7, 8 };
+    // status icon pattern of enemy areas 5-13
+    private short[] emy_ico_ptn_tbl = new short[]{ 0, 0, 0, 0, 0, 0, 0, 0, 0 };
     void btl_msg_log_set(GameLib app, string msg, string msg2, int time){
 		app.btl_msg_log_tbl = msg + msg2;
 		// The stored time is cut to short, and a nonzero time gets 5 extra frames, so 60 keeps the

@@ -2,8 +2,14 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private int[][] b_key_tbl;
-    private short[] emy_tag_ptn_tbl;
+    // touch keys of the four left and four right battle commands, after the enemy areas' KEY_DIR_5-13
+    private int[][] b_key_tbl = new int[][]{
+        new int[]{ KEY_DIR_14, KEY_DIR_15, KEY_DIR_16, KEY_DIR_17 },
+        new int[]{ KEY_DIR_18, KEY_DIR_19, KEY_DIR_20, KEY_DIR_21 },
+    };
+    // name tag pattern of enemy areas 5-13
+    private short[] emy_tag_ptn_tbl = new short[]{ 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+    private string[] esc_ask_str;
 
     private void draw_2d_req(GameLib app, int efe_no, int x, int y)
     {
@@ -110,6 +116,168 @@ public partial class gameSystem
         }
 
         cam_layer = keep_cam_layer;
+    }
+
+    // The object of each effect slot; a slot is free while shared_data.efe_buff_data_efe_no holds -1.
+    private GameObject[] efe_buff_obj = new GameObject[200];
+
+    /// <summary>
+    /// Starts battle effect efe_no at (x, y, z), given in hundredths of a unit, aimed at battle
+    /// character tag - 1 (0 for none) and scaled by size, after wait frames; a negative wait is
+    /// given in hundredths of KEY_DIR_16 frames. hatudou_pos and target_pos are the points it goes
+    /// between. It counts in shared_data.effect_req_cnt until it ends. Returns its slot, or -1.
+    /// </summary>
+    private int effect_request(int efe_no, int x, int y, int z, int tag, int wait, float size, Vector3 hatudou_pos, Vector3 target_pos)
+    {
+        if (efe_no < 0)
+        {
+            return -1;
+        }
+        if (wait < 0)
+        {
+            wait = -wait * KEY_DIR_16 / 100;
+        }
+        int i = efe_particle_set_sub(efe_no, x / 100f, y / 100f, z / 100f, 0f, wait, size, size, hatudou_pos, target_pos, string.Empty, cam_layer, false);
+        if (i != -1)
+        {
+            shared_data.efe_buff_data_flg[i] = (short)tag;
+            shared_data.effect_req_cnt++;
+        }
+        return i;
+    }
+
+    private void effect_request2(int efe_no, int x, int y, int z, int tag, int wait, float size, Vector3 hatudou_pos, Vector3 target_pos)
+    {
+        effect_request(efe_no, x, y, z, tag, wait, size, hatudou_pos, target_pos);
+    }
+
+    private void efe_particle_set(int no, float x, float y, float z, float max_time, float scale_x, float scale_y, float start_time, Vector3 from, Vector3 to, string tagname)
+    {
+        efe_particle_set_sub(no, x, y, z, max_time, start_time, scale_x, scale_y, from, to, tagname, cam_layer, true);
+    }
+
+    /// <summary>
+    /// Puts effect no (the model "efe/efeNNNN", an empty object when there is none) at (x, y, z)
+    /// on camera layer, scaled, named tagname (or "efe" and the number), and shows it after
+    /// start_time frames; every caller passes max_time 0, so it runs as long as its animation
+    /// clip. req marks an effect its caller counted in req_efe_idx, which drops when it ends.
+    /// Returns its slot, or -1 when all 200 are taken.
+    /// </summary>
+    private int efe_particle_set_sub(int no, float x, float y, float z, float max_time, float start_time, float scale_x, float scale_y, Vector3 from, Vector3 to, string tagname, int layer, bool req)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            if (shared_data.efe_buff_data_efe_no[i] == -1)
+            {
+                string name = string.Format("efe/efe{0:D4}", no);
+                GameObject res = (GSYS.assetBundleResources != null) ? GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(name) + ".prefab") as GameObject : Resources.Load(name) as GameObject;
+                GameObject efe = (res != null) ? UnityEngine.Object.Instantiate(res) : new GameObject();
+                efe.name = (tagname != string.Empty) ? tagname : "efe" + no;
+                efe.transform.position = new Vector3(x, y, z);
+                efe.transform.localScale = new Vector3(scale_x, scale_y, 1f);
+                efe.layer = layer;
+                efe.SetActive(start_time <= 0f);
+                efe_buff_obj[i] = efe;
+                shared_data.efe_buff_data_efe_no[i] = (short)no;
+                shared_data.efe_buff_data_flg[i] = 0;
+                gameLibWork.efe_buff_data_mk_wait[i] = (short)start_time;
+                gameLibWork.efe_buff_data_end_flg[i] = 0;
+                gameLibWork.efe_buff_data_mode[i] = (sbyte)(req ? 1 : 0);
+                gameLibWork.efe_buff_hatudou_pos[i] = from;
+                gameLibWork.efe_buff_target_pos[i] = to;
+                return i;
+            }
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// Runs the effects one frame. A waiting effect shows when its wait is over. A shown one ends
+    /// once its animation clip has played (at once when it has none) and leaves the count it was
+    /// held in; one with a clip is then removed, one without (a looping particle) stays until its
+    /// owner or efe_all_reset removes it. A slot whose object is gone is freed.
+    /// </summary>
+    private void efe_control()
+    {
+        GameLib app = gameLibWork;
+        for (int i = 0; i < 200; i++)
+        {
+            GameObject efe = efe_buff_obj[i];
+            if (shared_data.efe_buff_data_efe_no[i] == -1 || (efe != null && app.efe_buff_data_end_flg[i] != 0))
+            {
+                continue;
+            }
+            Animation anim = (efe != null) ? efe.GetComponent<Animation>() : null;
+            float len = (anim != null && anim.clip != null) ? anim.clip.length * game_fps : -1f;
+            if (efe != null && app.efe_buff_data_mk_wait[i] > 0)
+            {
+                app.efe_buff_data_mk_wait[i]--;
+                efe.SetActive(app.efe_buff_data_mk_wait[i] == 0);
+                continue;
+            }
+            if (efe != null && -app.efe_buff_data_mk_wait[i] < len)
+            {
+                app.efe_buff_data_mk_wait[i]--;
+                continue;
+            }
+            if (app.efe_buff_data_end_flg[i] == 0)
+            {
+                app.efe_buff_data_end_flg[i] = 1;
+                if (app.efe_buff_data_mode[i] != 0)
+                {
+                    if (req_efe_idx > 0)
+                    {
+                        req_efe_idx--;
+                    }
+                }
+                else if (shared_data.effect_req_cnt > 0)
+                {
+                    shared_data.effect_req_cnt--;
+                }
+            }
+            if (efe == null || len >= 0f)
+            {
+                if (efe != null)
+                {
+                    UnityEngine.Object.Destroy(efe);
+                }
+                efe_buff_obj[i] = null;
+                shared_data.efe_buff_data_efe_no[i] = -1;
+            }
+        }
+    }
+
+    // Puts up to max of the shown effects on camera layer into this frame's 3D draw order.
+    private void draw_req_effect(int layer, int max)
+    {
+        for (int i = 0; i < 200 && max > 0; i++)
+        {
+            if (efe_buff_obj[i] != null && efe_buff_obj[i].activeSelf && efe_buff_obj[i].layer == layer)
+            {
+                g3d_req(efe_buff_obj[i], layer, -1);
+                max--;
+            }
+        }
+    }
+
+    // Removes every effect and frees its slot; every caller passes 0, 0.
+    private void efe_all_reset(int mode, int flg)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            if (efe_buff_obj[i] != null)
+            {
+                UnityEngine.Object.Destroy(efe_buff_obj[i]);
+            }
+            efe_buff_obj[i] = null;
+            shared_data.efe_buff_data_efe_no[i] = -1;
+        }
+        shared_data.effect_req_cnt = 0;
+    }
+
+    private void effect_work_init()
+    {
+        efe_all_reset(0, 0);
     }
 
     private void semi_auto_msg_get(GameLib app, int idx)
@@ -234,6 +402,28 @@ public partial class gameSystem
                 }
             }
         }
+    }
+
+    // The command in slot idx of the two command columns (commands 0 to 3 on the left, 4 to 7 on
+    // the right): mode 0 counts idx in the column the cursor is in (btl_com_pha), mode 1 over both
+    // columns, mode 2 in the right column.
+    private int get_btl_idx_to_com(GameLib app, int idx, int mode)
+    {
+        if (mode == 0)
+        {
+            return app.btl_com_pha * 4 + idx;
+        }
+        return (mode == 2) ? 4 + idx : idx;
+    }
+
+    // The slot of command com, the inverse of get_btl_idx_to_com for the same mode.
+    private int get_btl_com_to_idx(GameLib app, int com, int mode)
+    {
+        if (mode == 0)
+        {
+            return com - app.btl_com_pha * 4;
+        }
+        return (mode == 2) ? com - 4 : com;
     }
 
     private void btl_cock_draw(GameLib app)

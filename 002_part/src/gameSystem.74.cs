@@ -7,23 +7,34 @@ public partial class gameSystem
 	/// Model size class per image, indexed by img_no. It selects the position table block in
 	/// btl_chr_make.
 	/// </summary>
-	private sbyte[] btl_mon_model_size;
+	// monster images 0-3 (emy_chr_img_tbl): all of size class 0, the plain block
+	private sbyte[] btl_mon_model_size = new sbyte[]{ 0, 0, 0, 0 };
 
 
 
 	/// <summary>
 	/// Enemy width and height per image, indexed by img_no.
 	/// </summary>
-	private short[][] btl_mon_size_tbl;
+	private short[][] btl_mon_size_tbl = new short[][]{ new short[]{ 100, 200 }, new short[]{ 100, 200 }, new short[]{ 100, 200 }, new short[]{ 100, 200 } };
 
-	private short[] boss_tex_chg_monster;
+	// monsters whose texture changes as a boss or when petrified: none
+	private short[] boss_tex_chg_monster = new short[]{};
 
-	private short[] kachin_tex_chg_monster;
+	private short[] kachin_tex_chg_monster = new short[]{};
 
 	/// <summary>
 	/// Centre positions (x, y) indexed by area, or by the shifted area for larger enemy models.
 	/// </summary>
-	private short[][] btl_chr_cen_pos_tbl;
+	// players' areas 0-4 in a row along the bottom; enemies' areas 5-13 (and the blocks for larger models
+	// from 14, 23, 32 and 41) a grid of three by three above
+	private short[][] btl_chr_cen_pos_tbl = new short[][]{
+		new short[]{ 240, 480 }, new short[]{ 360, 480 }, new short[]{ 480, 480 }, new short[]{ 600, 480 }, new short[]{ 720, 480 },
+		new short[]{ 240, 120 }, new short[]{ 480, 120 }, new short[]{ 720, 120 }, new short[]{ 240, 220 }, new short[]{ 480, 220 }, new short[]{ 720, 220 }, new short[]{ 240, 320 }, new short[]{ 480, 320 }, new short[]{ 720, 320 },
+		new short[]{ 240, 120 }, new short[]{ 480, 120 }, new short[]{ 720, 120 }, new short[]{ 240, 220 }, new short[]{ 480, 220 }, new short[]{ 720, 220 }, new short[]{ 240, 320 }, new short[]{ 480, 320 }, new short[]{ 720, 320 },
+		new short[]{ 240, 120 }, new short[]{ 480, 120 }, new short[]{ 720, 120 }, new short[]{ 240, 220 }, new short[]{ 480, 220 }, new short[]{ 720, 220 }, new short[]{ 240, 320 }, new short[]{ 480, 320 }, new short[]{ 720, 320 },
+		new short[]{ 240, 120 }, new short[]{ 480, 120 }, new short[]{ 720, 120 }, new short[]{ 240, 220 }, new short[]{ 480, 220 }, new short[]{ 720, 220 }, new short[]{ 240, 320 }, new short[]{ 480, 320 }, new short[]{ 720, 320 },
+		new short[]{ 240, 120 }, new short[]{ 480, 120 }, new short[]{ 720, 120 }, new short[]{ 240, 220 }, new short[]{ 480, 220 }, new short[]{ 720, 220 }, new short[]{ 240, 320 }, new short[]{ 480, 320 }, new short[]{ 720, 320 },
+	};
 
 	/// <summary>
 	/// Resets all per-battle state before fighters are created. Counters such as btl_chr_max return
@@ -494,6 +505,68 @@ public partial class gameSystem
 			Glb.Wk.game_system.cobj_req_cnt[i] = -1;
 			Glb.Wk.game_system.cobj_req_layer[i] = -1;
 		}
+	}
+
+	/// <summary>
+	/// The fusion gauge is scr_hensu[279], 0 to 1000. The members who can join a fusion are the
+	/// character ids in btl_fusion_list (-1 for none), btl_fusion_list_max of them.
+	/// </summary>
+	private void fusion_data_init(gameSystem.GameLib app)
+	{
+		app.scr_hensu[279] = 0;
+		this.fusion_skill_chr_reset(app);
+	}
+
+	private void fusion_skill_chr_reset(gameSystem.GameLib app)
+	{
+		for (int i = 0; i < app.btl_fusion_list.Length; i++)
+		{
+			app.btl_fusion_list[i] = -1;
+		}
+		for (int i = 0; i < app.btl_fusion_repeat_flg.Length; i++)
+		{
+			app.btl_fusion_repeat_flg[i] = false;
+		}
+		app.btl_fusion_list_max = 0;
+	}
+
+	/// <summary>
+	/// Lists the party members, in the order of its six slots, as the fusion members.
+	/// </summary>
+	private void fusion_skill_list_get(gameSystem.GameLib app)
+	{
+		this.fusion_skill_chr_reset(app);
+		for (int i = 0; i < app.btl_fusion_list.Length; i++)
+		{
+			if (app.scr_hensu[269 + i] >= 0)
+			{
+				app.btl_fusion_list[app.btl_fusion_list_max++] = app.scr_hensu[269 + i];
+			}
+		}
+	}
+
+	private int fusion_skill_set_max(gameSystem.GameLib app)
+	{
+		return app.btl_fusion_list_max;
+	}
+
+	/// <summary>
+	/// Returns 1 when a fusion can start: the gauge is full, at least two members are listed and
+	/// none is running.
+	/// </summary>
+	private int fusion_use_chk(gameSystem.GameLib app)
+	{
+		if (app.scr_hensu[279] >= 1000 && this.fusion_skill_set_max(app) > 1 && app.btl_fusion_act_flg == 0)
+		{
+			return 1;
+		}
+		return 0;
+	}
+
+	private void fusion_gage_add(gameSystem.GameLib app, int num)
+	{
+		int gage = app.scr_hensu[279] + num;
+		app.scr_hensu[279] = (short)((gage > 1000) ? 1000 : gage);
 	}
 
 	/// <summary>

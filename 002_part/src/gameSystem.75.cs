@@ -4,9 +4,10 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem
 {
-    UnityEngine.GameObject[] gobj2d_tbl;
+    UnityEngine.GameObject[] gobj2d_tbl = new UnityEngine.GameObject[10];
 
-    float[]		mon_marukage_scale_tbl;
+    // shadow scale by monster image 0-3
+    float[]		mon_marukage_scale_tbl = new float[]{ 1f, 1f, 1f, 1f };
 
     //-------------------------------------------------------------------------
     // 敵モデル表示
@@ -58,6 +59,17 @@ public partial class gameSystem
                 animatorComponents[obj_cnt].Play(state.nameHash, -1, (float)(srnd(app) % KEY_DIR_16) / (float)30);
             }
         }
+    }
+
+    //-------------------------------------------------------------------------
+    // round shadow
+    void btl_obj_marukage_set( int no ,int kage_no ,float scale )
+    {
+        // The round shadow model goes into object kage_no, hung from the "shadow" node of object
+        // no (from its origin when it has none) and spread flat by scale.
+        GSYS.fbx_data_read( kage_no ,"mon/marukage" ,"fbx" );
+        GSYS.obj_parent_set( no ,kage_no ,"shadow" );
+        M_postScale( kage_no ,scale ,1f ,scale );
     }
 
     //-------------------------------------------------------------------------

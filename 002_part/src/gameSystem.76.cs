@@ -1,13 +1,20 @@
 public partial class gameSystem {
-    private short[] eve_btl_esc_tbl;
-    private float[,] btl_result_pos_tbl;
-    private short[][] ran_efe_draw_tbl;
-    private short[][] ran_end_efe_draw_tbl;
-    private short[][] ran_dam_draw_wait;
-    private int[] non_jaaku_mon_tbl;
-    private int[] item_heal_hp_add_tbl;
-    private int[] item_heal_mp_add_tbl;
-    private short[] item_skill_gage_add_tbl;
+    // event battles (scr_hensu[317]) that can always be fled: none
+    private short[] eve_btl_esc_tbl = new short[]{};
+    // x, y, z, rotation x, y, z: row 0 a lone member, rows 1-5 slots 0-4 (the actor in slot 0), one unit apart
+    private float[,] btl_result_pos_tbl = new float[,]{
+        { 0f, 0f, 0f, 0f, 0f, 0f },
+        { 0f, 0f, 0f, 0f, 0f, 0f }, { -1f, 0f, 0f, 0f, 0f, 0f }, { 1f, 0f, 0f, 0f, 0f, 0f }, { -2f, 0f, 0f, 0f, 0f, 0f }, { 2f, 0f, 0f, 0f, 0f, 0f },
+    };
+    // per-hit and closing effects and hit waits of multi-hit skills, and the monsters that are not evil: none
+    private short[][] ran_efe_draw_tbl = new short[][]{};
+    private short[][] ran_end_efe_draw_tbl = new short[][]{};
+    private short[][] ran_dam_draw_wait = new short[][]{};
+    private int[] non_jaaku_mon_tbl = new int[]{};
+    // amounts restored, by item data column 2: HP from 1 (item_dat_tbl holds 1-16), MP from 12, skill gauge from 72
+    private int[] item_heal_hp_add_tbl = new int[]{ 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100, 100 };
+    private int[] item_heal_mp_add_tbl = new int[]{ 50, 50, 50, 50, 50 };
+    private short[] item_skill_gage_add_tbl = new short[]{ 100 };
 
     /// <summary>
     /// Sets up an item use by the acting character (btl_act_que_tbl[0]) from inventory slot i_idx
@@ -102,9 +109,9 @@ public partial class gameSystem {
 			a = 0;
             for (; a < app.tag_set_idx_max; a++) {
                 if (app.btl_tag_set_tbl[a] != -1) {
-                    app.efe_pos[0] = 0f;
-                    app.efe_pos[1] = 0f;
-                    app.efe_pos[2] = 0f;
+                    app.efe_pos[0] = 0;
+                    app.efe_pos[1] = 0;
+                    app.efe_pos[2] = 0;
                     efe_pos_set(app, app.btl_tag_set_tbl[a], 0);
                     b = effect_request(item_effect_no_tbl[app.have_item_list[i_idx]][0], app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[a] + 1, KEY_DIR_20 + app.btl_req_wait_time[app.btl_tag_set_tbl[a]], btl_efe_size_get(app, app.btl_tag_set_tbl[a]), tag_pos_vec_get(app, app.btl_act_que_tbl[0]), tag_pos_vec_get(app, app.btl_tag_set_tbl[a]));
 					// effect_request can return -1. battle_efe_idx then keeps the last valid
@@ -718,6 +725,25 @@ public partial class gameSystem {
             });
         }
         return i;
+    }
+
+    /// <summary>
+    /// Rolls one weapon id among 100..219 that some character can equip (item_dat_tbl column 3 not
+    /// 0), or -1 when none can. Nothing is added; the caller only shows its drop effect.
+    /// </summary>
+    private int randam_weapon_get(GameLib app, int emy_lv) {
+        int a;
+        int cnt = 0;
+        int[] list = new int[120];
+        for (a = 100; a < 220; a++) {
+            if (item_dat_tbl[a][3] != 0) {
+                list[cnt++] = a;
+            }
+        }
+        if (cnt == 0) {
+            return -1;
+        }
+        return list[srnd(app) % cnt];
     }
 
     private void btl_eve_work_init(GameLib app) {

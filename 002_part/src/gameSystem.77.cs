@@ -1,14 +1,26 @@
+using System.Linq;
 using UnityEngine;
 
 public partial class gameSystem {
-    private int[] map_not_set_monster_tbl;
+    // Monsters are 0-301 (301 is the highest number monster_boss_chk names); monster f (0-28)
+    // is the one of field f. These are the monsters no map group holds.
+    private int[] map_not_set_monster_tbl = Enumerable.Range(29, 273).ToArray();
     private int map_not_set_monster_tbl_cnt;
-    private short[][] monster_skill_tbl;
-    private short[][] monster_group_tbl;
-    private short[][] monster_dat_tbl2;
-    private short[][] monster_stat_tbl;
-    private float[] fuyuu_pos_ofs;
-    private string[] hako_name_tbl;
+    // per monster, five skills: the skills 80-82 that no player group holds, -120 for none as btl_init sets
+    private short[][] monster_skill_tbl = Enumerable.Range(0, 302).Select(m => new short[] { 80, 81, 82, -120, -120 }).ToArray();
+    // random groups 0-28, group f of field f: monster f, 1 to 3 of them, no limited monster
+    private static short[][] monster_group_tbl = Enumerable.Range(0, 29).Select(f => new short[] { (short)f, (short)f, (short)f, (short)f, 1, 3, -1, -1 }).ToArray();
+    // per monster: image (emy_chr_img_tbl holds images 0-3), size kind, scale %, level, -, habitat point (field)
+    private short[][] monster_dat_tbl2 = Enumerable.Range(0, 302).Select(m => new short[] { (short)(m % 4), 0, 100, (short)(1 + 3 * (m % 29)), 0, (short)(m % 29) }).ToArray();
+    // rows by level 0-98, percent of the set1_022 value for each of the 9 scaled fields: 100 at level 1, 10 more a level
+    private short[][] monster_stat_tbl = Enumerable.Range(0, 99).Select(lv => Enumerable.Repeat((short)(100 + 10 * lv), 9).ToArray()).ToArray();
+    private string[] monster_name_tbl = Enumerable.Range(0, 302).Select(m => "モンスター" + m).ToArray();
+    // per monster, overrides monster_dat_tbl2 column 5 unless 0xffff (which marks trap-only monsters)
+    private int[] monster_life_tbl = Enumerable.Range(0, 302).Select(m => m % 29).ToArray();
+    // hover offset of a floating enemy by frame 0-19
+    private float[] fuyuu_pos_ofs = new float[]{ 0f, 0.03f, 0.06f, 0.08f, 0.1f, 0.1f, 0.08f, 0.06f, 0.03f, 0f, 0f, -0.03f, -0.06f, -0.08f, -0.1f, -0.1f, -0.08f, -0.06f, -0.03f, 0f };
+    // names of the treasure boxes, monsters 999-1004
+    private string[] hako_name_tbl = new string[]{ "宝箱0", "宝箱1", "宝箱2", "宝箱3", "宝箱4", "宝箱5" };
 
     private int non_death_chk(gameSystem.GameLib app, int idx)
     {
@@ -784,6 +796,17 @@ public partial class gameSystem {
     private int emy_draw_rate_get(gameSystem.GameLib app, int idx)
     {
         return 100;
+    }
+
+    private int get_btl_obj_layer(gameSystem.GameLib app, int idx, int mode)
+    {
+        // A battler faded out to alpha 0 goes to KEY_DIR_6, the layer no camera draws (as in
+        // g3d_del_req); any other is drawn on the current layer. The one caller passes mode 0.
+        if (app.btl_chr_alpha[idx] == 0)
+        {
+            return KEY_DIR_6;
+        }
+        return cam_layer;
     }
 
     private string emy_name_get(gameSystem.GameLib app, int idx)

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 public partial class gameSystem {
 	private int[] tag_idx;
-	private byte[] atk_anim_wait_tbl;
+	// frames of the three phases of a plain attack animation
+	private byte[] atk_anim_wait_tbl = new byte[]{ 10, 10, 10 };
 
 	/// <summary>
 	/// Fills up to num7 steal messages for one steal skill on target idx. mode 2 takes only the

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    private string del_motion_name;
+    // the three choices after a lost battle, by selAsk: revive (0), retry (1), give up (2)
+    private string[] retry_str = new string[]{ "復活する", "リトライする", "あきらめる" };
     //--------------------------------------------------------
     // 戦闘データ初期設定
     //--------------------------------------------------------
@@ -139,7 +142,7 @@ public partial class gameSystem
         } else {
             // During a combo or fusion action, the animation and text timers start at KEY_DIR_16
             // instead of zero.
-            app.btlaniTime = app.moji_time = (short) KEY_DIR_16;
+            app.btlaniTime = (short)(app.moji_time = KEY_DIR_16);
             app.skill_act_flg = false;
         }
 
@@ -153,7 +156,7 @@ public partial class gameSystem
         app.reflect_cnt = app.reflect_cnt_keep = 0;
         app.double_atk_death_time = -1;
 
-        app.mov_chk_cnt = app.efe_chk_cnt = 0;
+        app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = 0);
         app.btlaniTime2 = -1;
         app.btl_shouhi_ep = app.btl_shouhi_hp = 0;
 

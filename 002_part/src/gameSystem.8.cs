@@ -1,6 +1,7 @@
 using System;
 public partial class gameSystem
 {
+    private bool isTimeUp;
     /// <summary>
     /// Runs one frame for character num. It returns gchr_move_add's result, or 2 when a push
     /// started an event and the script step was put off.
@@ -620,7 +621,7 @@ public partial class gameSystem
                         app.gchr_rot_add_frame[num] = 0;
                         if (app.move_pyon_rot_frame[num5][app.move_pos_idx[num5]] != 0)
                         {
-                            app.gchr_rot_add_frame[num] = (short)(app.move_pyon_rot_frame[num5][app.move_pos_idx[num5]]);
+                            app.gchr_rot_add_frame[num] = (sbyte)(app.move_pyon_rot_frame[num5][app.move_pos_idx[num5]]);
                             app.gchr_rot_add_frame_add[num] = app.gchr_rot_add_frame[num];
                         }
                         num14 = 1;
@@ -899,5 +900,43 @@ public partial class gameSystem
                 app.gchr_blend_add_num[num] = app.move_blend_add_base[moveChrIdx];
             }
         }
+    }
+    /// <summary>
+    /// Runs a hop set by a script step: gchr_z rises by gchr_add_zspd a frame up to gchr_add_z and
+    /// comes down the same way (both in the 1/4096 pixel units of gchr_z), and the model follows.
+    /// The hop ends on the ground with gchr_add_z cleared. Returns 1 while hopping.
+    /// </summary>
+    private int chr_pyon_exec(GameLib app, int num)
+    {
+        if (app.gchr_add_z[num] == 0)
+        {
+            return 0;
+        }
+        if (app.gchr_add_zspd[num] == 0)
+        {
+            app.gchr_add_zspd[num] = app.gchr_add_z[num];
+        }
+        app.gchr_z[num] += app.gchr_add_zspd[num];
+        if (app.gchr_add_zspd[num] > 0 && app.gchr_z[num] >= app.gchr_add_z[num])
+        {
+            app.gchr_z[num] = app.gchr_add_z[num];
+            app.gchr_add_zspd[num] = -app.gchr_add_zspd[num];
+        }
+        else if (app.gchr_add_zspd[num] < 0 && app.gchr_z[num] <= 0)
+        {
+            app.gchr_z[num] = 0;
+            app.gchr_add_z[num] = 0;
+            app.gchr_add_zspd[num] = 0;
+        }
+        Project3D.FieldManager.ObjectPosHigh(num, 9999, app.gchr_z[num] / 4096f / 60f, 0f);
+        return 1;
+    }
+    /// <summary>
+    /// A script time in frames of the game's rate, as the seconds the 3D side takes: 15 frames at
+    /// 30 fps give 0.5.
+    /// </summary>
+    private float move_time_3d_calc(float time)
+    {
+        return time / game_fps;
     }
 }

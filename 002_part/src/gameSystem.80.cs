@@ -1,20 +1,25 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.PlayerLoop;
 
 public partial class gameSystem
 {
-	float[] btl_spd_tbl;
+	// animation speed by the auto setting sys_save[152] (0-2)
+	float[] btl_spd_tbl = new float[]{ 1f, 1.5f, 2f };
 	int req_efe_idx, req_efe_idx2;
 	int req_efe_speed;
 	int req_efe_delay;
 	float req_efe_size;
-	short[][] world_ptn_btl_btbg_tbl;
-	short[][] world_ptn_btl_btbg_tbl2;
-	float[][][] btl_chr_pos_dat_sub;
-	sbyte[][] bt_map_kousei_dat_sub;
-	sbyte[][] bt_map_kousei_dat_sub2;
+	// {first, last, background} of the world map's tiles and terrain: all of it background 1, the reader's default
+	short[][] world_ptn_btl_btbg_tbl = new short[][]{ new short[]{ 0, 32767, 1 } };
+	short[][] world_ptn_btl_btbg_tbl2 = new short[][]{ new short[]{ 0, 32767, 1 } };
+	// by party size 1-6: x, y, z and angles of each member, in a row one unit apart about x 0
+	float[][][] btl_chr_pos_dat_sub = Enumerable.Range(1, 6).Select(n => Enumerable.Range(0, n).Select(i => new float[]{ i - (n - 1) / 2f, 0f, 0f, 0f, 0f, 0f }).ToArray()).ToArray();
+	// bt_map_kousei_dat rows to pick from, by background 0-28 and by map 0-29: the one row, 0
+	sbyte[][] bt_map_kousei_dat_sub = Enumerable.Range(0, 29).Select(f => new sbyte[]{ 0 }).ToArray();
+	sbyte[][] bt_map_kousei_dat_sub2 = Enumerable.Range(0, 30).Select(m => new sbyte[]{ 0 }).ToArray();
 
 
 
@@ -586,6 +591,20 @@ public partial class gameSystem
 			for (j = 0; j < KEY_DIR_16; j++) app.btl_get_skill[i][j] = 0;
 		}
 	}
+	/// <summary>
+	/// "Now Loading..." centred on the black loading screen, its brightness pulsing with par (the
+	/// percent from icade_col_par_get).
+	/// </summary>
+	private void draw_now_loading(GameLib app, int tim, int par)
+	{
+		int c = 255 * par / 100;
+		__setColor(app, (c << 16) | (c << 8) | c);
+		drawStringCenter("Now Loading...", 480, 310);
+	}
+	private void pha_btl(GameLib app)
+	{
+		throw new NotImplementedException("pha_btl");
+	}
 	private void pha_btl_ini(GameLib app)
 	{
 		btl_chr_obj_layer_reset();
@@ -879,5 +898,33 @@ public partial class gameSystem
 		_fillRect(0, 0, 960, 640);
 		btl_no_big_chk(app);
 		draw_now_loading(app, app.sysTim, icade_col_par_get());
+	}
+
+	/// <summary>
+	/// Marks a battle against a monster of one of the two size kinds that fill every area: kind 8
+	/// sets btl_no_big_flg3 and kind 2 btl_no_big_flg2. Either sets btl_no_big_flg, and the camera
+	/// is then moved by row btl_no_big_boss_idx (the size kind) of mon_size_camera_ofs.
+	/// </summary>
+	private void btl_no_big_chk(GameLib app)
+	{
+		app.btl_no_big_flg = app.btl_no_big_flg2 = app.btl_no_big_flg3 = false;
+		app.btl_no_big_boss_idx = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			int mon_no = app.now_monster_group_tbl[i];
+			// btl_init has cleared monster_dat_tbl, so the size kind comes from the monster's own row.
+			if (mon_no < 0 || mon_no >= monster_dat_tbl2.Length)
+			{
+				continue;
+			}
+			int size = monster_dat_tbl2[mon_no][1];
+			if (size == 8 || size == 2)
+			{
+				app.btl_no_big_flg = true;
+				app.btl_no_big_flg3 |= (size == 8);
+				app.btl_no_big_flg2 |= (size == 2);
+				app.btl_no_big_boss_idx = size;
+			}
+		}
 	}
 }

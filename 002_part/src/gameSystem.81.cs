@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,15 +7,19 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 public partial class gameSystem {
 
-    private short[][] btl_mon_thk_tbl;
-    private short[] un_learning_skl_list;
+    // monster behaviour rows by btl_mst_thk: [0], then condition records of 6 up to a -1; row 0 has none
+    private short[][] btl_mon_thk_tbl = new short[][]{ new short[]{ 0 } };
+    private short[] un_learning_skl_list = new short[]{};
     /// <summary>
     /// Per background: [0] is the layer count, then 10 values per layer: signed pattern count, base
     /// pattern, start x, start y, end x, end y, repeat count, cycle length, frames per pattern.
     /// </summary>
-    private short[][] bt_map_kousei_dat;
-    private short[] hanten_emy_model_tbl;
-    private int[][] soubi_kouka_tbl;
+    // one with no 2D layers: the battle map is the 3D model alone
+    private short[][] bt_map_kousei_dat = new short[][]{ new short[]{ 0 } };
+    // enemy models drawn mirrored: none
+    private short[] hanten_emy_model_tbl = new short[]{};
+    // by equipment 100-480 (id - 100): effect 1, effect 2 and their values; none has one
+    private int[][] soubi_kouka_tbl = Enumerable.Range(0, 381).Select(i => new int[] { 0, 0, 0, 0 }).ToArray();
     
                     private void btl_map_draw(gameSystem.GameLib app,int ofs_x,int ab_col,int mode)
                 {
@@ -662,7 +667,7 @@ app.btl_chr_hp_write[i]>0){	/* １体生きてないか見る */
 		case 111:
 			// Speech starts once, lasting 40 frames, or 15 while escaping.
 			if(app.startbtlaniTime==0 && mode==0 ){
-				app.btlaniTime=app.moji_time=30+10;
+				app.btlaniTime=(short)(app.moji_time=30+10);
 				app.startbtlaniTime=app.btlaniTime;
 				app.speak_tbl_idx = btl_mon_thk_tbl[app.btl_mst_thk[ev_chr]][ev_no+4];
 				app.Attack_Target = -1;
@@ -670,7 +675,7 @@ app.btl_chr_hp_write[i]>0){	/* １体生きてないか見る */
 				app.kaiwa_flg=true;
 				if(app.btl_esc_flg){
 					btl_msg_set(app , app.speak_tbl_idx , 15); 
-					app.btlaniTime=app.moji_time=15;
+					app.btlaniTime=(short)(app.moji_time=15);
 				}else{
 					btl_msg_set(app , app.speak_tbl_idx , 30+10); 
 				}

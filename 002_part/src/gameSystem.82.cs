@@ -5,18 +5,25 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 	private int updateBustupPosion;
+	private int firstBustupPosion;
+	private int defBustupPosion;
 	private int maxTimeHideScrWindow;
+	private int cntTimeHideScrWindow;
+	private bool isSetTimeHideScrWindow;
+	private bool actMessageGameWait;
+	private bool isHideWindowMessageGameWait;
 	private int messageGameWaitParaCnt;
 	/** 画面設定 */
 	private SetumeiWinCtrl[] workSetumeiWinCtrl = new SetumeiWinCtrl[2];
 	/** キャラクター立ち絵設定：位置情報 */
-	private int[] charBusupPosion;											/* キャラクター立ち絵設定：位置情報 */
+	private int[] charBusupPosion = new int[100];											/* キャラクター立ち絵設定：位置情報 */
 	/** メッセージウェイトパラメータ */
 	private MessageGameWaitPara[] messageGameWaitPara = new MessageGameWaitPara[2];
 	/** 画像制御情報 */
 	private ImgCtrl[] imgCtrl = new ImgCtrl[8];
 	/** カメラ名アクセス用 */
-	private GameObject[] gcam_tbl = { null };
+	// slot 0 stays empty; g2d_init makes the 2D layer cameras 1-9, as gcam_tbl_en and gobj2d_tbl
+	private GameObject[] gcam_tbl = new GameObject[10];
 	/** 日本語版：画面設定テーブル*/
 	private SetumeiWinTbl[] JpnSetumeiWinTbl = { 
 		new SetumeiWinTbl(new int[]{(int)global_defineitem.item_IDM060, 1, (int)global_defineitem.item_IDM084, 6, (int)global_defineitem.item_IDM082, 37, (int)global_defineitem.item_IDM096, 38, (int)global_defineitem.item_IDM090, 42, (int)global_defineitem.item_IDM102, 42, (int)global_defineitem.item_IDM108, 42, (int)global_defineitem.item_IDM118, 44, -1, 0}),

@@ -6,6 +6,7 @@ public partial class gameSystem
 {
 	private int old_font_size;
 	private string mem_path;
+	private int draw_pos_bai_flg, draw_cut_bai_flg;
 
 	// soft key labels, KEY_DIR_28 of them; "" is label 0 (no label)
 	private static string[] sftKeyTbl = new string[]{
@@ -14,6 +15,14 @@ public partial class gameSystem
 		"キー20", "キー21", "キー22", "キー23", "キー24", "キー25", "キー26", "キー27", "キー28", "キー29",
 		"キー30", "キー31", "キー32", "キー33", "キー34", "キー35", "キー36", "キー37", "キー38", "キー39",
 		"キー40", "キー41",
+	};
+	// the same labels for the English build
+	private static string[] e_sftKeyTbl = new string[]{
+		"", "Key1", "Key2", "Key3", "Key4", "Key5", "Key6", "Key7", "Key8", "Key9",
+		"Key10", "Key11", "Key12", "Key13", "Key14", "Key15", "Key16", "Key17", "Key18", "Key19",
+		"Key20", "Key21", "Key22", "Key23", "Key24", "Key25", "Key26", "Key27", "Key28", "Key29",
+		"Key30", "Key31", "Key32", "Key33", "Key34", "Key35", "Key36", "Key37", "Key38", "Key39",
+		"Key40", "Key41",
 	};
 
 	// sin 0..90 degrees in 16.16 fixed point (callers divide by 65536)
@@ -236,6 +245,11 @@ public partial class gameSystem
 		drawRoundRectPoly(sx, sy, aw, ah, x, y, 0, shared_data.now_col, 1);
 	}
 
+	private void fillRoundRect(int x, int y, int sx, int sy, int aw, int ah)
+	{
+		fillRoundRectPoly(sx, sy, aw, ah, x, y, 0, shared_data.now_col, 1);
+	}
+
 	private void fillRectPolyAng(int x, int y, int z, int wh, int ht, int color, int flg, int ang)
 	{
 		if (flg == 1)
@@ -309,6 +323,21 @@ public partial class gameSystem
 		// by Time.timeScale.
 		return ((long)(Time.realtimeSinceStartup * 1000));
     }
+
+	// Unity's pause hook: leaving the app (browser, purchase) notes the time, which paint adds to
+	// the start time on return; coming back asks paint for its one-frame resume handling.
+	public static void OnApplicationPauseSub(bool pause)
+	{
+		gameSystem gs = Glb.Wk.game_system;
+		if (pause)
+		{
+			gs.gameLibWork.suspendTime = gs.currentTimeMillis();
+		}
+		else
+		{
+			gs.gameLibWork.Pause_flg = 1;
+		}
+	}
 
 	private int setFont(int fno, int size)
 	{
@@ -709,6 +738,16 @@ public partial class gameSystem
 		shared_data.bgm_no = -1;
 	}
 
+	// With the BGM switched off (sys_save[2]) or all sound muted (sys_save[KEY_DIR_6]), the BGM
+	// channel is stopped; bgm_no keeps the track, as bgm_req records it while muted.
+	private void snd_on_off_chk(GameLib app)
+	{
+		if ((app.sys_save[2] == 0) || (app.sys_save[KEY_DIR_6] != 0))
+		{
+			Slb.SndDrv.se_stop(Slb.AudioTable.CH_BGM);
+		}
+	}
+
 	private int get_str_width(string str)
 	{
 		return str_getWidth(str);
@@ -717,6 +756,15 @@ public partial class gameSystem
 	private int get_sqrt(GameLib app, long r)
 	{
 		return get_sqrt(r);
+	}
+
+	// Integer square root, rounded down; 0 for r of 0 or less.
+	private int get_sqrt(long r)
+	{
+		long x = (r <= 0) ? 0 : (long)Math.Sqrt((double)r);
+		while (x * x > r) x--;
+		while ((x + 1) * (x + 1) <= r) x++;
+		return (int)x;
 	}
 
 	void data_move_byte2byte(sbyte[] dbuf, sbyte[] sbuf, int dofs, int sofs, int size)
@@ -986,6 +1034,33 @@ public partial class gameSystem
 		}
 		Buffer.BlockCopy(dataWork, 0, data, 0, len);
 		return len;
+	}
+
+	// Record idx is "savedata{idx}": len bytes of buf from ofs are written as the record. Returns
+	// len, or -1 when it could not be written.
+	private int data_idx_save(GameLib app, sbyte[] buf, int idx, int ofs, int len)
+	{
+		sbyte[] work = buf;
+		if (ofs != 0)
+		{
+			work = new sbyte[len];
+			data_move_byte2byte(work, buf, 0, ofs, len);
+		}
+		return setRecord(app, idx, work, len);
+	}
+
+	// The shorts go low byte first, as data_move_short2byte lays them out.
+	private int data_idx_save_short(GameLib app, short[] buf, int idx, int ofs, int len)
+	{
+		sbyte[] work = new sbyte[len * 2];
+		data_move_short2byte(work, buf, 0, ofs, len);
+		return setRecord(app, idx, work, len * 2);
+	}
+
+	// Reads at most len bytes of record idx into buf. Returns the count, or -1 when there is none.
+	private int data_idx_load(GameLib app, sbyte[] buf, int idx, int len)
+	{
+		return getRecord(app, idx, buf, len);
 	}
 
 	private int java_get_bar_data(GameLib app, int name, sbyte[] buff, int pack, int ofs)

@@ -20,11 +20,16 @@ public partial class gameSystem
 
 	public static int sjis_set_flg;
 
+	// The Japanese-version flag is the program's own (Glb.japan).
+	public static bool japan { get { return Glb.japan; } }
+
 	private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
 
 	private Hashtable uni = new Hashtable();
 
 	public string nums = "123456789";
+	// 10 to the power of each width 1-9, added to pad a number with zeros; width 0 adds nothing
+	private static int[] num_keta_tbl = new int[]{ 0, 10, 100, 1000, 10000, 100000, 1000000, 10000000, 100000000, 1000000000 };
 
 
 	private sbyte[] img_load_type = new sbyte[3097];
@@ -60,8 +65,13 @@ public partial class gameSystem
 		"eng_stone"
 	};
 
+	// captions of the two answer buttons; button 0, the confirming one, shows ask_str[1]
+	private static string[] ask_str = new string[]{ "いいえ", "はい" };
+
 	/// <summary>
-	/// Row 0 holds the selection buttons' left x, width and horizontal step.
+	/// Row 0 holds the selection buttons' left x, width and horizontal step. sel_window_draw_sub
+	/// takes row n-1 for n text buttons (rows 2-4: a column of 376 wide buttons 50 apart) and row
+	/// n+4 for n portraits (rows 5-10: 140 wide tiles 150 apart, centred in the 944 window).
 	/// </summary>
 	private short[,] sel_btn_pos_tbl = new short[,]
 	{
@@ -74,6 +84,51 @@ public partial class gameSystem
 			228,
 			91,
 			252
+		},
+		{
+			146,
+			376,
+			50
+		},
+		{
+			146,
+			376,
+			50
+		},
+		{
+			146,
+			376,
+			50
+		},
+		{
+			402,
+			140,
+			150
+		},
+		{
+			327,
+			140,
+			150
+		},
+		{
+			252,
+			140,
+			150
+		},
+		{
+			177,
+			140,
+			150
+		},
+		{
+			102,
+			140,
+			150
+		},
+		{
+			27,
+			140,
+			150
 		}
 	};
 
@@ -321,6 +376,12 @@ public partial class gameSystem
 		}
 	}
 
+	private void java__drawImageNum(int num, int x, int y)
+	{
+		// The whole image, with its top-left corner at x, y.
+		this.IdrawImageNumCut(num, x, y, 0, 0, this.Iget_image_width(num), this.Iget_image_height(num));
+	}
+
 	private void java_image_ptn_set_file(gameSystem.GameLib app, string file, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int cen_flg)
 	{
         // This is a local copy. shared_data.cut_cen_idx is not advanced, so every call writes
@@ -370,7 +431,7 @@ public partial class gameSystem
 								}
 								if (i % 6 < 4)
 								{
-									app.all_ptn[num3++] = (int)ptnTbl[i];
+									app.all_ptn[num3++] = (short)ptnTbl[i];
 								}
 								else
 								{
@@ -383,7 +444,7 @@ public partial class gameSystem
 								{
 									app.all_idx[num2++] = (sbyte)imgIdx;
 								}
-								app.all_ptn[num3++] = (int)ptnTbl[i];
+								app.all_ptn[num3++] = (short)ptnTbl[i];
 							}
 						}
 					}
@@ -442,7 +503,7 @@ public partial class gameSystem
 							}
 							if (i % 6 < 4)
 							{
-								app.all_ptn[num2++] = (int)ptnTbl[i];
+								app.all_ptn[num2++] = (short)ptnTbl[i];
 							}
 							else
 							{
@@ -455,7 +516,7 @@ public partial class gameSystem
 							{
 								app.all_idx[num++] = (sbyte)imgIdx;
 							}
-							app.all_ptn[num2++] = (int)ptnTbl[i];
+							app.all_ptn[num2++] = (short)ptnTbl[i];
 						}
 					}
 				}
@@ -989,6 +1050,16 @@ public partial class gameSystem
 		return (float)((double)f * 3.141592653589793 / 180.0);
 	}
 
+	// Turns the point pos[0], pos[1] by ang degrees about (cx, cy), the way roll_vert turns sprite corners.
+	private void spr_rotate2(int ang, int cx, int cy, int[] pos)
+	{
+		double r = (double)this.toRadians((float)ang);
+		int px = pos[0] - cx;
+		int py = pos[1] - cy;
+		pos[0] = cx + (int)Math.Round((double)px * Math.Cos(r) + (double)py * Math.Sin(r));
+		pos[1] = cy + (int)Math.Round(-(double)px * Math.Sin(r) + (double)py * Math.Cos(r));
+	}
+
 	private int j_abs(int num)
 	{
 		// int.MinValue has no positive counterpart and is returned unchanged.
@@ -1181,7 +1252,7 @@ public partial class gameSystem
 									// again.
 									if (app.battle_flg && app.btl_shouhi_agp_num != 0)
 									{
-										gameSystem.sint_add(app, app.kakin_hensu, 0, app.btl_shouhi_agp_num);
+										this.sint_add(app, app.kakin_hensu, 0, app.btl_shouhi_agp_num);
 										this.data_idx_save_short(app, app.kakin_hensu, 6, 0, app.kakin_hensu.Length);
 										this.kakin_point_update(app);
 										app.btl_shouhi_agp_num = 0;

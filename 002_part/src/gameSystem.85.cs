@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.IO;
 using UnityEngine.Analytics;
@@ -10,6 +11,7 @@ using UnityStandardAssets.ImageEffects;
 public partial class gameSystem
 {
 	private float view_scale;
+	private float view_x, view_y;
 	private bool network_act;
 	private int news_flg;
 	private int web_view_ctrl_pha;
@@ -24,6 +26,23 @@ public partial class gameSystem
 	private int notify_x, notify_y, notify_dy, notify_spd, notify_w, notify_h, notify_th, notify_mh;
 	private int n_icon_x, n_icon_w;
 	public static string without_string;
+	private int[] gcam_tbl_en = new int[10];
+	private static ArrayList logfile;
+	private static int log_file_cnt;
+	private int[] analytics_item_req_idx = new int[KEY_ALL_WORK_IDX];
+	private int[] analytics_item_req_val = new int[KEY_ALL_WORK_IDX];
+	private int analytics_item_cnt;
+	// events 0-119: category, action (the event name), label (the parameter key), value ({0} takes the number)
+	private string[][] analytics_send_str = Enumerable.Range(0, KEY_ALL_WORK_IDX).Select(i => new string[]{ "game", "event" + i, "value", "{0}" }).ToArray();
+	// paid items {-, -, item, count sold together}: item 479, the ticket gatya category 2 counts, singly;
+	// and per row {analytics event, 1: sent}, ending at -1
+	private int[,] kakin_item_para = new int[,]{ { 0, 0, 479, 1 } };
+	private int[][] analytics_item_send_idx_tbl = new int[][]{ new int[]{ 1, 1 }, new int[]{ -1, 0 } };
+	private sbyte[][] analytics_option_mem;
+	// {sys_save offset, offset, rule, analytics event} ending at -1: no option change is reported
+	private int[][] opt_chg_chk_tbl = new int[][]{
+		new int[]{ -1, -1, 0, 0 },
+	};
 
 	/***************************
 	  初期化
@@ -387,6 +406,39 @@ public partial class gameSystem
 		GSYS.webViewPageDown();
 	}
 
+	// The native web view. There is none on this machine: these keep what was asked of it (the
+	// page, its margins, whether it is open, and the pages scrolled).
+	private static string web_view_req_url;
+	private static int[] web_view_req_margin = new int[4];
+	private static bool web_view_req_open;
+	private static int web_view_req_page;
+
+	public static void webViewReq(string url, int ml, int mt, int mr, int md) {
+		web_view_req_url = url;
+		web_view_req_margin[0] = ml;
+		web_view_req_margin[1] = mt;
+		web_view_req_margin[2] = mr;
+		web_view_req_margin[3] = md;
+		web_view_req_page = 0;
+		web_view_req_open = true;
+	}
+
+	public static void webViewExit() {
+		web_view_req_open = false;
+	}
+
+	public static void webViewPageUp() {
+		if ( web_view_req_open && web_view_req_page > 0 ) {
+			web_view_req_page--;
+		}
+	}
+
+	public static void webViewPageDown() {
+		if ( web_view_req_open ) {
+			web_view_req_page++;
+		}
+	}
+
 
 	/***************************
 	  ANALYTICS アイテム送信
@@ -574,6 +626,7 @@ public partial class gameSystem
 
 
 	private void analytics_option_change_chk_init() {
+		analytics_option_mem = new sbyte[opt_chg_chk_tbl.Length][];
 		for ( int i=0; i<opt_chg_chk_tbl.Length; i++ ) {
 			// The terminator row is also given storage, so indexing by table row never meets null.
 			analytics_option_mem[i] = new sbyte[2];
@@ -744,6 +797,26 @@ public partial class gameSystem
 		if ( notify_req_idx >= 10 ) {
 			notify_req_idx = 0;
 		}
+	}
+
+	/***************************
+	  セーブ中表示 / 購入お礼ダイアログ
+	 ***************************/
+	// The state of the "saving now" notice (true while it is up) and of the thanks dialog after a
+	// purchase; the slice has no code that draws either.
+	private bool notify_save_now_flg;
+	private bool thanks_dialog_flg;
+
+	private void initNotifySaveNow(GameLib app) {
+		notify_save_now_flg = false;
+	}
+
+	private void requestNotifySaveNow(GameLib app, bool flg) {
+		notify_save_now_flg = flg;
+	}
+
+	private void initThanksDialog(GameLib app) {
+		thanks_dialog_flg = false;
 	}
 
 	private void notify_ctrl() {

@@ -18,6 +18,20 @@ public partial class gameSystem
 	private int tex_font_st;
 	private int tex_font_ed;
 	private int text_font_start_flg;
+	private int clip_x, clip_y, clip_w, clip_h;
+	private bool clip_enable_flg;
+	private float draw_ofx, draw_ofy, draw_pofs;
+	private float float_req_cnt;
+	private int font_render_flg, font_reset_flg;
+	private Dictionary<int, string> dynamic_font_tex_dict;
+	private Dictionary<int, FontStrReqPos> font_str_req_dict;
+	private GameObject gobj2d;
+	private int cam_layer, end_cam_layer;
+	private string[] keep_read_tex_name = new string[300];
+	private bool[] cobj_tex_del_flg = new bool[300];
+	// By object number, as cobj_data_obj.
+	private bool[] cobj_data_del_flg = new bool[300];
+	public static AssetBundle assetBundleResources;
 
 	//描画フレームの一番最初に実行され、初期化処理を行う(req_xxx形式)
 
@@ -45,7 +59,7 @@ public partial class gameSystem
 		this.gcam.GetComponent<Camera>().orthographic = true;
 		this.gcam.GetComponent<Camera>().near = 1.0f;
 		this.gcam.GetComponent<Camera>().far =  1001.0f;														//shared_data.zwrite_limit+1の値の絶対値に+1する
-		this.gcam.GetComponent<Camera>().transform.position = new Vector3( cx+this.G2dCameraOffsetX+0.5f, cy+this.G2dCameraOffsetY+0.5f, 1001.0f );			//shared_data.zwrite_limit+1の値の絶対値に+1して正の値にする
+		this.gcam.GetComponent<Camera>().transform.position = new Vector3( cx+G2dCameraOffsetX+0.5f, cy+G2dCameraOffsetY+0.5f, 1001.0f );			//shared_data.zwrite_limit+1の値の絶対値に+1して正の値にする
 		// A half turn about X flips Y so screen Y grows downward and the camera looks toward -Z.
 		// Vertices placed at z = float_req_cnt sit inside the near/far range, with later requests
 		// nearer the camera.
@@ -441,7 +455,7 @@ public partial class gameSystem
 				this.tex_tbl[no].filterMode = FilterMode.Bilinear;
 			}
 			int length;
-			this.tex_tbl[no].LoadImage( sysFile.fread_buff(name, out length, this.japan) );
+			this.tex_tbl[no].LoadImage( sysFile.fread_buff(name, out length, japan) );
 			// Any failure while reading or decoding returns -1.
 			rno = no;
 		}catch(System.Exception e){
@@ -528,6 +542,128 @@ public partial class gameSystem
 		}
 	}
 
+	// Loads the model name (type is its file kind in a bundle: "prefab", "fbx", "obj") into slot no:
+	// gobj3d_tbl keeps the asset and cobj_data_obj its instance. A slot still holding the same name is
+	// kept; a missing model leaves the slot empty.
+	public static void fbx_data_read( int no, string name, string type ){
+		if( GSYS.cobj_data_obj[no] != null && GSYS.keep_read_fbx_name[no] == name ){
+			return;
+		}
+		if( GSYS.cobj_data_obj[no] != null ){
+			UnityEngine.Object.Destroy( GSYS.cobj_data_obj[no] );
+		}
+		if (GSYS.assetBundleResources != null)
+			GSYS.gobj3d_tbl[no] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(name) + "." + type) as GameObject;
+		else
+			GSYS.gobj3d_tbl[no] = Resources.Load( name ) as GameObject;
+		GSYS.cobj_data_obj[no] = ( GSYS.gobj3d_tbl[no] != null ) ? UnityEngine.Object.Instantiate( GSYS.gobj3d_tbl[no] ) : null;
+		GSYS.keep_read_fbx_name[no] = ( GSYS.cobj_data_obj[no] != null ) ? name : "\0";
+	}
+
+	// Hangs model slot no from the node of that name in model slot parent (from the model itself when it has
+	// no such node), at the node's origin.
+	public static void obj_parent_set( int parent, int no, string node ){
+		if( GSYS.cobj_data_obj[parent] == null || GSYS.cobj_data_obj[no] == null ){
+			return;
+		}
+		Transform p = GSYS.cobj_data_obj[parent].transform;
+		foreach( Transform t in p.GetComponentsInChildren<Transform>() ){
+			if( t.name == node ){
+				p = t;
+				break;
+			}
+		}
+		Transform c = GSYS.cobj_data_obj[no].transform;
+		c.parent = p;
+		c.localPosition = Vector3.zero;
+		c.localRotation = Quaternion.identity;
+	}
+
+	// Puts textures on the materials of model slot obj_idx. tex_no from 0 gives every material tex_tbl[tex_no];
+	// -2 - k gives each material the slot its name numbers plus k (enemy k keeps copies of 108 and 114 at
+	// 108 + k and 114 + k; a party model's materials name its own slots).
+	public static void set_material( int obj_idx, int tex_no, int dblend, int flg, int reset_mode ){
+		if( GSYS.cobj_data_obj[obj_idx] == null ){
+			return;
+		}
+		foreach( Renderer r in GSYS.cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>() ){
+			foreach( Material m in r.materials ){
+				int no = ( tex_no >= 0 ) ? tex_no : GSYS.tex_name_to_no( m.name );
+				if( no < 0 ){
+					continue;
+				}
+				if( tex_no < 0 ){
+					no += -2 - tex_no;
+				}
+				set_material_tex( m, Glb.Wk.game_system.tex_tbl[ no ] );
+			}
+		}
+	}
+
+	// Colours a field enemy model with its set coln of btl_mon_tex_tbl[id]: material 108 takes the first
+	// texture and every other numbered material the second, as for the field's symbol enemies.
+	public static void set_material_obj( GameObject model, int id, int coln ){
+		Texture2D[] t2 = new Texture2D[ btl_mon_tex_tbl[id][coln].Length ];
+		for( int k = 0; k < t2.Length; k++ ){
+			string n = "mon/" + btl_mon_tex_tbl[id][coln][k];
+			if (GSYS.assetBundleResources != null)
+				t2[k] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(n) + ".png") as Texture2D;
+			else
+				t2[k] = Resources.Load( n ) as Texture2D;
+		}
+		foreach( Renderer r in model.GetComponentsInChildren<Renderer>() ){
+			foreach( Material m in r.materials ){
+				int i = GSYS.tex_name_to_no( m.name );
+				int j = ( i == 108 ) ? 0 : 1;
+				if( i >= 0 && j < t2.Length ){
+					set_material_tex( m, t2[j] );
+				}
+			}
+		}
+	}
+
+	private static void set_material_tex( Material m, Texture2D t ){
+		if( t != null ){
+			m.SetTexture( "_BaseMap", t );
+			m.SetTexture( "_1st_ShadeMap", t );
+			m.SetTexture( "_2nd_ShadeMap", t );
+			m.SetTexture( "_Outline_Sampler", t );
+		}
+	}
+
+	// The texture slot a material is named for: the first number in its name, e.g. "m108 (Instance)" gives
+	// 108; -1 when the name has none.
+	public static int tex_name_to_no( string name ){
+		int i = 0;
+		while( i < name.Length && !char.IsDigit( name[i] ) ){
+			i++;
+		}
+		int j = i;
+		while( j < name.Length && char.IsDigit( name[j] ) ){
+			j++;
+		}
+		int no;
+		return ( j > i && int.TryParse( name.Substring( i, j - i ), out no ) ) ? no : -1;
+	}
+
+	// A bundle names its assets by file name alone: "mon/m01" is "m01" there.
+	public static string getFileNameAssetBundleResources( string name ){
+		return name.Substring( name.LastIndexOf( '/' ) + 1 );
+	}
+
+	// A material from a bundle takes the player's own compiled shader of the same name.
+	public static void setMaterialAssetBundleResources( Material mat ){
+		mat.shader = Shader.Find( mat.shader.name );
+	}
+
+	// Lets the loaded bundle go (its file is about to be rewritten); assets already loaded stay.
+	public static void freeAssetBundleResources(){
+		if( GSYS.assetBundleResources != null ){
+			GSYS.assetBundleResources.Unload( false );
+			GSYS.assetBundleResources = null;
+		}
+	}
+
 	private int tex_getWidth( int no ){
 		if( no >= 0 && this.tex_tbl[no] != null ){
 			return this.tex_tbl[no].width;
@@ -547,8 +683,8 @@ public partial class gameSystem
 	}
 
 	private void set_draw_ofs( float ofx, float ofy ){
-		this.draw_ofx = ofx + this.G2dCameraOffsetX;
-		this.draw_ofy = ofy + this.G2dCameraOffsetY;
+		this.draw_ofx = ofx + G2dCameraOffsetX;
+		this.draw_ofy = ofy + G2dCameraOffsetY;
 	}
 
 	public void text_font_reload( int mode=0 ){

@@ -21,6 +21,19 @@ public partial class gameSystem {
 	private int not_render_flg;
 	private int taiken_item_buy_chk;
 	private string model_name;
+	private int[] key_newx = new int[3], key_newy = new int[3], key_newidx = new int[3];
+	private int[] key_flgp = new int[3];
+	private int last_mv_x, last_mv_y, last_mv_timer;
+	private int last_key_pos_on_x, last_key_pos_on_y;
+	private int call_touch_x, call_touch_y;
+	// -9999: the mirrored offset is not worked out yet.
+	private int calac_key_x = -9999, calac_key_y;
+	private int canvas_rotate;
+	private float canvas_scale = 1.0f;
+	private int disp_width, disp_height;
+	public static int G2dCameraOffsetX, G2dCameraOffsetY;
+	private bool[] cam_flush_flg = new bool[3];
+	private int kakin_req_flg, kakin_ans_flg, kakin_cancel_flg;
 
     void M_postRotate2(int cobj_num, float x, float y, float z)
     {

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	private int screen_width, screen_height;
 	private int screen_ofx, screen_ofy;
 	private int screen_banner_ofy;
 	private int screen_rotate;
@@ -14,6 +15,15 @@ public partial class gameSystem
 	private long[] sys_on_key_buff = new long[2];
 	private long[] sys_off_key_buff = new long[2];
 	private long[] up_sys_key_buff = new long[2];
+	// Indexed by touch slot as well as by buffer.
+	private long[] last_sys_key_buff = new long[TOUCH_CTRL_MAX];
+	private long end_off_key;
+	private string ama_key_str, ama_key_str_back;
+	private int l2r2_flg;
+	private int disp_size_ofs;
+	private int bk_screen_width, bk_screen_height;
+	private float btl_3d_camera_scale_factor;
+	private bool double_touch_chk_flg;
 	private int sys_touch_ana_off_time;
 	private int sys_key_spd_x, sys_key_spd_y;
 	// Columns are the TOUCH_INDEX values.
@@ -26,6 +36,17 @@ public partial class gameSystem
 	private int[] sys_key_draw_proc = new int[KEY_ALL_WORK_IDX];
 	private int[] sys_req_release_req = new int[KEY_ALL_WORK_IDX];
 	private int[,] sys_buton_old_posi = new int[TOUCH_CTRL_MAX, 3];
+	// joy bit of each key slot: key n is bit n; slots 64 and up (past a long) have none
+	private static long[] key_idx_flg_tbl = new long[KEY_ALL_WORK_IDX]{
+		1L << 0, 1L << 1, 1L << 2, 1L << 3, 1L << 4, 1L << 5, 1L << 6, 1L << 7, 1L << 8, 1L << 9, 1L << 10, 1L << 11, 1L << 12, 1L << 13, 1L << 14, 1L << 15,
+		1L << 16, 1L << 17, 1L << 18, 1L << 19, 1L << 20, 1L << 21, 1L << 22, 1L << 23, 1L << 24, 1L << 25, 1L << 26, 1L << 27, 1L << 28, 1L << 29, 1L << 30, 1L << 31,
+		1L << 32, 1L << 33, 1L << 34, 1L << 35, 1L << 36, 1L << 37, 1L << 38, 1L << 39, 1L << 40, 1L << 41, 1L << 42, 1L << 43, 1L << 44, 1L << 45, 1L << 46, 1L << 47,
+		1L << 48, 1L << 49, 1L << 50, 1L << 51, 1L << 52, 1L << 53, 1L << 54, 1L << 55, 1L << 56, 1L << 57, 1L << 58, 1L << 59, 1L << 60, 1L << 61, 1L << 62, 1L << 63,
+		0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L,
+		0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L,
+		0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L,
+		0L, 0L, 0L, 0L, 0L, 0L, 0L, 0L,
+	};
 
 	//-----------------------------------------------------------
 
@@ -264,6 +285,10 @@ public partial class gameSystem
 	}
 
 	//---------------------------------------------------------
+	// gamepad button and axis names (after the platform prefix) of buttons 0-12, named as the keys Input_GetButton reads
+	// without a prefix
+	private string[] ama_key = new string[]{ "Up", "Down", "Right", "Left", "A", "B", "Z", "Y", "R", "L", "P", "M", "H" };
+
 	private string GetPlatformPrefix()
 	{
 		switch( UnityEngine.Application.platform) {
@@ -657,6 +682,39 @@ public partial class gameSystem
 		}
 		double_touch_init( false );
 	}
+	public void double_touch_init( bool flg )
+	{
+		// flg true starts watching for a double tap; DOUBLE_OK becomes 1 on the slot that made one.
+		double_touch_chk_flg = flg;
+		for( int i=0;i<TOUCH_CTRL_MAX;i++ ){
+			touch_posi_work[ i , TOUCH_INDEX.DOWN_TIME ] = -1;
+			touch_posi_work[ i , TOUCH_INDEX.DOWN_X ] = -1;
+			touch_posi_work[ i , TOUCH_INDEX.DOWN_Y ] = -1;
+			touch_posi_work[ i , TOUCH_INDEX.DOUBLE_OK ] = -1;
+		}
+	}
+	public void double_touch_ctrl()
+	{
+		if( double_touch_chk_flg == false ){
+			return;
+		}
+		for( int i=0;i<TOUCH_CTRL_MAX;i++ ){
+			if( first_touch_pos_x[i] == -1 ){
+				continue;
+			}
+			// A press within 20 frames and 40 pixels of the one before is a double tap.
+			if( touch_posi_work[ i , TOUCH_INDEX.DOWN_TIME ] != -1
+					&& touch_time - touch_posi_work[ i , TOUCH_INDEX.DOWN_TIME ] <= 20
+					&& get_distance( (int)touch_posi_work[ i , TOUCH_INDEX.DOWN_X ] , (int)touch_posi_work[ i , TOUCH_INDEX.DOWN_Y ] , first_touch_pos_x[i] , first_touch_pos_y[i] ) < 40 ){
+				touch_posi_work[ i , TOUCH_INDEX.DOUBLE_OK ] = 1;
+				touch_posi_work[ i , TOUCH_INDEX.DOWN_TIME ] = -1;
+			}else{
+				touch_posi_work[ i , TOUCH_INDEX.DOWN_TIME ] = touch_time;
+				touch_posi_work[ i , TOUCH_INDEX.DOWN_X ] = first_touch_pos_x[i];
+				touch_posi_work[ i , TOUCH_INDEX.DOWN_Y ] = first_touch_pos_y[i];
+			}
+		}
+	}
 	public int touch_posi_key_chk( int xw , int yw )
 	{
 		// Edges are inclusive, so a button spans size+1 pixels; on overlap the lowest index wins.
@@ -781,6 +839,30 @@ public partial class gameSystem
 		}
 		sys_touch_ana_ctrl( 0 );
 	}
+	public void sys_touch_ana_ctrl( int mode )
+	{
+		// Counts the analog pad's timers down once a frame. Once the pad is let go and its on-time
+		// runs out, a pad shown only on touch (sys_touch_ana_on(0)) drops its anchor.
+		if( sys_touch_ana_off_time > 0 ){
+			sys_touch_ana_off_time --;
+		}
+		if( sys_ana_touch_on_time > 0 && sys_button_set_idx[ KEY_DIR_MOVE ] != SYS_KEY_BUTTON_ON ){
+			sys_ana_touch_on_time --;
+			if( sys_ana_touch_on_time == 0 && sys_ana_touch_on_flg == 1 ){
+				sys_ana_touch_set_flg = 0;
+			}
+		}
+	}
+	public void sys_touch_ana_on( int mode )
+	{
+		// 1 keeps the pad shown; 0 lets it hide again when sys_ana_touch_on_time runs out.
+		sys_ana_touch_on_flg = 1 + mode;
+	}
+	public void sys_touch_ana_off()
+	{
+		sys_ana_touch_on_flg = 0;
+		sys_ana_touch_set_flg = 0;
+	}
 	public void sys_key_work_init()
 	{
 		int i;
@@ -857,6 +939,50 @@ public partial class gameSystem
 		drag_area_init();
 		sys_key_spd_x = sys_key_spd_y = 0;
 		sys_katamuki_init( 11,9 );
+	}
+	private KATAMUKI_KEY katamuki_key = new KATAMUKI_KEY();
+	public void sys_katamuki_init( int asobix , int asobiy )
+	{
+		// asobi is the dead zone in hundredths of g; the first readings only set the base.
+		katamuki_key = new KATAMUKI_KEY();
+		katamuki_key._key_asobix = asobix;
+		katamuki_key._key_asobiy = asobiy;
+		katamuki_key._katamuki_key_pos.init_wait = 10;
+	}
+	public void sys_katamui_sensor_ctrl()
+	{
+		KATAMUKI pos = katamuki_key._katamuki_key_pos;
+		Vector3 acc = Input.acceleration;
+		pos.x = acc.x;
+		pos.y = acc.y;
+		pos.z = acc.z;
+		katamuki_key.now_degx = (short)( acc.x * 100 );
+		katamuki_key.now_degy = (short)( acc.y * 100 );
+		if( pos.init_wait > 0 ){
+			pos.init_wait --;
+			katamuki_key.base_degx = katamuki_key.now_degx;
+			katamuki_key.base_degy = katamuki_key.now_degy;
+			return;
+		}
+		// Tilt past the dead zone from the base gives a direction, used while the touch pad gives
+		// none.
+		int dx = katamuki_key.now_degx - katamuki_key.base_degx;
+		int dy = katamuki_key.now_degy - katamuki_key.base_degy;
+		long key = 0;
+		if( dx > katamuki_key._key_asobix ){
+			key |= 64;
+		}else if( dx < -katamuki_key._key_asobix ){
+			key |= 128;
+		}
+		if( dy > katamuki_key._key_asobiy ){
+			key |= 1;
+		}else if( dy < -katamuki_key._key_asobiy ){
+			key |= 8;
+		}
+		katamuki_key._katamuki_key = key;
+		if( shared_data.analog_key_dir_flg == 0 ){
+			shared_data.analog_key_dir_flg = key;
+		}
 	}
 
 	//-----------------------------------------------------------
@@ -1093,6 +1219,20 @@ public partial class gameSystem
 		up_sys_key_buff[1] = 0x0000000000000000;
 		shared_data.sys_key_req_wait = 0;
 	}
+	public void key_buf_clear()
+	{
+		// Drops every key held or pending, as after a suspend; the registered buttons stay.
+		for( int i=0;i<2;i++ ){
+			sys_on_key_buff[i] = 0x0000000000000000;
+			sys_off_key_buff[i] = -1L;
+			last_sys_key_buff[i] = 0x0000000000000000;
+			up_sys_key_buff[i] = 0x0000000000000000;
+		}
+		shared_data.analog_key_dir_flg = 0;
+		shared_data.analog_key_dir_flg_old = 0;
+		backKeyTrg = 0;
+		menuKeyTrg = 0;
+	}
 	
 	public void sys_key_release( int key_dir )
 	{
@@ -1195,5 +1335,109 @@ public partial class gameSystem
 				}
 			}
 		}
+	}
+	public void sys_key_button_move( int x , int y , int mode )
+	{
+		int i,n,d;
+		int idx = -1;
+		int dm = 0;
+
+		// A move belongs to the held button whose touch was last nearest.
+		for( n=0;n<2;n++ ){
+			i = sys_buton_old_posi[ n , 2 ];
+			if( i != -1 && sys_button_set_idx[i] == SYS_KEY_BUTTON_ON ){
+				d = Math.Abs( sys_buton_old_posi[ n , 0 ] - x ) + Math.Abs( sys_buton_old_posi[ n , 1 ] - y );
+				if( idx == -1 || d < dm ){
+					idx = n;
+					dm = d;
+				}
+			}
+		}
+		if( idx == -1 ){
+			return;
+		}
+		i = sys_buton_old_posi[ idx , 2 ];
+		sys_buton_old_posi[ idx , 0 ] = x;
+		sys_buton_old_posi[ idx , 1 ] = y;
+		// [1] is the last move point and [2] follows the touch while the button is held.
+		sys_button_set_move[ i , 1 , 0 ] = x;
+		sys_button_set_move[ i , 1 , 1 ] = y;
+		sys_button_set_move[ i , 2 , 0 ] = x;
+		sys_button_set_move[ i , 2 , 1 ] = y;
+		n = SYS_KEY_BUTTON_MOVE;
+		if( x < sys_button_key[ i , TOUCH_INDEX.KEY_SET_X ]
+				|| x > ( sys_button_key[ i , TOUCH_INDEX.KEY_SET_X ] + sys_button_key[ i , TOUCH_INDEX.KEY_SIZE_X ] )
+				|| y < sys_button_key[ i , TOUCH_INDEX.KEY_SET_Y ]
+				|| y > ( sys_button_key[ i , TOUCH_INDEX.KEY_SET_Y ] + sys_button_key[ i , TOUCH_INDEX.KEY_SIZE_Y ] ) ){
+			n = SYS_KEY_BUTTON_MOVE_END;
+		}
+		switch( sys_key_proc[i] ){
+		case 1 :
+			key_on_proc_menu( i , n );
+			break;
+		case 2 :
+			key_on_proc( i , n );
+			break;
+		case 3 :
+			key_on_proc_ana( i , n );
+			break;
+		case 4 :
+			key_on_proc_ana_d( i , n );
+			break;
+		}
+		// Sliding off the button lets it go without an up, so it gives no trigger.
+		if( n == SYS_KEY_BUTTON_MOVE_END ){
+			sys_off_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
+			sys_on_key_buff[0] &= ~key_idx_flg_tbl[i];
+			sys_on_key_buff[1] &= ~key_idx_flg_tbl[i];
+			last_sys_key_buff[idx] = 0;
+			sys_button_set_idx[i] = -1;
+			sys_buton_old_posi[ idx , 2 ] = -1;
+		}
+	}
+
+	public void sys_key_button_off( int x , int y , int mode )
+	{
+		int i,n,d;
+		int idx = -1;
+		int dm = 0;
+
+		for( n=0;n<2;n++ ){
+			i = sys_buton_old_posi[ n , 2 ];
+			if( i != -1 && sys_button_set_idx[i] == SYS_KEY_BUTTON_ON ){
+				d = Math.Abs( sys_buton_old_posi[ n , 0 ] - x ) + Math.Abs( sys_buton_old_posi[ n , 1 ] - y );
+				if( idx == -1 || d < dm ){
+					idx = n;
+					dm = d;
+				}
+			}
+		}
+		if( idx == -1 ){
+			return;
+		}
+		i = sys_buton_old_posi[ idx , 2 ];
+		// The release point is the last move point, as the handlers read it.
+		sys_button_set_move[ i , 1 , 0 ] = x;
+		sys_button_set_move[ i , 1 , 1 ] = y;
+		switch( sys_key_proc[i] ){
+		case 1 :
+			key_on_proc_menu( i , SYS_KEY_BUTTON_OFF );
+			break;
+		case 2 :
+			key_on_proc( i , SYS_KEY_BUTTON_OFF );
+			break;
+		case 3 :
+			key_on_proc_ana( i , SYS_KEY_BUTTON_OFF );
+			break;
+		case 4 :
+			key_on_proc_ana_d( i , SYS_KEY_BUTTON_OFF );
+			break;
+		}
+		// Off with up: sys_key_ctrl reports the key once more and key_ctrl makes it joyTrg.
+		sys_off_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
+		up_sys_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
+		last_sys_key_buff[idx] = 0;
+		sys_button_set_idx[i] = -1;
+		sys_buton_old_posi[ idx , 2 ] = -1;
 	}
 }

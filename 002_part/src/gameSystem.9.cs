@@ -3,6 +3,10 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private int story_notify_cnt;
+	private int hit_on_wait;
+	private int camera_offset_wait;
+	private int chk_quality;
+	public static int event_hit_flg;
 	private string[] story_notify_titile = new string[5];
 	private string[] story_notify_msg = new string[5];
 
@@ -226,6 +230,77 @@ public partial class gameSystem
 			app.player_walk_end_flg |= 4;
 		}
 		return result;
+	}
+
+	// The player on foot leaves a footprint wherever it stands anew: never two on the same spot in a row.
+	private bool CanFootPrint(GameLib app, int num)
+	{
+		if (num != app.plyIdx || app.scr_flg[KEY_DIR_23] != 0)
+		{
+			return false;
+		}
+		int n = FootPrint._list.Count;
+		return n == 0 || FootPrint._list[n - 1].x != app.gchr_x[num] || FootPrint._list[n - 1].y != app.gchr_y[num];
+	}
+
+	// One footprint image per facing (0 to 3).
+	private int GetFootPrintImage(GameLib app, int num)
+	{
+		return app.gchr_muki[num] & 3;
+	}
+
+	// Ages every footprint by a frame and drops the spent ones.
+	private void RunFootPrint()
+	{
+		foreach (FootPrint fp in FootPrint._list)
+		{
+			fp.Run();
+		}
+		FootPrint.Remove();
+	}
+
+	// The per-frame counters of character num: the pattern counter (0 to 15, two frames), the wait after
+	// being pushed out (gchr_out_cnt) and the invincibility time.
+	private void gchr_cnt_ctrl(GameLib app, int num)
+	{
+		app.gchr_ptn_cnt[num] = (sbyte)((app.gchr_ptn_cnt[num] + 1) & 15);
+		if (app.gchr_out_cnt[num] > 0)
+		{
+			app.gchr_out_cnt[num]--;
+		}
+		if (app.gchr_mtk_cnt[num] > 0)
+		{
+			app.gchr_mtk_cnt[num]--;
+		}
+	}
+
+	// The characters' balloons (gchr_fuk: pattern, gchr_fuk_mode nonzero while shown, gchr_fuk_move_cnt
+	// frames of popping up, gchr_fuk_life_time frames left, 0 or less to stay). Mode -1 removes all,
+	// 254 (the messages cleared) those without a life time, 100 runs one frame.
+	private void fukidasi_ctrl(GameLib app, int mode)
+	{
+		for (int i = 0; i < app.gchr_fuk_mode.Length; i++)
+		{
+			if (app.gchr_fuk_mode[i] == 0)
+			{
+				continue;
+			}
+			if (mode == -1 || (mode == 254 && app.gchr_fuk_life_time[i] <= 0))
+			{
+				app.gchr_fuk_mode[i] = 0;
+			}
+			else if (mode == 100)
+			{
+				if (app.gchr_fuk_move_cnt[i] > 0)
+				{
+					app.gchr_fuk_move_cnt[i]--;
+				}
+				if (app.gchr_fuk_life_time[i] > 0 && --app.gchr_fuk_life_time[i] == 0)
+				{
+					app.gchr_fuk_mode[i] = 0;
+				}
+			}
+		}
 	}
 
 	/// <summary>

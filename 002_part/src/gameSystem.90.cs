@@ -13,6 +13,25 @@ public partial class gameSystem
     private int sys_ana_touch_set_chk;
     private int sys_move_key_to_select_flg;
     private int sys_move_key_to_select_set;
+    private long in_key_work;
+    private int key_up_down_flg, key_ctrl_move_flg, key_reset_buff_idx;
+    private DateTime key_start_on_time, key_start_wait_time;
+    private long backKeyTrg, backKeyChk;
+    private int backKeyOnFlg, backKeyPadFlg;
+    private int back_enable_flg;
+    // One slot per drag area (drag_area_init clears 3).
+    private int[] drag_set_flg = new int[3], drag_reset_flg = new int[3], drag_wait = new int[3];
+    private int[] drag_start_x = new int[3], drag_end_x = new int[3], drag_end_y = new int[3];
+    private int[] drag_idx = new int[3], drag_mode = new int[3], drag_time = new int[3];
+    private int[] drag_sub_dist_x = new int[3], drag_sub_dist_y = new int[3];
+    private int[] drag_area_x = new int[3], drag_area_y = new int[3], drag_area_wh = new int[3], drag_area_ht = new int[3];
+    private int[] drag_area_x2 = new int[3], drag_area_y2 = new int[3], drag_area_wh2 = new int[3], drag_area_ht2 = new int[3];
+    private int[] drag_key_area_max = new int[3], drag_key_area_xlen = new int[3], drag_key_area_addx = new int[3], drag_key_area_addy = new int[3];
+    private int[] drag_key_area_width = new int[3], drag_key_area_height = new int[3], drag_key_area_ofx = new int[3];
+    private int[] drag_btn_mode = new int[3], drag_btn_width = new int[3], drag_btn_retu = new int[3], drag_btn_stat = new int[3], drag_btn_idx = new int[3];
+    private int[] drag_btn_add_idx = new int[3], drag_btn_spdx = new int[3], drag_btn_spdy = new int[3], drag_btn_addx = new int[3], drag_btn_addy = new int[3];
+    private int[] drag_btn_hoseix = new int[3], drag_btn_hoseiy = new int[3], drag_btn_hosei_addx = new int[3], drag_btn_hosei_addy = new int[3];
+    private int[] drag_btn_add_posx = new int[3], drag_btn_add_posy = new int[3];
 
     /// <summary>
     /// キーをおした時に呼ぶ関数を分析する。
@@ -344,6 +363,59 @@ public partial class gameSystem
                 shared_data.analog_key_dir_flg_old = 0;
             }
         }
+    }
+
+    /// <summary>
+    /// Plain button (proc 2). The key bits are kept by sys_key_button_on/off; when the button is
+    /// let go or slid off, its press state and contact points are cleared.
+    /// </summary>
+    public void key_on_proc(int key_idx, int key_mode)
+    {
+        if (key_mode == SYS_KEY_BUTTON_OFF || key_mode == SYS_KEY_BUTTON_MOVE_END)
+        {
+            sys_button_set_idx[key_idx] = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                sys_button_set_move[key_idx, i, 0] = -1;
+                sys_button_set_move[key_idx, i, 1] = -1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Menu option button (proc 1): a press makes its number (sys_key_req_num_tag) the selection.
+    /// </summary>
+    public void key_on_proc_menu(int key_idx, int key_mode)
+    {
+        if (key_mode == SYS_KEY_BUTTON_ON && sys_button_key[key_idx, TOUCH_INDEX.REQ_NUM] != -1)
+        {
+            gameLibWork.selNum = shared_data._selNum = (int)sys_button_key[key_idx, TOUCH_INDEX.REQ_NUM];
+        }
+    }
+
+    /// <summary>
+    /// Digital pad (proc 4): the touch against the button centre gives one of four directions
+    /// while held; letting go or sliding off clears it.
+    /// </summary>
+    public void key_on_proc_ana_d(int key_idx, int key_mode)
+    {
+        long key_dir = 0;
+        if (key_mode == SYS_KEY_BUTTON_ON || key_mode == SYS_KEY_BUTTON_MOVE)
+        {
+            int i = (key_mode == SYS_KEY_BUTTON_ON) ? 0 : 2;
+            int dx = sys_button_set_move[key_idx, i, 0] - (int)(sys_button_key[key_idx, 4] + sys_button_key[key_idx, 6] / 2);
+            int dy = sys_button_set_move[key_idx, i, 1] - (int)(sys_button_key[key_idx, 5] + sys_button_key[key_idx, 7] / 2);
+            if (Math.Abs(dx) >= Math.Abs(dy))
+            {
+                key_dir = (dx >= 0) ? 64 : 128;
+            }
+            else
+            {
+                key_dir = (dy >= 0) ? 8 : 1;
+            }
+        }
+        shared_data.analog_key_dir_flg = key_dir;
+        shared_data.analog_key_dir_flg_old = key_dir;
     }
 
     /// <summary>
@@ -1216,5 +1288,211 @@ public partial class gameSystem
         {
             drag_btn_idx[drag_id] = list_start;
         }
+    }
+
+    /// <summary>
+    /// Scrolls a list by drag and flick in the area of drag_area_set, whose cells are the rows
+    /// shown (the row pitch is key_area_addy). Every caller's list is vertical (mode 1). sta
+    /// follows the scroll and idx is kept on a row shown. Returns the cell tapped, counted from
+    /// the top of the view, or -1.
+    /// </summary>
+    int drag_button_ctrl(int drag_id, ref int sta, ref int idx, bool flick_on, int flick_time)
+    {
+        int add_x;
+        int add_y;
+        int key_on;
+        int ofs_x;
+        int ofs_y;
+        int retu = drag_btn_retu[drag_id];
+        int pitch = (drag_key_area_addy[drag_id] > 0) ? drag_key_area_addy[drag_id] : drag_btn_height[drag_id];
+        int max = ((drag_btn_list_all_num[drag_id] + retu - 1) / retu - drag_btn_gyo[drag_id]) * pitch;
+        int ret = drag_ctrl(drag_id, out add_x, out add_y, out key_on, out ofs_x, out ofs_y, flick_on, flick_time, 6);
+        if (max < 0)
+        {
+            max = 0;
+        }
+        if (drag_btn_stat[drag_id] == 0)
+        {
+            drag_btn_add_posy[drag_id] = sta / retu * pitch;
+        }
+        if (ret == 1)
+        {
+            // Held: the list follows the finger from where the drag began.
+            if (drag_btn_stat[drag_id] != 1)
+            {
+                drag_btn_addy[drag_id] = drag_btn_add_posy[drag_id];
+            }
+            drag_btn_stat[drag_id] = 1;
+            drag_btn_spdy[drag_id] = 0;
+            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+        }
+        else if (drag_btn_stat[drag_id] != 0)
+        {
+            if (drag_btn_stat[drag_id] == 1)
+            {
+                // Let go: an up (6-9) or down (14-17) flick keeps it moving, faster for a stronger
+                // flick, slowing by an eighth a frame.
+                drag_btn_stat[drag_id] = 2;
+                drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+                if (ret >= 6 && ret < 10)
+                {
+                    drag_btn_spdy[drag_id] = (ret - 5) * pitch / 2;
+                }
+                else if (ret >= 14 && ret < 18)
+                {
+                    drag_btn_spdy[drag_id] = -(ret - 13) * pitch / 2;
+                }
+            }
+            else if (drag_idx[drag_id] != -1)
+            {
+                drag_btn_spdy[drag_id] = 0;
+            }
+            drag_btn_add_posy[drag_id] += drag_btn_spdy[drag_id];
+            drag_btn_spdy[drag_id] = drag_btn_spdy[drag_id] * 7 / 8;
+        }
+        if (drag_btn_add_posy[drag_id] < 0 || drag_btn_add_posy[drag_id] > max)
+        {
+            drag_btn_add_posy[drag_id] = (drag_btn_add_posy[drag_id] < 0) ? 0 : max;
+            drag_btn_spdy[drag_id] = 0;
+        }
+        if (drag_btn_stat[drag_id] == 2 && drag_btn_spdy[drag_id] == 0)
+        {
+            // Stopped: it settles on the nearest row.
+            drag_btn_add_posy[drag_id] = (drag_btn_add_posy[drag_id] + pitch / 2) / pitch * pitch;
+            drag_btn_stat[drag_id] = 0;
+        }
+        sta = drag_btn_add_posy[drag_id] / pitch * retu;
+        if (drag_btn_stat[drag_id] == 0)
+        {
+            drag_btn_idx[drag_id] = sta;
+        }
+        if (idx < sta)
+        {
+            idx = sta;
+        }
+        else if (idx >= sta + drag_btn_gyo[drag_id] * retu)
+        {
+            idx = sta + drag_btn_gyo[drag_id] * retu - 1;
+        }
+        if (ret == KEY_DIR_4 && drag_btn_stat[drag_id] == 0 && sta + key_on < drag_btn_list_all_num[drag_id])
+        {
+            return key_on;
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// 0 while the list of drag_button_ctrl is still, 1 while dragged and 2 while it coasts.
+    /// </summary>
+    int drag_button_stat_chk(int drag_id)
+    {
+        return drag_btn_stat[drag_id];
+    }
+
+    /// <summary>
+    /// While the list moves, gives the row to draw from and raises y by the part of that row
+    /// scrolled off, and returns 1; otherwise leaves them and returns 0.
+    /// </summary>
+    int drag_button_draw_ctrl(int drag_id, ref int x, ref int y, ref int draw_idx_sta)
+    {
+        if (drag_btn_stat[drag_id] == 0)
+        {
+            return 0;
+        }
+        int pitch = (drag_key_area_addy[drag_id] > 0) ? drag_key_area_addy[drag_id] : drag_btn_height[drag_id];
+        draw_idx_sta = drag_btn_add_posy[drag_id] / pitch * drag_btn_retu[drag_id];
+        y -= drag_btn_add_posy[drag_id] % pitch;
+        return 1;
+    }
+
+    void dram_roll_init(int drag_id, int mode, int x, int y, short[] list, string[] str_list, short[] icon_list,
+                        int wh, int ht, ref short list_max, int disp_max, int stop_sel, int draw_type)
+    {
+        throw new NotImplementedException("dram_roll_init");
+    }
+
+    /// <summary>
+    /// The drum list: it turns by drag, flick or the up and down keys in key, and wraps round.
+    /// no is the entry on the top row and sel_flg the entry on the select row. Returns the row
+    /// tapped, counted from the top, or -1.
+    /// </summary>
+    int dram_button_ctrl(int drag_id, ref int no, ref int sel_flg, bool flick_on, long key)
+    {
+        int add_x;
+        int add_y;
+        int key_on;
+        int ofs_x;
+        int ofs_y;
+        int pitch = drag_btn_height[drag_id];
+        int all = drag_btn_list_all_num[drag_id] * pitch;
+        int ret = drag_ctrl(drag_id, out add_x, out add_y, out key_on, out ofs_x, out ofs_y, flick_on, 10, 6);
+        if (all <= 0)
+        {
+            return -1;
+        }
+        if (ret == 1)
+        {
+            if (drag_btn_stat[drag_id] != 1)
+            {
+                drag_btn_addy[drag_id] = drag_btn_add_posy[drag_id];
+            }
+            drag_btn_stat[drag_id] = 1;
+            drag_btn_spdy[drag_id] = 0;
+            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+        }
+        else if (drag_btn_stat[drag_id] != 0)
+        {
+            if (drag_btn_stat[drag_id] == 1)
+            {
+                drag_btn_stat[drag_id] = 2;
+                drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+                if (ret >= 6 && ret < 10)
+                {
+                    drag_btn_spdy[drag_id] = (ret - 5) * pitch / 2;
+                }
+                else if (ret >= 14 && ret < 18)
+                {
+                    drag_btn_spdy[drag_id] = -(ret - 13) * pitch / 2;
+                }
+            }
+            drag_btn_add_posy[drag_id] += drag_btn_spdy[drag_id];
+            drag_btn_spdy[drag_id] = drag_btn_spdy[drag_id] * 7 / 8;
+            if (drag_btn_spdy[drag_id] == 0)
+            {
+                drag_btn_add_posy[drag_id] = (drag_btn_add_posy[drag_id] + pitch / 2) / pitch * pitch;
+                drag_btn_stat[drag_id] = 0;
+            }
+        }
+        else if ((key & 9) != 0)
+        {
+            // Up brings the entry before to the select row, down the one after.
+            drag_btn_add_posy[drag_id] += ((key & 1) != 0) ? -pitch : pitch;
+            snd_req_sub(gameLibWork, KEY_DIR_10, 1);
+        }
+        drag_btn_add_posy[drag_id] = (drag_btn_add_posy[drag_id] % all + all) % all;
+        dram_roll_move_flg[drag_id] = (sbyte)((drag_btn_stat[drag_id] != 0) ? 1 : 0);
+        no = drag_btn_add_posy[drag_id] / pitch;
+        sel_flg = no;
+        if (drag_btn_select_idx[drag_id] > 0)
+        {
+            sel_flg = (no + drag_btn_select_idx[drag_id]) % drag_btn_list_all_num[drag_id];
+        }
+        if (ret == KEY_DIR_4 && drag_btn_stat[drag_id] == 0)
+        {
+            return key_on;
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// Gives the drum's top entry and raises y by the part of it turned off; returns nonzero while
+    /// the drum moves.
+    /// </summary>
+    int dram_button_draw_ctrl(int drag_id, ref int x, ref int y, ref int draw_idx_sta)
+    {
+        int pitch = drag_btn_height[drag_id];
+        draw_idx_sta = drag_btn_add_posy[drag_id] / pitch;
+        y -= drag_btn_add_posy[drag_id] % pitch;
+        return dram_roll_move_flg[drag_id];
     }
 }

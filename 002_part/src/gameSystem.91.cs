@@ -26,6 +26,34 @@ public partial class gameSystem
 	private int sys_move_key_timer;
 	private int zoom_up_flg, zoom_down_flg, zoom_up_down_flg_old;
 	private int st_select_key;
+	// joy bits of the iCade buttons by icade_joy_data_idx: 0-3 the stick up, right, down, left (the masks of
+	// dim_key_move_ctrl), 4-10 actions 0-6 of sys_save[102-108]: confirm, back (-2), menu (-3) and the
+	// shortcut keys 20-23; actions 3-6 read the column of their request type (icade_joy_act - 1), the
+	// others column 0; both columns alike
+	private long[][] icade_joy_tbl = new long[][]{
+		new long[]{ 1L, 1L }, new long[]{ 64L, 64L }, new long[]{ 8L, 8L }, new long[]{ 128L, 128L },
+		new long[]{ _KEY_DIR_SELECT, _KEY_DIR_SELECT }, new long[]{ -2L, -2L }, new long[]{ -3L, -3L },
+		new long[]{ _KEY_DIR_20, _KEY_DIR_20 }, new long[]{ _KEY_DIR_21, _KEY_DIR_21 }, new long[]{ _KEY_DIR_22, _KEY_DIR_22 }, new long[]{ _KEY_DIR_23, _KEY_DIR_23 },
+	};
+	// iCade buttons 0-11 held down: none until an iCade key event sets one
+	private bool[] icade_button_selected = new bool[KEY_DIR_SC_UP];
+	private int chk_real_ana_key, chk_real_ana_key_old, chk_real_ana_key_trg;
+	private long global_joy, global_trg;
+	private int battle_auto_wait, battle_auto_trg, battle_semi_auto_trg, battle_waza_trg, battle_auto_cancel;
+	private bool code_escape_on, code_menu_on, l_code_escape_on;
+	private int ios_save_scut_flg, ios_btag_scut_flg;
+	private int dim_key_flg;
+	private int check_dim_key_csr_x, check_dim_key_csr_y, check_dim_key_csr_num, check_dim_key_csr_num_chg_wait;
+	private int check_key_dim_x, check_key_dim_y, check_key_dim_x_max, check_key_dim_y_max;
+	private int check_key_dim_min_idx, check_key_dim_min_x, check_key_dim_min_y, check_key_dim_sx, check_key_dim_sy;
+	// [column 0-9][row]: at most one row per registered button.
+	private int[][] check_key_dim_tbl = System.Array.ConvertAll(new int[10][], row => new int[KEY_ALL_WORK_IDX]);
+	private long icade_joy_mem;
+	private int icade_btn_num, icade_btn_num_trg, icade_btn_on_cnt;
+	private int icade_opt_chg_btn, icade_opt_chg_num;
+	private int icade_page_over, icade_page_over_x, icade_page_over_y;
+	private int icade_cur_loop_typ, icade_cur_snd_ok, icade_not_flip_flg;
+	private sbyte[] icade_joy_act = new sbyte[KEY_DIR_SC_UP], icade_joy_act_chk = new sbyte[KEY_DIR_SC_UP], icade_joy_data_idx = new sbyte[KEY_DIR_SC_UP];
 
 	void dim_key_move_ctrl(){
 		int		i;
@@ -530,6 +558,42 @@ public partial class gameSystem
 				}
 			}
 		}
+
+	void dim_key_work_init(){
+		// The pad cursor over the touch buttons starts idle.
+		dim_key_flg = 0;
+		tag_typ_flg = 0;
+		sys_key_flg = 0;
+		sys_key_wait = 0;
+		sys_move_key_timer = 0;
+		sys_menu_csr_select = 0;
+		sys_menu_csr_add_x = sys_menu_csr_add_y = 0;
+		sys_menu_csr_add_x_old = sys_menu_csr_add_y_old = 0;
+	}
+
+	void check_dim_key_init(){
+		check_key_dim_min_idx = -1;
+		check_key_dim_x = check_key_dim_y = 0;
+		check_key_dim_x_max = check_key_dim_y_max = 0;
+		for( int x = 0; x < check_key_dim_tbl.Length; x++ ){
+			for( int y = 0; y < check_key_dim_tbl[ x ].Length; y++ ){
+				check_key_dim_tbl[ x ][ y ] = -1;
+			}
+		}
+	}
+
+	void check_dim_key_csr_init(){
+		check_dim_key_csr_x = check_dim_key_csr_y = 0;
+		check_dim_key_csr_num = -1;
+		check_dim_key_csr_num_chg_wait = 0;
+	}
+
+	void check_dem_key_csr_pos_set( int num, int wait ){
+		// check_dim_key_get puts the cursor on the button numbered num once wait frames have
+		// passed; -1 waits until buttons are laid out.
+		check_dim_key_csr_num = num;
+		check_dim_key_csr_num_chg_wait = wait;
+	}
 
 	void check_dim_key_get(){
 		int x, y;
@@ -1058,5 +1122,134 @@ public partial class gameSystem
 					snd_req_sub( game, KEY_DIR_10, 1 );
 				}
 			}
+		}
+
+		void icade_init(){
+			icade_btn_num = -1;
+			for( int i = 0; i < KEY_DIR_SC_UP; i++ ){
+				icade_button_selected[ i ] = false;
+			}
+			icade_joy_data_work_set();
+		}
+
+		int icade_key_code_tbl_idx_get( int keyCode ){
+			// The keys Input_GetButton reads, in its numbering; -1 for any other key.
+			KeyCode[] tbl = new KeyCode[]{
+				KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.LeftArrow,
+				KeyCode.A, KeyCode.B, KeyCode.Z, KeyCode.Y, KeyCode.R, KeyCode.L, KeyCode.P, KeyCode.M, KeyCode.H
+			};
+			for( int i = 0; i < tbl.Length; i++ ){
+				if( (int)tbl[ i ] == keyCode ){
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		int icade_key_code_idx_get( int pseudo_button_no ){
+			// Input_GetButton's up, down, right, left (0 to 3) are the pad's up, right, down, left;
+			// the buttons from 4 keep their numbers.
+			if( pseudo_button_no == 1 ){
+				return 2;
+			}
+			if( pseudo_button_no == 2 ){
+				return 1;
+			}
+			return pseudo_button_no;
+		}
+
+		void icade_key_event_chk(){
+			int btn;
+			bool on;
+			// Keys and pad buttons become the pad buttons that dim_key_move_ctrl reads: a new press
+			// is this frame's button (sys_key_flg 1) and moves the cursor, and letting it go ends it
+			// (sys_key_flg 3). A button giving select also presses the button under the cursor.
+			for( int no = 0; no < KEY_DIR_SC_UP; no++ ){
+				btn = icade_key_code_idx_get( no );
+				on = Input_GetButton( no );
+				if( on && icade_button_selected[ btn ] == false ){
+					icade_button_selected[ btn ] = true;
+					icade_btn_num = btn;
+					sys_key_flg = 1;
+					sys_menu_csr_add_x = ( btn == 1 ) ? 1 : ( ( btn == 3 ) ? -1 : 0 );
+					sys_menu_csr_add_y = ( btn == 2 ) ? 1 : ( ( btn == 0 ) ? -1 : 0 );
+					if( ( icade_joy_data_get( btn ) & _KEY_DIR_SELECT ) != 0 ){
+						sys_menu_csr_select = 1;
+					}
+				}else if( on == false && icade_button_selected[ btn ] == true ){
+					icade_button_selected[ btn ] = false;
+					if( btn == icade_btn_num ){
+						sys_key_flg = 3;
+						if( sys_menu_csr_select == 2 ){
+							sys_menu_csr_select = -1;
+						}
+					}
+				}
+			}
+		}
+
+		bool icade_move_key_on(){
+			// A pad direction is held.
+			return icade_button_selected[ 0 ] || icade_button_selected[ 1 ] || icade_button_selected[ 2 ] || icade_button_selected[ 3 ];
+		}
+
+		void icade_key_csr_init(){
+			check_dim_key_csr_init();
+			sys_menu_csr_add_x = sys_menu_csr_add_y = 0;
+		}
+
+		int icade_key_csr_get( int idx ){
+			// While the pad is in use, the choice is the button under the pad cursor.
+			if( icade_btn_on_cnt > 0 && check_key_dim_y_max > 0 ){
+				int num = icade_pos_num_get( check_dim_key_csr_x, check_dim_key_csr_y );
+				if( num >= 0 ){
+					return num;
+				}
+			}
+			return idx;
+		}
+
+		void icade_key_csr_set( int idx ){
+			check_dem_key_csr_pos_set( idx, -1 );
+		}
+
+		void icade_opt_chk( sbyte[] idx_cnt, sbyte[] syssave_idx, sbyte[] typ_tbl ){
+			int j, col;
+			// A pad button pressed with the cursor on a button row (type 1) becomes that row's
+			// button, and the setting is saved at once.
+			if( icade_opt_chg_btn < 0 ){
+				return;
+			}
+			col = 0;
+			for( j = 0; j < typ_tbl.Length && col + idx_cnt[ j ] <= icade_opt_chg_num; j++ ){
+				col += idx_cnt[ j ];
+			}
+			if( j < typ_tbl.Length && typ_tbl[ j ] == 1 ){
+				gameLibWork.sys_save[ syssave_idx[ j ] ] = (sbyte)icade_opt_chg_btn;
+				icade_joy_data_work_set();
+				data_idx_save( gameLibWork, gameLibWork.sys_save, 0, 0, SYS_KEY_BUTTON_ON );
+				snd_req_sub( gameLibWork, KEY_DIR_11, 1 );
+			}
+			icade_opt_chg_btn = -1;
+		}
+
+		int icade_col_par_get(){
+			return icade_col_par_get_sub( 0, gameLibWork.sysTim );
+		}
+
+		int icade_col_par_get_sub( int type, int tim ){
+			// The pad cursor's highlight in percent, pulsing 50 to 100 and back over 32 frames of
+			// tim; every type pulses alike.
+			int t = tim & 31;
+			if( t > 16 ){
+				t = 32 - t;
+			}
+			return 50 + t * 50 / 16;
+		}
+
+		int icade_fnt_col_get(){
+			// Yellow, the colour of a selected entry, pulsing with the highlight.
+			int c = 255 * icade_col_par_get() / 100;
+			return ( c << 16 ) | ( c << 8 );
 		}
 }

@@ -23,7 +23,7 @@ public partial class gameSystem
         }
 
         public gameSystem.PTN_DRAW[] tbl;
-        public short[] cut;
+        public short[] cut = new short[6];
         public short num;
         public short img;
         public short ptn_idx;
@@ -774,7 +774,8 @@ public partial class gameSystem
 
         public string label;
         public int value_cnt;
-        public int[] value = new int[16];
+        // as many as ver_text_chk parses on one line
+        public int[] value = new int[USER_KEY_BUTTON_MAX];
     }
 
     private class SHARED_DATA

@@ -2033,7 +2033,7 @@ public partial class gameSystem
         /// Allocating this array leaves every element null. An element whose GameObject was
         /// destroyed also compares == null through Unity's overloaded operator.
         /// </summary>
-        public GameObject[] btl_cam_obj;
+        public GameObject[] btl_cam_obj = new GameObject[0];
         public Camera btl_cam;
         public Int32 btl_cam_type;
 

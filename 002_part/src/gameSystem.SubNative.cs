@@ -12,6 +12,25 @@ public partial class gameSystem
     private int www_load_size;
     private int never_sleep;
     private int map_img_set_cnt;
+    // files to download by data_download_idx: the sound bundles data00.bin (BGM) and data02.bin (voice)
+    // that get_bgm_bundle_name / get_bvoice_bundle_name open; and the extension of data file NN
+    private int[] data_download_tbl = new int[]{ 0, 2 };
+    private string[] download_file_ext_tbl = new string[]{ "bin", "bin", "bin" };
+    // iCade settings: rows 0-2 at sys_save[101-103]: the iCade on/off (two choices) and the buttons of
+    // actions 0 and 1 (sys_save[102], [103]: one choice showing the button, 4-11)
+    private sbyte[] icade_opt_idx_cnt = new sbyte[]{ 2, 1, 1 };
+    private sbyte[] icade_opt_syssave_idx = new sbyte[]{ 101, 102, 103 };
+    private sbyte[] icade_opt_typ_tbl = new sbyte[]{ 0, 1, 1 };
+    private string[] icade_opt_str = new string[]{ "iCade", "決定", "キャンセル" };
+    private string[] eng_icade_opt_str = new string[]{ "iCade", "OK", "Cancel" };
+    private string[] icade_opt_btn_str = new string[]{ "ボタン4", "ボタン5", "ボタン6", "ボタン7", "ボタン8", "ボタン9", "ボタン10", "ボタン11" };
+    private string[] eng_icade_opt_btn_str = new string[]{ "Button 4", "Button 5", "Button 6", "Button 7", "Button 8", "Button 9", "Button 10", "Button 11" };
+    private string dl_fname;
+    private int data_download_end_flg, data_download_idx, data_download_max, data_download_retry_cnt;
+    private int data_download_progress, data_download_progress_add, data_download_progress_time_out;
+    private float data_download_progress_keep;
+    private int data_download_hash_chk_flg;
+    private bool icade_active;
 
     public IEnumerator coroutine_data_download(GameLib app)
     {
@@ -521,7 +540,11 @@ public partial class gameSystem
         return (progress);
     }
 
-    private VersionData[] ver_data;
+    // one entry per "label=values" line of the version text, up to 16
+    private VersionData[] ver_data = new VersionData[]{
+        new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(),
+        new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(), new VersionData(),
+    };
 
     /// <summary>
     /// This parses "label=v1,v2,..." lines into ver_data. Both markers only need to appear
@@ -660,6 +683,40 @@ public partial class gameSystem
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Makes the ver_data entries that ver_text_chk fills, all empty.
+    /// </summary>
+    void version_data_init()
+    {
+        if (ver_data == null)
+        {
+            ver_data = new VersionData[USER_KEY_BUTTON_MAX];
+        }
+        for (int i = 0; i < ver_data.Length; i++)
+        {
+            if (ver_data[i] == null)
+            {
+                ver_data[i] = new VersionData();
+            }
+            ver_data[i].clear();
+        }
+    }
+
+    /// <summary>
+    /// The entry read under label, or null when there is none.
+    /// </summary>
+    VersionData get_VersionData(string label)
+    {
+        for (int i = 0; ver_data != null && i < ver_data.Length; i++)
+        {
+            if (ver_data[i] != null && ver_data[i].label == label)
+            {
+                return ver_data[i];
+            }
+        }
+        return null;
     }
 
     void get_kakin_event_flg(GameLib app)

@@ -6,9 +6,17 @@ using UnityEngine.SceneManagement;
 public partial class gameSystem
 {
 
-    private int[] lvup_par_tbl;
-    private int[][] chr_up_rank;
-    private int[][] chr_stat_hosei;
+    // growth ranks in percent of stat_tbl
+    private int[] lvup_par_tbl = new int[]{ 100 };
+    // by character 0-7: growth rank and fixed offset of stats 0-5; every character grows at rank 0
+    private int[][] chr_up_rank = new int[][]{
+        new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 },
+        new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 },
+    };
+    private int[][] chr_stat_hosei = new int[][]{
+        new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 },
+        new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 }, new int[]{ 0, 0, 0, 0, 0, 0 },
+    };
     // level 0-98 rows of stats 0-5, rising by the steps lv_base_data_get adds past 99 (50, 7, 2)
     private short[][] stat_tbl = new short[][]{
         new short[]{50,7,2,2,2,2}, new short[]{100,14,4,4,4,4}, new short[]{150,21,6,6,6,6}, new short[]{200,28,8,8,8,8}, new short[]{250,35,10,10,10,10},
@@ -33,7 +41,10 @@ public partial class gameSystem
         new short[]{4800,672,192,192,192,192}, new short[]{4850,679,194,194,194,194}, new short[]{4900,686,196,196,196,196}, new short[]{4950,693,198,198,198,198},
     };
     // per area (= field), the level monster_lv_chk compares the party with
-    private short[] map_monster_lv_tbl = new short[]{ 0, 5, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55, 60, 65, 70, };
+    private short[] map_monster_lv_tbl = new short[]{
+        0, 3, 6, 9, 12, 15, 18, 21, 24, 27, 30, 33, 36, 39, 42,
+        45, 48, 51, 54, 57, 60, 63, 66, 69, 72, 75, 78, 81, 84,
+    };
     // experience to the next level, for levels 0-97
     private int[] ply_next_lv = new int[]{
         100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400,
@@ -673,6 +684,13 @@ public partial class gameSystem
         }
         
         return (ret * 2);
+    }
+
+    // A monster's level scaled by the difficulty rate, as the area levels above are: level 40 at
+    // 120% gives 48.
+    private int monster_lv_hosei( GameLib app, int lv )
+    {
+        return ( lv * slv_late[app.scr_flg[140]] ) / 100;
     }
 
     private int sea_monster_group_get( GameLib app, int emx, int emy )

@@ -15,17 +15,17 @@ public partial class gameSystem
 	/// <summary>
 	///  装備ﾃﾞｰﾀ用のﾀｲﾌﾟﾃｰﾌﾞﾙ
 	/// </summary>
-	private int[] soubi_type_tbl2;
+	private int[] soubi_type_tbl2 = new int[]{ 0, 1, 2 };
 
 	/// <summary>
 	///  スキルアイコンのインデックス＆スキル番号範囲のデータ
 	/// </summary>
-	private int[,] skill_icon_idx_tbl;
+	private int[,] skill_icon_idx_tbl = new int[,]{ { 468, 0, 83 } };
 
 	/// <summary>
 	///  スキルアイコンのインデックス切り替えテーブル
 	/// </summary>
-	private int[,] skill_icon_chg_tbl;
+	private int[,] skill_icon_chg_tbl = new int[,]{ { 468, 469, 470, 471 } };
 
 
 	#endregion
@@ -350,6 +350,33 @@ public partial class gameSystem
 			}
 		}
 		return w;
+	}
+	/// <summary>
+	/// Icons follow the item tabs: 467 items, 469 armour, 470 accessories, 471 treasures. A weapon
+	/// fitting one character only takes that character's weapon icon (468, 509, 508, 510 for
+	/// characters 0 to 3, as GetItemIconID(chr, 0)); any other weapon takes 468.
+	/// </summary>
+	private int get_item_icon(int item_no) {
+		int i;
+		int[] wep_icon_tbl=new int[]{468, 509, 508, 510};
+		if (item_no<100) {
+			return 467;
+		}
+		if (item_no<220) {
+			for (i=0;i<wep_icon_tbl.Length;i++ ) {
+				if (item_dat_tbl[item_no][3]==(1<<i)) {
+					return wep_icon_tbl[i];
+				}
+			}
+			return 468;
+		}
+		if (item_no<300) {
+			return 469;
+		}
+		if (item_no<400) {
+			return 470;
+		}
+		return 471;
 	}
 	/// <summary>
 	/// Counts slots 269-274 holding a non-negative value. The face loop in chr_skill_draw draws

@@ -5,7 +5,9 @@ public partial class gameSystem
 {
 
 
-	private string[] wep_grp_str_tbl;
+	// the four weapon groups of the icons 468, 509, 508, 510
+	private string[] wep_grp_str_tbl = new string[]{ "グループ1", "グループ2", "グループ3", "グループ4" };
+	private int black_draw_chk_flg;
 
 	private void sel_window_draw_sub(GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int[] btn_enable_tbl, int sel_max, int sel, int key_start, int key_add, int cur_use, int ico_mode, int str_ofs = 0)
 	{
@@ -210,6 +212,18 @@ public partial class gameSystem
 		}
 	}
 
+	// Draws the cockpit parts asked for in req and returns the bits it drew: the open menu level draws
+	// itself when its mnuFlg bits are asked for (dialog adds mnuFlg to cptDrw).
+	private int cock_wrt(GameLib app, int req)
+	{
+		if ((req & app.mnuFlg) == 0 || delegate_idx == 0 || menu_func_tbl[delegate_idx - 1][1] == null)
+		{
+			return 0;
+		}
+		menu_exec(app, 1);
+		return req & app.mnuFlg;
+	}
+
 	private void cock_disp(GameLib app)
 	{
 		if (app.map_rewrite_flg != 0)
@@ -249,6 +263,13 @@ public partial class gameSystem
 		{
 			twitter_draw(app);
 		}
+	}
+
+	// Drops the cockpit parts still waiting to be drawn. With not_clr the bust-up bit stays, so the
+	// portraits are kept.
+	private void cptDraw_clr(GameLib app, bool not_clr)
+	{
+		app.cptDrw &= not_clr ? SYS_KEY_BUTTON_OFF : 0;
 	}
 
 	private void black_draw_chk(GameLib app)

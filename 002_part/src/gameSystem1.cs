@@ -4,21 +4,31 @@ using System.Security.Cryptography;
 
 public partial class gameSystem
 {
-	int[] drag_key_area_ofy;
-	int[] drag_btn_height;
-	int[] drag_btn_list_all_num;
-	int[] drag_btn_gyo;
-	int[] drag_btn_select_idx;
-	short[][] dram_roll_list;
-	string[][] dram_roll_str_list;
-	short[][] dram_roll_icon_list;
-	int[] dram_roll_width;
-	int[] dram_roll_height;
-	sbyte[] dram_roll_move_flg;
-	int[][] win_col_tbl;
-	long[] key_def_tbl;
-	string[] zukan_zoku_name_tbl;
-	string[] title_str_tbl;
+	int[] drag_key_area_ofy = new int[3];
+	int[] drag_btn_height = new int[3];
+	int[] drag_btn_list_all_num = new int[3];
+	int[] drag_btn_gyo = new int[3];
+	// drum rolls 0-2: the selected row (the middle one of five), entries 0-5 with their texts and icon patterns,
+	// size, and whether it turns (0: it stands)
+	int[] drag_btn_select_idx = new int[]{ 2, 2, 2 };
+	short[][] dram_roll_list = new short[][]{ new short[]{ 0, 1, 2, 3, 4, 5 }, new short[]{ 0, 1, 2, 3, 4, 5 }, new short[]{ 0, 1, 2, 3, 4, 5 } };
+	string[][] dram_roll_str_list = new string[][]{
+		new string[]{ "項目0", "項目1", "項目2", "項目3", "項目4", "項目5" },
+		new string[]{ "項目0", "項目1", "項目2", "項目3", "項目4", "項目5" },
+		new string[]{ "項目0", "項目1", "項目2", "項目3", "項目4", "項目5" },
+	};
+	short[][] dram_roll_icon_list = new short[][]{ new short[]{ 0, 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0, 0 }, new short[]{ 0, 0, 0, 0, 0, 0 } };
+	int[] dram_roll_width = new int[]{ 300, 300, 300 };
+	int[] dram_roll_height = new int[]{ 240, 240, 240 };
+	sbyte[] dram_roll_move_flg = new sbyte[]{ 0, 0, 0 };
+	// window colours by scheme 0-4; [4] fills the drum rolls
+	int[][] win_col_tbl = new int[][]{ new int[]{ 1708084 }, new int[]{ 1708084 }, new int[]{ 1708084 }, new int[]{ 1708084 }, new int[]{ 1708084 } };
+	// shortcut keys by index, the same as sc_key_tbl, so get_sc_key_idx gives the index back
+	long[] key_def_tbl = sc_key_tbl;
+	// monster attribute 0-4
+	string[] zukan_zoku_name_tbl = new string[]{ "なし", "属性1", "属性2", "属性3", "属性4" };
+	// title items 0-5, as changeNextPhasePhaTit runs them
+	string[] title_str_tbl = new string[]{ "はじめから", "つづきから", "ロード", "オプション", "ヘルプ", "ショップ" };
 
 	int monster_trap_only_chk(GameLib app , int mon_no )
 	{
@@ -444,6 +454,70 @@ public partial class gameSystem
 			}
 		}
 
+	}
+
+	/// <summary>
+	/// Paged list: draw_dip_max framed rows per page from draw_idx_sta, x_line to a row, wh x ht each,
+	/// xwh and wht apart. While the page is dragged (menu_pos_add_x) the page beside it, or the
+	/// flick target, slides in one screen away. csr_flg 0 highlights now_sel, 1 shows no highlight
+	/// (the focus is elsewhere) and 2 also takes no taps (a prompt is open). Row j gets key
+	/// sys_key_st + j unless sys_key_st is negative. draw_type 0 lists items with icon and count, 9
+	/// weapons (have_item_list ids, shop_item_list stock entries) with name and options, KEY_DIR_13
+	/// quests, and any other type skills with icon.
+	/// </summary>
+	void item_list_draw2( GameLib app, int x, int y, int wh, int ht, int xwh, int wht, short[] list, string[] draw_str_tbl,
+		int draw_idx_sta, int draw_dip_max, int list_max, int x_line, int now_sel, int csr_flg, int draw_type, int ax, int sys_key_st, int mode )
+	{
+		int page, j, idx, x1, y1, sel_chk, ptn, num;
+		int page_max = ( app.menu_pos_add_x != 0 ) ? 2 : 1;
+
+		for( page = 0 ; page < page_max ; page++ ) {
+			idx = draw_idx_sta;
+			num = 0;
+			if( page != 0 ) {
+				num = ( app.menu_pos_add_x > 0 ) ? -1 : 1;
+				idx = ( app.menu_flick_jump_idx >= 0 ) ? app.menu_flick_jump_idx : draw_idx_sta + num * draw_dip_max;
+			}
+			for( j = 0 ; j < draw_dip_max ; j++ , idx++ ) {
+				x1 = x + app.menu_pos_add_x + 960 * num + ( j % x_line ) * xwh;
+				y1 = y + ( j / x_line ) * wht;
+				sel_chk = KEY_DIR_2;
+				__setColor( app , 0x2C2113 );
+				setShadowColor( app , 0 );
+				if( page == 0 && idx == now_sel && csr_flg == 0 ) {
+					sel_chk |= 16384;
+					__setColor( app , 0xFFFF00 );
+				}
+				window_draw( app , x1 , y1 , wh , ht , sel_chk , 0 , 100 );
+				// Rows past the list keep their frame only.
+				if( idx < 0 || idx >= list_max || list[idx] < 0 ) {
+					continue;
+				}
+				if( page == 0 && app.menu_pos_add_x == 0 && sys_key_st >= 0 && csr_flg != 2 ) {
+					sys_key_req( sys_key_st + j , x1 , y1 , wh , ht , 1 , 2 );
+				}
+				if( draw_type == 9 ) {
+					draw_ptn_sub2( app , get_item_icon( list[idx] ) , x1 + 18 , y1 + 46 , 75 , 75 , 0 , 100 , 100 , 0 , 0 , 0 , 0 , 0 , 0 );
+					wep_name_draw( app , app.shop_item_list[idx] , x1 + 64 , y1 + 16 , 0 , 8 );
+					wep_option_draw( app , x1 + 66 , y1 + 52 , ( app.scr_hensu[1740 + app.shop_item_list[idx]] >> 8 ) & 0xff , 0 );
+				}
+				else if( draw_type == KEY_DIR_13 ) {
+					drawString_sub( app , get_pname_chg( app , draw_str_tbl[list[idx]] ) , x1 + KEY_DIR_2 , y1 + ( ht - font_size ) / 2 , 8 );
+				}
+				else {
+					ptn = ( draw_type == 0 ) ? get_item_icon( list[idx] ) : get_skill_icon( list[idx] );
+					if( ptn >= 0 ) {
+						draw_ptn_sub2( app , ptn , x1 + 18 , y1 + ( ht - get_ptn_height( app , ptn ) * 75 / 100 ) / 2 , 75 , 75 , 0 , 100 , 100 , 0 , 0 , 0 , 0 , 0 , 0 );
+					}
+					drawString_sub( app , draw_str_tbl[list[idx]] , x1 + 64 , y1 + ( ht - font_size ) / 2 , 8 );
+					if( draw_type == 0 ) {
+						// Materials 93 and 94 are counted in scr_hensu[3575] and [3576], not as items.
+						draw_kazu_str_sub( app , ( list[idx] == 93 || list[idx] == 94 ) ? app.scr_hensu[3575 + list[idx] - 93] : item_get( app , list[idx] ) ,
+							1 , x1 + wh - 24 , y1 + ( ht - font_size ) / 2 , 0 , 8 , 12 );
+					}
+				}
+			}
+		}
 	}
 
 	//(v117)共通

@@ -4,11 +4,24 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-    private short[,] sub_quest_mon_cnt;
+    // {-, quest flag, cap, counter, monster, kind, scr_hensu/scr_flg, area}: no quest counts kills
+    private short[,] sub_quest_mon_cnt = new short[0, 8];
     public static int res_unload_req_flg;
-    private short[,,] emy_nanido_per_tbl;
-    private int[][] skill_point_base_tbl;
-    private int[] death_efe_chg_mon_tbl;
+    // by monster image 0-3 and difficulty 0-3 (scr_flg[140]): percents, 6 experience and 7 gold; all 100
+    private short[,,] emy_nanido_per_tbl = new short[,,]{
+        { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+        { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+        { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+        { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+    };
+    // by field: the skill point base of a defeated enemy, 1 (the reader's default) in every area
+    private int[][] skill_point_base_tbl = new int[][]{
+        new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+        new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+        new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
+    };
+    // monsters with the other death effect: none
+    private int[] death_efe_chg_mon_tbl = new int[]{};
     /// <summary>
     /// Handles a fighter falling. Players are idx below btl_ply_max and monsters are btl_ply_max up
     /// to btl_chr_max; every per-monster table is indexed by idx - btl_ply_max. Mode 2 skips the
@@ -65,7 +78,7 @@ public partial class gameSystem
         // the queue. The other_flg bit set here also blocks the duplicate-drop bonus further down.
         if (idx == app.btl_act_que_tbl[0])
         {
-            app.other_flg = (int)((app.other_flg | KEY_DIR_2));
+            app.other_flg = (short)((app.other_flg | KEY_DIR_2));
             app.bcombo_ply_flg = false;
         }
 

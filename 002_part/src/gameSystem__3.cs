@@ -122,4 +122,49 @@ public partial class gameSystem {
             gchr_disp(app, i);
         }
     }
+
+    /// <summary>
+    /// Draws character num on the map, facing its way in its walking frame; entries from 20000 are
+    /// the field enemies char_disp sorts in with the characters.
+    /// </summary>
+    private void gchr_disp(GameLib app, int num) {
+        if (num >= 20000) {
+            int e = num - 20000;
+            gchr_draw_chr(app, chr_ptn_idx_tbl[app.emy_chr_img[e]][1], app.emy_pos_x[e] * 60 - app.scr_x, app.emy_pos_y[e] * 60 - app.scr_y,
+                (short)chr_pat_get(app, app.emy_chr_img[e], app.emy_pos_muki[e], 0), 100, 100, 1, 0);
+            return;
+        }
+        gchr_draw_chr(app, chr_ptn_idx_tbl[app.gchr_image_num[num]][1], app.gchr_x[num] - app.scr_x, app.gchr_y[num] - app.scr_y,
+            (short)chr_pat_get(app, app.gchr_image_num[num], app.gchr_muki[num], app.gchr_ptn_cnt[num] >> 3), app.gchr_alpha[num], 100, 1, 0);
+    }
+
+    /// <summary>
+    /// Draws pattern pat of character sheet idx; opaque sprites take the plain path, as in
+    /// top_draw_chr_disp.
+    /// </summary>
+    private void gchr_draw_chr(GameLib app, short idx, int x, int y, short pat, int alpha, int rgb_alpha, int kage, int kage_ofy) {
+        if (alpha == 100 && rgb_alpha == 100) {
+            draw_chr(app, idx, x, y, pat, kage, kage_ofy);
+        } else {
+            draw_chr_alpha(app, idx, x, y, pat, alpha, rgb_alpha, kage, kage_ofy);
+        }
+    }
+
+    /// <summary>
+    /// The pattern of character image img facing muki (0 to 3) in walking frame 0 or 1: its patterns
+    /// start at image_ptn[img] (bit 15 is a flag) and run two per facing.
+    /// </summary>
+    private int chr_pat_get(GameLib app, short img, int muki, int frame) {
+        return (app.image_ptn[img] & 0x7fff) + (muki & 3) * 2 + (frame & 1);
+    }
+
+    /// <summary>
+    /// Draws the balloon pattern gchr_fuk over each character showing one (see fukidasi_ctrl).
+    /// </summary>
+    private void fukidasi_draw(GameLib app) {
+        for (int i = 0; i < app.eveChrCnt; i++) {
+            if (app.gchr_fuk_mode[i] == 0 || gchr_chk_life(app, i) == false) continue;
+            draw_ptn(app, app.gchr_fuk[i], app.gchr_x[i] - app.scr_x + 30, app.gchr_y[i] - app.scr_y - 60);
+        }
+    }
 }

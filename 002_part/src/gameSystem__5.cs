@@ -2,6 +2,7 @@
 public partial class gameSystem {
     private short[] sys00_ptn, sys01_ptn, sys03_ptn, sys04_ptn, sys05_ptn;
     private short[] sys06_ptn, sys07_ptn, sys08_ptn, sys09_ptn;
+    private short[] kumo00_ptn, kumo01_ptn, kumo02_ptn;
 
     /// <summary>
     /// Returns true if the character's box, grown by ofs plus a 60-pixel margin, overlaps any view

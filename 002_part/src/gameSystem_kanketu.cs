@@ -249,8 +249,12 @@ public partial class gameSystem
             anime_trg = trg;
         }
     }
-    private static MANIME[] model_anime_tbl;
-    private static MANIME[] model_anime_walk_tbl;
+    // field model animations by gchr_anime (0 is idle), named as the character animations of anime_name_tbl
+    private static MANIME[] model_anime_tbl = new MANIME[]{
+        new MANIME("stand"), new MANIME("stand2"), new MANIME("warai"), new MANIME("warai_big"), new MANIME("guu_big"),
+        new MANIME("damage_front"), new MANIME("damage_back"), new MANIME("kougeki_front"), new MANIME("kougeki2_front"), new MANIME("item_use"),
+    };
+    private static MANIME[] model_anime_walk_tbl = new MANIME[]{ new MANIME("walk") };
     
     public class MON_MSG
     {

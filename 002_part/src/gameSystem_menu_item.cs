@@ -5,6 +5,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
+    // item_list_make group of item tabs 0-4 (shortcut keys 14-18): items, weapons, equipment, aces, items 400 on
+    private int[] item_grp_tbl = new int[]{ 0, 1, 2, 4, 5 };
+
     // アイテムメニュー[コントロール
     void menu_item_ctrl( GameLib app ) {
         // mouse_high is entries per page: 8, or 6 for weapons, minus 2 in battle. It must match

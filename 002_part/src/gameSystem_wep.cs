@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Application = UnityEngine.Application;
 using UnityEngine;
@@ -383,6 +384,16 @@ public partial class gameSystem
 	}
 
 	//------------------------------------------------------------------------------------------
+	// Weapons that may be held, equipped ones included: the 150 entries of the held list
+	// (scr_hensu[1740..1889]), so add_have_wep_item always finds a free entry.
+	//------------------------------------------------------------------------------------------
+
+	private int get_now_wep_have_max( gameSystem.GameLib app ){
+
+		return( 150 );
+	}
+
+	//------------------------------------------------------------------------------------------
 	// 所持武器数取得(製作武器に含める製作ベースアイテムを除く)
 	//------------------------------------------------------------------------------------------
 
@@ -531,6 +542,40 @@ public partial class gameSystem
 		}
 
 		return( result );
+	}
+
+	//------------------------------------------------------------------------------------------
+	// Whether weapon idx can still give base_idx an option: it must carry an option of slot_type
+	// (any option when slot_type is 0) that base_idx holds below its maximum (checked as
+	// chk_have_wep_slot_pos2 in mode) or can take into an empty slot. Types KEY_DIR_13 to
+	// KEY_DIR_15 never merge, and with duplicate 0 an option base_idx already has takes no
+	// second slot.
+	//------------------------------------------------------------------------------------------
+
+	private bool chk_wep_slot_lv( gameSystem.GameLib app, int idx, int slot_type, int mode, int base_idx, int duplicate ){
+
+		int i;
+		int opt;
+		int wk;
+		int base_wk;
+
+		wk = ( idx >= 150 ) ? app.scr_hensu[1734+(idx-150)] : (app.scr_hensu[1740+idx]>>8) & 0xff;
+		base_wk = ( base_idx >= 150 ) ? app.scr_hensu[1734+(base_idx-150)] : (app.scr_hensu[1740+base_idx]>>8) & 0xff;
+
+		for( i=0; i<4; i++ ){
+			opt = get_wep_param( app, wk, 10+i );
+			if( opt <= 0 || opt >= KEY_DIR_29 || ( slot_type != 0 && opt != slot_type ) ){
+				continue;
+			}
+			if( ( opt < KEY_DIR_13 || opt > KEY_DIR_15 ) && chk_have_wep_slot_pos2( app, base_idx, opt, mode ) != 0 ){
+				return( true );
+			}
+			if( get_wep_slot_num_empty( app, base_wk ) > 0 && ( duplicate != 0 || chk_have_wep_slot_pos( app, base_idx, opt ) == -1 ) ){
+				return( true );
+			}
+		}
+
+		return( false );
 	}
 
 	//------------------------------------------------------------------------------------------
@@ -811,6 +856,35 @@ public partial class gameSystem
 	}
 
 	//------------------------------------------------------------------------------------------
+	// Puts the preferred options of weapon item (wep_yusen_option_tbl, type/level pairs by
+	// item-100) into the empty type/level pairs of work, in order; returns how many were put.
+	//------------------------------------------------------------------------------------------
+
+	private short[][] wep_yusen_option_tbl = Enumerable.Range(0, 120).Select(i => new short[0]).ToArray();
+
+	private int wep_yusen_option_set( gameSystem.GameLib app, int item, short[] work, int mode ){
+
+		int i;
+		int j = 0;
+		int cnt = 0;
+		short[] tbl = wep_yusen_option_tbl[item-100];
+
+		for( i=0; i<tbl.Length/2; i++ ){
+			while( j < work.Length/2 && work[j*2] != 0 ){
+				j++;
+			}
+			if( j >= work.Length/2 ){
+				break;
+			}
+			work[j*2] = tbl[i*2];
+			work[j*2+1] = tbl[i*2+1];
+			cnt++;
+		}
+
+		return( cnt );
+	}
+
+	//------------------------------------------------------------------------------------------
 	// 所持武器を削除する
 	// mode=0装着武器削除
 	// mode=1肉体進化
@@ -978,6 +1052,24 @@ public partial class gameSystem
 		}
 
 		return( ptnsca );
+	}
+
+	//------------------------------------------------------------------------------------------
+	// Maximum level of an option type, from wep_option_lv_max_tbl indexed like para_icon_tbl
+	// (type minus 1). Type 0 and types past the table have no level and give 0.
+	//------------------------------------------------------------------------------------------
+
+	// Types KEY_DIR_13 to KEY_DIR_15 go up through three ranks of 25 (skill_lank); the others stop
+	// at 25.
+	private int[] wep_option_lv_max_tbl = Enumerable.Range(1, 38).Select(t => (t >= KEY_DIR_13 && t <= KEY_DIR_15) ? 75 : 25).ToArray();
+
+	private int wep_option_lv_max( gameSystem.GameLib app, int opt ){
+
+		if( opt > 0 && opt <= wep_option_lv_max_tbl.Length ){
+			return( wep_option_lv_max_tbl[opt-1] );
+		}
+
+		return( 0 );
 	}
 
 	//------------------------------------------------------------------------------------------

@@ -539,6 +539,13 @@ namespace UnityEngine
 			if (name == null) throw new ArgumentNullException(nameof(name));
 			return assets.TryGetValue(name, out Object o) ? o : null;
 		}
+
+		// Frees the bundle; with true the objects loaded from it are destroyed too.
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			if (unloadAllLoadedObjects) foreach (Object o in assets.Values) Destroy(o);
+			assets.Clear();
+		}
 	}
 
 	public static class RenderSettings

@@ -65,6 +65,10 @@ namespace UnityEngine
 		public static void ReleaseButton(string buttonName) { if (buttons.Remove(buttonName)) buttonsUp.Add(buttonName); }
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
+		// The device's tilt in g; this machine has no accelerometer, so it stays at rest unless the
+		// host sets it.
+		public static Vector3 acceleration { get; set; }
+
 		public static int touchCount => touches.Count;
 
 		public static Touch GetTouch(int index)

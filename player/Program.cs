@@ -1,0 +1,28 @@
+// Starts the game headless: dotnet run --project player -- [--frames N] [--script FILE]
+// The script (or standard input) holds one command a line: tap X Y, drag X1 Y1 X2 Y2 [FRAMES],
+// back, key NAME (a Unity KeyCode), wait N. Without --frames the run ends with the script; with
+// --frames and no script, standard input is read only when it is redirected.
+using System;
+using System.IO;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		int frames = -1;
+		TextReader script = null;
+		for (int i = 0; i < args.Length; i++) {
+			if (args[i] == "--frames") frames = int.Parse(args[++i]);
+			else if (args[i] == "--script") script = File.OpenText(args[++i]);
+			else { Console.Error.WriteLine("usage: player [--frames N] [--script FILE]"); return 2; }
+		}
+		if (script == null && (Console.IsInputRedirected || frames < 0)) script = Console.In;
+		Host host = new Host();
+		host.Boot();
+		string line;
+		while (script != null && !host.Quit && (line = script.ReadLine()) != null) host.Run(line);
+		while (!host.Quit && host.Frame < frames) host.Step();
+		Console.WriteLine(host.Quit ? "quit after " + host.Frame + " frames" : "stopped after " + host.Frame + " frames");
+		return 0;
+	}
+}
