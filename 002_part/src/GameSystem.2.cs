@@ -428,6 +428,34 @@ public partial class gameSystem
 		clip_enable_flg = true;
 	}
 
+	// The frame of the current phase: the queued system dialog and an open dialog first, then
+	// the handler of app.gamPha. A phase whose handler no file holds yet draws nothing.
+	private void paint_sub(GameLib app)
+	{
+		sys_dialog_ctrl(app);
+		if (drawDialog(app) != 0) return;
+
+		switch (app.gamPha)
+		{
+		case 0: pha_boot(app); break;
+		case 5: pha_tit_ini(app); break;
+		case 6: pha_tit_ent(app); break;
+		case 7: pha_tit(app); break;
+		case 8: draw_title(app); GatyaTicketPhase(app); break;
+		case 9: pha_tit_eula(app); break;
+		case 11:
+		case KEY_DIR_SC_UP: pha_map_load(app); break;
+		case KEY_DIR_SC_DN: run_scr(app); paint_scr(app); break;
+		case 32: pha_btl_ini(app); break;
+		case KEY_DIR_MOVE: pha_btl_retry_ini(app); break;
+		case KEY_DIR_19: pha_btl_ini_map(app); break;
+		case KEY_DIR_ANA_ALL3: pha_btl_ini_map2(app); break;
+		case 75: pha_btl_fbx_load(app); break;
+		case KEY_DIR_20: pha_btl(app); break;
+		case KEY_DIR_25: name_input_ctrl(app, 0); name_input_draw(app, 0); break;
+		}
+	}
+
 	/*****************************************************************/
 	/* */
 	/* SYSTEM内部ルーチン */

@@ -654,6 +654,178 @@ public partial class gameSystem
         _drawImageNum(app, 3, 480 - Iget_image_width(3) / 2, 604 + screen_ofy);
     }
 
+    // Pattern 1315, the title logo: the whole logo image.
+    private short[] title_logo_ptn = new short[] { 0, 0, 600, 160 };
+    private bool eula_view_flg;
+
+    // Phase 0: the boot reads the system save when there is one and opens the title. From here on
+    // the back key asks to end the game (draw_end_dialog).
+    private void pha_boot(GameLib app)
+    {
+        if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
+        {
+            icade_joy_data_work_set();
+        }
+        back_enable_flg = 1;
+        app.gamPha = 5;
+    }
+
+    // Phase 5: the title's images (background 2, logo 9, bottom line 3), the title animation, and
+    // the cursor on the first choice. The title screens free these banks when they leave.
+    private void pha_tit_ini(GameLib app)
+    {
+        image_set_png(app, "title_bg", 2);
+        image_set_png(app, "title_push", 3);
+        java_image_ptn_set_file_png(app, "title_logo", 9, title_logo_ptn, 1315, KEY_ALL_WORK_IDX, 0);
+        app.img_type_tbl[9] = 1;
+        draw_title_init(app);
+        app.logo_cnt = 0;
+        app.selNum = 0;
+        app.gamPha = 6;
+        draw_title(app);
+    }
+
+    // Phase 6: tickets granted since the last start are shown (phase 8) before the title menu.
+    private void pha_tit_ent(GameLib app)
+    {
+        draw_title(app);
+        if (CheckGatyaTicket(app))
+        {
+            selNumMemEula = 6;
+            app.gamPha = 8;
+        }
+        else
+        {
+            app.gamPha = 7;
+        }
+    }
+
+    // Phase 7: the title menu. Each choice of title_str_tbl is a touch area; continue is offered
+    // only with a quick save. As in draw_end_dialog, a press on another choice moves the cursor
+    // and a press on the choice under it confirms.
+    private void pha_tit(GameLib app)
+    {
+        int[] sel_tbl = new int[title_str_tbl.Length];
+        int i, n = 0;
+
+        draw_title(app);
+        for (i = 0; i < title_str_tbl.Length; i++)
+        {
+            if (i == 1 && quick_save_chk(app) == 0)
+            {
+                continue;
+            }
+            sel_tbl[n++] = i;
+        }
+        if (app.selNum >= n)
+        {
+            app.selNum = 0;
+        }
+        app.selNum = icade_key_csr_get(app.selNum);
+        setFont(0, 24);
+        for (i = 0; i < n; i++)
+        {
+            int y = 262 + i * 54;
+            int mode = 16;
+            __setColor(app, 16777215);
+            if (i == app.selNum)
+            {
+                mode |= 16384;
+                __setColor(app, 16776960);
+            }
+            sys_key_req_num_tag(i, 1);
+            window_draw(app, 330, y, 300, 48, mode, 0, 100);
+            drawString_sub(app, title_str_tbl[sel_tbl[i]], 480, y + 12, 9);
+            sys_key_req(14 + i, 330, y, 300, 48, 1, 2);
+        }
+        setFont(0, KEY_DIR_10);
+
+        long trg = app.joyTrg & (((1L << n) - 1) << 14);
+        if (trg != 0L)
+        {
+            int idx = get_sc_key_idx(trg);
+            if (idx != app.selNum)
+            {
+                app.selNum = idx;
+                icade_key_csr_set(idx);
+                snd_req_sub(app, 24, 1);
+            }
+            else
+            {
+                snd_req_sub(app, 25, 1);
+                title_select(app, sel_tbl[idx]);
+            }
+        }
+    }
+
+    // A title choice: new game, continue and load first ask for the EULA when it changed (phase
+    // 9); then tickets granted since the last start are shown before the choice goes ahead.
+    private void title_select(GameLib app, int selNum)
+    {
+        selNumMemEula = selNum;
+        if (isChangeEulaQuestion(app, selNum))
+        {
+            eula_view_flg = false;
+            app.gamPha = 9;
+        }
+        else
+        {
+            title_select_go(app, selNum);
+        }
+    }
+
+    private void title_select_go(GameLib app, int selNum)
+    {
+        if (CheckGatyaTicket(app))
+        {
+            app.gamPha = 8;
+        }
+        else
+        {
+            changeNextPhasePhaTit(app, selNum, true);
+        }
+    }
+
+    // Phase 9: the EULA question. The EULA is shown once, then agreeing records it and the title
+    // choice goes ahead; declining returns to the title menu, where it will be asked again.
+    private void pha_tit_eula(GameLib app)
+    {
+        priritecEulaUnity eula = GetComponent<priritecEulaUnity>();
+        if (!eula_view_flg)
+        {
+            eula_view_flg = true;
+            eula.eulaView();
+        }
+        draw_title(app);
+        fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+        window_draw(app, 8, 205, 944, 230, 64, 0, 100);
+        setFont(0, 24);
+        __setColor(app, 16777215);
+        drawStringCenter("利用規約が更新されました。同意しますか？", 480, 227);
+        for (int i = 0; i < 2; i++)
+        {
+            int x = 8 + sel_btn_pos_tbl[0, 0] + (1 - i) * sel_btn_pos_tbl[0, 2];
+            sys_key_req_num_tag(i, 1);
+            window_draw(app, x, 328, sel_btn_pos_tbl[0, 1], 70, 16, 0, 100);
+            drawString_sub(app, ask_str[1 - i], x + sel_btn_pos_tbl[0, 1] / 2, 352, 9);
+            sys_key_req(14 + i, x, 328, sel_btn_pos_tbl[0, 1], 70, 1, 2);
+        }
+        setFont(0, KEY_DIR_10);
+        if ((app.joyTrg & 49152L) != 0L)
+        {
+            snd_req_sub(app, 25, 1);
+            if (get_sc_key_idx(app.joyTrg & 49152L) == 0)
+            {
+                eula.eulaCheckOK();
+                title_select_go(app, selNumMemEula);
+            }
+            else
+            {
+                app.gamPha = 7;
+            }
+        }
+    }
+
     private void title_menu_back(GameLib app)
     {
         throw new NotImplementedException("title_menu_back");

@@ -1420,4 +1420,305 @@ public partial class gameSystem
 		}
 		;
 	}
+
+	/// <summary>
+	/// Draws the state menu_custom_ctrl reads, with the touch keys it tests: the group tabs 14 to
+	/// 16 (mnuFlg 0) and the weapon groups 17 to 19 (selEqu 0); the weapon list (selEqu 1), or the
+	/// base weapon with group 0's materials or the other groups' custom entries (selEqu 2), two a
+	/// row from key 14, with page dots, flick area and page arrows; group 0's keys 20 and 21; and
+	/// over it the prompt, count, slot choice or message of selSys.
+	/// </summary>
+	void menu_custom_draw(gameSystem.GameLib app)
+	{
+		int i, j, k, n, x, y, v, p, w, lv, sel, col, max, sta, csr;
+		int pitch = 6;
+		int h = 110;
+		int s3 = (int)80;
+		short[] list;
+		string[] grp_str = new string[]{"合成", "カスタム", "管理"};
+		// The count steps from left to right and the keys that carry them (16 -1, 17 +1, 18 -10,
+		// 19 +10).
+		string[] step_str = new string[]{"-10", "-1", "+1", "+10"};
+		int[] step_key = new int[]{18, 16, 17, 19};
+		string[] mes_str = new string[]{"武器を合成しました。", "武器をカスタムしました。", "空きスロットがありません。", "これ以上カスタムできません。"};
+
+		// The lock animation started in group 2 runs down one step a frame.
+		if ((int)app.lock_ani_time > 0) {
+			app.lock_ani_time--;
+		}
+		this.window_draw(app, 32, s3, 896, 76, 1, 0, 100);
+		this.menu_title_draw(app, 18, s3 - 80, null, -1);
+		if (app.selEqu == 0) {
+			if (app.mnuFlg == 0) {
+				for (i = 0; i < 3; i++) {
+					sel = 16;
+					this.__setColor(app, 0x2c2113);
+					if (i == app.selGrp) {
+						sel |= 0x4000;
+						this.__setColor(app, 0xffff00);
+					}
+					this.draw_win_cur_area(app, 334 + i * 200, 0, 180, 62, sel, 0, 100, 14 + i);
+					this.drawString_sub(app, grp_str[i], 334 + i * 200 + 90, (62 - font_size) / 2, 9);
+				}
+			}
+			// The three weapon groups of wep_list_chk_tbl; the cursor shows while selOptSta is set.
+			this.sel_window_draw_sub(app, 292, 0, null, new string[]{"%P"}, null, 3, (app.selOptSta != 0) ? (int)app.show_chr : -1, 17, 0, 0, 3);
+			return;
+		}
+		list = app.have_item_list;
+		max = (int)app.have_item_list_max;
+		sta = (int)app.itemIdxSta;
+		csr = (int)app.itemIdx;
+		if (app.selEqu != 1) {
+			list = app.shop_item_list;
+			max = (int)app.mnuMax;
+			sta = (int)app.menu_idx_start;
+			csr = (int)app.menu_csr;
+			if ((int)app.selGrp != 0) {
+				pitch = 8;
+				h = 80;
+			}
+		}
+		this.__setColor(app, 0xffffff);
+		this.setShadowColor(app, 0);
+		if ((app.selEqu != 1) && ((int)app.selGrp != 0)) {
+			// The materials 93 and 94 that the custom entries cost.
+			for (i = 0; i < 2; i++) {
+				this.drawString_sub(app, item_nam_tbl[93 + i], 60 + i * 440, s3 + 24, 8);
+				this.draw_kazu_str_sub(app, app.scr_hensu[3575 + i], 1, 420 + i * 440, s3 + 24, 0, 8, 12);
+			}
+		}
+		else if ((max > 0) && (app.menu_pos_spd_x == 0)) {
+			v = (int)list[csr];
+			w = (v >= 150) ? (int)app.scr_hensu[514 + v - 150] : (app.scr_hensu[1740 + v] & 0xff) + 100;
+			for (i = 0; i < 2; i++) {
+				this.drawString_sub(app, this.get_quest_setumei_chg(app, item_setumei_tbl[w * 2 + i]), 49, s3 + 16 + i * 26, 8);
+			}
+		}
+		this.window_draw(app, 32, s3 + 104, 896, 352, 1, 0, 100);
+		if (app.menu_flick_jump_idx >= 0) {
+			this.page_window_draw(app, 480, s3 + 78 - 2, KEY_DIR_10, KEY_DIR_26, (max + pitch - 1) / pitch, app.menu_flick_jump_idx / pitch, 0, 960, 1);
+		}
+		else {
+			this.page_window_draw(app, 480, s3 + 78 - 2, KEY_DIR_10, KEY_DIR_26, (max + pitch - 1) / pitch, sta / pitch, app.menu_pos_add_x, 960, 1);
+		}
+		this.drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
+		// While a page slides, the page it gives way to is drawn one screen beside it.
+		for (n = 0; n < ((app.menu_pos_add_x != 0) ? 2 : 1); n++) {
+			j = sta;
+			k = 0;
+			if (n != 0) {
+				k = (app.menu_pos_add_x > 0) ? -1 : 1;
+				j = (app.menu_flick_jump_idx >= 0) ? app.menu_flick_jump_idx : sta + k * pitch;
+			}
+			for (i = 0; i < pitch; i++, j++) {
+				x = 94 + app.menu_pos_add_x + 960 * k + (i % 2) * 390;
+				y = s3 + 104 + 14 + (i / 2) * h;
+				sel = 16;
+				col = 100;
+				v = -1;
+				p = 0;
+				this.__setColor(app, 0x2c2113);
+				this.setShadowColor(app, 0);
+				if ((j >= 0) && (j < max)) {
+					v = (int)list[j];
+					if ((app.selEqu == 1) || ((int)app.selGrp == 0)) {
+						p = (v >= 150) ? (int)app.scr_hensu[1734 + v - 150] : (app.scr_hensu[1740 + v] >> 8) & 0xff;
+						// Locked weapons (param 14) are framed in group 2's list, and the one just
+						// toggled blinks; as materials they cannot be marked and are dimmed.
+						if (this.get_wep_param(app, p, 14) != 0) {
+							if (app.selEqu == 1) {
+								if ((int)app.selGrp == 2) {
+									sel |= 0x10000;
+								}
+							}
+							else {
+								col = 50;
+								this.__setColor(app, 0x949494);
+							}
+						}
+						if ((app.selEqu == 1) && (p == app.lock_ani_wep_idx) && (app.lock_ani_time > 0)) {
+							sel |= 0x100000;
+						}
+						if ((app.selEqu != 1) && (app.shop_buy_num_list[j] != 0)) {
+							sel |= 0x10000;
+						}
+					}
+					else if (this.custom_price_chk(app, v) <= 0) {
+						col = 50;
+						this.__setColor(app, 0x949494);
+					}
+				}
+				if ((n == 0) && (j == csr)) {
+					sel |= 0x4000;
+					this.__setColor(app, 0xffff00);
+				}
+				this.window_draw(app, x, y, 376, h - 10, sel, 0, col);
+				if (v < 0) {
+					continue;
+				}
+				if ((n == 0) && (app.menu_pos_add_x == 0) && ((int)app.selSys == 0)) {
+					this.sys_key_req(14 + i, x, y, 376, h - 10, 1, 2);
+				}
+				if ((app.selEqu == 1) || ((int)app.selGrp == 0)) {
+					w = (v >= 150) ? (int)app.scr_hensu[514 + v - 150] : (app.scr_hensu[1740 + v] & 0xff) + 100;
+					this.draw_ptn_sub2(app, this.get_item_icon(w), x + 18, y + 26, 75, 75, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					this.wep_name_draw(app, v, x + 64, y + 16, 0, 8);
+					this.wep_option_draw(app, x + 66, y + 56, p, 0);
+					// Entries from 150 are the weapons the party has equipped.
+					if (v >= 150) {
+						this.setFont(0, 18);
+						this.drawString_sub(app, "装備中", x + 300, y + 8, 8);
+						this.setFont(0, 24);
+					}
+				}
+				else if (v >= 9997) {
+					// The item entries of wep_list_set2: 9998 is item 73, 9997 item 86, 9999 item 87.
+					w = (v == 9998) ? 73 : ((v == 9997) ? 86 : 87);
+					this.draw_ptn_sub2(app, this.get_item_icon(w), x + 18, y + 11, 75, 75, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					this.drawString_sub(app, item_nam_tbl[w], x + 64, y + (h - 10 - font_size) / 2, 8);
+				}
+				else {
+					// A row of custom_data_tbl: the option it adds, the level (or rank) a use adds
+					// and its cost in materials 93 and 94.
+					w = this.custom_data_tbl[v, 0];
+					lv = this.custom_data_tbl[v, 1];
+					this.draw_ptn_sub(app, this.getPtnNum_para_icon_tbl(w - 1), x + 14, y + 18, this.getPtnScale_para_icon_tbl(w - 1, 100), this.getPtnScale_para_icon_tbl(w - 1, 100), 0);
+					if ((w >= KEY_DIR_13) && (w <= KEY_DIR_15)) {
+						this.drawString_sub(app, this.skill_lank[(lv > 25) ? ((lv > 50) ? 2 : 1) : 0], x + 64, y + 20, 8);
+					}
+					else {
+						this.drawString_sub(app, "+", x + 64, y + 20, 8);
+						this.draw_kazu_str_sub(app, lv, 1, x + 110, y + 20, 0, 8, 12);
+					}
+					this.setFont(0, 18);
+					for (lv = 0; lv < 2; lv++) {
+						if (this.custom_data_tbl[v, 2 + lv] > 0) {
+							this.drawString_sub(app, item_nam_tbl[93 + lv], x + 150, y + 8 + lv * 28, 8);
+							this.draw_kazu_str_sub(app, this.custom_data_tbl[v, 2 + lv], 1, x + 350, y + 8 + lv * 28, 0, 8, 10);
+						}
+					}
+					this.setFont(0, 24);
+				}
+			}
+		}
+		if (max > pitch) {
+			this.draw_page_allow(app, s3 + 254, null);
+		}
+		if (app.selEqu == 1) {
+			return;
+		}
+		// The base weapon, have_item_list[itemIdx], with what the pending work adds.
+		v = (int)app.have_item_list[(int)app.itemIdx];
+		p = (v >= 150) ? (int)app.scr_hensu[1734 + v - 150] : (app.scr_hensu[1740 + v] >> 8) & 0xff;
+		w = (v >= 150) ? (int)app.scr_hensu[514 + v - 150] : (app.scr_hensu[1740 + v] & 0xff) + 100;
+		this.window_draw(app, 32, 536, 714, 104, 64, 0, 100);
+		this.draw_ptn_sub2(app, this.get_item_icon(w), 32 + 18, 536 + 28, 75, 75, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+		this.wep_name_draw(app, v, 32 + 64, 536 + 12, 0, 8);
+		// Group 0 adds custom_add_lv levels, as does the 9998 entry whose count is being chosen;
+		// a level is a point of ATK and the level stops at 999.
+		n = 0;
+		if (((int)app.selGrp == 0) || (((int)app.selSys != 0) && (app.shop_item_list[(int)app.menu_csr] == 9998))) {
+			n = (int)app.custom_add_lv;
+			if (n > 999 - this.get_wep_param(app, p, 1)) {
+				n = 999 - this.get_wep_param(app, p, 1);
+			}
+		}
+		this.setFont(0, 20);
+		this.sub_window_draw(app, 32 + 470, 536 + 12, 170, 1);
+		this.__setColor(app, 0xffffff);
+		this.drawString_sub(app, "ATK", 32 + 476, 536 + 16, 8);
+		this.draw_kazu_str_sub(app, this.get_have_wep_atk(app, v, 0), 1, 32 + 470 + 64 + 8 - 6, 536 + 16, 0, 8, 10);
+		if (n > 0) {
+			this.__setColor(app, 0xffd2);
+			this.drawString_sub(app, "+", 32 + 470 + 64 + 8 + 4 + 2, 536 + 16, 8);
+			this.draw_kazu_str_sub(app, n, 1, 32 + 470 + 64 + 54 + 2, 536 + 16, 0, 8, 10);
+		}
+		this.setFont(0, 24);
+		// Group 0 shows the merged options (gousei_slot_param, mode 6); a custom entry being
+		// applied shows its levels (slot_param_lv, mode 5). Otherwise mode 6 shows the options as
+		// they are, gousei_slot_param being empty outside group 0.
+		this.wep_option_draw(app, 32 + 84, 536 + 62, p, (((int)app.selGrp != 0) && ((int)app.selSys != 0) && (app.shop_item_list[(int)app.menu_csr] < 9997)) ? 5 : 6);
+		if ((int)app.selGrp == 0) {
+			// Key 20 asks to synthesise once a weapon is marked; key 21 marks every weapon
+			// (selBtl 0) or clears the marks (selBtl 1).
+			for (i = 0; i < 2; i++) {
+				col = 100;
+				this.__setColor(app, 0x2c2113);
+				if ((i == 0) && ((int)app.shop_all_price <= 0)) {
+					col = 50;
+					this.__setColor(app, 0x949494);
+				}
+				this.draw_win_cur_area(app, 760, 536 + i * 54, 168, 50, 16, 0, col, ((col != 100) || ((int)app.selSys != 0)) ? 0 : 20 + i);
+				this.drawString_sub(app, (i == 0) ? "合成する" : (((int)app.selBtl == 0) ? "全て選択" : "選択解除"), 844, 536 + i * 54 + (50 - font_size) / 2, 9);
+			}
+		}
+		if ((int)app.selSys == 0) {
+			return;
+		}
+		this.fillRectRGB(0, 0, 960, 640, 127 << 24, 0, 1);
+		if (((int)app.selGrp != 0) && (((int)app.selSys == 2) || ((int)app.selSys == 8))) {
+			// The count custom_add_lv of at most custom_add_lv2: keys 14 and 15 confirm or cancel
+			// (selBtlBk); the steps are held keys, which item 9999 does not take.
+			this.draw_ptn(app, 1297, 146, 140);
+			this.__setColor(app, 0xffffff);
+			this.setShadowColor(app, 0);
+			this.drawString_sub(app, string.Format("{0} / {1}", app.custom_add_lv, app.custom_add_lv2), 480, 200, 9);
+			v = (int)app.shop_item_list[(int)app.menu_csr];
+			if (v < 9997) {
+				this.setFont(0, 20);
+				for (i = 0; i < 2; i++) {
+					if (this.custom_data_tbl[v, 2 + i] > 0) {
+						this.drawString_sub(app, item_nam_tbl[93 + i], 240 + i * 260, 240, 8);
+						this.draw_kazu_str_sub(app, this.custom_data_tbl[v, 2 + i] * app.custom_add_lv, 1, 460 + i * 260, 240, 0, 8, 10);
+					}
+				}
+				this.setFont(0, 24);
+			}
+			if (v != 9999) {
+				for (i = 0; i < 4; i++) {
+					this.__setColor(app, 0x2c2113);
+					this.draw_win_cur_area(app, 210 + i * 140, 280, 120, 56, 16, 0, 100, step_key[i]);
+					this.drawString_sub(app, step_str[i], 270 + i * 140, 280 + (56 - font_size) / 2, 9);
+				}
+			}
+			for (i = 0; i < 2; i++) {
+				sel = 16;
+				this.__setColor(app, 0x2c2113);
+				if (i == (int)app.selBtlBk) {
+					sel |= 0x4000;
+					this.__setColor(app, 0xffff00);
+				}
+				this.draw_win_cur_area(app, 250 + i * 250, 380, 210, 56, sel, 0, 100, 14 + i);
+				this.drawString_sub(app, (i == 0) ? "決定" : "キャンセル", 355 + i * 250, 380 + (56 - font_size) / 2, 9);
+			}
+		}
+		else if ((int)app.selSys == 6) {
+			// The slot item 9999 takes off: selItm among the selPos filled slots, keys 14 to 17.
+			this.window_draw(app, 96, 190, 768, 140, 1, 0, 100);
+			for (i = 0; i < 4; i++) {
+				sel = 16;
+				if (i == (int)app.selItm) {
+					sel |= 0x4000;
+				}
+				this.draw_win_cur_area(app, 114 + i * 175, 210, 170, 90, sel, 0, (i < (int)app.selPos) ? 100 : 50, (i < (int)app.selPos) ? 14 + i : 0);
+			}
+			this.wep_option_draw(app, 90, 210, p, 2);
+		}
+		else if (((int)app.selSys == 1) || ((int)app.selSys == 2) || ((int)app.selSys == 7) || ((int)app.selSys == 9) || ((int)app.selSys == 10)) {
+			// The yes/no prompts: key 14 is yes (selAsk 0), key 15 no.
+			this.sel_window_draw(app, 146, 140, menu_sel_str_tbl[10], menu_sel_ans_str_tbl[10], 2, (int)app.selAsk, 14, 0);
+		}
+		else {
+			// The messages of selSys 3 and 11 (done), 4 (no free slot) and 5 (nothing more to
+			// add); a tap anywhere is key 14, which closes them as the confirm key does.
+			this.draw_ptn(app, 1297, 146, 140);
+			this.__setColor(app, 0xffffff);
+			this.setShadowColor(app, 0);
+			i = ((int)app.selSys == 4) ? 2 : (((int)app.selSys == 5) ? 3 : (((int)app.selGrp == 0) ? 0 : 1));
+			this.drawString_sub(app, mes_str[i], 480, 292, 9);
+			this.draw_ptn(app, 77, 726, 420 + (app.sysTim / 4) % 5);
+			this.sys_key_req(14, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 2);
+		}
+	}
 }

@@ -1292,4 +1292,241 @@ public partial class gameSystem
         page_window_touch_init(app);
         add_menu(menu_soubi_sub_ctrl, menu_soubi_sub_draw, menu_soubi_sub_ret);
     }
+
+    /// <summary>
+    /// The item list of slot selEqu, in pages of 8 two a row (keys 14 to 21). Confirming puts the
+    /// entry on and closes the list.
+    /// </summary>
+    void menu_soubi_sub_ctrl(gameSystem.GameLib app)
+    {
+        int i = 0;
+        int j;
+        int s1;
+        int w;
+
+        // j is the start of the last page; a full last page does not make an empty one.
+        j = app.have_item_list_max / 8 * 8;
+        if (j == app.have_item_list_max)
+        {
+            j -= 8;
+        }
+        s1 = menu_flick_chk(app, app.itemIdxSta, j);
+        if (s1 == 0)
+        {
+            s1 = page_window_touch_ctrl(app, 480, 156, KEY_DIR_10, KEY_DIR_26, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8, 1);
+            if (s1 > 0)
+            {
+                page_window_touch_jump_set(app, s1 - 1, app.itemIdxSta, 8, 1);
+            }
+        }
+        else if (s1 == 2)
+        {
+            menu_flick_set(app, 0, app.itemIdxSta, 8, 1, 1);
+        }
+        else if (s1 == 3)
+        {
+            menu_flick_set(app, j / 8, app.itemIdxSta, 8, 1, 1);
+        }
+        if ((s1 == 0) && (app.have_item_list_max > 0))
+        {
+            // The first tap on an entry moves the cursor there, a second tap confirms it.
+            if (((app.joyCnt & 1225) == 0) && ((app.joyTrg & 4177920) != 0))
+            {
+                j = get_sc_key_idx(app.joyTrg & 4177920) + app.itemIdxSta;
+                if (app.itemIdx != j)
+                {
+                    snd_req_sub(app, 24, 1);
+                    app.itemIdx = j;
+                }
+                else
+                {
+                    i = 1;
+                }
+            }
+            if (((app.joyTrg & _KEY_DIR_SELECT) != 0) || (i != 0))
+            {
+                snd_req_sub(app, 25, 1);
+                // A weapon entry is a held-list index and goes on packed as saikyou_soubi_set packs
+                // it: its option byte in bits 16-23 over the item number. 9999 takes the item off.
+                w = app.have_item_list[app.itemIdx];
+                if ((app.selEqu == 0) && (w != 9999))
+                {
+                    w = (((app.scr_hensu[1740 + w] >> 8) & 0xff) << 16) | ((app.scr_hensu[1740 + w] & 0xff) + 100);
+                }
+                item_soubi(app, soubi_tbl[app.selEqu], w, app.scr_hensu[269 + app.show_chr], -1, 0);
+                menu_soubi_sub_ret(app);
+            }
+            else
+            {
+                j = app.itemIdx;
+                item_csr_ctrl3(app, 4, app.have_item_list_max, 2, ref app.itemIdx, ref app.itemIdxSta);
+                if (j == app.itemIdx)
+                {
+                    // Up from the top row goes to the page's last row in the same column, down
+                    // from the bottom row back to the top one.
+                    if ((app.joyCnt & 1) != 0)
+                    {
+                        app.itemIdx = app.itemIdx + 8 - 2;
+                        while (app.itemIdx >= app.have_item_list_max)
+                        {
+                            app.itemIdx -= 2;
+                        }
+                        if (app.itemIdx < 0)
+                        {
+                            app.itemIdx += 2;
+                        }
+                    }
+                    else if ((app.joyCnt & 8) != 0)
+                    {
+                        app.itemIdx = app.itemIdxSta + app.itemIdx % 2;
+                    }
+                    if (j != app.itemIdx)
+                    {
+                        snd_req_sub(app, 24, 1);
+                    }
+                }
+            }
+        }
+        // A finished slide moves the cursor with the page, or to a pending jump target.
+        j = app.itemIdxSta;
+        if (menu_flick_ctrl(app, ref app.itemIdxSta, 8) != 0)
+        {
+            if (app.menu_flick_jump_idx >= 0)
+            {
+                app.itemIdx = app.itemIdxSta = app.menu_flick_jump_idx;
+                if (app.menu_flick_jump_csr >= 0)
+                {
+                    app.itemIdx = app.menu_flick_jump_csr;
+                }
+                app.menu_flick_jump_idx = -1;
+                app.menu_flick_jump_csr = -1;
+            }
+            else
+            {
+                app.itemIdx = app.itemIdx + app.itemIdxSta - j;
+            }
+            if (app.itemIdx >= app.have_item_list_max)
+            {
+                app.itemIdx = app.have_item_list_max - 1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The equipment screen with the list of menu_soubi_sub_ctrl over the slots: the entry under
+    /// the cursor is described at the top, and soubi_param_draw previews it (show_equ_sel is set).
+    /// </summary>
+    void menu_soubi_sub_draw(gameSystem.GameLib app)
+    {
+        int i, j, k, n, x, y, w, sel;
+        int ofsy = 80;
+        int chr = app.scr_hensu[269 + app.show_chr];
+
+        for (i = 0; i < player_num_get(app); i++)
+        {
+            w = (i == app.show_chr) ? 1301 : 1302;
+            draw_ptn(app, w, 334 + i * 106, ofsy - 80);
+            draw_ptn(app, menu_face_tbl[3, app.scr_hensu[269 + i]], 334 + i * 106 + (get_ptn_width(app, w) - get_ptn_width(app, menu_face_tbl[3, app.scr_hensu[269 + i]])) / 2, ofsy - 80 + 12 - 3);
+        }
+        window_draw(app, 32, ofsy, 896, 76, 1, 0, 100);
+        menu_title_draw(app, 18, ofsy - 80, null, 484);
+        window_draw(app, 32, ofsy + 104, 896, 352, 1, 0, 100);
+
+        if ((app.have_item_list_max > 0) && (app.menu_pos_spd_x == 0))
+        {
+            w = app.have_item_list[app.itemIdx];
+            __setColor(app, 0xffffff);
+            setShadowColor(app, 0);
+            if (w == 9999)
+            {
+                drawString_sub(app, "装備を外します。", 480, ofsy + 16, 9);
+            }
+            else
+            {
+                if (app.selEqu == 0)
+                {
+                    w = (app.scr_hensu[1740 + w] & 0xff) + 100;
+                }
+                for (i = 0; i < 2; i++)
+                {
+                    drawString_sub(app, get_quest_setumei_chg(app, item_setumei_tbl[w * 2 + i]), 49, ofsy + 16 + i * 26, 8);
+                }
+            }
+        }
+        if (app.menu_flick_jump_idx >= 0)
+        {
+            page_window_draw(app, 480, ofsy + 78 - 2, KEY_DIR_10, KEY_DIR_26, (app.have_item_list_max + 8 - 1) / 8, app.menu_flick_jump_idx / 8, 0, 960, 1);
+        }
+        else
+        {
+            page_window_draw(app, 480, ofsy + 78 - 2, KEY_DIR_10, KEY_DIR_26, (app.have_item_list_max + 8 - 1) / 8, app.itemIdxSta / 8, app.menu_pos_add_x, 960, 1);
+        }
+        drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
+        // While a page slides, the page it gives way to is drawn one screen beside it.
+        for (n = 0; n < ((app.menu_pos_add_x != 0) ? 2 : 1); n++)
+        {
+            j = app.itemIdxSta;
+            k = 0;
+            if (n != 0)
+            {
+                k = (app.menu_pos_add_x > 0) ? -1 : 1;
+                j = (app.menu_flick_jump_idx >= 0) ? app.menu_flick_jump_idx : app.itemIdxSta + k * 8;
+            }
+            for (i = 0; i < 8; i++, j++)
+            {
+                x = 94 + app.menu_pos_add_x + 960 * k + (i % 2) * 390;
+                y = ofsy + 104 + KEY_DIR_8 + (i / 2) * 80;
+                sel = 16;
+                __setColor(app, 0x2c2113);
+                setShadowColor(app, 0);
+                if ((n == 0) && (j == app.itemIdx))
+                {
+                    sel |= 0x4000;
+                    __setColor(app, 0xffff00);
+                }
+                window_draw(app, x, y, 376, 72, sel, 0, 100);
+                if ((j < 0) || (j >= app.have_item_list_max))
+                {
+                    continue;
+                }
+                if ((n == 0) && (app.menu_pos_add_x == 0))
+                {
+                    sys_key_req(14 + i, x, y, 376, 72, 1, 2);
+                }
+                w = app.have_item_list[j];
+                if (w == 9999)
+                {
+                    drawString_sub(app, "外す", x + 64, y + (72 - font_size) / 2, 8);
+                }
+                else if (app.selEqu == 0)
+                {
+                    draw_ptn_sub2(app, get_item_icon((app.scr_hensu[1740 + w] & 0xff) + 100), x + 18, y + 12, 75, 75, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+                    wep_name_draw(app, w, x + 64, y + 6, 0, 8);
+                    wep_option_draw(app, x + 66, y + 40, (app.scr_hensu[1740 + w] >> 8) & 0xff, 0);
+                }
+                else
+                {
+                    draw_ptn_sub2(app, get_item_icon(w), x + 18, y + 12, 75, 75, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+                    drawString_sub(app, item_nam_tbl[w], x + 64, y + (72 - font_size) / 2, 8);
+                }
+            }
+        }
+        if (app.have_item_list_max > 8)
+        {
+            draw_page_allow(app, ofsy + 254, null);
+        }
+        soubi_param_draw(app, 122, 536, chr);
+    }
+
+    /// <summary>
+    /// Closes the list back to the slot cursor at selEqu, as menu_soubi_ret would with the list
+    /// open.
+    /// </summary>
+    void menu_soubi_sub_ret(gameSystem.GameLib app)
+    {
+        app.show_equ_sel = (sbyte)0;
+        sel_ctrl_init(app, 0, (short)app.selEqu, 5);
+        app.menu_title = "装備";
+        kill_menu();
+    }
 }

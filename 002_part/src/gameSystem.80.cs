@@ -900,6 +900,24 @@ public partial class gameSystem
 		draw_now_loading(app, app.sysTim, icade_col_par_get());
 	}
 
+	// Phase 75: one party member's battle model loads per frame (char_font_set 0x10 reads
+	// ply_fbx_load_idx); when all are loaded the battle runs.
+	private void pha_btl_fbx_load(GameLib app)
+	{
+		if (app.ply_fbx_load_idx < app.player_max)
+		{
+			char_font_set(app, 0x10);
+			app.ply_fbx_load_idx++;
+		}
+		else
+		{
+			app.gamPha = KEY_DIR_20;
+		}
+		__setColor(app, 0);
+		_fillRect(0, 0, 960, 640);
+		draw_now_loading(app, app.sysTim, icade_col_par_get());
+	}
+
 	/// <summary>
 	/// Marks a battle against a monster of one of the two size kinds that fill every area: kind 8
 	/// sets btl_no_big_flg3 and kind 2 btl_no_big_flg2. Either sets btl_no_big_flg, and the camera

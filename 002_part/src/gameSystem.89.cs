@@ -1336,13 +1336,14 @@ public partial class gameSystem
 			}
 		}
 	}
-	public void sys_key_button_move( int x , int y , int mode )
+	// The touch slot of the held button whose touch was last nearest (x, y), or -1: a move or a
+	// release belongs to it.
+	private int sys_key_button_held( int x , int y )
 	{
 		int i,n,d;
 		int idx = -1;
 		int dm = 0;
 
-		// A move belongs to the held button whose touch was last nearest.
 		for( n=0;n<2;n++ ){
 			i = sys_buton_old_posi[ n , 2 ];
 			if( i != -1 && sys_button_set_idx[i] == SYS_KEY_BUTTON_ON ){
@@ -1353,6 +1354,14 @@ public partial class gameSystem
 				}
 			}
 		}
+		return idx;
+	}
+
+	public void sys_key_button_move( int x , int y , int mode )
+	{
+		int i,n;
+		int idx = sys_key_button_held( x , y );
+
 		if( idx == -1 ){
 			return;
 		}
@@ -1398,20 +1407,9 @@ public partial class gameSystem
 
 	public void sys_key_button_off( int x , int y , int mode )
 	{
-		int i,n,d;
-		int idx = -1;
-		int dm = 0;
+		int i;
+		int idx = sys_key_button_held( x , y );
 
-		for( n=0;n<2;n++ ){
-			i = sys_buton_old_posi[ n , 2 ];
-			if( i != -1 && sys_button_set_idx[i] == SYS_KEY_BUTTON_ON ){
-				d = Math.Abs( sys_buton_old_posi[ n , 0 ] - x ) + Math.Abs( sys_buton_old_posi[ n , 1 ] - y );
-				if( idx == -1 || d < dm ){
-					idx = n;
-					dm = d;
-				}
-			}
-		}
 		if( idx == -1 ){
 			return;
 		}

@@ -1296,6 +1296,35 @@ public partial class gameSystem
     /// follows the scroll and idx is kept on a row shown. Returns the cell tapped, counted from
     /// the top of the view, or -1.
     /// </summary>
+    // Held (drag_ctrl's 1): the list follows the finger from where the drag began. Let go: an up
+    // (6-9) or down (14-17) flick keeps it moving, faster for a stronger flick.
+    void drag_btn_hold(int drag_id, int ret, int add_y, int pitch)
+    {
+        if (ret == 1)
+        {
+            if (drag_btn_stat[drag_id] != 1)
+            {
+                drag_btn_addy[drag_id] = drag_btn_add_posy[drag_id];
+            }
+            drag_btn_stat[drag_id] = 1;
+            drag_btn_spdy[drag_id] = 0;
+            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+        }
+        else if (drag_btn_stat[drag_id] == 1)
+        {
+            drag_btn_stat[drag_id] = 2;
+            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
+            if (ret >= 6 && ret < 10)
+            {
+                drag_btn_spdy[drag_id] = (ret - 5) * pitch / 2;
+            }
+            else if (ret >= 14 && ret < 18)
+            {
+                drag_btn_spdy[drag_id] = -(ret - 13) * pitch / 2;
+            }
+        }
+    }
+
     int drag_button_ctrl(int drag_id, ref int sta, ref int idx, bool flick_on, int flick_time)
     {
         int add_x;
@@ -1315,35 +1344,12 @@ public partial class gameSystem
         {
             drag_btn_add_posy[drag_id] = sta / retu * pitch;
         }
-        if (ret == 1)
+        int stat = drag_btn_stat[drag_id];
+        drag_btn_hold(drag_id, ret, add_y, pitch);
+        if (ret != 1 && stat != 0)
         {
-            // Held: the list follows the finger from where the drag began.
-            if (drag_btn_stat[drag_id] != 1)
-            {
-                drag_btn_addy[drag_id] = drag_btn_add_posy[drag_id];
-            }
-            drag_btn_stat[drag_id] = 1;
-            drag_btn_spdy[drag_id] = 0;
-            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
-        }
-        else if (drag_btn_stat[drag_id] != 0)
-        {
-            if (drag_btn_stat[drag_id] == 1)
-            {
-                // Let go: an up (6-9) or down (14-17) flick keeps it moving, faster for a stronger
-                // flick, slowing by an eighth a frame.
-                drag_btn_stat[drag_id] = 2;
-                drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
-                if (ret >= 6 && ret < 10)
-                {
-                    drag_btn_spdy[drag_id] = (ret - 5) * pitch / 2;
-                }
-                else if (ret >= 14 && ret < 18)
-                {
-                    drag_btn_spdy[drag_id] = -(ret - 13) * pitch / 2;
-                }
-            }
-            else if (drag_idx[drag_id] != -1)
+            // Coasting slows by an eighth a frame; a new touch on the list stops it.
+            if (stat != 1 && drag_idx[drag_id] != -1)
             {
                 drag_btn_spdy[drag_id] = 0;
             }
@@ -1430,31 +1436,10 @@ public partial class gameSystem
         {
             return -1;
         }
-        if (ret == 1)
+        int stat = drag_btn_stat[drag_id];
+        drag_btn_hold(drag_id, ret, add_y, pitch);
+        if (ret != 1 && stat != 0)
         {
-            if (drag_btn_stat[drag_id] != 1)
-            {
-                drag_btn_addy[drag_id] = drag_btn_add_posy[drag_id];
-            }
-            drag_btn_stat[drag_id] = 1;
-            drag_btn_spdy[drag_id] = 0;
-            drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
-        }
-        else if (drag_btn_stat[drag_id] != 0)
-        {
-            if (drag_btn_stat[drag_id] == 1)
-            {
-                drag_btn_stat[drag_id] = 2;
-                drag_btn_add_posy[drag_id] = drag_btn_addy[drag_id] - add_y;
-                if (ret >= 6 && ret < 10)
-                {
-                    drag_btn_spdy[drag_id] = (ret - 5) * pitch / 2;
-                }
-                else if (ret >= 14 && ret < 18)
-                {
-                    drag_btn_spdy[drag_id] = -(ret - 13) * pitch / 2;
-                }
-            }
             drag_btn_add_posy[drag_id] += drag_btn_spdy[drag_id];
             drag_btn_spdy[drag_id] = drag_btn_spdy[drag_id] * 7 / 8;
             if (drag_btn_spdy[drag_id] == 0)
@@ -1463,7 +1448,7 @@ public partial class gameSystem
                 drag_btn_stat[drag_id] = 0;
             }
         }
-        else if ((key & 9) != 0)
+        else if (ret != 1 && (key & 9) != 0)
         {
             // Up brings the entry before to the select row, down the one after.
             drag_btn_add_posy[drag_id] += ((key & 1) != 0) ? -pitch : pitch;

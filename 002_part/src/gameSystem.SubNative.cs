@@ -727,6 +727,44 @@ public partial class gameSystem
     {
     }
 
+    private int map_load_step;
+
+    // Phases 11 and 12: the map load. The banks of the previous screen are freed, the images load
+    // stage by stage (IMG_MAP_SET_FONT to IMG_MAP_SET_HIJYOU), then coroutine_map_res_read loads
+    // the map's resources; when it has ended (coroutine_pha back to 0) the field runs.
+    private void pha_map_load(GameLib app)
+    {
+        if (map_load_step == 0)
+        {
+            map_img_free(app);
+            map_img_set_cnt = Glb.Def.IMG_MAP_SET_FONT;
+            map_load_step = 1;
+        }
+        else if (map_load_step == 1)
+        {
+            if (map_img_set(app) != 0)
+            {
+                if (map_img_set_cnt == Glb.Def.IMG_MAP_SET_HIJYOU)
+                {
+                    coroutine_pha = 1;
+                    map_load_step = 2;
+                }
+                else
+                {
+                    map_img_set_cnt++;
+                }
+            }
+        }
+        else if (coroutine_pha == 0)
+        {
+            map_load_step = 0;
+            app.gamPha = Def.KEY_DIR_SC_DN;
+        }
+        __setColor(app, 0);
+        _fillRect(0, 0, 960, 640);
+        draw_now_loading(app, app.sysTim, icade_col_par_get());
+    }
+
     public void map_img_free(GameLib app)
     {
         if (app.gatya_img_load_flg != 1)
