@@ -221,9 +221,10 @@ public partial class gameSystem {
 	
 		//## 脳味噌用途変更変数 ------{
 	
-		public sbyte[,] job_brain_tbl = new sbyte[6,14];										// ランク：[6,14]
+		public sbyte[,] job_brain_tbl = new sbyte[8,14];										// ランク：[8,14]
 		/// <summary>
-		/// job_brain_tbl, just above, is rectangular: 6 × 14 = 84 entries exist from the start.
+		/// job_brain_tbl, just above, is rectangular: a row of 14 for each character 0-7 (the
+		/// row is the character number, as in btl_brain_set and auto_brain_set).
 		/// </summary>
 		public sbyte[] sort_chr_tbl = new sbyte[4];											// ランク：4
 
@@ -314,9 +315,10 @@ public partial class gameSystem {
 		public short[] getWepSetIdx = new short[11];									// ランク：11
 				
 		/// <summary>
-		/// 101 entries, so indices 0 to 100 are valid.
+		/// One entry per row of chr_ptn_idx_tbl (145), which char_font_set copies in and the
+		/// character draws read by the same image number.
 		/// </summary>
-		public short[] image_ptn = new short[101];										// ランク：101
+		public short[] image_ptn = new short[145];										// ランク：145
 	
 		//## バトル変数 ------}
 	

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 public partial class gameSystem
 {
@@ -17,22 +18,23 @@ public partial class gameSystem
 	private short[][][][] map_ani_ofs_tbl = new short[][][][]{
 		new short[][][]{ new short[][]{ new short[]{ -1, 1 } }, new short[][]{ new short[]{ -1, 1 } }, new short[][]{ new short[]{ -1, 1 } } },
 	};
-	// by field: pairs of stop area and the tile drawn outside the map; none
+	// by field (scr_hensu[299], 0-28 and 99; so are the two tables after it): pairs of stop area and the
+	// tile drawn outside the map; none
 	private short[][] map_over_ptn_tbl = new short[][]{
 		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
 		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
 		new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{}, new short[]{},
-	};
+	}.Concat(Enumerable.Repeat(new short[]{}, 71)).ToArray();
 	// by field: the tile for cells with no data; -1 draws none
 	private short[] map_null_parts_idx_tbl = new short[]{
 		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
 		-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1,
-	};
+	}.Concat(Enumerable.Repeat((short)-1, 71)).ToArray();
 	// by field: first sheet row (17 tiles a row) drawn in front; row 89 is past tile 1499, so none
 	private sbyte[] map_kabuse_start_tbl = new sbyte[]{
 		89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89,
 		89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89, 89,
-	};
+	}.Concat(Enumerable.Repeat((sbyte)89, 71)).ToArray();
 
 	private void gctrl_scroll_map(
 		gameSystem.GameLib app

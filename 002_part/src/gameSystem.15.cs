@@ -91,12 +91,12 @@ public partial class gameSystem
 	// battle areas of the world map, 4 cells each (x0, y0, x1, y1): one over the whole map
 	private static int[] world_btl_area_tbl = new int[]{ 0, 0, 256, 256 };
 
-	// by field, then FieldManager area: gain of the yodomi gauge (scr_hensu[3498]) per win, 1 everywhere
+	// by field (scr_hensu[299], 0-28 and 99), then FieldManager area: gain of the yodomi gauge (scr_hensu[3498]) per win, 1 everywhere
 	private static int[][] yodomi_add_tbl = new int[][]{
 		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
 		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
 		new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
-	};
+	}.Concat(Enumerable.Repeat(new int[]{ 1 }, 71)).ToArray();
 
 	// {gauge percent, scr_hensu/scr_flg index or -1, kind}: a talk when the gauge is full
 	private static int[] yodomi_event_tbl = new int[]{ 100, -1, 0 };

@@ -5,7 +5,8 @@ public partial class gameSystem
 {
     private int rireki_button_draw_cnt;
     private int rireki_enable_flg;
-    private string[] ask_str2;
+    // the two buttons of the return-to-map-select prompt
+    private string[] ask_str2 = new string[]{ "はい", "いいえ" };
 
     /// <summary>
     /// Each call steps the fade by 10 and the countdowns by 1, so their speed follows the call

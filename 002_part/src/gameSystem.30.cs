@@ -4,6 +4,7 @@ using System;
 using Project3D;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using System.Linq;
 
 public partial class gameSystem {
 	private Gatya.Object GatyaObject;
@@ -15,16 +16,18 @@ public partial class gameSystem {
 	/// There is one row per scr_hensu[299] value. Element 0 is the overlay type, and the rest are
 	/// the stop areas where it appears.
 	/// </summary>
+	// char_font_set reads element 0 of the row of every field 1-28 and 99: type 0 with no area
+	// (no overlay) for fields 3 and 4 and from field 8 on
 	private short[][] top_obj_make_area_tbl = new short[][]{
 		new short[]{},
 		new short[]{11, 47, 52, 57, 99, 127, 137, 143, 144, 147, 149, 155, 156, 158, 159, 175, 179, 184, 185, 186, 193, 194},
 		new short[]{246},
-		new short[]{},
-		new short[]{},
+		new short[]{0},
+		new short[]{0},
 		new short[]{273},
 		new short[]{277},
 		new short[]{0, 6},
-	};
+	}.Concat(Enumerable.Repeat(new short[]{ 0 }, 92)).ToArray();
 	
 	private short[,] world_snow_area_tbl = new short[,]{
 		{126, 11, 188, 95},
@@ -1235,7 +1238,7 @@ public partial class gameSystem {
 			return;
 		}
 		map_st_no = map_stop_area_chk( app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx] );
-		// A positive scr_hensu[299] indexes top_obj_make_area_tbl, so it must be below 8. Element
+		// A positive scr_hensu[299] indexes top_obj_make_area_tbl, so it must be below 100. Element
 		// 0 of a row is the overlay type, and the stop-area numbers start at element 1.
 		for( i=1 ; i<top_obj_make_area_tbl[app.scr_hensu[299]].Length ; i++ ) {
 			if( top_obj_make_area_tbl[app.scr_hensu[299]][i] == map_st_no ) {

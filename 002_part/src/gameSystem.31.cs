@@ -61,7 +61,8 @@ public partial class gameSystem
         {200,  190,    22130080,  -2 * 65535, 0 * 65535},	// 透過４０、中央２,objPtn_st555
     };
     
-    private int[] kumo2_col_tbl = new int[]{ 1, 2, 3, 4, 5, };
+    // cloud colour (0xRRGGBB) by field scr_hensu[299], 0-28 and 99: past field 4 untinted white
+    private int[] kumo2_col_tbl = new int[]{ 1, 2, 3, 4, 5, }.Concat(Enumerable.Repeat(0xffffff, 95)).ToArray();
 
     // cloud kinds 0-1 (bits 24-31 of the pattern in top_obj_make_tbl): {from, to, period} of the three sway values;
     // the size (1, 2) swings between 100% and 110% over 60 frames

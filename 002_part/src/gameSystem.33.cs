@@ -33,19 +33,15 @@ public partial class gameSystem {
 	//
 	//   敵キャラ画像の高さ補正
 	//
+	// Triples by enemy image 0-3, as the readers take them: monster model (ModelNameList[128 + n];
+	// 8 takes field model 124), height offset in tenths, zoom in percent
 	static short[] emy_chr_img_tbl = new short[]{
 		0,
 		0,
 		100,
-		-500,
-		100,
-		-500,
-		100,
-		-800,
-		100,
-		-800,
-		100,
-		-800,
+		1, 0, 100,
+		2, 0, 100,
+		3, 0, 100,
 	};
 	
 	// shadow scale of the field objects of enemy images 0-3: 1 leaves the shadow as it is
@@ -142,7 +138,10 @@ public partial class gameSystem {
 		16777215,
 		16777215,
 		16777215,
-		16777215
+		16777215,
+		// up to field 99 (scr_hensu[299] indexes the three light tables): white
+		16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215,
+		16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215
 	};
 	
 	//
@@ -230,7 +229,10 @@ public partial class gameSystem {
 		16777215,
 		16777215,
 		16777215,
-		16777215
+		16777215,
+		// up to field 99: white
+		16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215,
+		16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215, 16777215
 	};
 	
 	/// <summary>
@@ -314,7 +316,12 @@ public partial class gameSystem {
 		new Vector3(80, 120, 0),
 		new Vector3(80, 120, 0),
 		new Vector3(80, 120, 0),
-		new Vector3(80, 120, 0)
+		new Vector3(80, 120, 0),
+		// up to field 99: as the rows above
+		new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0),
+		new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0),
+		new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0),
+		new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0), new Vector3(80, 120, 0)
 	};
 	
 	// 時間セーブ漏れ救済

@@ -1,13 +1,15 @@
+using System.Linq;
+
 public partial class gameSystem
 {
-	// by field, place 0-3: moving floors whose positions are saved; none
+	// by field (scr_hensu[299], 0-28 and 99), place 0-3: moving floors whose positions are saved; none
 	private sbyte[][] map_flo_max_tbl = new sbyte[][]{
 		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
 		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
 		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
 		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
 		new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 }, new sbyte[]{ 0, 0, 0, 0 },
-	};
+	}.Concat(Enumerable.Repeat(new sbyte[]{ 0, 0, 0, 0 }, 71)).ToArray();
 	// moving floors {map key, index, axis, end tile, end tile, wait, speed, scr_flg that starts it (999: none)}
 	// ending at -1: none, as map_flo_max_tbl
 	private short[][] flo_thk_tbl = new short[][]{ new short[]{ -1, 0, 0, 0, 0, 0, 0, 999 } };

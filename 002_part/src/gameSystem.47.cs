@@ -66,7 +66,9 @@ public partial class gameSystem
 		0xff9900,
 		0xffff00,
 		0xff00ff,
-		
+		// colour codes 5-15 (%C, put_flg bits 8-11; col_idx_tbl2 reaches 15): green, grey, red, blue,
+		// black, then 1-4 again, white and grey
+		0x00ff00, 0x808080, 0xff0000, 0x0000ff, 0x000000, 0x00ffff, 0xff9900, 0xffff00, 0xff00ff, 16777215, 0x808080,
 	};
 	
 	private int[] col_idx_tbl =

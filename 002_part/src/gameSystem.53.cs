@@ -421,7 +421,9 @@ public partial class gameSystem
             new short[] {0,5,0,0,0,0},new short[] {0,15,0,0,0,0},new short[] {0,25,0,0,0,0},new short[] {-10,35,0,0,0,0},new short[] {-10,60,0,0,0,0},
             new short[] {0,0,0,0,10,0},new short[] {0,0,0,0,55,0},new short[] {0,0,0,0,100,0},new short[] {0,0,500,0,0,0},new short[] {0,0,0,0,-25,20},
             new short[] {0,0,0,0,25,25},new short[] {0,0,0,0,-10,0},new short[] {0,0,0,0,60,25},
-        };
+        // all_stat_add reads 8 columns of the rows of items 100-399: no bonus in columns 6-7 and
+        // in the rows past the 119 above
+        }.Select(r => r.Concat(new short[2]).ToArray()).Concat(Enumerable.Range(0, 181).Select(n => new short[8])).ToArray();
     private short[] wep_str_tbl = new short[]
         {
             10,20,40,60,120,200,380,600,750,900,1200,

@@ -6,7 +6,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private int RebornItemID, RebornItemIDMax, ResetStoneID;
+    // no revival items (uGUI.POINT has only Reset); the reset stone is item 99, the last of the
+    // items 0-99 that item_list_make(app, 0) lists
+    private int RebornItemID = 0, RebornItemIDMax = 0, ResetStoneID = 99;
     // per revival item RebornItemID..RebornItemIDMax-1: none while both stay 0
     private uGUI.POINT[] RebornItemType = new uGUI.POINT[0];
     private bool[] RebornItemKakinFlag = new bool[0];

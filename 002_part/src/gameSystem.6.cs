@@ -1,14 +1,15 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Project3D;
 public partial class gameSystem
 {
     private int kp_3dcam_layer;
-    // by field: the BGM track of its map, track f for field f
+    // by field (scr_hensu[299], 0-28 and 99): the BGM track of its map, track f for field f
     private short[] map_bgm_tbl = new short[]{
         0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14,
         15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28,
-    };
+    }.Concat(Enumerable.Range(29, 71).Select(f => (short)f)).ToArray();
     // monster colour of field colour 0
     private int[] chr_emy_col_tbl = new int[]{ 0 };
     private int all_warp_use_chk(GameLib app)

@@ -7,8 +7,8 @@ public partial class gameSystem:MonoBehaviour{
     private short[] skl_hatudou_motion_type = new short[83];
     // (skill, model) pairs of enemies that change model for a skill: none
     private short[] emy_skill_chg_model = new short[]{};
-    // camera offset by big boss (btl_no_big_boss_idx): none
-    public float[,] mon_size_camera_ofs = new float[,]{ { 0f, 0f, 0f } };
+    // camera offset by the size kind 0-8 of a big boss (btl_no_big_boss_idx, set for kinds 2 and 8): none
+    public float[,] mon_size_camera_ofs = new float[,]{ { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f }, { 0f, 0f, 0f } };
     // icon of each monster attribute 1-4 (0 draws pattern 0)
     private int[] mon_zoku_icon_tbl = new int[]{ 0, 180, 181, 182, 183 };
     // the four enemy areas (5-13) that get a status panel

@@ -9,7 +9,8 @@ public partial class gameSystem
     };
     // name tag pattern of enemy areas 5-13
     private short[] emy_tag_ptn_tbl = new short[]{ 0, 0, 0, 0, 0, 0, 0, 0, 0 };
-    private string[] esc_ask_str;
+    // the two buttons of the leave-battle prompt
+    private string[] esc_ask_str = new string[]{ "はい", "いいえ" };
 
     private void draw_2d_req(GameLib app, int efe_no, int x, int y)
     {

@@ -5,7 +5,7 @@ public partial class gameSystem {
     // Monsters are 0-301 (301 is the highest number monster_boss_chk names); monster f (0-28)
     // is the one of field f. These are the monsters no map group holds.
     private int[] map_not_set_monster_tbl = Enumerable.Range(29, 273).ToArray();
-    private int map_not_set_monster_tbl_cnt;
+    private int map_not_set_monster_tbl_cnt = 273;
     // per monster, five skills: the skills 80-82 that no player group holds, -120 for none as btl_init sets
     private short[][] monster_skill_tbl = Enumerable.Range(0, 302).Select(m => new short[] { 80, 81, 82, -120, -120 }).ToArray();
     // random groups 0-28, group f of field f: monster f, 1 to 3 of them, no limited monster

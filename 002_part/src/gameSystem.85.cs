@@ -25,7 +25,8 @@ public partial class gameSystem
 	private int notify_draw_idx, notify_req_idx, notify_req_cnt, notify_pha, notify_wait;
 	private int notify_x, notify_y, notify_dy, notify_spd, notify_w, notify_h, notify_th, notify_mh;
 	private int n_icon_x, n_icon_w;
-	public static string without_string;
+	// characters a typed name may not hold: '%' starts a text code and '\n' a new line (_code_drawString)
+	public static string without_string = "%\n";
 	private int[] gcam_tbl_en = new int[10];
 	private static ArrayList logfile;
 	private static int log_file_cnt;

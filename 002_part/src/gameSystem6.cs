@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 public partial class gameSystem
@@ -14,12 +15,12 @@ public partial class gameSystem
         { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
         { { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
     };
-    // by field: the skill point base of a defeated enemy, 1 (the reader's default) in every area
+    // by field (scr_hensu[299], 0-28 and 99): the skill point base of a defeated enemy, 1 (the reader's default) in every area
     private int[][] skill_point_base_tbl = new int[][]{
         new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
         new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
         new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 }, new int[]{ 1 },
-    };
+    }.Concat(Enumerable.Repeat(new int[]{ 1 }, 71)).ToArray();
     // monsters with the other death effect: none
     private int[] death_efe_chg_mon_tbl = new int[]{};
     /// <summary>

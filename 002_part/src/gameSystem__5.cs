@@ -1,8 +1,44 @@
 /* Partial class — contains chk_scr_area, bonus_status_up, char_font_set, win_col_ofs_get. */
+using System.Linq;
+
 public partial class gameSystem {
-    private short[] sys00_ptn, sys01_ptn, sys03_ptn, sys04_ptn, sys05_ptn;
-    private short[] sys06_ptn, sys07_ptn, sys08_ptn, sys09_ptn;
-    private short[] kumo00_ptn, kumo01_ptn, kumo02_ptn;
+    // Cut rectangles (x, y, w, h) of the patterns each table sets from its ptnIdx on: a grid of equal
+    // cells over the image that char_font_set and map_img_set load it with. Each table ends where the
+    // next one starts. sys00: 0-402 of set_006, the 20 px window pieces, 32 a row (640x260)
+    private short[] sys00_ptn = Enumerable.Range(0, 403 * 4).Select(i => (short)(i % 4 == 0 ? i / 4 % 32 * 20 : i % 4 == 1 ? i / 4 / 32 * 20 : 20)).ToArray(),
+        // sys01: 403-412 of set_005 (sys02_ptn starts at 413), 64 px cells, 8 a row (512x128)
+        sys01_ptn = new short[]{
+            0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64, 192, 0, 64, 64, 256, 0, 64, 64, 320, 0, 64, 64, 384, 0, 64, 64, 448, 0, 64, 64,
+            0, 64, 64, 64, 64, 64, 64, 64,
+        },
+        // sys03: the gatya banners 432-434 of set_020, 64 px cells (192x64)
+        sys03_ptn = new short[]{
+            0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64,
+        },
+        // sys04: the gatya buttons 435-441 of set_026, cells of their 292x88 touch area, one a row (292x616)
+        sys04_ptn = new short[]{
+            0, 0, 292, 88, 0, 88, 292, 88, 0, 176, 292, 88, 0, 264, 292, 88, 0, 352, 292, 88, 0, 440, 292, 88, 0, 528, 292, 88,
+        },
+        // sys05: 442 of set_019, one 64 px cell (64x64)
+        sys05_ptn = new short[]{ 0, 0, 64, 64 };
+    // sys06: 443-466 of set_021, 64 px cells, 8 a row (512x192); sys07: 467-622 of set_024, 64 px icons,
+    // 16 a row (1024x640); sys08: 623-1295 of set_027, 64 px cells, 32 a row (2048x1408); sys09: 1296-1302
+    // of set_023 (worldmap_ptn starts at 1303), cells of the 114x62 touch area of tabs 1301-1302 (114x434)
+    private short[] sys06_ptn = new short[]{
+            0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64, 192, 0, 64, 64, 256, 0, 64, 64, 320, 0, 64, 64, 384, 0, 64, 64, 448, 0, 64, 64,
+            0, 64, 64, 64, 64, 64, 64, 64, 128, 64, 64, 64, 192, 64, 64, 64, 256, 64, 64, 64, 320, 64, 64, 64, 384, 64, 64, 64, 448, 64, 64, 64,
+            0, 128, 64, 64, 64, 128, 64, 64, 128, 128, 64, 64, 192, 128, 64, 64, 256, 128, 64, 64, 320, 128, 64, 64, 384, 128, 64, 64, 448, 128, 64, 64,
+        },
+        sys07_ptn = Enumerable.Range(0, 156 * 4).Select(i => (short)(i % 4 == 0 ? i / 4 % 16 * 64 : i % 4 == 1 ? i / 4 / 16 * 64 : 64)).ToArray(),
+        sys08_ptn = Enumerable.Range(0, 673 * 4).Select(i => (short)(i % 4 == 0 ? i / 4 % 32 * 64 : i % 4 == 1 ? i / 4 / 32 * 64 : 64)).ToArray(),
+        sys09_ptn = new short[]{
+            0, 0, 114, 62, 0, 62, 114, 62, 0, 124, 114, 62, 0, 186, 114, 62, 0, 248, 114, 62, 0, 310, 114, 62, 0, 372, 114, 62,
+        };
+    // the three leaves (1316-1318) of set1_023 and set1_024 and the three clouds (1319-1321) of
+    // set1_026, 64 px cells (192x64 each)
+    private short[] kumo00_ptn = new short[]{ 0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64 },
+        kumo01_ptn = new short[]{ 0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64 },
+        kumo02_ptn = new short[]{ 0, 0, 64, 64, 64, 0, 64, 64, 128, 0, 64, 64 };
 
     /// <summary>
     /// Returns true if the character's box, grown by ofs plus a 60-pixel margin, overlaps any view

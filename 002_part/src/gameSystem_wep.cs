@@ -107,7 +107,7 @@ public partial class gameSystem
 	/// <summary>
 	///  アイテム、武器、防具の各情報テーブル
 	/// </summary>
-	int [][] item_dat_tbl = {
+	int [][] item_dat_tbl = new int[][]{
 		new int[]{0,   1,  1,32062},	// 	100	鉄の剣
 		new int[]{0,  22,  1,63},		// 	101	正義の剣改
 		new int[]{0,  27,  1,63},		// 	102	逆賊の剣改
@@ -277,7 +277,10 @@ public partial class gameSystem
 		new int[]{0, 329, 16,63},		//	364	矛盾
 		new int[]{0, 336, 16,32},		//	365	矛盾
         new int[]{0, 380, 16,63},		//	366	空木-サイケ-
-    };
+    // The readers index this table by item id 0-480, the rows above being ids 0-168. Ids 169-480:
+    // the slot kind bit of item_type_tbl (1 weapons to 219, 2 armour to 299, 8 accessories to 399)
+    // for every character; the treasures 400-480 fit no slot.
+    }.Concat(Enumerable.Range(169, 312).Select(i => new int[]{ i < 220 ? 1 : i < 300 ? 2 : i < 400 ? 8 : 0, 0, 0, i < 400 ? 63 : 0 })).ToArray();
 
 	// 武器固有属性（0=属性、1=値）
 	sbyte[][] wep_fast_kouka_tbl = {
