@@ -38,7 +38,7 @@ public partial class gameSystem
 		new short[]{ 8, -1 }, new short[]{ 9, -1 }, new short[]{ 10, -1 }, new short[]{ 11, -1 }, new short[]{ 12, -1 }, new short[]{ 13, -1 }, new short[]{ 14, -1 }, new short[]{ 15, -1 },
 		new short[]{ 16, -1 }, new short[]{ 17, -1 }, new short[]{ 18, -1 }, new short[]{ 19, -1 }, new short[]{ 20, -1 }, new short[]{ 21, -1 }, new short[]{ 22, -1 }, new short[]{ 23, -1 },
 		new short[]{ 24, -1 }, new short[]{ 25, -1 }, new short[]{ 26, -1 }, new short[]{ 27, -1 }, new short[]{ 28, -1 },
-	};
+	}.Concat(Enumerable.Repeat(new short[]{ -1, -1 }, 71)).ToArray();
 
 	// x, y on the world map image (map_pos_tbl cells x 60 x map_scale_f), marker (point_col_tb), label on, world
 	private static int[][] world_point_tbl = new int[][]{
@@ -60,14 +60,15 @@ public partial class gameSystem
 		{ 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 }, { 0, 16 },
 	};
 
-	// world map cell of each field's entrance, by field
+	// world map cell of each field's entrance, by field (scr_hensu[299] or [260], 0-28 and 99), past 28 { 0, 0 }
+	// as field 0; gameSystem.17.cs reads map_bit_tbl by the row it finds here, so both have 100 rows
 	private short[][] map_pos_tbl = new short[][]{
 		new short[]{ 0, 0 }, new short[]{ 15, 15 }, new short[]{ 40, 15 }, new short[]{ 65, 15 }, new short[]{ 90, 15 }, new short[]{ 115, 15 },
 		new short[]{ 140, 15 }, new short[]{ 165, 15 }, new short[]{ 15, 55 }, new short[]{ 40, 55 }, new short[]{ 65, 55 }, new short[]{ 90, 55 },
 		new short[]{ 115, 55 }, new short[]{ 140, 55 }, new short[]{ 165, 55 }, new short[]{ 15, 95 }, new short[]{ 40, 95 }, new short[]{ 65, 95 },
 		new short[]{ 90, 95 }, new short[]{ 115, 95 }, new short[]{ 140, 95 }, new short[]{ 165, 95 }, new short[]{ 15, 135 }, new short[]{ 40, 135 },
 		new short[]{ 65, 135 }, new short[]{ 90, 135 }, new short[]{ 115, 135 }, new short[]{ 140, 135 }, new short[]{ 165, 135 },
-	};
+	}.Concat(Enumerable.Repeat(new short[]{ 0, 0 }, 71)).ToArray();
 
 	private string[] seisoku_point_name = new string[]{ "マップ0", "マップ1", "マップ2", "マップ3", "マップ4", "マップ5", "マップ6", "マップ7", "マップ8", "マップ9", "マップ10", "マップ11", "マップ12", "マップ13", "マップ14", "マップ15", "マップ16", "マップ17", "マップ18", "マップ19", "マップ20", "マップ21", "マップ22", "マップ23", "マップ24", "マップ25", "マップ26", "マップ27", "マップ28" };
 

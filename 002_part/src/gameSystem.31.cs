@@ -49,24 +49,40 @@ public partial class gameSystem
     // ptnNo(透過情報(bit24-31)＋動き種別(bit16-23)＋パターンNo(bit0-15))
     // pos_x/pos_y(座標は×65535),spdx/spdy(移動スピードも×65535)
 
-    //  x,         y,        ptn,         spdx,    spdy
+    // map_top_obj_draw reads x, ptn, spdx, spdy (y comes from the pattern's height) and rows 8-15 for clouds
+    //  x,      ptn,  spdx,    spdy
     private int[,] top_obj_make_tbl = new int[,] {
-        { 10 * 2,  -30,    22129590,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st554
-        { 70 * 2,  -30,    22130080,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st555
-        {-40 * 2,  -30,    22130570,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st556
-        {500 * 2,  -20,    22129590,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st554
-        {450 * 2,  -15,    22130080,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st555
-        {960 * 2, -160,    22130570,  -1 * 65535, 1 * 65535},	// 透過４０、中央２,objPtn_st556
-        {600,   90,    22129590,  -2 * 65535, 0 * 65535},	// 透過４０、中央２,objPtn_st554
-        {200,  190,    22130080,  -2 * 65535, 0 * 65535},	// 透過４０、中央２,objPtn_st555
+        { 10 * 2,  554,  -1 * 65535, 1 * 65535},	// objPtn_st554
+        { 70 * 2,  555,  -1 * 65535, 1 * 65535},	// objPtn_st555
+        {-40 * 2,  556,  -1 * 65535, 1 * 65535},	// objPtn_st556
+        {500 * 2,  554,  -1 * 65535, 1 * 65535},	// objPtn_st554
+        {450 * 2,  555,  -1 * 65535, 1 * 65535},	// objPtn_st555
+        {960 * 2,  556,  -1 * 65535, 1 * 65535},	// objPtn_st556
+        {600,   554,  -2 * 65535, 0 * 65535},	// objPtn_st554
+        {200,   555,  -2 * 65535, 0 * 65535},	// objPtn_st555
+        // 雲: as rows 0-7
+        { 10 * 2,  554,  -1 * 65535, 1 * 65535},
+        { 70 * 2,  555,  -1 * 65535, 1 * 65535},
+        {-40 * 2,  556,  -1 * 65535, 1 * 65535},
+        {500 * 2,  554,  -1 * 65535, 1 * 65535},
+        {450 * 2,  555,  -1 * 65535, 1 * 65535},
+        {960 * 2,  556,  -1 * 65535, 1 * 65535},
+        {600,   554,  -2 * 65535, 0 * 65535},
+        {200,   555,  -2 * 65535, 0 * 65535},
     };
     
     // cloud colour (0xRRGGBB) by field scr_hensu[299], 0-28 and 99: past field 4 untinted white
     private int[] kumo2_col_tbl = new int[]{ 1, 2, 3, 4, 5, }.Concat(Enumerable.Repeat(0xffffff, 95)).ToArray();
 
-    // cloud kinds 0-1 (bits 24-31 of the pattern in top_obj_make_tbl): {from, to, period} of the three sway values;
+    // cloud kinds 0-7 (srnd & 7, put in bits 24-31 of the pattern by map_top_obj_draw): {from, to, period} of the three sway values;
     // the size (1, 2) swings between 100% and 110% over 60 frames
     private int[,,] kumo2_ctrl_tbl = new int[,,]{
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
+        { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
         { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
         { { 100, 110, 60 }, { 100, 110, 60 }, { 100, 110, 60 } },
     };
@@ -118,7 +134,8 @@ public partial class gameSystem
         new int[]{ 99 << 2, 29 },
         new int[]{ -1, -1 },
     };
-    // by file index: attribute file (bytes from 123), map image, tile sheet
+    // by file index (map_file_tbl_idx_get, 29 for field 99) and, in gctrl_map_png_idx_get, by field
+    // (scr_hensu[299]), so rows 29-99 are field 99's: attribute file (bytes from 123), map image, tile sheet
     private string[][] map_atr_file_table = new string[][]{
         new string[]{ "map_000_atr", "map_000_img", "map_000_chip" },
         new string[]{ "map_001_atr", "map_001_img", "map_001_chip" },
@@ -149,8 +166,7 @@ public partial class gameSystem
         new string[]{ "map_026_atr", "map_026_img", "map_026_chip" },
         new string[]{ "map_027_atr", "map_027_img", "map_027_chip" },
         new string[]{ "map_028_atr", "map_028_img", "map_028_chip" },
-        new string[]{ "map_099_atr", "map_099_img", "map_099_chip" },
-    };
+    }.Concat(Enumerable.Repeat(new string[]{ "map_099_atr", "map_099_img", "map_099_chip" }, 71)).ToArray();
     // tile set groups by map image; group 0 has no belts or ice (MyukaTbl[0], KyukaTbl[0])
     private string[][] map_png_name_tbl = new string[][]{
         new string[]{

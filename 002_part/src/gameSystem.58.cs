@@ -637,15 +637,15 @@ public partial class gameSystem{
     /// <summary>
     /// Default background number per map, used when btl_btbg_chg_tbl has no match.
     /// </summary>
-    // maps 0-29: each fights on the field of its own number, map 29 (field 99) on field 0
+    // by field (scr_hensu[299], 0-28 and 99): each fights on the field of its own number, field 99 on field 0
     private sbyte[] btl_btbg_tbl = new sbyte[]{
-        0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28, 0,
-    };
+        0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28,
+    }.Concat(Enumerable.Repeat((sbyte)0, 71)).ToArray();
     /// <summary>
     /// Per map, groups laid out as {background, rect index, rect index, ..., -1}. A first entry
     /// below 0 disables the lookup. Every group must end with -1, or the scan reads past the row.
     /// </summary>
-    private sbyte[][] btl_btbg_chg_tbl = Enumerable.Range(0, 30).Select(m => new sbyte[]{ -1 }).ToArray();
+    private sbyte[][] btl_btbg_chg_tbl = Enumerable.Range(0, 100).Select(m => new sbyte[]{ -1 }).ToArray();
     /// <summary>
     /// Effect numbers that enemies do not snap to their "center" bone. Effects not listed here do
     /// snap.

@@ -17,9 +17,9 @@ public partial class gameSystem
 	short[][] world_ptn_btl_btbg_tbl2 = new short[][]{ new short[]{ 0, 32767, 1 } };
 	// by party size 1-6: x, y, z and angles of each member, in a row one unit apart about x 0
 	float[][][] btl_chr_pos_dat_sub = Enumerable.Range(1, 6).Select(n => Enumerable.Range(0, n).Select(i => new float[]{ i - (n - 1) / 2f, 0f, 0f, 0f, 0f, 0f }).ToArray()).ToArray();
-	// bt_map_kousei_dat rows to pick from, by background 0-28 and by map 0-29: the one row, 0
+	// bt_map_kousei_dat rows to pick from, by background 0-28 and by field (scr_hensu[299], 0-28 and 99): the one row, 0
 	sbyte[][] bt_map_kousei_dat_sub = Enumerable.Range(0, 29).Select(f => new sbyte[]{ 0 }).ToArray();
-	sbyte[][] bt_map_kousei_dat_sub2 = Enumerable.Range(0, 30).Select(m => new sbyte[]{ 0 }).ToArray();
+	sbyte[][] bt_map_kousei_dat_sub2 = Enumerable.Range(0, 100).Select(f => new sbyte[]{ 0 }).ToArray();
 
 
 
