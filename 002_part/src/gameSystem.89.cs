@@ -1336,6 +1336,25 @@ public partial class gameSystem
 			}
 		}
 	}
+	// Runs button i's handler kind (sys_key_proc) for the touch event mode.
+	private void sys_key_proc_call( int i , int mode )
+	{
+		switch( sys_key_proc[i] ){
+		case 1 :
+			key_on_proc_menu( i , mode );
+			break;
+		case 2 :
+			key_on_proc( i , mode );
+			break;
+		case 3 :
+			key_on_proc_ana( i , mode );
+			break;
+		case 4 :
+			key_on_proc_ana_d( i , mode );
+			break;
+		}
+	}
+
 	// The touch slot of the held button whose touch was last nearest (x, y), or -1: a move or a
 	// release belongs to it.
 	private int sys_key_button_held( int x , int y )
@@ -1380,20 +1399,7 @@ public partial class gameSystem
 				|| y > ( sys_button_key[ i , TOUCH_INDEX.KEY_SET_Y ] + sys_button_key[ i , TOUCH_INDEX.KEY_SIZE_Y ] ) ){
 			n = SYS_KEY_BUTTON_MOVE_END;
 		}
-		switch( sys_key_proc[i] ){
-		case 1 :
-			key_on_proc_menu( i , n );
-			break;
-		case 2 :
-			key_on_proc( i , n );
-			break;
-		case 3 :
-			key_on_proc_ana( i , n );
-			break;
-		case 4 :
-			key_on_proc_ana_d( i , n );
-			break;
-		}
+		sys_key_proc_call( i , n );
 		// Sliding off the button lets it go without an up, so it gives no trigger.
 		if( n == SYS_KEY_BUTTON_MOVE_END ){
 			sys_off_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
@@ -1417,20 +1423,7 @@ public partial class gameSystem
 		// The release point is the last move point, as the handlers read it.
 		sys_button_set_move[ i , 1 , 0 ] = x;
 		sys_button_set_move[ i , 1 , 1 ] = y;
-		switch( sys_key_proc[i] ){
-		case 1 :
-			key_on_proc_menu( i , SYS_KEY_BUTTON_OFF );
-			break;
-		case 2 :
-			key_on_proc( i , SYS_KEY_BUTTON_OFF );
-			break;
-		case 3 :
-			key_on_proc_ana( i , SYS_KEY_BUTTON_OFF );
-			break;
-		case 4 :
-			key_on_proc_ana_d( i , SYS_KEY_BUTTON_OFF );
-			break;
-		}
+		sys_key_proc_call( i , SYS_KEY_BUTTON_OFF );
 		// Off with up: sys_key_ctrl reports the key once more and key_ctrl makes it joyTrg.
 		sys_off_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
 		up_sys_key_buff[(int)(sys_key_buff_idx)] |= key_idx_flg_tbl[i];
