@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.IO;
 
 using UnityEngine;
@@ -9,21 +10,9 @@ public partial class gameSystem
 	private int draw_pos_bai_flg, draw_cut_bai_flg;
 
 	// soft key labels, KEY_DIR_28 of them; "" is label 0 (no label)
-	private static string[] sftKeyTbl = new string[]{
-		"", "キー1", "キー2", "キー3", "キー4", "キー5", "キー6", "キー7", "キー8", "キー9",
-		"キー10", "キー11", "キー12", "キー13", "キー14", "キー15", "キー16", "キー17", "キー18", "キー19",
-		"キー20", "キー21", "キー22", "キー23", "キー24", "キー25", "キー26", "キー27", "キー28", "キー29",
-		"キー30", "キー31", "キー32", "キー33", "キー34", "キー35", "キー36", "キー37", "キー38", "キー39",
-		"キー40", "キー41",
-	};
+	private static string[] sftKeyTbl = new[] { "" }.Concat(Enumerable.Range(1, 41).Select(i => "キー" + i)).ToArray();
 	// the same labels for the English build
-	private static string[] e_sftKeyTbl = new string[]{
-		"", "Key1", "Key2", "Key3", "Key4", "Key5", "Key6", "Key7", "Key8", "Key9",
-		"Key10", "Key11", "Key12", "Key13", "Key14", "Key15", "Key16", "Key17", "Key18", "Key19",
-		"Key20", "Key21", "Key22", "Key23", "Key24", "Key25", "Key26", "Key27", "Key28", "Key29",
-		"Key30", "Key31", "Key32", "Key33", "Key34", "Key35", "Key36", "Key37", "Key38", "Key39",
-		"Key40", "Key41",
-	};
+	private static string[] e_sftKeyTbl = new[] { "" }.Concat(Enumerable.Range(1, 41).Select(i => "Key" + i)).ToArray();
 
 	// sin 0..90 degrees in 16.16 fixed point (callers divide by 65536)
 	private int[] sin90_tbl = new int[]{
