@@ -66,6 +66,9 @@ public class Host
 			Touch(TouchPhase.Ended, x1, y1);
 			break;
 		}
+		case "screen":
+			PrintScreen();
+			return;
 		case "back":
 			Key(KeyCode.Escape);
 			break;
@@ -76,6 +79,13 @@ public class Host
 			throw new ArgumentException("unknown command: " + line);
 		}
 		while (pending.Count > 0 && !Quit) Step();
+	}
+
+	// The text on the screen after the last frame, with its positions.
+	public void PrintScreen()
+	{
+		Console.WriteLine("--- screen after frame " + Frame);
+		Console.Write(ScreenText.Read());
 	}
 
 	void Touch(TouchPhase phase, float x, float y)

@@ -1,6 +1,7 @@
 // Starts the game headless: dotnet run --project player -- [--frames N] [--script FILE]
 // The script (or standard input) holds one command a line: tap X Y, drag X1 Y1 X2 Y2 [FRAMES],
-// back, key NAME (a Unity KeyCode), wait N. Without --frames the run ends with the script; with
+// back, key NAME (a Unity KeyCode), wait N, screen (prints the text on the screen; the run ends
+// with it too). Without --frames the run ends with the script; with
 // --frames and no script, standard input is read only when it is redirected.
 using System;
 using System.IO;
@@ -22,6 +23,7 @@ public static class Program
 		string line;
 		while (script != null && !host.Quit && (line = script.ReadLine()) != null) host.Run(line);
 		while (!host.Quit && host.Frame < frames) host.Step();
+		if (!host.Quit) host.PrintScreen();
 		Console.WriteLine(host.Quit ? "quit after " + host.Frame + " frames" : "stopped after " + host.Frame + " frames");
 		return 0;
 	}

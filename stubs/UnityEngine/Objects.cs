@@ -34,6 +34,16 @@ namespace UnityEngine
 
 		internal virtual void OnDestroyObject() { destroyed = true; }
 
+		// The components of type T on the scene's active objects.
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> found = new List<T>();
+			foreach (GameObject go in GameObject.scene) {
+				if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T t) found.Add(t);
+			}
+			return found.ToArray();
+		}
+
 		internal virtual Object CloneObject()
 		{
 			Object copy = CopyFields();

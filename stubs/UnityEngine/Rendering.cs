@@ -4,6 +4,7 @@
 // and world points for real.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace UnityEngine
@@ -365,6 +366,7 @@ namespace UnityEngine
 			this.name = name;
 			atlas = new Texture2D(AtlasStart, AtlasStart, TextureFormat.Alpha8, false) { name = "Font Texture" };
 			material = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material", mainTexture = atlas };
+			fonts.Add(atlas, this);
 		}
 
 		public Material material { get; set; }
@@ -402,6 +404,21 @@ namespace UnityEngine
 		}
 
 		int CellsPerRow => atlas.width / fontSize;
+
+		// Not Unity's: the host reads the screen back through it. The character whose cell of the
+		// font atlas texture holds the point uv, as GetCharacterInfo laid the cells out.
+		public static bool GetCharacterAt(Texture texture, Vector2 uv, out char ch)
+		{
+			ch = '\0';
+			if (texture == null || !fonts.TryGetValue(texture, out Font f)) return false;
+			int cell = (int)(uv.x * f.atlas.width / f.fontSize) + (int)((1f - uv.y) * f.atlas.height / f.fontSize) * f.CellsPerRow;
+			foreach (KeyValuePair<char, int> c in f.cells) {
+				if (c.Value == cell) { ch = c.Key; return true; }
+			}
+			return false;
+		}
+
+		static readonly ConditionalWeakTable<Texture, Font> fonts = new ConditionalWeakTable<Texture, Font>();
 
 		// Latin, with the half-width forms, is narrow; from Greek up a Japanese font draws full width.
 		static bool IsWide(char c) => c >= 0x0370 && !(c >= 0xFF61 && c <= 0xFFDC) && !(c >= 0xFFE8 && c <= 0xFFEE);
