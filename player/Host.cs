@@ -75,6 +75,12 @@ public class Host
 		case "key":
 			Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
 			break;
+		case "type": {
+			// Typing into the open name field: a tap on the field opens it for the keyboard.
+			string text = line.Trim().Substring(4).Trim();
+			pending.Add(() => { NameInput.OnClick(); NameInput.Type(text); });
+			break;
+		}
 		default:
 			throw new ArgumentException("unknown command: " + line);
 		}

@@ -51,6 +51,16 @@ public static class ScreenText
 			}
 		}
 
+		// The name field (NameInput) shows its text where the game placed it, from the centre.
+		GameObject field = GameObject.Find("NameInput");
+		if (field != null) {
+			Vector3 p = field.transform.localPosition;
+			string text = "[" + NameInput.text + "]";
+			for (int i = 0; i < text.Length; i++) {
+				glyphs.Add(new Glyph { ch = text[i], x0 = 480 + p.x + i * 28, x1 = 480 + p.x + i * 28 + 28, y0 = -p.y - 14, y1 = -p.y + 14 });
+			}
+		}
+
 		// A row is the glyphs of one centre line; a gap of more than a glyph's height starts a new
 		// run on it.
 		glyphs.Sort((p, q) => {

@@ -3,8 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The game keeps its state in statics, as it did under Unity where it ran once per process; the
-// tests boot it once per test process.
+// The tests share the process's environment and console: one runs at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class TitleTests
@@ -19,7 +18,9 @@ public class TitleTests
 	// game asks for the EULA until it is agreed to, and not after; ending the game quits the
 	// application.
 	[Fact]
-	public void TheTitleMenuLeadsToItsChoicesAndKeepsTheEulaInForce()
+	public void TheTitleMenuLeadsToItsChoicesAndKeepsTheEulaInForce() => Isolated.Run(typeof(TitleTests), nameof(Title));
+
+	static void Title()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "title-test-" + Guid.NewGuid()));
 		Host host = new Host();

@@ -843,6 +843,97 @@ public partial class gameSystem
         }
     }
 
+    // Phase 57: new game asks to be confirmed on the horizontal two-choice selector that
+    // changeNextPhasePhaTit set up (selNum 0 yes, 1 no). A press on the other answer moves the
+    // cursor there, a press on the answer under it takes it. Yes clears the title, builds the new
+    // game (game_data_init) and asks for the hero's name (phase 39); no returns to the title menu.
+    private void pha_new_game(GameLib app)
+    {
+        draw_title(app);
+        fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+        window_draw(app, 8, 205, 944, 230, 64, 0, 100);
+        setFont(0, 24);
+        __setColor(app, 16777215);
+        drawStringCenter("はじめからゲームを始めますか？", 480, 227);
+        app.selNum = sel_ctrl(app);
+        for (int i = 0; i < 2; i++)
+        {
+            int x = 8 + sel_btn_pos_tbl[0, 0] + (1 - i) * sel_btn_pos_tbl[0, 2];
+            int mode = 16;
+            __setColor(app, 16777215);
+            if (i == app.selNum)
+            {
+                mode |= 16384;
+                __setColor(app, 16776960);
+            }
+            sys_key_req_num_tag(i, 1);
+            window_draw(app, x, 328, sel_btn_pos_tbl[0, 1], 70, mode, 0, 100);
+            drawString_sub(app, ask_str[1 - i], x + sel_btn_pos_tbl[0, 1] / 2, 352, 9);
+            sys_key_req(14 + i, x, 328, sel_btn_pos_tbl[0, 1], 70, 1, 2);
+        }
+        setFont(0, KEY_DIR_10);
+        int sel = -1;
+        if ((app.joyTrg & 49152L) != 0L)
+        {
+            int idx = get_sc_key_idx(app.joyTrg & 49152L);
+            if (idx != app.selNum)
+            {
+                app.selNum = idx;
+                snd_req_sub(app, 24, 1);
+            }
+            else
+            {
+                sel = idx;
+            }
+        }
+        else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L)
+        {
+            sel = app.selNum;
+        }
+        if (sel == 0)
+        {
+            snd_req_sub(app, 25, 1);
+            bgm_stop(app);
+            snd_stop(app, 0);
+            image_delete(app, 1);
+            image_delete(app, 2);
+            image_delete(app, 9);
+            image_delete(app, 3);
+            image_delete(app, 10);
+            game_data_init(app);
+            app.fldNum = -1;
+            app.plaNum = -1;
+            app.continue_flg = 0;
+            app.title_jump = 0;
+            app.sftKeyChg = 0;
+            app.image_ptn[1] = get_ply_ptn(app, app.scr_hensu[269]);
+            app.startGameTime = currentTimeMillis();
+            app.suspendTime = 0L;
+            msg_rireki_init(app);
+            name_input_init(app, 0);
+            app.gamPha = KEY_DIR_25;
+        }
+        else if (sel == 1)
+        {
+            snd_req_sub(app, 25, 1);
+            app.selNum = 0;
+            app.gamPha = 7;
+        }
+    }
+
+    // Phase 39: the hero's name (name_input_ctrl and name_input_draw); once it is decided the
+    // map that game_data_init left in scr_hensu[299] and [300] loads.
+    private void pha_name_input(GameLib app)
+    {
+        name_input_ctrl(app, 0);
+        name_input_draw(app, 0);
+        if (app.selGrp == 2)
+        {
+            Project3D.FieldManager.ActiveFlag = true;
+            app.gamPha = 11;
+        }
+    }
+
     private void title_menu_back(GameLib app)
     {
         throw new NotImplementedException("title_menu_back");

@@ -736,8 +736,11 @@ public partial class gameSystem
     {
         if (map_load_step == 0)
         {
+            // The font is freed with the rest and loaded again at once, as this frame draws text.
             map_img_free(app);
             map_img_set_cnt = Glb.Def.IMG_MAP_SET_FONT;
+            map_img_set(app);
+            map_img_set_cnt++;
             map_load_step = 1;
         }
         else if (map_load_step == 1)
