@@ -813,21 +813,7 @@ public partial class gameSystem
             eula_view_flg = true;
             eula.eulaView();
         }
-        draw_title(app);
-        fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
-        window_draw(app, 8, 205, 944, 230, 64, 0, 100);
-        setFont(0, 24);
-        __setColor(app, 16777215);
-        drawStringCenter("利用規約が更新されました。同意しますか？", 480, 227);
-        for (int i = 0; i < 2; i++)
-        {
-            int x = 8 + sel_btn_pos_tbl[0, 0] + (1 - i) * sel_btn_pos_tbl[0, 2];
-            sys_key_req_num_tag(i, 1);
-            window_draw(app, x, 328, sel_btn_pos_tbl[0, 1], 70, 16, 0, 100);
-            drawString_sub(app, ask_str[1 - i], x + sel_btn_pos_tbl[0, 1] / 2, 352, 9);
-            sys_key_req(14 + i, x, 328, sel_btn_pos_tbl[0, 1], 70, 1, 2);
-        }
-        setFont(0, KEY_DIR_10);
+        title_ask_draw(app, "利用規約が更新されました。同意しますか？", -1);
         if ((app.joyTrg & 49152L) != 0L)
         {
             snd_req_sub(app, 25, 1);
@@ -843,25 +829,22 @@ public partial class gameSystem
         }
     }
 
-    // Phase 57: new game asks to be confirmed on the horizontal two-choice selector that
-    // changeNextPhasePhaTit set up (selNum 0 yes, 1 no). A press on the other answer moves the
-    // cursor there, a press on the answer under it takes it. Yes clears the title, builds the new
-    // game (game_data_init) and asks for the hero's name (phase 39); no returns to the title menu.
-    private void pha_new_game(GameLib app)
+    // A question over the title, answered yes (right, key 14) or no (left, key 15) as in
+    // draw_end_dialog; sel highlights an answer, -1 none.
+    private void title_ask_draw(GameLib app, string question, int sel)
     {
         draw_title(app);
         fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
         window_draw(app, 8, 205, 944, 230, 64, 0, 100);
         setFont(0, 24);
         __setColor(app, 16777215);
-        drawStringCenter("はじめからゲームを始めますか？", 480, 227);
-        app.selNum = sel_ctrl(app);
+        drawStringCenter(question, 480, 227);
         for (int i = 0; i < 2; i++)
         {
             int x = 8 + sel_btn_pos_tbl[0, 0] + (1 - i) * sel_btn_pos_tbl[0, 2];
             int mode = 16;
             __setColor(app, 16777215);
-            if (i == app.selNum)
+            if (i == sel)
             {
                 mode |= 16384;
                 __setColor(app, 16776960);
@@ -872,6 +855,16 @@ public partial class gameSystem
             sys_key_req(14 + i, x, 328, sel_btn_pos_tbl[0, 1], 70, 1, 2);
         }
         setFont(0, KEY_DIR_10);
+    }
+
+    // Phase 57: new game asks to be confirmed on the horizontal two-choice selector that
+    // changeNextPhasePhaTit set up (selNum 0 yes, 1 no). A press on the other answer moves the
+    // cursor there, a press on the answer under it takes it. Yes clears the title, builds the new
+    // game (game_data_init) and asks for the hero's name (phase 39); no returns to the title menu.
+    private void pha_new_game(GameLib app)
+    {
+        app.selNum = sel_ctrl(app);
+        title_ask_draw(app, "はじめからゲームを始めますか？", app.selNum);
         int sel = -1;
         if ((app.joyTrg & 49152L) != 0L)
         {
@@ -895,11 +888,10 @@ public partial class gameSystem
             snd_req_sub(app, 25, 1);
             bgm_stop(app);
             snd_stop(app, 0);
-            image_delete(app, 1);
-            image_delete(app, 2);
-            image_delete(app, 9);
-            image_delete(app, 3);
-            image_delete(app, 10);
+            foreach (int bank in new int[] { 1, 2, 9, 3, 10 })
+            {
+                image_delete(app, bank);
+            }
             game_data_init(app);
             app.fldNum = -1;
             app.plaNum = -1;
