@@ -662,14 +662,176 @@ public partial class gameSystem
 		app.sftKeyChg2	= 0;
 	}
 
+	/// <summary>
+	/// The message window. The page of the message at scr_msg_idx is read (msg_page_read) and
+	/// shown letter by letter; a tap, the select key that the whole screen is while a message
+	/// shows, shows the rest of the page, and on a page all shown goes on to the next page or ends
+	/// the message. Returns 0 while the message history covers the field, else 1.
+	/// </summary>
 	private int msg_game_ctrl(GameLib app)
 	{
-		throw new NotImplementedException("msg_game_ctrl");
+		if (app.scr_msg_wait == 0 && app.scr_msg_idx != -1) {
+			msg_page_read(app);
+		}
+		if (app.scr_msg_wait != 0) {
+			if (app.scr_msg_put_cnt < app.scr_msg_cnt_max) {
+				// The speed option 2 (the default) shows a page at once; 0 and 1 set the step
+				// (txt_spd_chg).
+				app.scr_msg_put_cnt += (app.sys_save[6] == 2) ? app.scr_msg_cnt_max : app.scr_msg_cnt_add;
+				if (app.scr_msg_put_cnt > app.scr_msg_cnt_max || (app.joyTrg & _KEY_DIR_SELECT) != 0) {
+					app.scr_msg_put_cnt = app.scr_msg_cnt_max;
+				}
+			} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
+				snd_req_sub(app, 25, 1);
+				scr_msg_clr(app);
+			}
+		}
+		if (app.scr_msg_wait != 0) {
+			msg_window_draw(app, 32, 376 + screen_ofy, 0);
+			scr_name_draw(app);
+			scr_msg_draw(app);
+		}
+		app.old_scr_msg_wait = app.scr_msg_wait;
+		return (app.rireki_disp_flg == 0) ? 1 : 0;
 	}
 
+	/// <summary>
+	/// Reads one page of the message at scr_msg_idx into scr_msg: Shift-JIS text, a line at each
+	/// '\n', up to a code. Codes follow a '\' (92), as the ones msg_game_set reads after its block:
+	/// K ends the page, E the message; B( ) holds the battle keys of msg_game_set; ( ) holds
+	/// commands NAME=n1,n2,... (msg_cmd_get): F=flag,value and H=variable,value write through
+	/// scr_flg_set and scr_hensu_set, S=track,number plays through scr_snd_req, and
+	/// J=label[,map,x,y,facing] jumps as msg_jmp_chk does. A message label ('\' and digits) or the
+	/// next script label also ends the message. A page waits for its tap (scr_msg_wait 1), and a
+	/// message that has ended leaves scr_msg_idx at -1.
+	/// </summary>
+	private void msg_page_read(GameLib app)
+	{
+		int idx = app.scr_msg_idx;
+		int line = 0;
+		int total = 0;
+		StringBuilder text = new StringBuilder();
+
+		scr_msg_clr(app);
+		while (idx != -1) {
+			int b = app.scr_data[idx] & 0xff;
+			int c = app.scr_data[idx + 1] & 0xff;
+			if (b == 92 && c == 0x4b) {
+				idx += 2;
+				break;
+			} else if (b == 92 && c == 40) {
+				idx = msg_cmd_exec(app, idx + 1);
+			} else if (b == 92 && c == 0x42) {
+				app.scr_msg_idx = idx;
+				msg_game_set(app);
+				idx = app.scr_msg_idx;
+				if (idx != -1 && (app.scr_data[idx] & 0xff) == 92 && (app.scr_data[idx + 1] & 0xff) != 0x42 && (app.scr_data[idx + 1] & 0xff) != 40) {
+					break;
+				}
+			} else if (b == 92 || (b == 0xff && c == 0xfc) || b == 0) {
+				app.scr_msg_idx_mem = idx;
+				idx = -1;
+			} else if (b == 10) {
+				msg_line_set(app, line++, text.ToString(), ref total);
+				text.Length = 0;
+				idx++;
+			} else {
+				int len = (b >= 128 && (b < 160 || b >= 224)) ? 2 : 1;
+				text.Append(sjis_to_unicode(app.scr_data, idx, len));
+				idx += len;
+			}
+		}
+		msg_line_set(app, line, text.ToString(), ref total);
+		app.scr_msg_idx = idx;
+		app.scr_msg_cnt_max = total * KEY_DIR_6;
+		app.scr_msg_put_cnt = 0;
+		app.scr_msg_wait = 1;
+	}
+
+	// Line i of the page: the text, its width without the %-codes (a_msg) and its letter count.
+	private void msg_line_set(GameLib app, int i, string str, ref int total)
+	{
+		if (i >= 10) {
+			return;
+		}
+		string plain = System.Text.RegularExpressions.Regex.Replace(str, "%[A-Z][0-9]{0,2}%?", "");
+		app.scr_msg[i] = str;
+		app.a_msg[i].Length = 0;
+		app.a_msg[i].Append(plain);
+		app.scr_msg_cnt[i] = plain.Length;
+		app.scr_msg_line = i;
+		total += plain.Length;
+	}
+
+	/// <summary>
+	/// Runs the command of the block that starts at the '(' at idx and returns the index after its
+	/// ')', or -1 when the block has no end.
+	/// </summary>
+	private int msg_cmd_exec(GameLib app, int idx)
+	{
+		int end = chk_scr_dat(app, idx, 41);
+		if (end < 0) {
+			return -1;
+		}
+		msg_cmd_get(app, sjis_to_unicode(app.scr_data, idx + 1, end - idx), 0, ",)");
+		if (app.msg_cmd_str == "F" && app.msg_num_cnt >= 2) {
+			scr_flg_set(app, app.msg_num[0], app.msg_num[1]);
+			app.chrMakChk = true;
+		} else if (app.msg_cmd_str == "H" && app.msg_num_cnt >= 2) {
+			scr_hensu_set(app, app.msg_num[0], app.msg_num[1]);
+			hen_calc_chk(app, app.msg_num[0]);
+			app.chrMakChk = true;
+		} else if (app.msg_cmd_str == "S" && app.msg_num_cnt >= 2) {
+			scr_snd_req(app, app.msg_num[0], app.msg_num[1]);
+		} else if (app.msg_cmd_str == "J" && app.msg_num_cnt >= 1) {
+			app.msg_jmp_flg = 1;
+			app.msg_jmp_lavel = app.msg_num[0];
+			app.msg_jmp_map = (app.msg_num_cnt >= 2) ? app.msg_num[1] : app.scr_hensu[299];
+			app.msg_jmp_x = (app.msg_num_cnt >= 4) ? app.msg_num[2] : -1;
+			app.msg_jmp_y = (app.msg_num_cnt >= 4) ? app.msg_num[3] : -1;
+			app.msg_jmp_muki = (app.msg_num_cnt >= 5) ? app.msg_num[4] : -1;
+			app.scr_msg_idx = end + 1;
+			msg_jmp_chk(app);
+			return app.scr_msg_idx;
+		}
+		return end + 1;
+	}
+
+	/// <summary>
+	/// The script's step, once a frame before the field moves. At a map's start (scr_hensu[0] 3,
+	/// set after scr_init) the map script's header at its label 0 is read: two-byte label references
+	/// (FC n) to its make records (scr_hensu[1]), its talk records (scr_hensu[15]), its event
+	/// table (make_eve_field_map_tbl) and its messages (scr_hensu[306]); the common script's
+	/// messages follow its entry (scr_hensu[5800]). The map's characters are placed, then the
+	/// event that the table gives (eve_msg_go_chk) runs its message. An event ends once its
+	/// message has: a map event is marked done (flg_eve_sys_set) and the field is the player's.
+	/// </summary>
 	private void scr_go(GameLib app, int mode)
 	{
-		throw new NotImplementedException("scr_go");
+		if (app.scr_hensu[0] == 3 && app.scr_flg[36] == 0) {
+			int head = app.scr_label[0];
+			app.scr_hensu[0] = 0;
+			app.scr_hensu[1] = (short)get_scr_code(app, head, 2);
+			app.scr_hensu[15] = (short)get_scr_code(app, head + 2, 2);
+			make_eve_field_map_tbl(app, get_scr_code(app, head + 4, 2));
+			app.scr_hensu[306] = (short)get_scr_code(app, head + 6, 2);
+			app.scr_hensu[5800] = (short)app.scr_idx;
+			mes_chr_make_chk(app, 1);
+			if (eve_msg_go_chk(app)) {
+				app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[306], app.scr_hensu[278]);
+				app.scr_hensu[3] = app.scr_hensu[275];
+				app.scr_hensu[0] = 3;
+				app.scr_flg[36] = 1;
+			}
+		}
+		if (app.scr_flg[36] != 0 && app.scr_msg_idx == -1 && app.scr_msg_wait == 0) {
+			if (app.scr_hensu[0] == 3) {
+				flg_eve_sys_set(app, app.scr_hensu[275]);
+			}
+			app.scr_hensu[0] = 0;
+			app.scr_hensu[3] = 0;
+			app.scr_flg[36] = 0;
+		}
 	}
 
 

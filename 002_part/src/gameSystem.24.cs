@@ -10,10 +10,11 @@ using System.Linq;
 public partial class gameSystem
 {
     /// <summary>
-    /// Each make flag equals 6000 plus the base at the same index.
+    /// The mode scr_action_chk_sub takes for each table: 1 lists the make records for
+    /// char_make_ctrl, 2 walks the talk records from scr_hensu[2].
     /// </summary>
     private int[] tbl_make_base = { 100, 50, 30, 150 };
-    private int[] tbl_make_makFlg = { 6000, 6050, 6030, 6150 };
+    private int[] tbl_make_makFlg = { 1, 2, 6030, 6150 };
 
     // 動くと脱出するフラグ群
     private short[] flg_eve_sys_set_cancel_tbl = 

@@ -18,9 +18,43 @@ public partial class gameSystem
         return 0;
     }
 
+    /// <summary>
+    /// The player on the 3D field. The pad's direction (joy, or the tap's target that
+    /// touch_pos_chg_key turns into one) turns the player that way and walks it gchr_bas_spd a
+    /// frame (gchr_spd while speed_max_chk lets it run) where the attribute map lets it walk
+    /// (map_hit_get below atrWlk[1]); FieldManager moves the model, and the position is kept in
+    /// gchr_* and scr_hensu[294..295] (player_pos_hensu_set). Angles are the game's: 0 faces +y,
+    /// 90 +x.
+    /// </summary>
     private void gctrl_player_main_3d(GameLib app)
     {
-        throw new System.NotImplementedException("gctrl_player_main_3d");
+        int num = app.plyIdx;
+        int mjoy = (int)(app.joy & DEF_KEY_MOVE);
+        if (mjoy == 0)
+        {
+            touch_pos_chg_key(app, ref mjoy, app.gchr_spd[num]);
+        }
+        int dx = ((mjoy & 64) != 0) ? 1 : ((mjoy & 128) != 0) ? -1 : 0;
+        int dy = ((mjoy & 8) != 0) ? 1 : ((mjoy & 1) != 0) ? -1 : 0;
+        if (dx != 0 || dy != 0)
+        {
+            int spd = (speed_max_chk(app) != 0) ? app.gchr_spd[num] : app.gchr_bas_spd[num];
+            short x = (short)(app.gchr_x[num] + dx * spd);
+            short y = (short)(app.gchr_y[num] + dy * spd);
+            float angle = (float)(System.Math.Atan2(dx, dy) * 180.0 / System.Math.PI);
+            app.gchr_muki[num] = (sbyte)((dy != 0) ? 2 + dy : 1 - dx);
+            if (map_hit_get(app, num, (x + 30) / 60, (y + 30) / 60) >= app.atrWlk[1])
+            {
+                x = app.gchr_x[num];
+                y = app.gchr_y[num];
+            }
+            app.gchr_bef_x[num] = app.gchr_x[num];
+            app.gchr_bef_y[num] = app.gchr_y[num];
+            app.gchr_x[num] = app.gchr_object_x[num] = x;
+            app.gchr_y[num] = app.gchr_object_y[num] = y;
+            FieldManager.ObjectPosSet(num, x / 60f, 9999f, y / 60f, (angle < 0f) ? angle + 360f : angle, 0.1f);
+        }
+        player_pos_hensu_set(app, app.scr_hensu, FieldManager.ObjectPosGet(num), FieldManager.ObjectAngleGet(num));
     }
 
     /// <summary>
