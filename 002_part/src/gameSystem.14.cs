@@ -8,7 +8,9 @@ public partial class gameSystem{
 
   short[] takara_sousuu_minus_chk = new short[]{};		//宝箱個数テーブルチェック
   // rows of 15 ending at -1: no map has a chest
-  short[] tbox_data = new short[]{ -1 };			//宝箱テーブル
+  // rows of 15: map, x, y, param, item, count, attribute, 0...; one chest on field 8 with item 73
+  // (an item no chest picture names, so the chest is the plain image 51)
+  short[] tbox_data = new short[]{ 8, 7, 8, 0, 73, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, -1 };			//宝箱テーブル
   int[] map_item_max_sum = new int[100];		//マップアイテム数累積
   int[] map_item_max_tbl = new int[100];		//マップアイテムテーブル
   int map_item_max_tbl_cnt;

@@ -700,8 +700,11 @@ public partial class gameSystem
 	/// '\n', up to a code. Codes follow a '\' (92), as the ones msg_game_set reads after its block:
 	/// K ends the page, E the message; B( ) holds the battle keys of msg_game_set; ( ) holds
 	/// commands NAME=n1,n2,... (msg_cmd_get): F=flag,value and H=variable,value write through
-	/// scr_flg_set and scr_hensu_set, S=track,number plays through scr_snd_req, and
-	/// J=label[,map,x,y,facing] jumps as msg_jmp_chk does. A message label ('\' and digits) or the
+	/// scr_flg_set and scr_hensu_set, A=character shows a hidden character (gchr_flg bit 32, as
+	/// the hero of a new game starts; gchr_visible_ctrl shows it), S=track,number plays through
+	/// scr_snd_req,
+	/// J=label[,map,x,y,facing] jumps as msg_jmp_chk does, and Y=price[,label] is the inn: the
+	/// party is healed (all_ply_kaifuku) for the price in gold, or short of it jumps to the label. A message label ('\' and digits) or the
 	/// next script label also ends the message. A page waits for its tap (scr_msg_wait 1), and a
 	/// message that has ended leaves scr_msg_idx at -1.
 	/// </summary>
@@ -770,10 +773,13 @@ public partial class gameSystem
 	private int msg_cmd_exec(GameLib app, int idx)
 	{
 		int end = chk_scr_dat(app, idx, 41);
+		int jump = 0;
 		if (end < 0) {
 			return -1;
 		}
 		msg_cmd_get(app, sjis_to_unicode(app.scr_data, idx + 1, end - idx), 0, ",)");
+		app.msg_jmp_map = app.scr_hensu[299];
+		app.msg_jmp_x = app.msg_jmp_y = app.msg_jmp_muki = -1;
 		if (app.msg_cmd_str == "F" && app.msg_num_cnt >= 2) {
 			scr_flg_set(app, app.msg_num[0], app.msg_num[1]);
 			app.chrMakChk = true;
@@ -781,21 +787,41 @@ public partial class gameSystem
 			scr_hensu_set(app, app.msg_num[0], app.msg_num[1]);
 			hen_calc_chk(app, app.msg_num[0]);
 			app.chrMakChk = true;
+		} else if (app.msg_cmd_str == "A" && app.msg_num_cnt >= 1) {
+			app.gchr_flg[app.msg_num[0]] &= ~KEY_DIR_18;
 		} else if (app.msg_cmd_str == "S" && app.msg_num_cnt >= 2) {
 			scr_snd_req(app, app.msg_num[0], app.msg_num[1]);
+		} else if (app.msg_cmd_str == "Y" && app.msg_num_cnt >= 1) {
+			if (sint_get(app, app.scr_hensu, 308) >= app.msg_num[0]) {
+				hen_gold_add(app, -app.msg_num[0]);
+				all_ply_kaifuku(app);
+			} else if (app.msg_num_cnt >= 2) {
+				jump = app.msg_num[1];
+			}
 		} else if (app.msg_cmd_str == "J" && app.msg_num_cnt >= 1) {
-			app.msg_jmp_flg = 1;
-			app.msg_jmp_lavel = app.msg_num[0];
-			app.msg_jmp_map = (app.msg_num_cnt >= 2) ? app.msg_num[1] : app.scr_hensu[299];
-			app.msg_jmp_x = (app.msg_num_cnt >= 4) ? app.msg_num[2] : -1;
-			app.msg_jmp_y = (app.msg_num_cnt >= 4) ? app.msg_num[3] : -1;
-			app.msg_jmp_muki = (app.msg_num_cnt >= 5) ? app.msg_num[4] : -1;
-			app.scr_msg_idx = end + 1;
-			msg_jmp_chk(app);
-			return app.scr_msg_idx;
+			jump = app.msg_num[0];
+			if (app.msg_num_cnt >= 2) {
+				app.msg_jmp_map = app.msg_num[1];
+			}
+			if (app.msg_num_cnt >= 4) {
+				app.msg_jmp_x = app.msg_num[2];
+				app.msg_jmp_y = app.msg_num[3];
+			}
+			if (app.msg_num_cnt >= 5) {
+				app.msg_jmp_muki = app.msg_num[4];
+			}
 		}
-		return end + 1;
+		if (jump == 0) {
+			return end + 1;
+		}
+		app.msg_jmp_flg = 1;
+		app.msg_jmp_lavel = jump;
+		app.scr_msg_idx = end + 1;
+		msg_jmp_chk(app);
+		return app.scr_msg_idx;
 	}
+
+	private bool scr_eve_run;
 
 	/// <summary>
 	/// The script's step, once a frame before the field moves. At a map's start (scr_hensu[0] 3,
@@ -803,11 +829,24 @@ public partial class gameSystem
 	/// (FC n) to its make records (scr_hensu[1]), its talk records (scr_hensu[15]), its event
 	/// table (make_eve_field_map_tbl) and its messages (scr_hensu[306]); the common script's
 	/// messages follow its entry (scr_hensu[5800]). The map's characters are placed, then the
-	/// event that the table gives (eve_msg_go_chk) runs its message. An event ends once its
-	/// message has: a map event is marked done (flg_eve_sys_set) and the field is the player's.
+	/// event that the table gives (eve_msg_go_chk) runs its message. A talk (scr_hensu[0] 2, the
+	/// event of the talk record in scr_hensu[3]) runs event 13, a chest, as the chest opens: its
+	/// item once (item_chk, tbox_open) and a dialog saying so; event 22 the map message that
+	/// eve_msg_go_chk found; any other event the message labelled with its number. An event ends
+	/// once its message and dialog have: a map event is marked done (flg_eve_sys_set) and the field
+	/// is the player's. A warp to another map (scr_hensu[6] 6) loads it (phase 11) with the player
+	/// at the warp's target (worpPos).
 	/// </summary>
 	private void scr_go(GameLib app, int mode)
 	{
+		if (app.scr_hensu[6] == 6) {
+			app.scr_hensu[6] = 0;
+			app.scr_hensu[260] = app.scr_hensu[299] = (short)(app.worpMap >> 2);
+			app.scr_hensu[300] = (short)(app.worpMap & 3);
+			worp_char_make_set(app);
+			app.gamPha = 11;
+			return;
+		}
 		if (app.scr_hensu[0] == 3 && app.scr_flg[36] == 0) {
 			int head = app.scr_label[0];
 			app.scr_hensu[0] = 0;
@@ -822,18 +861,37 @@ public partial class gameSystem
 				app.scr_hensu[3] = app.scr_hensu[275];
 				app.scr_hensu[0] = 3;
 				app.scr_flg[36] = 1;
+				scr_eve_run = true;
 			}
 		}
-		if (app.scr_flg[36] != 0 && app.scr_msg_idx == -1 && app.scr_msg_wait == 0) {
+		if (app.scr_flg[36] != 0 && !scr_eve_run) {
+			scr_eve_run = true;
+			if (app.scr_hensu[3] == 13) {
+				int box = app.eve_chr_num - app.tboxIdx;
+				if (tbox_open_chk(app, app.scr_hensu[299], box) == 0) {
+					item_chk(app, app.makParDat[1], 1);
+					tbox_open(app, app.scr_hensu[299], box);
+					tbx_open_set(app, app.eve_chr_num, 0);
+					dialog(app, item_nam_tbl[app.makParDat[1]] + "を手に入れた！");
+				}
+			} else if (app.scr_hensu[3] == 22) {
+				app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[306], app.scr_hensu[278]);
+			} else {
+				app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[306], app.scr_hensu[3]);
+				if (app.scr_msg_idx == -1) {
+					app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[5800], app.scr_hensu[3]);
+				}
+			}
+		} else if (scr_eve_run && app.scr_msg_idx == -1 && app.scr_msg_wait == 0 && app.dialogFlg == 0) {
 			if (app.scr_hensu[0] == 3) {
 				flg_eve_sys_set(app, app.scr_hensu[275]);
 			}
+			scr_eve_run = false;
 			app.scr_hensu[0] = 0;
 			app.scr_hensu[3] = 0;
 			app.scr_flg[36] = 0;
 		}
 	}
-
 
 	/// <summary>
 	/// Flag 1 searches for a label, 2 searches from scr_hensu[306], 3 uses the label as an index, 4

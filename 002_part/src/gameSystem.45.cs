@@ -19,17 +19,23 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// The player on the 3D field. The pad's direction (joy, or the tap's target that
-    /// touch_pos_chg_key turns into one) turns the player that way and walks it gchr_bas_spd a
-    /// frame (gchr_spd while speed_max_chk lets it run) where the attribute map lets it walk
-    /// (map_hit_get below atrWlk[1]); FieldManager moves the model, and the position is kept in
-    /// gchr_* and scr_hensu[294..295] (player_pos_hensu_set). Angles are the game's: 0 faces +y,
-    /// 90 +x.
+    /// The player on the 3D field, after its frame's model update (gchr_visible_ctrl, which frees
+    /// its facing and reads it back while nothing locks the field). The pad's direction (joy: the drag on the pad, the arrow keys)
+    /// or a tap on the field, read as the view centred on the player (touch_pos_chg_key), turns
+    /// the player that way and walks it gchr_bas_spd a frame (gchr_spd while speed_max_chk lets it
+    /// run) where the attribute map lets it walk (map_hit_get below atrWlk[1]); FieldManager moves
+    /// the model and the position is kept in gchr_* and scr_hensu[294..295]. The select key talks
+    /// to the character in front (talk_chk), a tapped character when the player stands next to it,
+    /// and a warp under the feet (gctrl_worp_hit_chk) moves the player to its target
+    /// (mes_worp_chk). Angles are FieldManager's: 0 faces -y, 90 +x.
     /// </summary>
     private void gctrl_player_main_3d(GameLib app)
     {
         int num = app.plyIdx;
         int mjoy = (int)(app.joy & DEF_KEY_MOVE);
+        gchr_visible_ctrl(app, num, 0, 0);
+        app.scr_x = app.gchr_x[num] + 30 - screen_width / 2;
+        app.scr_y = app.gchr_y[num] + 30 - screen_height / 2;
         if (mjoy == 0)
         {
             touch_pos_chg_key(app, ref mjoy, app.gchr_spd[num]);
@@ -41,12 +47,13 @@ public partial class gameSystem
             int spd = (speed_max_chk(app) != 0) ? app.gchr_spd[num] : app.gchr_bas_spd[num];
             short x = (short)(app.gchr_x[num] + dx * spd);
             short y = (short)(app.gchr_y[num] + dy * spd);
-            float angle = (float)(System.Math.Atan2(dx, dy) * 180.0 / System.Math.PI);
+            float angle = (float)(System.Math.Atan2(dx, -dy) * 180.0 / System.Math.PI);
             app.gchr_muki[num] = (sbyte)((dy != 0) ? 2 + dy : 1 - dx);
             if (map_hit_get(app, num, (x + 30) / 60, (y + 30) / 60) >= app.atrWlk[1])
             {
                 x = app.gchr_x[num];
                 y = app.gchr_y[num];
+                ply_next_pos_init(app);
             }
             app.gchr_bef_x[num] = app.gchr_x[num];
             app.gchr_bef_y[num] = app.gchr_y[num];
@@ -54,7 +61,34 @@ public partial class gameSystem
             app.gchr_y[num] = app.gchr_object_y[num] = y;
             FieldManager.ObjectPosSet(num, x / 60f, 9999f, y / 60f, (angle < 0f) ? angle + 360f : angle, 0.1f);
         }
-        player_pos_hensu_set(app, app.scr_hensu, FieldManager.ObjectPosGet(num), FieldManager.ObjectAngleGet(num));
+        Vector3 pos = FieldManager.ObjectPosGet(num);
+        player_pos_hensu_set(app, app.scr_hensu, pos, FieldManager.ObjectAngleGet(num));
+
+        int talk = -1;
+        if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+        {
+            talk = talk_chk(app, num, pos, FieldManager.ObjectAngleGet(num), 1);
+        }
+        else if (app.ply_next_talk_id > 0 && app.ply_next_talk_id < app.eveChrCnt && rinsetu_chk(app, app.ply_next_talk_id, 60) != 0)
+        {
+            talk = app.ply_next_talk_id;
+        }
+        if (talk >= 0 && talk != num && talk < app.eveChrCnt)
+        {
+            ply_next_pos_init(app);
+            Scr_event_go_chk(app, (short)talk);
+        }
+        else if (app.worp_chr_idx >= 0 && gctrl_worp_hit_chk(app, num, pos, 0) >= 0)
+        {
+            app.worpPosX = app.makParDat[0];
+            app.worpPosY = app.makParDat[1];
+            app.worpMuki = (sbyte)app.makParDat[2];
+            app.worpMap = (app.makParCnt >= 4 && app.makParDat[3] >= 0) ? app.makParDat[3] << 2 : app.mapNum;
+            app.worpFlg = 2;
+            app.mes_worp_flg = 1;
+            ply_next_pos_init(app);
+            mes_worp_chk(app);
+        }
     }
 
     /// <summary>
