@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public class Host
@@ -30,6 +31,9 @@ public class Host
 	public void Step()
 	{
 		int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+		// While a request is running the frames keep the game's frame rate in real time, as on a
+		// device, so that a download takes as many frames as it would there.
+		if (WWW.busy) Thread.Sleep(1000 / fps);
 		Time.Advance(1f / fps);
 		Input.NewFrame();
 		if (pending.Count > 0) {

@@ -675,15 +675,48 @@ public partial class gameSystem
     private short[] title_logo_ptn = new short[] { 0, 0, 600, 160 };
     private bool eula_view_flg;
 
-    // Phase 0: the boot reads the system save when there is one and opens the title. From here on
-    // the back key asks to end the game (draw_end_dialog).
+    private bool boot_load_flg;
+
+    // Phase 0: the boot reads the system save when there is one. With a download server set, it
+    // then fetches the version text, whose EVENT and DATE lines grant tickets at the title, and,
+    // while the data of this build is not in place (sys_save[33..36] is not app_date_ver_num), the
+    // data file; a download that fails after its retries is given up. Then it opens the title.
+    // From here on the back key asks to end the game (draw_end_dialog).
     private void pha_boot(GameLib app)
     {
-        if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
+        if (!boot_load_flg)
         {
-            icade_joy_data_work_set();
+            boot_load_flg = true;
+            if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
+            {
+                icade_joy_data_work_set();
+            }
+            back_enable_flg = 1;
+            if (download_url != null)
+            {
+                file_down_init(app);
+                file_down_set(app, "version.txt");
+                return;
+            }
         }
-        back_enable_flg = 1;
+        else
+        {
+            int state = file_down_get_state(app);
+            if (state == 1)
+            {
+                return;
+            }
+            if (state == 2 && app.download_file_name != null)
+            {
+                ver_text_chk(app.download_text);
+                if (bdat_get(app, app.sys_save, KEY_DIR_19, 4) != app_date_ver_num)
+                {
+                    file_down_init(app);
+                    file_down_set(app, null);
+                    return;
+                }
+            }
+        }
         app.gamPha = 5;
     }
 

@@ -31,7 +31,8 @@ public partial class gameSystem : MonoBehaviour
 		Project3D.FieldManager.Update();
 
 		// The coroutines that the game asks for by flags: the map load (coroutine_pha 1 until it
-		// ends at 0) and the download (coroutine_make_flg 5, once per file).
+		// ends at 0) and the download (coroutine_make_flg 5, once per file): the named file of
+		// file_down_set is the version text, else the data file of data_download_idx.
 		if (coroutine_pha == 1 && !map_res_read_started) {
 			map_res_read_started = true;
 			StartCoroutine(coroutine_map_res_read(gameLibWork));
@@ -40,7 +41,7 @@ public partial class gameSystem : MonoBehaviour
 		}
 		if (coroutine_make_flg == 5) {
 			coroutine_make_flg = 0;
-			StartCoroutine(coroutine_ver_download(gameLibWork));
+			StartCoroutine(gameLibWork.download_file_name != null ? coroutine_ver_download(gameLibWork) : coroutine_data_download(gameLibWork));
 		}
 	}
 

@@ -25,7 +25,10 @@ public partial class gameSystem
     private string[] eng_icade_opt_str = new string[]{ "iCade", "OK", "Cancel" };
     private string[] icade_opt_btn_str = new string[]{ "ボタン4", "ボタン5", "ボタン6", "ボタン7", "ボタン8", "ボタン9", "ボタン10", "ボタン11" };
     private string[] eng_icade_opt_btn_str = new string[]{ "Button 4", "Button 5", "Button 6", "Button 7", "Button 8", "Button 9", "Button 10", "Button 11" };
-    private string dl_fname;
+    // the download server's base URL, ending in "/": the setting DOWNLOAD_URL; without it the boot downloads nothing
+    private string download_url = Environment.GetEnvironmentVariable("DOWNLOAD_URL");
+    // the server's names of data file NN: <dl_fname>NN_hs.bin (its hash) and <dl_fname>NN_001.dat to _010.dat (its parts)
+    private string dl_fname = "data";
     private int data_download_end_flg, data_download_idx, data_download_max, data_download_retry_cnt;
     private int data_download_progress, data_download_progress_add, data_download_progress_time_out;
     private float data_download_progress_keep;
@@ -34,7 +37,7 @@ public partial class gameSystem
 
     public IEnumerator coroutine_data_download(GameLib app)
     {
-        string url = "https://downloads.example/apk_files/AD01320000/";
+        string url = download_url;
         int err_brk = 0;
         bool time_out_flg = false;
         string path;
@@ -216,7 +219,7 @@ public partial class gameSystem
     /// </summary>
     public IEnumerator coroutine_data_chk(GameLib app)
     {
-        string url = "https://downloads.example/apk_files/AD01320000/";
+        string url = download_url;
         // This indexes by data_download_idx directly, not through data_download_tbl as the
         // download does.
         string fname = string.Format("{0}{1, 2:d2}_hs.bin", dl_fname, data_download_idx);
@@ -302,7 +305,7 @@ public partial class gameSystem
     /// </summary>
     public IEnumerator coroutine_ver_download(GameLib app)
     {
-        string url = "https://downloads.example/apk_files/AD01320000/";
+        string url = download_url;
         bool time_out_flg = false;
         string fname = app.download_file_name;
         www_load_size = 0;

@@ -337,14 +337,23 @@ namespace UnityEngine
 	// The request runs in the background with System.Net.Http; a failure sets error.
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient();
+		// No time limit of its own: the callers keep theirs and dispose of a request they give up.
+		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
 		byte[] data;
 		string failure;
 		long received, total = -1;
+		static int in_flight;
 
-		public WWW(string url) { Task.Run(() => Fetch(url)); }
+		// host: whether a request is still running.
+		public static bool busy => Volatile.Read(ref in_flight) > 0;
+
+		public WWW(string url)
+		{
+			Interlocked.Increment(ref in_flight);
+			Task.Run(() => Fetch(url));
+		}
 
 		async Task Fetch(string url)
 		{
@@ -368,6 +377,7 @@ namespace UnityEngine
 				data = new byte[0];
 			} finally {
 				done = true;
+				Interlocked.Decrement(ref in_flight);
 			}
 		}
 
