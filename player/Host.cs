@@ -73,7 +73,7 @@ public class Host
 			Key(KeyCode.Escape);
 			break;
 		case "key":
-			Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+			Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w.Length > 2 ? int.Parse(w[2]) : 1);
 			break;
 		case "type": {
 			// Typing into the open name field: a tap on the field opens it for the keyboard.
@@ -99,9 +99,11 @@ public class Host
 		pending.Add(() => Input.AddTouch(new Touch { fingerId = 0, phase = phase, position = new Vector2(x, Screen.height - y) }));
 	}
 
-	void Key(KeyCode key)
+	// A key held for the frames given, then let go.
+	void Key(KeyCode key, int frames = 1)
 	{
 		pending.Add(() => Input.PressKey(key));
+		for (int i = 1; i < frames; i++) pending.Add(() => { });
 		pending.Add(() => Input.ReleaseKey(key));
 	}
 }

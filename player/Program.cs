@@ -1,6 +1,6 @@
 // Starts the game headless: dotnet run --project player -- [--frames N] [--script FILE]
 // The script (or standard input) holds one command a line: tap X Y, drag X1 Y1 X2 Y2 [FRAMES],
-// back, key NAME (a Unity KeyCode), type TEXT (into the open name field), wait N, screen (prints the text on the screen; the run ends
+// back, key NAME [FRAMES] (a Unity KeyCode, held FRAMES frames), type TEXT (into the open name field), wait N, screen (prints the text on the screen; the run ends
 // with it too). Without --frames the run ends with the script; with
 // --frames and no script, standard input is read only when it is redirected.
 using System;

@@ -654,8 +654,25 @@ public partial class gameSystem
 		return text;
 	}
 
+	// joyCnt, the keys that move a cursor: those pressed this frame (pad keys and touch areas
+	// alike), then, while they stay held, all held keys once 8 frames have passed and every 4
+	// frames after, as the pad cursor repeats (dim_key_move_ctrl).
 	private void key_make(gameSystem.GameLib app)
 	{
+		if (app.joyNowTrg != 0L || app.joy == 0L)
+		{
+			app.joyCnt = app.joyNowTrg;
+			app.joyCnt_cnt = 0;
+		}
+		else if (++app.joyCnt_cnt >= 8)
+		{
+			app.joyCnt = app.joy;
+			app.joyCnt_cnt = 4;
+		}
+		else
+		{
+			app.joyCnt = 0L;
+		}
 	}
 
 	private void drawString(string str, int x, int y, int pri, int buff_mode)

@@ -943,6 +943,7 @@ public partial class gameSystem {
 		//key ctrl
 		key_ctrl();
 		icade_key_ctrl();
+		key_make(gameLibWork);
 		
 		// Key requests are reset before the dialog check so they are cleared even on frames that
 		// return early.
