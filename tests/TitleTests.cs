@@ -47,9 +47,12 @@ public class TitleTests
 		Assert.Equal(2, app.selNum);
 		Press(host, Options);
 		Assert.Equal(17, app.gamPha);
-		ReturnToTitle(host);
+		host.Run("wait 2");
+		host.Run("back");
+		host.Run("wait 2");
 		Assert.Equal(7, app.gamPha);
 
+		Press(host, NewGame);
 		Press(host, NewGame);
 		Assert.Equal(9, app.gamPha);
 		Press(host, Yes);

@@ -443,6 +443,9 @@ public partial class gameSystem
 		case 7: pha_tit(app); break;
 		case 8: draw_title(app); GatyaTicketPhase(app); break;
 		case 9: pha_tit_eula(app); break;
+		case 14: pha_help(app); break;
+		case KEY_DIR_3: pha_opt(app); break;
+		case KEY_DIR_4: pha_opt_icade(app); break;
 		case 11:
 		case KEY_DIR_SC_UP: pha_map_load(app); break;
 		case KEY_DIR_SC_DN: run_scr(app); paint_scr(app); break;

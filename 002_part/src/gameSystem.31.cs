@@ -29,6 +29,12 @@ public partial class gameSystem
         },
     };
     private sbyte[] opt_idx_cnt = new sbyte[] {-1,1,0,-1,7, 0,2,1,0, 3,-1,-1,-1,-1,4, -1,-1,-1,1,-1, 4,5,4,3,4,};
+    // sys_save slot and name of each option of opt_idx_cnt, -1 where this game has none: 1 and 7 the
+    // BGM and sound volumes (0-100), 4 the pad type, 5 the difficulty (shown only), 6 the vibration,
+    // 9 the message speed, 18 the controller (iCade on or off; its settings have their own screen),
+    // 23 the quality
+    private short[] opt_syssave_idx = new short[] {-1,2,-1,-1,28, 25,3,26,-1, 6,-1,-1,-1,-1,-1, -1,-1,-1,101,-1, -1,-1,-1,142,-1,};
+    private string[] opt_str = new string[] {"","BGM","","","移動操作", "難易度","振動","効果音","", "メッセージ速度","","","","","", "","","","コントローラー","", "","","","画質","",};
 
     private short[] title_bg_y_tbl = new short[]{ -30, -25, 35, 0, };
     private int[] title_bg_spd_tbl = new int[]{ 1 * 65535, 2 * 65535 / 2, 3 * 65535 / 3, };
@@ -675,14 +681,14 @@ public partial class gameSystem
     private short[] title_logo_ptn = new short[] { 0, 0, 600, 160 };
     private bool eula_view_flg;
 
-    // Phase 0: the boot reads the system save when there is one and opens the title. From here on
-    // the back key asks to end the game (draw_end_dialog).
+    // Phase 0: the boot reads the system save when there is one, maps the controller's buttons and
+    // sets the volumes as it says, and opens the title. From here on the back key asks to end the
+    // game (draw_end_dialog).
     private void pha_boot(GameLib app)
     {
-        if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
-        {
-            icade_joy_data_work_set();
-        }
+        data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON);
+        icade_joy_data_work_set();
+        snd_vol_chg(app);
         back_enable_flg = 1;
         app.gamPha = 5;
     }
@@ -923,6 +929,257 @@ public partial class gameSystem
         {
             Project3D.FieldManager.ActiveFlag = true;
             app.gamPha = 11;
+        }
+    }
+
+    // Phase 17: the options (title choice 3; from the field menu with title_jump 0). The options of
+    // opt_idx_cnt that this game has are listed a row each with their choices: a press on a choice
+    // takes it (selOpt_selOptNum_set finds its row and column), up and down walk the rows
+    // (opt_csr_ctrl) and left and right change the row under the cursor. A volume is one gauge, set
+    // where it is pressed or by tens; the controller row opens the controller settings (phase 18)
+    // on a press or the select key; the difficulty is only shown. The back key or button returns
+    // to where the options came from.
+    private void pha_opt(GameLib app)
+    {
+        int n = 0, col = 0, i, j, k, v, x, y, w;
+        int[] no = new int[opt_idx_cnt.Length];
+        sbyte[] cnt = new sbyte[opt_idx_cnt.Length];
+        sbyte[] row = new sbyte[opt_idx_cnt.Length];
+
+        for (i = 0; i < opt_idx_cnt.Length; i++)
+        {
+            if (opt_syssave_idx[i] >= 0)
+            {
+                no[n] = i;
+                cnt[n] = opt_idx_cnt[i];
+                row[n] = (sbyte)n;
+                n++;
+            }
+        }
+        opt_back_draw(app, "オプション");
+        for (i = 0; i < n; i++)
+        {
+            k = no[i];
+            y = 90 + i * 58;
+            v = app.sys_save[opt_syssave_idx[k]];
+            __setColor(app, (i == app.selOpt) ? 16776960 : 16777215);
+            drawString_sub(app, opt_str[k], 40, y + 12, 8);
+            for (j = 0; j < cnt[i]; j++)
+            {
+                x = 300 + j * 600 / cnt[i];
+                w = 600 / cnt[i] - 6;
+                window_draw(app, x, y, w, 48, (cnt[i] > 1 && j == v) ? 16 | 16384 : 16, 0, 100);
+                __setColor(app, (cnt[i] > 1 && j == v) ? 16776960 : 16777215);
+                if (opt_vol_idx(k) >= 0)
+                {
+                    vol_gage_draw(app, v, 100, 320, y + 18, 440);
+                    drawString_sub(app, "" + v, 840, y + 12, 9);
+                }
+                else
+                {
+                    drawString_sub(app, opt_dat_str[opt_dat_idx_nor[k]][(cnt[i] > 1) ? j : v], x + w / 2, y + 12, 9);
+                }
+                sys_key_req(14 + col, x, y, w, 48, 1, 2);
+                col++;
+            }
+            if (cnt[i] == 0)
+            {
+                drawString_sub(app, opt_dat_str[opt_dat_idx_nor[k]][v], 600, y + 12, 9);
+            }
+        }
+        setFont(0, KEY_DIR_10);
+
+        long trg = app.joyTrg & (((1L << col) - 1) << 14);
+        if (trg != 0L)
+        {
+            selOpt_selOptNum_set(app, get_sc_key_idx(trg), 0, cnt, row);
+            k = no[app.selOpt];
+            v = app.selOptNum;
+            if (opt_vol_idx(k) >= 0)
+            {
+                v = Math.Min(Math.Max((last_touch_pos_x[0] - 320) * 10 / 440, 0), 10) * 10;
+            }
+            opt_set(app, k, v);
+        }
+        else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
+        {
+            opt_ret(app);
+        }
+        else
+        {
+            opt_csr_ctrl(app, n, n);
+            k = no[app.selOpt];
+            v = app.sys_save[opt_syssave_idx[k]];
+            if (opt_syssave_idx[k] == 101)
+            {
+                if ((app.joyTrg & _KEY_DIR_SELECT) != 0L)
+                {
+                    opt_set(app, k, v);
+                }
+            }
+            else if (opt_idx_cnt[k] > 0 && (app.joyCnt & 192L) != 0L)
+            {
+                j = (opt_vol_idx(k) >= 0) ? 10 : 1;
+                v += ((app.joyCnt & 64L) != 0L) ? j : -j;
+                if (v >= 0 && v <= ((j == 10) ? 100 : opt_idx_cnt[k] - 1))
+                {
+                    opt_set(app, k, v);
+                }
+            }
+        }
+    }
+
+    // The sound driver's volume slot (0 BGM, 1 sound) of a volume option, -1 for any other.
+    private int opt_vol_idx(int k)
+    {
+        return (opt_syssave_idx[k] == 2) ? 0 : (opt_syssave_idx[k] == KEY_DIR_12) ? 1 : -1;
+    }
+
+    // An option takes a value: it is kept in sys_save and saved at once, a volume reaches the sound
+    // driver and the message speed the messages; the controller row opens its settings instead.
+    private void opt_set(GameLib app, int k, int v)
+    {
+        snd_req_sub(app, KEY_DIR_10, 1);
+        if (opt_syssave_idx[k] == 101)
+        {
+            icade_config_init(app);
+            app.gamPha = KEY_DIR_4;
+            return;
+        }
+        app.sys_save[opt_syssave_idx[k]] = (sbyte)v;
+        if (opt_vol_idx(k) >= 0)
+        {
+            snd_vol_chg_idx(opt_vol_idx(k), v);
+        }
+        txt_spd_chg(app);
+        data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+    }
+
+    // Phase 18: the controller settings (icade_config_ctrl), opened from the options; they return
+    // to them.
+    private void pha_opt_icade(GameLib app)
+    {
+        opt_back_draw(app, null);
+        icade_config_ctrl(app);
+    }
+
+    // Options and help lie over the title, dimmed, when they came from it, with the back button;
+    // the back key does what the button does.
+    private void opt_back_draw(GameLib app, string title)
+    {
+        if (app.title_jump != 0)
+        {
+            draw_title(app);
+            fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+        }
+        backKeyChk = _KEY_DIR_SOFT1;
+        setFont(0, 24);
+        __setColor(app, 16777215);
+        if (title != null)
+        {
+            drawString_sub(app, title, 480, 30, 9);
+            menu_ckpt_item_draw(app, 0, 8, KEY_DIR_4, 2, 0, 8);
+        }
+    }
+
+    // Options and help return to where they came from: the title menu, with the pad cursor on
+    // their choice, or the field.
+    private void opt_ret(GameLib app)
+    {
+        backKeyChk = 0;
+        snd_req_sub(app, KEY_DIR_11, 1);
+        if (app.title_jump != 0)
+        {
+            app.gamPha = 7;
+            icade_key_csr_set(app.selNum);
+        }
+        else
+        {
+            app.gamPha = KEY_DIR_SC_DN;
+        }
+    }
+
+    // The help topics, the menus that the game names, and the pages of each.
+    private static string[] help_title_tbl = new string[] { "アイテム", "魔法・スキル", "装備", "ステータス", "作戦", "隊列", "クエスト", "世界地図", "魔物図鑑", "システム" };
+    private static string[][] help_str_tbl = help_title_tbl.Select(t => new string[] { t + "の画面の説明", t + "の操作の説明" }).ToArray();
+
+    // Phase 14: the help (title choice 4; from the field menu with title_jump 0). The topics are
+    // listed on the left, eight from help_idx_sta; a press on one, or up and down, opens its first
+    // page (help_idx, help_sub_idx). The page is shown on the right and turned by the presses under
+    // it or left and right. The back key or button returns to where the help came from.
+    private void pha_help(GameLib app)
+    {
+        int i, y, mode;
+        int n = help_title_tbl.Length;
+        int pages = help_str_tbl[app.help_idx].Length;
+        int[] csr = new int[] { app.help_idx, app.help_idx_sta };
+
+        opt_back_draw(app, "ヘルプ");
+        for (i = 0; i < 8 && app.help_idx_sta + i < n; i++)
+        {
+            y = 90 + i * 58;
+            mode = 16;
+            __setColor(app, 16777215);
+            if (app.help_idx_sta + i == app.help_idx)
+            {
+                mode |= 16384;
+                __setColor(app, 16776960);
+            }
+            window_draw(app, 40, y, 260, 50, mode, 0, 100);
+            drawString_sub(app, help_title_tbl[app.help_idx_sta + i], 170, y + 13, 9);
+            sys_key_req(14 + i, 40, y, 260, 50, 1, 2);
+        }
+        window_draw(app, 330, 90, 590, 400, 64, 0, 100);
+        __setColor(app, 16776960);
+        drawString_sub(app, help_title_tbl[app.help_idx], 625, 110, 9);
+        __setColor(app, 16777215);
+        drawString_sub(app, help_str_tbl[app.help_idx][app.help_sub_idx], 360, 170, 8);
+        drawString_sub(app, (app.help_sub_idx + 1) + "/" + pages, 625, 450, 9);
+        for (i = 0; i < 2; i++)
+        {
+            window_draw(app, 330 + i * 410, 510, 180, 50, 16, 0, 100);
+            drawString_sub(app, (i == 0) ? "前へ" : "次へ", 420 + i * 410, 523, 9);
+            sys_key_req(22 + i, 330 + i * 410, 510, 180, 50, 1, 2);
+        }
+        setFont(0, KEY_DIR_10);
+
+        long trg = app.joyTrg & (255L << 14);
+        if (trg != 0L)
+        {
+            app.help_idx = (sbyte)(app.help_idx_sta + get_sc_key_idx(trg));
+            app.help_sub_idx = 0;
+            snd_req_sub(app, KEY_DIR_10, 1);
+        }
+        else if ((app.joyTrg & (1L << 22)) != 0L || (app.joyCnt & 128L) != 0L)
+        {
+            if (app.help_sub_idx > 0)
+            {
+                app.help_sub_idx--;
+                snd_req_sub(app, KEY_DIR_10, 1);
+            }
+        }
+        else if ((app.joyTrg & (1L << 23)) != 0L || (app.joyCnt & 64L) != 0L)
+        {
+            if (app.help_sub_idx < pages - 1)
+            {
+                app.help_sub_idx++;
+                snd_req_sub(app, KEY_DIR_10, 1);
+            }
+        }
+        else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
+        {
+            opt_ret(app);
+        }
+        else
+        {
+            app.item_csr_mode = 0;
+            item_csr_move_sub(app, csr, 8, n, 1);
+            if (csr[0] != app.help_idx)
+            {
+                app.help_idx = (sbyte)csr[0];
+                app.help_idx_sta = (short)csr[1];
+                app.help_sub_idx = 0;
+            }
         }
     }
 
