@@ -42,12 +42,12 @@ public partial class gameSystem {
 			string.Empty,string.Empty};														// ランク：5
 		
 		/// <summary>
-		/// Entries start null, unlike dia_sub_str, which is pre-filled with string.Empty. Reading
-		/// Length or calling a method on an unset entry throws NullReferenceException, although +
-		/// concatenation treats null as empty. save_now_scr_msg, scr_keep_msg_line and
+		/// Entries start empty, as dia_sub_str's do, so that text drawn before the first script
+		/// (the store from the title) can be kept here. save_now_scr_msg, scr_keep_msg_line and
 		/// scr_msg_draw_flg have the same length of 11.
 		/// </summary>
-		public string[] now_scr_msg = new string[11];										// ランク：11
+		public string[] now_scr_msg = new string[11] {string.Empty,string.Empty,string.Empty,string.Empty,
+			string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty};	// ランク：11
 		public string[] save_now_scr_msg = new string[11];									// ランク：11
 		/// <summary>
 		/// scr_keep_msg, scr_keep_msg_code_flg and scr_keep_name_idx all have 50 entries, so one

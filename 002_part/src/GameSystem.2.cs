@@ -428,11 +428,13 @@ public partial class gameSystem
 		clip_enable_flg = true;
 	}
 
-	// The frame of the current phase: the queued system dialog and an open dialog first, then
-	// the handler of app.gamPha. A phase whose handler no file holds yet draws nothing.
+	// The frame of the current phase: the queued system dialog and an open dialog first (closed
+	// by this frame's press), then the handler of app.gamPha. A phase whose handler no file holds
+	// yet draws nothing.
 	private void paint_sub(GameLib app)
 	{
 		sys_dialog_ctrl(app);
+		dialog_trg = app.joyTrg;
 		if (drawDialog(app) != 0) return;
 
 		switch (app.gamPha)
@@ -454,6 +456,7 @@ public partial class gameSystem
 		case KEY_DIR_20: pha_btl(app); break;
 		case KEY_DIR_25: pha_name_input(app); break;
 		case 57: pha_new_game(app); break;
+		case 80: pha_kakin(app); break;
 		}
 	}
 

@@ -1899,4 +1899,216 @@ public partial class gameSystem{
         draw_button(app, x, y, w, h, KEY_DIR_2, (app.dialogFlg != 0) ? 0 : KEY_DIR_4, sel, 100);
         drawString_sub(app, "SEPを購入する", x + w / 2, y + (h - font_size) / 2, 9);
     }
+
+    /// <summary>
+    /// The store from the title: the cursor on the first of the rows that kakin_sel_ctrl_init
+    /// counts, on the first lottery page.
+    /// </summary>
+    private void kakin_menu_init(GameLib app)
+    {
+        app.selSys = app.selGrp = app.selItm = app.selAsk = 0;
+        app.selOpt = app.selOdr = app.itemIdxSta = 0;
+        app.menu_pos_add_x = 0;
+        app.menu_flick_jump_idx = -1;
+        app.selCurSubPos = -1;
+        app.menu_title = "ショップ";
+        kakin_sel_ctrl_init(app, 0);
+    }
+
+    /// <summary>
+    /// Phase 80: the input of the store's screen (selSys, selGrp, selItm), then its frame. The back
+    /// key comes as _KEY_DIR_SOFT1 while the soft key reads "戻る" (a dialog clears it); it goes one
+    /// screen back, and from the rows back to the title.
+    /// </summary>
+    private void pha_kakin(GameLib app)
+    {
+        _setSoftLabel(app, 0, "戻る");
+        bool back = (app.joyTrg & _KEY_DIR_SOFT1) != 0L;
+        if (app.selSys == 0)
+        {
+            if (back)
+            {
+                _setSoftLabel(app, 0, string.Empty);
+                app.gamPha = 7;
+                return;
+            }
+            if (app.sys_save[KEY_DIR_ASTER] == 0)
+            {
+                // The intro's ＯＫ is shown once: the flag is saved with the system data.
+                if ((app.joyTrg & (1L << 14)) != 0L)
+                {
+                    snd_req_sub(app, 25, 1);
+                    app.sys_save[KEY_DIR_ASTER] = 1;
+                    data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+                }
+            }
+            else if (kakin_press(app, ref app.selGrp, app.selMax) > 0)
+            {
+                // The item row has no shop list in these files, so only the others open.
+                app.selSys = 1;
+                app.selItm = app.selAsk = 0;
+            }
+        }
+        else if (app.selGrp == 1)
+        {
+            kakin_gatya_ctrl(app, back);
+        }
+        else if (back)
+        {
+            app.selSys = 0;
+        }
+        else if (kakin_press(app, ref app.selAsk, 2) >= 0)
+        {
+            // Purchase (2) or restore (3), asked of the store by game_exec; cancel returns.
+            if (app.selAsk == 0)
+            {
+                kakin_req_flg = (app.selGrp == 2) ? 6 : 7;
+            }
+            app.selSys = 0;
+        }
+        kakin_menu_draw(app, 0);
+    }
+
+    /// <summary>
+    /// A press on key 14 + i (i below n): on the choice under the cursor cur it takes it and
+    /// returns i; on another it moves the cursor there. -1 when nothing was taken.
+    /// </summary>
+    private int kakin_press(GameLib app, ref int cur, int n)
+    {
+        long trg = app.joyTrg & (((1L << n) - 1) << 14);
+        if (trg == 0L)
+        {
+            return -1;
+        }
+        int idx = get_sc_key_idx(trg);
+        if (idx != cur)
+        {
+            cur = idx;
+            snd_req_sub(app, 24, 1);
+            return -1;
+        }
+        snd_req_sub(app, 25, 1);
+        return idx;
+    }
+
+    /// <summary>
+    /// The lottery (selGrp 1): selItm 0 its pages, 3 the page's help, 9 the question before a draw,
+    /// 5 the draw (genCnt 0 playing, 1 the result, 2 the question to draw again).
+    /// </summary>
+    private void kakin_gatya_ctrl(GameLib app, bool back)
+    {
+        int sel;
+        long trg = app.joyTrg;
+        if (app.selItm == 0)
+        {
+            if (back)
+            {
+                app.selSys = 0;
+            }
+            else if ((trg & (_KEY_DIR_SC_UP | _KEY_DIR_SC_DN)) != 0L)
+            {
+                snd_req_sub(app, 24, 1);
+                app.itemIdxSta = (app.itemIdxSta + (((trg & _KEY_DIR_SC_UP) != 0L) ? 2 : 1)) % 3;
+            }
+            else if ((trg & (1L << KEY_DIR_2)) != 0L)
+            {
+                snd_req_sub(app, 25, 1);
+                app.selItm = 3;
+            }
+            else if ((trg & _KEY_DIR_4) != 0L)
+            {
+                // The SEP button opens the purchase page.
+                snd_req_sub(app, 25, 1);
+                app.selGrp = 2;
+                app.selAsk = 0;
+            }
+            else if ((trg & 49152L) != 0L)
+            {
+                snd_req_sub(app, 25, 1);
+                sel = gatya_category_tbl[1, app.itemIdxSta];
+                app.gatya_renzoku_flg = (sbyte)get_sc_key_idx(trg & 49152L);
+                app.kakin_gatya_flg = (byte)((sel == 2) ? 1 : 0);
+                app.kakin_gatya_mode = (byte)((sel == 1) ? 1 : 0);
+                app.selEqu = 1;
+                app.selItm = 9;
+            }
+        }
+        else if (app.selItm == 3)
+        {
+            if (back || (trg & (1L << KEY_DIR_2)) != 0L)
+            {
+                app.selItm = 0;
+            }
+        }
+        else if (app.selItm == 9 || app.genCnt >= 2)
+        {
+            // Both questions answer on key 15 (yes) and 14 (no).
+            sel = (app.selItm == 9) ? app.selEqu : app.selPos;
+            int ans = kakin_press(app, ref sel, 2);
+            app.selEqu = sel;
+            app.selPos = (short)sel;
+            if (ans == 1)
+            {
+                kakin_gatya_go(app);
+            }
+            else if (ans == 0 || back)
+            {
+                app.selItm = 0;
+            }
+        }
+        else if (app.genCnt == 0)
+        {
+            // A single draw has no Gatya.Object: the skip button or the setting ends it here.
+            if (GatyaObject == null && (app.gatya_skip_flg != 0 || (trg & (1280L | _KEY_DIR_4)) != 0L))
+            {
+                app.genCnt = 1;
+            }
+        }
+        else if (GatyaObject == null ? (trg & (1L << 14)) != 0L : back)
+        {
+            app.genCnt = 2;
+            app.selPos = 1;
+        }
+        else if (GatyaObject != null && (trg & (0x7ffL << KEY_DIR_1)) != 0L)
+        {
+            GatyaObject.select = get_sc_key_idx(trg & (0x7ffL << KEY_DIR_1)) - 1;
+        }
+    }
+
+    /// <summary>
+    /// A draw paid as the question said: with ふくびき tickets (item 479) on the ticket lottery,
+    /// else a premium ticket for a single draw, else SEP. One the player cannot pay is refused.
+    /// </summary>
+    private void kakin_gatya_go(GameLib app)
+    {
+        bool pay;
+        int ret_wep_idx;
+        int renzoku = app.gatya_renzoku_flg;
+        if (app.kakin_gatya_flg == 1)
+        {
+            pay = get_have_item_num(app, 479, 0, 0) >= ((renzoku != 0) ? gatya_10_price_tbl[0] : 1);
+        }
+        else if ((GetTicket(app) > 0 && renzoku == 0) || app.gatya_event_flg != 0)
+        {
+            pay = true;
+        }
+        else if (app.kakin_gatya_mode == 0)
+        {
+            pay = sint_get(app, app.kakin_hensu, 0) >= ((renzoku != 0) ? gatya_10_price_tbl[1] : gatya_price_tbl[app.selOpt]);
+        }
+        else
+        {
+            pay = sint_get(app, app.kakin_hensu, 0) >= ((renzoku != 0) ? gatya_10_price_tbl[2] : gatya_price_tbl[3]);
+        }
+        app.selItm = 0;
+        if (!pay)
+        {
+            dialog(app, (app.kakin_gatya_flg == 1) ? "所持しているふくびきチケットが足りません！" : "所持しているSEPが足りません！");
+            return;
+        }
+        app.item_chk_cnt = 1;
+        gatya_play(app, app.kakin_gatya_flg, out ret_wep_idx, false);
+        app.genCnt = 0;
+        app.selItm = 5;
+    }
 }

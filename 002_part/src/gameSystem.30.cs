@@ -50,7 +50,8 @@ public partial class gameSystem {
 	
 	/// <summary>
 	/// [0] holds weapon tier weights per rank, [1] option pool weights, [2] option level weights
-	/// and [3] seed tier weights. Each is rolled against one draw out of 10000.
+	/// and [3] seed tier weights. Each is rolled against one draw out of 10000. Every part has a
+	/// row for each of the six ranks of [0]; past the rows given, the last one repeats.
 	/// </summary>
 	private short[][][] gatya_rare_tbl = new short[][][]{
 		new short[][]{
@@ -64,13 +65,9 @@ public partial class gameSystem {
 		new short[][]{
 			new short[]{3000, 2900, 2700, 1400},
 			new short[]{3050, 2900, 2900, 1100},
-		},
-		new short[][]{
-			new short[]{4000, 2500, 2000, 1200, 300},
-		},
-		new short[][]{
-			new short[]{5600, 4000, 400},
-		},
+		}.Concat(Enumerable.Repeat(new short[]{3050, 2900, 2900, 1100}, 4)).ToArray(),
+		Enumerable.Repeat(new short[]{4000, 2500, 2000, 1200, 300}, 6).ToArray(),
+		Enumerable.Repeat(new short[]{5600, 4000, 400}, 6).ToArray(),
 	};
 	
 	/// <summary>
@@ -1001,7 +998,10 @@ public partial class gameSystem {
 					// The point block is written here only when this branch spends no ticket.
 					if( GetTicket(app) > 0 && app.kakin_gatya_flg!=1 && app.gatya_event_flg == 0 ) {
 						AddTicket(app, -1);
+						// Taking the ticket item would name it in place of the prize the result shows.
+						string prize = app.code_put_work_str[0];
 						item_chk( app, 469, 0 );
+						app.code_put_work_str[0] = prize;
 						if( GetTicket(app) == 0 ) {
 							ticket_zero = true;
 						}

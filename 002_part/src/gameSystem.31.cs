@@ -675,14 +675,23 @@ public partial class gameSystem
     private short[] title_logo_ptn = new short[] { 0, 0, 600, 160 };
     private bool eula_view_flg;
 
-    // Phase 0: the boot reads the system save when there is one and opens the title. From here on
-    // the back key asks to end the game (draw_end_dialog).
+    // Phase 0: the boot reads the system save when there is one (or starts it with no tickets),
+    // loads the resident images that the title's screens draw with, the store's lottery art among
+    // them, and opens the title. From here on the back key asks to end the game (draw_end_dialog).
     private void pha_boot(GameLib app)
     {
         if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
         {
             icade_joy_data_work_set();
+            SetTicket(app);
         }
+        else
+        {
+            InitTicket(app);
+        }
+        app.gatya_img_load_flg = 1;
+        map_img_set_cnt = Glb.Def.IMG_MAP_SET_JYOU;
+        map_img_set(app);
         back_enable_flg = 1;
         app.gamPha = 5;
     }

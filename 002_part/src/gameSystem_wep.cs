@@ -283,7 +283,7 @@ public partial class gameSystem
     }.Concat(Enumerable.Range(169, 312).Select(i => new int[]{ i < 220 ? 1 : i < 300 ? 2 : i < 400 ? 8 : 0, 0, 0, i < 400 ? 63 : 0 })).ToArray();
 
 	// 武器固有属性（0=属性、1=値）
-	sbyte[][] wep_fast_kouka_tbl = {
+	sbyte[][] wep_fast_kouka_tbl = new sbyte[][]{
 		new sbyte[]{  0,   0},	// ダミー
 		new sbyte[]{  0,   0},	// 正義の剣改
 		new sbyte[]{  0,   0},	// 逆賊の剣改
@@ -316,7 +316,8 @@ public partial class gameSystem
         new sbyte[]{  0,   0},	// スターダスト・ピリオド
         new sbyte[]{ -1,   0},	// 電撃の槍
         new sbyte[]{  1,   0},	// 青い鎖
-    };
+        // Weapons are ids 100-219 (item_chk); those past the rows above have no fixed attribute.
+    }.Concat(Enumerable.Repeat(new sbyte[]{ 0, 0 }, 88)).ToArray();
 
 	//==========================================================================================
 	// メソッド

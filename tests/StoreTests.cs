@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests
+{
+	// Positions on the 960x640 screen: the title's new game and store choices, a question's yes, the intro's ＯＫ, the store's rows
+	// (lottery, full game) and the first button of a two-button page, the lottery's next-page
+	// arrow, its single draw, the question's yes, the draw's skip button.
+	const string NewGame = "tap 480 286", Agree = "tap 590 363", Store = "tap 480 501", Ok = "tap 478 460", Lottery = "tap 478 341", FullGame = "tap 478 411",
+		Buy = "tap 478 411", NextPage = "tap 856 226", Draw = "tap 328 474", Yes = "tap 418 333", Skip = "tap 819 130";
+
+	// The store from the title, with a new game begun: asking to buy the full game goes to the store stand-in, which
+	// answers unpaid, so the trial stays and no points come; a draw on the lottery's second page
+	// with the one premium ticket that the system save holds grants its prize and spends the
+	// ticket; the next draw, with no ticket and no SEP, is refused.
+	[Fact]
+	public void TheStoreKeepsTheTrialAndDrawsOnlyWhatIsPaid() => Isolated.Run(typeof(StoreTests), nameof(Body));
+
+	static void Body()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "store-test-" + Guid.NewGuid());
+		Directory.CreateDirectory(dir);
+		byte[] sys = new byte[256];
+		sys[156] = 23 + 1;
+		File.WriteAllBytes(Path.Combine(dir, "savedata0"), sys);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			Host host = new Host();
+			host.Boot();
+			gameSystem.GameLib app = host.Game.gameLibWork;
+			host.Run("wait 10");
+			// A game to draw for: a new game (agreeing to the EULA), then back to the title.
+			Press(host, NewGame);
+			Press(host, Agree);
+			Press(host, Agree);
+			Assert.Equal(39, app.gamPha);
+			host.Run("back");
+			Press(host, Agree);
+			Press(host, Agree);
+			host.Run("wait 40");
+			Press(host, Store);
+			Press(host, Store);
+			Assert.Equal(80, app.gamPha);
+			Press(host, Ok);
+			Assert.Equal(1, app.sys_save[47]);
+
+			Press(host, FullGame);
+			Press(host, FullGame);
+			Press(host, Buy);
+			host.Run("wait 5");
+			Assert.Contains("priritec_point_buy", log.ToString());
+			Assert.Equal(0, Field<int>(host, "kakin_req_flg"));
+			Assert.True(Field<bool>(host, "kakin_taiken_flg"));
+			Assert.Equal(0, app.kakin_hensu[0] | app.kakin_hensu[1]);
+			Assert.Equal(0, app.selSys);
+
+			Press(host, Lottery);
+			Press(host, Lottery);
+			Press(host, NextPage);
+			Assert.Equal(1, host.Game.GetTicket(app));
+			Press(host, Draw);
+			Press(host, Yes);
+			Assert.Equal(5, app.selItm);
+			Assert.Equal(0, host.Game.GetTicket(app));
+			Assert.True(File.Exists(Path.Combine(dir, "savedata5")));
+			int prize = app.generate_data[2];
+			Assert.Equal(1, (int)typeof(gameSystem).GetMethod("get_have_wep_num", BindingFlags.Instance | BindingFlags.NonPublic,
+				new[] { typeof(gameSystem.GameLib), typeof(int), typeof(int) }).Invoke(host.Game, new object[] { app, prize, 1 }));
+			Press(host, Skip);
+			host.Run("screen");
+			Assert.Contains("を手に入れました！", log.ToString());
+			Assert.DoesNotContain(Field<string[]>(host, "item_nam_tbl")[469] + "を", log.ToString());
+			Press(host, "tap 480 320");
+
+			Press(host, "back");
+			Press(host, Draw);
+			Press(host, Yes);
+			Assert.Equal(0, app.selItm);
+			Assert.Equal("所持しているSEPが足りません！", app.diaStr);
+			Assert.Equal(0, EngineLoop.exceptions);
+		} finally {
+			Console.SetOut(console);
+		}
+	}
+
+	static void Press(Host host, string tap)
+	{
+		host.Run("wait 2");
+		host.Run(tap);
+		host.Run("wait 2");
+	}
+
+	static T Field<T>(Host host, string name) =>
+		(T)typeof(gameSystem).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).GetValue(host.Game);
+}
