@@ -683,20 +683,31 @@ public partial class gameSystem
 
     private bool boot_load_flg;
 
-    // Phase 0: the boot reads the system save when there is one, maps the controller's buttons and
-    // sets the volumes as it says. With a download server set, it then fetches the version text,
-    // whose EVENT and DATE lines grant tickets at the title, and, while the data of this build is
-    // not in place (sys_save[33..36] is not app_date_ver_num), the data file; a download that fails
-    // after its retries is given up. Then it opens the title. From here on the back key asks to end
-    // the game (draw_end_dialog).
+    // Phase 0: the boot reads the system save when there is one (or starts it with no tickets),
+    // maps the controller's buttons and sets the volumes as it says, and loads the resident images
+    // that the title's screens draw with, the store's lottery art among them. With a download
+    // server set, it then fetches the version text, whose EVENT and DATE lines grant tickets at the
+    // title, and, while the data of this build is not in place (sys_save[33..36] is not
+    // app_date_ver_num), the data file; a download that fails after its retries is given up. Then
+    // it opens the title. From here on the back key asks to end the game (draw_end_dialog).
     private void pha_boot(GameLib app)
     {
         if (!boot_load_flg)
         {
             boot_load_flg = true;
-            data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON);
+            if (data_idx_load(app, app.sys_save, 0, SYS_KEY_BUTTON_ON) > 0)
+            {
+                SetTicket(app);
+            }
+            else
+            {
+                InitTicket(app);
+            }
             icade_joy_data_work_set();
             snd_vol_chg(app);
+            app.gatya_img_load_flg = 1;
+            map_img_set_cnt = Glb.Def.IMG_MAP_SET_JYOU;
+            map_img_set(app);
             back_enable_flg = 1;
             if (download_url != null)
             {
