@@ -213,6 +213,13 @@ public partial class gameSystem{
 
 		return num;
 	}
+	// Adds to the character's HP, kept within 0 and its HP max.
+	void add_chr_hp(GameLib app,int chr,int add){
+		int num=chr_para_get(app,chr,6)+add;
+		if(num>chr_para_get(app,chr,8))num=chr_para_get(app,chr,8);
+		if(num<0)num=0;
+		sint_set2(app,app.scr_hensu,394+chr,1115+chr,num);
+	}
 	int get_chr_sp(GameLib app,int chr){
 		return chr_para_get(app,chr,7);
 	}

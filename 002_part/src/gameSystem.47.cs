@@ -15,6 +15,9 @@ public partial class gameSystem
 	private int menu_ret_snd_cancel_flg;
 	private int menu_ret_cancel_flg;
 	private int menu_ret_req_flg;
+	// what the field menu's icon level shows: 0 the icons, 1 the list of icon 6 or 8, 2 the tactics,
+	// 3 the formation
+	private int menu_main_pha;
 	private string sys_dialog_titile = string.Empty;
 	private string sys_dialog_msg = string.Empty;
 
@@ -332,9 +335,313 @@ public partial class gameSystem
 		}
 	}
 
+	/// <summary>
+	/// The field menu, run while mnuFlg is set: 32 while it is open, with 16 added while a screen
+	/// or a list covers the icons (menu_main_draw then leaves them out). Soft key 1, the back key
+	/// here, calls the top level's return handler and any other input its control; cock_wrt draws
+	/// it. A use of an item on a member (bit 128 or 8192) is chosen here first.
+	/// </summary>
 	void menu_ctrl(GameLib app)
 	{
-		throw new NotImplementedException("menu_ctrl");
+		app.cptDrw |= app.mnuFlg;
+		if (app.dialogFlg != 0 || delegate_idx == 0)
+		{
+			return;
+		}
+		if ((app.mnuFlg & 0x2080) != 0)
+		{
+			menu_use_chr_ctrl(app);
+		}
+		else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0)
+		{
+			menu_ret_snd_cancel_flg = 0;
+			menu_exec(app, 2);
+			if (menu_ret_snd_cancel_flg == 0)
+			{
+				snd_req_sub(app, KEY_DIR_11, 1);
+			}
+		}
+		else
+		{
+			menu_exec(app, 0);
+		}
+	}
+
+	// Opens the field menu on its icons, the cursor on the icon chosen last.
+	void menu_main_init(GameLib app)
+	{
+		menu_work_init();
+		app.mnuFlg = 32;
+		app.player_max = (sbyte)player_num_get(app);
+		app.menu_act_time = 0;
+		app.show_chr_sel = 0;
+		app.show_chr = 0;
+		menu_main_pha = 0;
+		app.selSys = 0;
+		app.selGrp = 0;
+		app.itemIdx = 0;
+		app.itemIdxSta = 0;
+		app.item_use_mode = 0;
+		app.use_item_num = -1;
+		app.use_item_chr = -1;
+		app.sub_cock_draw_cancel_flg = 0;
+		app.sftKeyChg = 3;
+		app.sftKeyChg2 = 0;
+		app.menu_title = "メニュー";
+		sel_ctrl_sub_init(app, 2, app.selMnu, 12, 6, 1);
+		snd_req_sub(app, KEY_DIR_11, 1);
+		add_menu(new Delegate(menu_main_ctrl), new Delegate(menu_main_disp), new Delegate(menu_main_ret));
+	}
+
+	// The lists that icons 6 (作戦) and 8 (システム) open over the icons.
+	string[] menu_sakusen_str_tbl = { "隊列", "命令", "スキル装備" };
+	string[] menu_system_str_tbl = { "セーブ", "ロード", "魔物図鑑", "ヘルプ", "オプション" };
+
+	/// <summary>
+	/// The icons: a touch on another icon moves the cursor there, a touch on the icon under the
+	/// cursor (or the select key) opens its screen: 0 items, 1 equipment, 2 farm, 3 status, 4 the
+	/// status pages, 5 growth board, 6 作戦 (formation, tactics, skill equip), 7 weapons, 8 システム
+	/// (save, load, monster book, help, options). Locked icons refuse.
+	/// </summary>
+	void menu_main_ctrl(GameLib app)
+	{
+		int i = -1;
+		if (menu_main_pha == 2)
+		{
+			menu_tactics_ctrl(app);
+			return;
+		}
+		if (menu_main_pha == 3)
+		{
+			menu_narabi_ctrl(app);
+			return;
+		}
+		if (menu_main_pha == 1)
+		{
+			menu_main_list_ctrl(app);
+			return;
+		}
+		app.mnuFlg &= ~0x10;
+		if ((app.joyCnt & 1225L) == 0 && (app.joyTrg & 67092480L) != 0)
+		{
+			i = get_sc_key_idx(app.joyTrg & 67092480L);
+			if (i != app.selMnu)
+			{
+				app.selMnu = i;
+				sel_ctrl_sub_init(app, 2, app.selMnu, 12, 6, 1);
+				snd_req_sub(app, KEY_DIR_10, 1);
+				return;
+			}
+		}
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			i = app.selMnu;
+		}
+		else
+		{
+			app.selMnu = sel_ctrl(app);
+			return;
+		}
+		if (shared_data.crack_flg != 0 && i == 11 || main_menu_lock_chk(app, i) == 0)
+		{
+			return;
+		}
+		snd_req_sub(app, KEY_DIR_11, 1);
+		app.mnuFlg |= 0x10;
+		switch (i)
+		{
+		case 0: menu_item_init(app); break;
+		case 1: menu_soubi_init(app); break;
+		case 2: menu_farm_init(app); break;
+		case 3: menu_stat_init(app); break;
+		case 4: menu_status_init(app); break;
+		case 5: menu_growthBoard_init(app); break;
+		case 6:
+			app.menu_title = "作戦";
+			menu_main_pha = 1;
+			app.selSys = 0;
+			sel_ctrl_sub_init(app, 1, app.selSys, 3, 1, 1);
+			break;
+		case 7: menu_custom_init(app); break;
+		case 8:
+			app.menu_title = "システム";
+			menu_main_pha = 1;
+			app.selSys = 0;
+			sel_ctrl_sub_init(app, 2, app.selSys, 5, 3, 1);
+			break;
+		default:
+			app.mnuFlg &= ~0x10;
+			break;
+		}
+	}
+
+	// The list of icon 6 or 8: the same touch-twice choice, back returns to the icons.
+	void menu_main_list_ctrl(GameLib app)
+	{
+		int i = -1;
+		if ((app.joyCnt & 1225L) == 0 && (app.joyTrg & 507904L) != 0)
+		{
+			i = get_sc_key_idx(app.joyTrg & 507904L);
+			if (i >= app.selMax)
+			{
+				return;
+			}
+			if (i != app.selSys)
+			{
+				app.selSys = i;
+				app.selNum = i;
+				snd_req_sub(app, KEY_DIR_10, 1);
+				return;
+			}
+		}
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			i = app.selSys;
+		}
+		else
+		{
+			app.selSys = sel_ctrl(app);
+			return;
+		}
+		snd_req_sub(app, KEY_DIR_11, 1);
+		if (app.selMnu == 6)
+		{
+			if (i == 0)
+			{
+				menu_main_pha = 3;
+				menu_narabi_init(app);
+			}
+			else if (i == 1)
+			{
+				menu_main_pha = 2;
+				menu_tactics_init(app);
+				app.selOptSta = 2;
+			}
+			else
+			{
+				menu_main_pha = 0;
+				menu_skill_soubi_init(app);
+			}
+			return;
+		}
+		switch (i)
+		{
+		case 0: menu_save_init(app); break;
+		case 1: app.selSys = app.selGrp = 1; app.gamPha = KEY_DIR_6; break;
+		case 2: menu_zukan_init(app); break;
+		case 3: app.help_idx = app.help_sub_idx = 0; app.help_idx_sta = 0; app.selSys = app.selGrp = 3; app.gamPha = 14; break;
+		case 4: app.selOpt = 0; app.selOptSta = 0; app.selSys = app.selGrp = 4; app.gamPha = KEY_DIR_3; break;
+		}
+	}
+
+	// Draws the icons, or what covers them: the list of icon 6 or 8, the tactics or the formation.
+	void menu_main_disp(GameLib app)
+	{
+		menu_main_draw(app, 0, app.mnuFlg);
+		if (menu_main_pha == 2)
+		{
+			menu_tactics_draw(app);
+		}
+		else if (menu_main_pha == 3)
+		{
+			menu_narabi_draw(app);
+		}
+		else if (menu_main_pha == 1)
+		{
+			string[] str_tbl = (app.selMnu == 6) ? menu_sakusen_str_tbl : menu_system_str_tbl;
+			window_draw(app, 32, 80, 896, 76, 1, 0, 100);
+			menu_title_draw(app, KEY_DIR_4, 0, null, -1);
+			for (int i = 0; i < str_tbl.Length; i++)
+			{
+				int x = 54 + (i % 3) * 290, y = 176 + (i / 3) * 80;
+				__setColor(app, (i == app.selSys) ? 16776960 : 16777215);
+				draw_win_cur_area(app, x, y, 270, 66, (i == app.selSys) ? 16400 : 16, 0, 100, 14 + i);
+				drawString_sub(app, str_tbl[i], x + 135, y + 20, 9);
+			}
+			__setColor(app, 16777215);
+		}
+	}
+
+	/// <summary>
+	/// Back: from the tactics or the formation to the list of icon 6, from a list to the icons,
+	/// and from the icons out of the menu.
+	/// </summary>
+	void menu_main_ret(GameLib app)
+	{
+		if (menu_main_pha == 2)
+		{
+			menu_tactics_ret(app);
+			if (app.selOptSta == 0)
+			{
+				menu_main_pha = 1;
+			}
+		}
+		else if (menu_main_pha == 3)
+		{
+			int picked = app.selCurPos;
+			menu_narabi_ret(app);
+			if (picked < 0)
+			{
+				menu_main_pha = 1;
+			}
+		}
+		else if (menu_main_pha == 1)
+		{
+			menu_main_pha = 0;
+			app.menu_title = "メニュー";
+			sel_ctrl_sub_init(app, 2, app.selMnu, 12, 6, 1);
+		}
+		else
+		{
+			kill_menu();
+			app.mnuFlg = 0;
+			app.sftKeyChg = 0;
+			app.sftKeyChg2 = 0;
+			app.map_rewrite_flg = 1;
+		}
+	}
+
+	/// <summary>
+	/// The member an item is used on (bit 128; 8192 for a skill): a touch on a member's panel
+	/// moves the cursor there and a touch on the member under it, or the select key, uses the item
+	/// (menu_item_use); back gives up the use.
+	/// </summary>
+	void menu_use_chr_ctrl(GameLib app)
+	{
+		int i = -1;
+		if ((app.joyTrg & _KEY_DIR_SOFT1) != 0)
+		{
+			snd_req_sub(app, KEY_DIR_11, 1);
+			app.mnuFlg &= ~0x2080;
+			app.use_item_num = -1;
+			app.use_item_chr = -1;
+			app.item_use_mode = 0;
+			return;
+		}
+		if ((app.joyCnt & 1225L) == 0 && (app.joyTrg & 4026531840L) != 0)
+		{
+			i = get_sc_key_idx(app.joyTrg & 4026531840L) - 14;
+			if (i != app.selUse)
+			{
+				app.selUse = i;
+				app.selNum = i;
+				snd_req_sub(app, KEY_DIR_10, 1);
+				return;
+			}
+		}
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			i = app.selUse;
+		}
+		else
+		{
+			app.selUse = sel_ctrl(app);
+			return;
+		}
+		if ((app.mnuFlg & 128) != 0)
+		{
+			menu_item_use(app, i);
+		}
 	}
 
 	void kill_menu_all()

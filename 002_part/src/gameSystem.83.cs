@@ -9,10 +9,11 @@ public partial class gameSystem
 	private string mem_path;
 	private int draw_pos_bai_flg, draw_cut_bai_flg;
 
-	// soft key labels, KEY_DIR_28 of them; "" is label 0 (no label)
-	private static string[] sftKeyTbl = new[] { "" }.Concat(Enumerable.Range(1, 41).Select(i => "キー" + i)).ToArray();
+	// soft key labels, KEY_DIR_28 of them; "" is label 0 (no label); 3 is the back key that the menus
+	// and shops ask for (key_ctrl turns "戻る" into menu_return)
+	private static string[] sftKeyTbl = new[] { "", "キー1", "キー2", "戻る" }.Concat(Enumerable.Range(4, 38).Select(i => "キー" + i)).ToArray();
 	// the same labels for the English build
-	private static string[] e_sftKeyTbl = new[] { "" }.Concat(Enumerable.Range(1, 41).Select(i => "Key" + i)).ToArray();
+	private static string[] e_sftKeyTbl = new[] { "", "Key1", "Key2", "BACK" }.Concat(Enumerable.Range(4, 38).Select(i => "Key" + i)).ToArray();
 
 	// sin 0..90 degrees in 16.16 fixed point (callers divide by 65536)
 	private int[] sin90_tbl = new int[]{
@@ -406,6 +407,22 @@ public partial class gameSystem
 					}
 				}
 			}
+		}
+	}
+
+	// Puts the soft keys asked for in sftKeyChg and sftKeyChg2 (sftKeyTbl indexes) on the labels once
+	// per change; -1 asks for none. sftKeyNum and sftKeyNum2 keep what is shown.
+	private void soft_key_set(GameLib app)
+	{
+		if (app.sftKeyChg != -1 && app.sftKeyNum != app.sftKeyChg)
+		{
+			app.sftKeyNum = app.sftKeyChg;
+			_setSoftLabel(app, 0, (japan ? sftKeyTbl : e_sftKeyTbl)[app.sftKeyNum]);
+		}
+		if (app.sftKeyChg2 != -1 && app.sftKeyNum2 != app.sftKeyChg2)
+		{
+			app.sftKeyNum2 = app.sftKeyChg2;
+			_setSoftLabel(app, 1, (japan ? sftKeyTbl : e_sftKeyTbl)[app.sftKeyNum2]);
 		}
 	}
 

@@ -1326,7 +1326,7 @@ public partial class gameSystem {
 
                     // -914 is ~913, so these window bits are cleared every frame and must be set
                     // again each frame by whatever needs them.
-                    shared_data.sys_window_flg = shared_data.sys_window_flg & -914;
+                    shared_data.sys_window_flg = shared_data.sys_window_flg & -946;
 
                     if (shared_data.syswindow_key_on_wait > 0)
                     {

@@ -866,6 +866,12 @@ public partial class gameSystem
 			}
 			if (app.scr_hensu[299] > 0)
 			{
+				// Soft key 1 (the menu key) opens the field menu.
+				if ((app.joyTrg & _KEY_DIR_SOFT1) != 0 && app.scr_msg_wait == 0)
+				{
+					menu_main_init(app);
+					return;
+				}
 				gctrl_player_main(app);
 				if (app.scr_msg_wait != 0)
 				{

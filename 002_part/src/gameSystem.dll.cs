@@ -213,14 +213,23 @@ public partial class gameSystem
 	}
 
 	// Draws the cockpit parts asked for in req and returns the bits it drew: the open menu level draws
-	// itself when its mnuFlg bits are asked for (dialog adds mnuFlg to cptDrw).
+	// itself when its mnuFlg bits are asked for (dialog adds mnuFlg to cptDrw), a screen over the field
+	// menu's icons on the menu's back, and the members' panels take a touch while an item is used.
 	private int cock_wrt(GameLib app, int req)
 	{
 		if ((req & app.mnuFlg) == 0 || delegate_idx == 0 || menu_func_tbl[delegate_idx - 1][1] == null)
 		{
 			return 0;
 		}
+		if (delegate_idx > 1)
+		{
+			menu_main_draw(app, 0, app.mnuFlg);
+		}
 		menu_exec(app, 1);
+		if ((app.mnuFlg & 0x2080) != 0)
+		{
+			party_stat_draw(app, app.selUse, -1, 0, 2, 0, 1);
+		}
 		return req & app.mnuFlg;
 	}
 
@@ -230,6 +239,7 @@ public partial class gameSystem
 		{
 			app.map_rewrite_flg = 0;
 		}
+		soft_key_set(app);
 		// cptDrw is cleared before cock_wrt. Bits it returns are dropped and the rest are kept,
 		// e.g. old 0b0110 and returned 0b0010 leave 0b0100.
 		int cptDrw = app.cptDrw;

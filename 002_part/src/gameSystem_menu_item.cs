@@ -448,6 +448,58 @@ public partial class gameSystem
         }
     }
 
+    // アイテムメニュー[初期化: the tabs' focus on the item tab
+    void menu_item_init( GameLib app ) {
+        app.sftKeyChg = 3;
+        app.sftKeyChg2 = 0;
+        app.selGrp = 0;
+        app.selSys = 0;
+        app.itemIdx = app.itemIdxSta = 0;
+        app.item_dust_flg = 0;
+        app.item_chg_flg = 0;
+        app.menu_title = "アイテム";
+        item_list_make(app, item_grp_tbl[app.selGrp]);
+        sel_ctrl_init(app, 1, app.selGrp, 5);
+        menu_flick_init(app);
+        page_window_touch_init(app);
+        add_menu(new Delegate(menu_item_ctrl), new Delegate(menu_item_draw), new Delegate(menu_item_ret));
+    }
+
+    // Uses the item use_item_num on party member chr: HP items (item_effect_no_tbl column 2 bit 1)
+    // give column 3 (below 0 a percentage of the maximum) and cost one item. A member at full HP
+    // or down takes nothing. Without another one the choice of a member ends.
+    void menu_item_use( GameLib app, int chr ) {
+        int[] effect = item_effect_no_tbl[app.use_item_num];
+        int c = app.scr_hensu[269 + chr];
+        int hp_max = chr_para_get(app, c, 8);
+        int add = effect[3];
+        if((effect[2] & 1) == 0 || chr_para_get(app, c, 6) <= 0 || chr_para_get(app, c, 6) >= hp_max) {
+            return;
+        }
+        if(add < 0) {
+            add = hp_max * -add / 100;
+            if(add <= 0)
+                add = 1;
+        }
+        snd_req_sub(app, KEY_DIR_11, 1);
+        add_chr_hp(app, c, add);
+        app.use_item_chr = (short)chr;
+        app.item_chk_cnt = 1;
+        item_chk(app, app.use_item_num, 0);
+        if(item_get(app, app.use_item_num) <= 0) {
+            app.mnuFlg &= ~0x2080;
+            app.item_use_mode = 0;
+            app.use_item_num = -1;
+            item_list_make(app, item_grp_tbl[app.selGrp]);
+            while(app.itemIdx > 0 && app.itemIdx >= app.have_item_list_max) {
+                app.itemIdx--;
+            }
+            if(app.have_item_list_max <= 0) {
+                app.selSys = 0;
+            }
+        }
+    }
+
     //アイテム画面の表示
     void menu_item_draw( GameLib app )
     {
