@@ -108,7 +108,8 @@ public partial class gameSystem
 	///  アイテム、武器、防具の各情報テーブル
 	/// </summary>
 	int [][] item_dat_tbl = new int[][]{
-		new int[]{0,   1,  1,32062},	// 	100	鉄の剣
+		// item 0 heals (item_effect_no_tbl) and is used from the field menu (bit 16)
+		new int[]{16,  1,  1,32062},	// 	100	鉄の剣
 		new int[]{0,  22,  1,63},		// 	101	正義の剣改
 		new int[]{0,  27,  1,63},		// 	102	逆賊の剣改
 		new int[]{0,  37,  1,63},		// 	103	黒の剣改
