@@ -1,10 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 // A new game's first field through the host, as the player reaches it: the title's new game, the
-// EULA agreed, the confirm, the hero's name and the map load; the opening event's two pages are
-// left to the caller.
+// EULA agreed, the confirm, the hero's name and the map load; Entered also pages through the
+// opening event, to the free field.
 public static class Field
 {
 	public static Host NewGame()
@@ -17,7 +18,6 @@ public static class Field
 		return host;
 	}
 
-	// The field after the opening event's two pages.
 	public static Host Entered()
 	{
 		Host host = NewGame();
@@ -28,5 +28,23 @@ public static class Field
 	public static void Run(Host host, params string[] lines)
 	{
 		foreach (string line in lines) host.Run(line);
+	}
+
+	// Runs one of the game's own methods on the host's game.
+	public static object Call(Host host, string name, params object[] args)
+	{
+		foreach (MethodInfo m in typeof(gameSystem).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) {
+			if (m.Name == name && m.GetParameters().Length == args.Length) return m.Invoke(host.Game, args);
+		}
+		throw new MissingMethodException(name);
+	}
+
+	// A touch on a choice: the first moves the cursor there, the second takes it.
+	public static void Choose(Host host, int x, int y)
+	{
+		host.Run("tap " + x + " " + y);
+		host.Run("wait 3");
+		host.Run("tap " + x + " " + y);
+		host.Run("wait 5");
 	}
 }
