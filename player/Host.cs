@@ -31,9 +31,10 @@ public class Host
 	public void Step()
 	{
 		int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
-		// While a request is running the frames keep the game's frame rate in real time, as on a
-		// device, so that a download takes as many frames as it would there.
-		if (WWW.busy) Thread.Sleep(1000 / fps);
+		// While a request is running, and while the script's input is being fed (the touch pad and
+		// the taps time their windows on the clock), the frames keep the game's frame rate in real
+		// time, as on a device.
+		if (WWW.busy || pending.Count > 0) Thread.Sleep(1000 / fps);
 		Time.Advance(1f / fps);
 		Input.NewFrame();
 		if (pending.Count > 0) {

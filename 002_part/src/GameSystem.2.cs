@@ -459,6 +459,7 @@ public partial class gameSystem
 		case KEY_DIR_20: pha_btl(app); break;
 		case KEY_DIR_25: pha_name_input(app); break;
 		case 57: pha_new_game(app); break;
+		case KEY_DIR_27: pha_world(app); break;
 		case 80: pha_kakin(app); break;
 		}
 	}

@@ -834,17 +834,12 @@ public partial class gameSystem
 	/// item once (item_chk, tbox_open) and a dialog saying so; event 22 the map message that
 	/// eve_msg_go_chk found; any other event the message labelled with its number. An event ends
 	/// once its message and dialog have: a map event is marked done (flg_eve_sys_set) and the field
-	/// is the player's. A warp to another map (scr_hensu[6] 6) loads it (phase 11) with the player
-	/// at the warp's target (worpPos).
+	/// is the player's. A warp to another map (scr_hensu[6] 6) loads it (worp_map_load).
 	/// </summary>
 	private void scr_go(GameLib app, int mode)
 	{
 		if (app.scr_hensu[6] == 6) {
-			app.scr_hensu[6] = 0;
-			app.scr_hensu[260] = app.scr_hensu[299] = (short)(app.worpMap >> 2);
-			app.scr_hensu[300] = (short)(app.worpMap & 3);
-			worp_char_make_set(app);
-			app.gamPha = 11;
+			worp_map_load(app);
 			return;
 		}
 		if (app.scr_hensu[0] == 3 && app.scr_flg[36] == 0) {
@@ -891,6 +886,17 @@ public partial class gameSystem
 			app.scr_hensu[3] = 0;
 			app.scr_flg[36] = 0;
 		}
+	}
+
+	// A warp to another map (scr_hensu[6] 6, worpMap the field << 2 | place): the map loads
+	// (phase 11) with the player at the warp's target (worpPos).
+	private void worp_map_load(GameLib app)
+	{
+		app.scr_hensu[6] = 0;
+		app.scr_hensu[260] = app.scr_hensu[299] = (short)(app.worpMap >> 2);
+		app.scr_hensu[300] = (short)(app.worpMap & 3);
+		worp_char_make_set(app);
+		app.gamPha = 11;
 	}
 
 	/// <summary>

@@ -549,6 +549,27 @@ public partial class gameSystem
 		app.scr_hensu[161] = 0;
 }
 
+	private bool world_entered;
+
+	// Phase 41: the world map, after its load. On entry its points (world_data_init), then each frame
+	// the point chosen and confirmed (player_world_main) over the world's image (world_point_draw);
+	// the warp to the chosen field loads it (worp_map_load).
+	private void pha_world(GameLib app)
+	{
+		if (!world_entered)
+		{
+			world_entered = true;
+			world_data_init(app);
+		}
+		player_world_main(app);
+		world_point_draw(app);
+		if (app.scr_hensu[6] == 6)
+		{
+			world_entered = false;
+			worp_map_load(app);
+		}
+	}
+
 	// The world the party is in: scr_hensu[1114] keeps the last world map entered (worp_hit_para_set). Any
 	// other value there (a new game stores its start area) counts as world 0.
 	private int get_now_world(GameLib app)

@@ -21,11 +21,14 @@ public partial class gameSystem
     /// <summary>
     /// The player on the 3D field, after its frame's model update (gchr_visible_ctrl, which frees
     /// its facing and reads it back while nothing locks the field). The pad's direction (joy: the drag on the pad, the arrow keys)
-    /// or a tap on the field, read as the view centred on the player (touch_pos_chg_key), turns
+    /// or a tap on the field, read as the view centred on the player (the 2D view, scr_* and view 0,
+    /// that touch_pos_chg_key and the character checks read), turns
     /// the player that way and walks it gchr_bas_spd a frame (gchr_spd while speed_max_chk lets it
-    /// run) where the attribute map lets it walk (map_hit_get below atrWlk[1]); FieldManager moves
-    /// the model and the position is kept in gchr_* and scr_hensu[294..295]. The select key talks
-    /// to the character in front (talk_chk), a tapped character when the player stands next to it,
+    /// run) where the attribute map lets it walk (map_hit_get below atrWlk[1]) and no character
+    /// stands (chr_hit_chk); FieldManager moves
+    /// the model and the position is kept in gchr_* and scr_hensu[294..295]. The select key (the
+    /// talk button; a touch on it walks nowhere) talks to the character in front (talk_chk), a tapped
+    /// character when the player stands next to it,
     /// and a warp under the feet (gctrl_worp_hit_chk) moves the player to its target
     /// (mes_worp_chk). Angles are FieldManager's: 0 faces -y, 90 +x.
     /// </summary>
@@ -34,9 +37,11 @@ public partial class gameSystem
         int num = app.plyIdx;
         int mjoy = (int)(app.joy & DEF_KEY_MOVE);
         gchr_visible_ctrl(app, num, 0, 0);
-        app.scr_x = app.gchr_x[num] + 30 - screen_width / 2;
-        app.scr_y = app.gchr_y[num] + 30 - screen_height / 2;
-        if (mjoy == 0)
+        app.scr_x = app.scr_now_x = app.gchr_x[num] + 30 - screen_width / 2;
+        app.scr_y = app.scr_now_y = app.gchr_y[num] + 30 - screen_height / 2;
+        gctrl_v2_scr_pop(app, 0);
+        bool select = (app.joyTrg & _KEY_DIR_SELECT) != 0;
+        if (mjoy == 0 && ((app.joy | app.joyTrg) & _KEY_DIR_SELECT) == 0)
         {
             touch_pos_chg_key(app, ref mjoy, app.gchr_spd[num]);
         }
@@ -49,7 +54,7 @@ public partial class gameSystem
             short y = (short)(app.gchr_y[num] + dy * spd);
             float angle = (float)(System.Math.Atan2(dx, -dy) * 180.0 / System.Math.PI);
             app.gchr_muki[num] = (sbyte)((dy != 0) ? 2 + dy : 1 - dx);
-            if (map_hit_get(app, num, (x + 30) / 60, (y + 30) / 60) >= app.atrWlk[1])
+            if (map_hit_get(app, num, (x + 30) / 60, (y + 30) / 60) >= app.atrWlk[1] || chr_hit_chk(app, num, (short)(x + 30), (short)(y + 30), 0) >= 0)
             {
                 x = app.gchr_x[num];
                 y = app.gchr_y[num];
@@ -65,7 +70,7 @@ public partial class gameSystem
         player_pos_hensu_set(app, app.scr_hensu, pos, FieldManager.ObjectAngleGet(num));
 
         int talk = -1;
-        if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+        if (select)
         {
             talk = talk_chk(app, num, pos, FieldManager.ObjectAngleGet(num), 1);
         }
@@ -86,6 +91,15 @@ public partial class gameSystem
             app.worpMap = (app.makParCnt >= 4 && app.makParDat[3] >= 0) ? app.makParDat[3] << 2 : app.mapNum;
             app.worpFlg = 2;
             app.mes_worp_flg = 1;
+            // As worp_hit_para_set does for the 2D field: the warp's area and its world map point.
+            if (app.worp_name_bk >= 0)
+            {
+                app.scr_hensu[260] = app.worp_name_bk;
+            }
+            if (app.worp_bit_bk > 0)
+            {
+                sint_bit_set(app, app.scr_hensu, 312, 3, app.worp_bit_bk, 1);
+            }
             ply_next_pos_init(app);
             mes_worp_chk(app);
         }

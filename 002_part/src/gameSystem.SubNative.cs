@@ -734,7 +734,8 @@ public partial class gameSystem
 
     // Phases 11 and 12: the map load. The banks of the previous screen are freed, the images load
     // stage by stage (IMG_MAP_SET_FONT to IMG_MAP_SET_HIJYOU), then coroutine_map_res_read loads
-    // the map's resources; when it has ended (coroutine_pha back to 0) the field runs.
+    // the map's resources; when it has ended (coroutine_pha back to 0) the field runs, or the world
+    // map (phase 41) for field 0.
     private void pha_map_load(GameLib app)
     {
         if (map_load_step == 0)
@@ -764,7 +765,7 @@ public partial class gameSystem
         else if (coroutine_pha == 0)
         {
             map_load_step = 0;
-            app.gamPha = Def.KEY_DIR_SC_DN;
+            app.gamPha = (app.scr_hensu[299] <= 0) ? Def.KEY_DIR_27 : Def.KEY_DIR_SC_DN;
         }
         __setColor(app, 0);
         _fillRect(0, 0, 960, 640);
