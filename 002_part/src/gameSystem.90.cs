@@ -32,6 +32,8 @@ public partial class gameSystem
     private int[] drag_btn_add_idx = new int[3], drag_btn_spdx = new int[3], drag_btn_spdy = new int[3], drag_btn_addx = new int[3], drag_btn_addy = new int[3];
     private int[] drag_btn_hoseix = new int[3], drag_btn_hoseiy = new int[3], drag_btn_hosei_addx = new int[3], drag_btn_hosei_addy = new int[3];
     private int[] drag_btn_add_posx = new int[3], drag_btn_add_posy = new int[3];
+    // where each drum stands (dram_roll_init)
+    private int[] dram_roll_x = new int[3], dram_roll_y = new int[3];
 
     /// <summary>
     /// キーをおした時に呼ぶ関数を分析する。
@@ -1411,10 +1413,48 @@ public partial class gameSystem
         return 1;
     }
 
+    /// <summary>
+    /// Sets drum drag_id up at x, y, wh wide: disp_max rows ht high, the middle one the select
+    /// row, over the list_max entries of list with their texts in str_list and icon patterns in
+    /// icon_list (either may be null) as dram_roll_item_draw reads them, the first entry on the
+    /// select row. A list shorter than the rows is repeated whole until it fills them, so list_max
+    /// may grow, and a row tapped is never more than one turn on (dram_item_list_ctrl). mode is
+    /// drag_button_init's; stop_sel and draw_type are for the draw.
+    /// </summary>
     void dram_roll_init(int drag_id, int mode, int x, int y, short[] list, string[] str_list, short[] icon_list,
                         int wh, int ht, ref short list_max, int disp_max, int stop_sel, int draw_type)
     {
-        throw new NotImplementedException("dram_roll_init");
+        int i;
+        int n = list_max;
+        while (n > 0 && list_max < disp_max)
+        {
+            for (i = 0; i < n; i++, list_max++)
+            {
+                list[list_max] = list[i];
+                if (str_list != null)
+                {
+                    str_list[list_max] = str_list[i];
+                }
+                if (icon_list != null)
+                {
+                    icon_list[list_max] = icon_list[i];
+                }
+            }
+        }
+        dram_roll_list[drag_id] = list;
+        dram_roll_str_list[drag_id] = str_list;
+        dram_roll_icon_list[drag_id] = icon_list;
+        dram_roll_x[drag_id] = x;
+        dram_roll_y[drag_id] = y;
+        dram_roll_width[drag_id] = wh;
+        dram_roll_height[drag_id] = ht * disp_max;
+        dram_roll_move_flg[drag_id] = 0;
+        drag_btn_select_idx[drag_id] = disp_max / 2;
+        drag_button_init(drag_id, mode, wh, ht, list_max, disp_max, 1, 0);
+        if (list_max > 0)
+        {
+            drag_btn_add_posy[drag_id] = (list_max - disp_max / 2) * ht;
+        }
     }
 
     /// <summary>
@@ -1431,6 +1471,9 @@ public partial class gameSystem
         int ofs_y;
         int pitch = drag_btn_height[drag_id];
         int all = drag_btn_list_all_num[drag_id] * pitch;
+        // The drum keeps the area of dram_roll_init, its rows the key cells, while it is run.
+        drag_area_set(drag_id, dram_roll_x[drag_id], dram_roll_y[drag_id], dram_roll_width[drag_id], dram_roll_height[drag_id],
+                      0, 0, drag_btn_gyo[drag_id], 1, dram_roll_width[drag_id], pitch, 0, pitch);
         int ret = drag_ctrl(drag_id, out add_x, out add_y, out key_on, out ofs_x, out ofs_y, flick_on, 10, 6);
         if (all <= 0)
         {
