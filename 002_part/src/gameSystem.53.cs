@@ -442,6 +442,8 @@ public partial class gameSystem
     // by item id 0-480 (have_item_list_err_chk): the name, and two description lines at 2 * id and 2 * id + 1
     private static string[] item_nam_tbl = Enumerable.Range(0, 481).Select(n => "アイテム" + n).ToArray();
     private static string[] item_setumei_tbl = Enumerable.Range(0, 962).Select(n => (n & 1) == 0 ? "アイテム" + (n >> 1) + "の説明" : "").ToArray();
+    // by item id 0-99: the price in gold at a shop, which buys the item back for half
+    private static int[] item_price_tbl = Enumerable.Range(0, 100).Select(n => (n + 1) * 20).ToArray();
 
 
     //==============================================================================
