@@ -64,14 +64,13 @@ public class StoreTests
 			Press(host, Lottery);
 			Press(host, NextPage);
 			Assert.Equal(1, host.Game.GetTicket(app));
+			int held = Weapons(host, app);
 			Press(host, Draw);
 			Press(host, Yes);
 			Assert.Equal(5, app.selItm);
 			Assert.Equal(0, host.Game.GetTicket(app));
 			Assert.True(File.Exists(Path.Combine(dir, "savedata5")));
-			int prize = app.generate_data[2];
-			Assert.Equal(1, (int)typeof(gameSystem).GetMethod("get_have_wep_num", BindingFlags.Instance | BindingFlags.NonPublic,
-				new[] { typeof(gameSystem.GameLib), typeof(int), typeof(int) }).Invoke(host.Game, new object[] { app, prize, 1 }));
+			Assert.Equal(held + app.generate_data[3], Weapons(host, app));
 			Press(host, Skip);
 			host.Run("screen");
 			Assert.Contains("を手に入れました！", log.ToString());
@@ -95,6 +94,11 @@ public class StoreTests
 		host.Run(tap);
 		host.Run("wait 2");
 	}
+
+	// The weapons held: a draw adds its prize, generate_data[3] of it (item_chk_cnt).
+	static int Weapons(Host host, gameSystem.GameLib app) =>
+		(int)typeof(gameSystem).GetMethod("get_have_wep_num", BindingFlags.Instance | BindingFlags.NonPublic,
+			new[] { typeof(gameSystem.GameLib) }).Invoke(host.Game, new object[] { app });
 
 	static T Field<T>(Host host, string name) =>
 		(T)typeof(gameSystem).GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).GetValue(host.Game);
