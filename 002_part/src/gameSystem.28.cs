@@ -9,7 +9,7 @@ public partial class gameSystem {
 	public static int draw_pause, draw_pause_camera, focus_pause;
 	private int[] touch_pos_x = new int[3];
 	private int[] touch_pos_y = new int[3];
-	private int zoom_tx, zoom_ty;
+	private int zoom_tx = -1, zoom_ty = -1;
 	public static int route_key_wait;
 	// The tap route: its corner points in pixels, walked in turn, and the last grid point stood on.
 	private static int[] route_x = new int[0], route_y = new int[0];
