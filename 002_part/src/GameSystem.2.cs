@@ -448,6 +448,8 @@ public partial class gameSystem
 		case 14: pha_help(app); break;
 		case KEY_DIR_3: pha_opt(app); break;
 		case KEY_DIR_4: pha_opt_icade(app); break;
+		case KEY_DIR_6: pha_load_ini(app); break;
+		case KEY_DIR_7: pha_load(app); break;
 		case 11:
 		case KEY_DIR_SC_UP: pha_map_load(app); break;
 		case KEY_DIR_SC_DN: run_scr(app); paint_scr(app); break;

@@ -884,7 +884,7 @@ public partial class gameSystem
     private void title_ask_draw(GameLib app, string question, int sel)
     {
         draw_title(app);
-        fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+        title_menu_back(app);
         window_draw(app, 8, 205, 944, 230, 64, 0, 100);
         setFont(0, 24);
         __setColor(app, 16777215);
@@ -1114,7 +1114,7 @@ public partial class gameSystem
         if (app.title_jump != 0)
         {
             draw_title(app);
-            fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
+            title_menu_back(app);
         }
         backKeyChk = _KEY_DIR_SOFT1;
         setFont(0, 24);
@@ -1227,24 +1227,191 @@ public partial class gameSystem
         }
     }
 
+    // Phase 20: the load list opens (title choice 2, or ロード of the field menu's システム): the
+    // slots are read, the cursor on the slot saved or loaded last; from the title the list lies over
+    // it (ttl_btl_flg).
+    private void pha_load_ini(GameLib app)
+    {
+        save_list_init(app, KEY_DIR_7);
+        app.ttl_btl_flg = app.title_jump != 0;
+        app.gamPha = KEY_DIR_7;
+    }
+
+    // Phase 21: the load list, drawn as the dialog redraw draws it, then its control.
+    private void pha_load(GameLib app)
+    {
+        if (app.ttl_btl_flg)
+        {
+            draw_title(app);
+        }
+        title_menu_back(app);
+        menu_load_draw(app);
+        title_menu_back_end(app);
+        menu_save_ctrl(app);
+    }
+
+    // The title dimmed under a screen that lies over it.
     private void title_menu_back(GameLib app)
     {
-        throw new NotImplementedException("title_menu_back");
+        fillRectRGB(0, 0, 960, 640, -1308622848, 0, 1);
     }
 
+    // The back button over the load list; the back key does what it does.
     private void title_menu_back_end(GameLib app)
     {
-        throw new NotImplementedException("title_menu_back_end");
+        backKeyChk = _KEY_DIR_SOFT1;
+        menu_ckpt_item_draw(app, 0, 8, KEY_DIR_4, 2, 0, 8);
     }
 
+    // The slot list of the save and the load (selSys 0 save, 1 load): the slot under the cursor
+    // (menu_csr) a page of its own, the page before or after sliding in beside it, the page dots,
+    // the arrows and the whole screen as the flick's area; while the save asks (sys_menu_pha 0),
+    // its question over it.
     private void menu_load_draw(GameLib app)
     {
-        throw new NotImplementedException("menu_load_draw");
+        int i, k;
+        draw_menu_back(app);
+        menu_title_draw(app, KEY_DIR_4, 0, (app.selSys == 1) ? "ロード" : "セーブ", -1);
+        for (i = 0; i < ((app.menu_pos_add_x != 0) ? 2 : 1); i++)
+        {
+            k = (i == 0) ? 0 : ((app.menu_pos_add_x < 0) ? 1 : -1);
+            save_item_draw(app, app.menu_csr + k, 480 + app.menu_pos_add_x + k * 960, 70, app.menu_csr);
+        }
+        drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
+        page_window_draw(app, 480, 370, KEY_DIR_10, KEY_DIR_26, 5, app.menu_csr, app.menu_pos_add_x, 960);
+        draw_page_allow(app, 240);
+        if (app.sys_menu_pha == 0)
+        {
+            sel_window_draw(app, 146, 140, save_ask_str, menu_sel_ans_str_tbl[10], 2, app.selAsk, 14, 0);
+        }
     }
 
+    private string[] save_ask_str = new string[] { "このデータに上書きしますか？" };
+
+    // The save (the field menu's セーブ, or kakin_menu_save_init): the slot list over the menu.
     private void menu_save_init(GameLib app)
     {
-        throw new NotImplementedException("menu_save_init");
+        save_list_init(app, KEY_DIR_11);
+        app.mnuFlg |= 0x10;
+        app.sub_cock_draw_cancel_flg = 1;
+        add_menu(new Delegate(menu_save_ctrl), new Delegate(menu_load_draw), new Delegate(menu_save_ret));
+    }
+
+    // The slots read for the list (save_item_make) with the cursor on the last slot (sys_save[4]);
+    // sys_menu_pha is the list's phase, KEY_DIR_7 for the load, KEY_DIR_11 for the save.
+    private void save_list_init(GameLib app, int pha)
+    {
+        save_item_make(app);
+        app.menu_csr = app.sys_save[4];
+        app.sys_menu_pha = (short)pha;
+        app.genCnt = 0;
+        menu_flick_init(app);
+    }
+
+    // Back from the save: from its question to the list, from the list to the menu.
+    private void menu_save_ret(GameLib app)
+    {
+        if (app.sys_menu_pha == 0)
+        {
+            app.sys_menu_pha = KEY_DIR_11;
+            return;
+        }
+        app.sub_cock_draw_cancel_flg = 0;
+        kill_menu();
+    }
+
+    // The slot list: left and right, the arrows or a flick slide to the slot before or after, and
+    // the button (key 18) or the select key takes the slot shown, by its save number (slots 3 and
+    // 4 are 4 and 5). The load refuses an empty slot, whose button is grey, and loads a game into
+    // the field; the save asks before it overwrites a game, then writes the slot and says so. Back
+    // leaves the load as the options are left.
+    private void menu_save_ctrl(GameLib app)
+    {
+        int no = (app.menu_csr < 3) ? app.menu_csr : app.menu_csr + 1;
+        if (app.sys_menu_pha == 0)
+        {
+            if ((app.joyTrg & 49152L) != 0L || (app.joyTrg & _KEY_DIR_SELECT) != 0L)
+            {
+                if ((app.joyTrg & 49152L) != 0L)
+                {
+                    app.selAsk = get_sc_key_idx(app.joyTrg & 49152L);
+                }
+                snd_req_sub(app, KEY_DIR_11, 1);
+                app.sys_menu_pha = KEY_DIR_11;
+                if (app.selAsk == 0)
+                {
+                    menu_save_go(app, no);
+                }
+            }
+            else if ((app.joyCnt & 192L) != 0L)
+            {
+                app.selAsk ^= 1;
+                snd_req_sub(app, KEY_DIR_10, 1);
+            }
+            return;
+        }
+        if (menu_flick_ctrl(app, ref app.menu_csr, 1) != 0 || app.menu_pos_spd_x != 0)
+        {
+            return;
+        }
+        if (menu_flick_chk(app, app.menu_csr, 4) == 0)
+        {
+            if ((app.joyTrg & _KEY_DIR_SC_UP) != 0L || (app.joyCnt & 128L) != 0L)
+            {
+                app.menu_pos_spd_x = (app.menu_csr > 0) ? 1 : 0;
+            }
+            else if ((app.joyTrg & _KEY_DIR_SC_DN) != 0L || (app.joyCnt & 64L) != 0L)
+            {
+                app.menu_pos_spd_x = (app.menu_csr < 4) ? -1 : 0;
+            }
+            else if ((app.joyTrg & (_KEY_DIR_4 | _KEY_DIR_SELECT)) != 0L)
+            {
+                save_list_take(app, no);
+            }
+            else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
+            {
+                opt_ret(app);
+            }
+        }
+        if (app.menu_pos_spd_x != 0)
+        {
+            snd_req_sub(app, KEY_DIR_10, 1);
+        }
+    }
+
+    // The slot shown taken; a slot loaded is kept in menu_sel, which load_set records as the last.
+    private void save_list_take(GameLib app, int no)
+    {
+        if (app.selSys == 1 && app.sav_tmp_dat[app.menu_csr][0] == 0)
+        {
+            return;
+        }
+        snd_req_sub(app, KEY_DIR_11, 1);
+        if (app.selSys == 1)
+        {
+            kill_menu_all();
+            app.mnuFlg = 0;
+            backKeyChk = 0;
+            app.menu_sel = app.menu_csr;
+            game_load_start(app, no);
+        }
+        else if (app.sav_tmp_dat[app.menu_csr][0] != 0)
+        {
+            app.sys_menu_pha = 0;
+            app.selAsk = 1;
+        }
+        else
+        {
+            menu_save_go(app, no);
+        }
+    }
+
+    // The save to save number no: game_save with the play time, the list read again, and a dialog
+    // that says whether it was written.
+    private void menu_save_go(GameLib app, int no)
+    {
+        dialog(app, (game_save(app, now_get_game_time(app), no) > 0) ? "セーブしました。" : "セーブできませんでした。");
+        save_item_make(app);
     }
 
 
