@@ -56,7 +56,9 @@ public class FieldTests
 		Field.Run(host, "key DownArrow 20", "key RightArrow 20", "key DownArrow 2", Talk, "wait 3");
 		Assert.Contains("アイテム73を手に入れた！", ScreenText.Read());
 		Assert.Equal(1, Field.Call(host, "item_get", app, 73));
-		Field.Run(host, Page, "wait 3", Talk, "wait 3");
+		Field.Run(host, "wait 10", Page, "wait 3");
+		Assert.Equal(0, app.dialogFlg);
+		Field.Run(host, Talk, "wait 3");
 		Assert.DoesNotContain("手に入れた", ScreenText.Read());
 		Assert.Equal(1, Field.Call(host, "item_get", app, 73));
 	}
