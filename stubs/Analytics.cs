@@ -1,5 +1,5 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics). There is no analytics service here: an
-// event goes to the console and is reported as not sent.
+// Stand-in for Unity Analytics (UnityEngine.Analytics). There is no analytics service here: the
+// events that the game sends are kept in order (for the host to read) and written to the console.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,11 +12,15 @@ namespace UnityEngine.Analytics
 
 	public static class Analytics
 	{
+		// host: the events received, each as "name {key=value, ...}".
+		public static readonly List<string> events = new List<string>();
+
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			string data = eventData == null ? "" : string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value));
-			Debug.Log("Analytics.CustomEvent (not sent, no analytics service): " + customEventName + " {" + data + "}");
-			return AnalyticsResult.NotInitialized;
+			events.Add(customEventName + " {" + data + "}");
+			Debug.Log("Analytics.CustomEvent: " + events[events.Count - 1]);
+			return AnalyticsResult.Ok;
 		}
 	}
 }

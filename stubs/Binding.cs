@@ -71,7 +71,12 @@ public static class Binding
 		Debug.Log("Binding.otoiawase_req: there is no mail here, support contact not sent (" + app_id + ")");
 	}
 
-	public static void news_req(int x, int y) { news_open = true; }
+	// The news view opens, but with no network it has no news to show.
+	public static void news_req(int x, int y)
+	{
+		news_open = true;
+		Debug.Log("Binding.news_req: there is no network here, the news view at (" + x + "," + y + ") shows no news");
+	}
 
 	public static void news_release() { news_open = false; }
 

@@ -776,6 +776,8 @@ public partial class gameSystem
         int i, n = 0;
 
         draw_title(app);
+        // The news window stands over the title menu until a choice leaves it.
+        news_window_ctrl();
         for (i = 0; i < title_str_tbl.Length; i++)
         {
             if (i == 1 && quick_save_chk(app) == 0)
@@ -830,6 +832,7 @@ public partial class gameSystem
     private void title_select(GameLib app, int selNum)
     {
         selNumMemEula = selNum;
+        news_window_release();
         if (isChangeEulaQuestion(app, selNum))
         {
             eula_view_flg = false;

@@ -422,6 +422,13 @@ public partial class gameSystem
 			return;
 		}
 		app.mnuFlg &= ~0x10;
+		// The share button (key 34, drawn while sys_save[72] is set) opens the share prompt.
+		if ((app.joyTrg & tap_key_get(34, 1)) != 0)
+		{
+			snd_req_sub(app, KEY_DIR_11, 1);
+			twitter_req(app, 0);
+			return;
+		}
 		if ((app.joyCnt & 1225L) == 0 && (app.joyTrg & 67092480L) != 0)
 		{
 			i = get_sc_key_idx(app.joyTrg & 67092480L);

@@ -1339,6 +1339,7 @@ public partial class gameSystem {
 		}
 
         notify_ctrl();
+        analytics_item_send(gameLibWork);
 
         // key_deg is cleared whenever the pad was not laid out this frame.
         if (flg == 0)

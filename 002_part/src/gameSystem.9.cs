@@ -674,6 +674,8 @@ public partial class gameSystem
 		run_scr_sub(app);
 		if (!Scr_lock_chk(app) && app.scr_msg_wait == 0)
 		{
+			// The notices of the story flags that the event changed show once it is over.
+			story_notify_ctrl(app);
 			// After a script lock ends, event hit stays on for three more frames before it and the
 			// quality setting are restored.
 			if (hit_on_wait > 0)

@@ -146,8 +146,15 @@ namespace UnityEngine
 
 		public static void Quit() { quitRequested = true; }
 
-		// There is no browser here: the URL goes to the console.
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		// host: the URLs opened, in order.
+		public static readonly List<string> openedURLs = new List<string>();
+
+		// There is no browser here: the URL is kept in openedURLs and goes to the console.
+		public static void OpenURL(string url)
+		{
+			openedURLs.Add(url);
+			Debug.Log("Application.OpenURL: " + url);
+		}
 	}
 
 	public static class Screen
@@ -323,11 +330,15 @@ namespace UnityEngine
 		// host: how many times Vibrate was called; there is no vibrator here.
 		public static int vibrations { get; private set; }
 
-		// There is no movie player here: the movie is not played.
+		// host: the movies asked for, each as "path controlMode scalingMode".
+		public static readonly List<string> movies = new List<string>();
+
+		// There is no movie player here: the movie is kept in movies and not played.
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode = FullScreenMovieControlMode.Full,
 			FullScreenMovieScalingMode scalingMode = FullScreenMovieScalingMode.AspectFit)
 		{
-			Debug.Log("Handheld.PlayFullScreenMovie: no movie player, not played: " + path);
+			movies.Add(path + " " + controlMode + " " + scalingMode);
+			Debug.Log("Handheld.PlayFullScreenMovie: no movie player, not played: " + movies[movies.Count - 1]);
 			return false;
 		}
 
