@@ -749,6 +749,9 @@ public partial class gameSystem
 		app.scr_msg_cnt_max = total * KEY_DIR_6;
 		app.scr_msg_put_cnt = 0;
 		app.scr_msg_wait = 1;
+		// scr_msg_draw keeps the lines it draws and, once the page is all shown, puts them in the
+		// message history.
+		app.scr_msg_draw_chk = 100;
 	}
 
 	// Line i of the page: the text, its width without the %-codes (a_msg) and its letter count.
@@ -890,6 +893,8 @@ public partial class gameSystem
 			app.scr_hensu[0] = 0;
 			app.scr_hensu[3] = 0;
 			app.scr_flg[36] = 0;
+			// The message game the event asked for (msg_game_set) is over with it.
+			app.scr_hensu[276] = 0;
 		}
 	}
 
