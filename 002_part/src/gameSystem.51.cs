@@ -600,8 +600,11 @@ public partial class gameSystem {
 		kill_menu();
 	}
 
+	// The skills the shown member has learned (the list of selSys 0), opened from the skill equip
+	// screen; skill_equ_flg takes back there (menu_stat_skill_ret).
 	private void menu_skill_init(GameLib app) {
-		throw new NotImplementedException("menu_skill_init");
+		app.selSys = 0;
+		menu_stat_skill_init(app);
 	}
 
 	private void menu_stat_skill_init(GameLib app) {

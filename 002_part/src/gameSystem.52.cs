@@ -538,9 +538,18 @@ public partial class gameSystem
 		}
 	}
 
+	/// <summary>
+	/// The list of the break combos kept (bcombo_save_max names of bcombo_name_tbl) while
+	/// bcombo_list_show is set: up and down move its cursor, selOpt, round the list; back
+	/// (menu_stat_skill_ret) closes it and restores what it saved in bcombo_work_bk.
+	/// </summary>
 	private void menu_bcombo_ctrl(gameSystem.GameLib app)
 	{
-		throw new NotImplementedException("menu_bcombo_ctrl");
+		if (app.bcombo_save_max > 0 && (app.joyCnt & 9L) != 0L)
+		{
+			this.snd_req_sub(app, 24, 1);
+			app.selOpt = (app.selOpt + (((app.joyCnt & 1L) != 0L) ? app.bcombo_save_max - 1 : 1)) % app.bcombo_save_max;
+		}
 	}
 
 	private void menu_stat_skill_draw(gameSystem.GameLib app)
@@ -585,6 +594,17 @@ public partial class gameSystem
 				app.selSys = app.bcombo_work_bk[2];
 				app.selOptSta = app.bcombo_work_bk[3];
 				app.bcombo_list_show = 0;
+			}
+			if (app.skill_equ_flg != 0)
+			{
+				// Opened from the skill equip screen (menu_skill_init): back to its left panel.
+				app.skill_equ_flg = 0;
+				app.selEqu = 0;
+				app.selOptSta = 2;
+				app.sub_cock_draw_cancel_flg = 1;
+				app.menu_title = "スキル装備";
+				this.kill_menu();
+				return;
 			}
 			app.selPos = 0;
 			app.selGrp = app.selEqu;
