@@ -671,6 +671,12 @@ public partial class gameSystem
 			app.map_obj_enable_req = 0;
 		}
 		checkEventNow();
+		// The message history covers the field while it shows (rireki_draw runs it); off the menu
+		// the history key opens it.
+		if (app.rireki_disp_flg != 0 || (app.mnuFlg == 0 && rireki_ctrl(app) != 0))
+		{
+			return;
+		}
 		run_scr_sub(app);
 		if (!Scr_lock_chk(app) && app.scr_msg_wait == 0)
 		{
