@@ -897,6 +897,14 @@ public partial class gameSystem
 		__setColor(app, 0);
 		_fillRect(0, 0, 960, 640);
 		btl_no_big_chk(app);
+		// The monsters met are entered in the monster book.
+		for (int i = 0; i < 4; i++)
+		{
+			if (app.now_monster_group_tbl[i] >= 0 && app.now_monster_group_tbl[i] < monster_dat_tbl2.Length)
+			{
+				mon_zukan_set(app, app.now_monster_group_tbl[i], 0);
+			}
+		}
 		draw_now_loading(app, app.sysTim, icade_col_par_get());
 	}
 
