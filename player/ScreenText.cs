@@ -61,6 +61,14 @@ public static class ScreenText
 			}
 		}
 
+		// The uGUI menu screens (status pages, growth board) show their texts, each at its centre.
+		foreach ((int x, int y, string text) in uGUI.uGUIMenu.Texts()) {
+			for (int i = 0; i < text.Length; i++) {
+				float x0 = x - text.Length * 14 + i * 28;
+				glyphs.Add(new Glyph { ch = text[i], x0 = x0, x1 = x0 + 28, y0 = y - 14, y1 = y + 14 });
+			}
+		}
+
 		// A row is the glyphs of one centre line; a gap of more than a glyph's height starts a new
 		// run on it.
 		glyphs.Sort((p, q) => {

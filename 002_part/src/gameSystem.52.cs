@@ -936,6 +936,7 @@ public partial class gameSystem
 
 	private void menu_growthBoard_init(gameSystem.GameLib app)
 	{
+		this.GrowthBoardInit(app);
 		uGUI.uGUIObject.Create<uGUI.uGUIMenu>(PrefabData.uGUIMenu);
 		uGUI.uGUIMenu.KeyMode = (app.sys_save[31] == 0);
 		// One CharaStatus per party member, built from the character ids in the party slots.
@@ -982,12 +983,69 @@ public partial class gameSystem
 		return string.Empty;
 	}
 
+	// The cells of a growth board, the same on each board of each member: the stat a cell raises
+	// (uGUI.Node.Param), by how much, and the GP it costs.
+	private int[][] growth_board_tbl = new int[][]
+	{
+		new int[] { 0, 20, 1 }, new int[] { 1, 10, 1 }, new int[] { 2, 2, 2 },
+		new int[] { 3, 2, 2 }, new int[] { 4, 2, 2 }, new int[] { 5, 2, 2 },
+	};
+	// scr_hensu[6000 + chr * 3 + board] holds a bit for each cell the member has opened.
+	private const int GROWTH_BOARD_OPEN_IDX = 6000;
+	// by character 0-7: the cells of its open boards (BoardOpenNum)
+	private List<uGUI.Node>[] growth_board = new List<uGUI.Node>[8];
+
 	private void GrowthBoardInit(gameSystem.GameLib app)
 	{
+		for (int chr = 0; chr < this.growth_board.Length; chr++)
+		{
+			this.growth_board[chr] = new List<uGUI.Node>();
+			for (int b = 0; b < this.BoardOpenNum(app, chr); b++)
+			{
+				for (int i = 0; i < this.growth_board_tbl.Length; i++)
+				{
+					this.growth_board[chr].Add(new uGUI.Node
+					{
+						ID = i,
+						Board = b,
+						Param = this.growth_board_tbl[i][0],
+						Value = this.growth_board_tbl[i][1],
+						GP = this.growth_board_tbl[i][2],
+						Open = (app.scr_hensu[GROWTH_BOARD_OPEN_IDX + chr * 3 + b] & 1 << i) != 0
+					});
+				}
+			}
+		}
 	}
 
+	public List<uGUI.Node> GetGrowthBoard(int chr)
+	{
+		return this.growth_board[chr];
+	}
+
+	// Opens the cell for the member when it is not open yet and the member's GP pay for it.
+	public bool OpenGrowthNode(int chr, uGUI.Node node)
+	{
+		gameSystem.GameLib app = Glb.Wk.game_system.gameLibWork;
+		if (node.Open || this.GetGP(chr) < node.GP)
+		{
+			return false;
+		}
+		this.SubGP(chr, node.GP);
+		app.scr_hensu[GROWTH_BOARD_OPEN_IDX + chr * 3 + node.Board] |= (short)(1 << node.ID);
+		return true;
+	}
+
+	// The stats that the board menu gathered in uGUIMenu.Chara go to the members, and the boards
+	// are built again.
 	public void updateGrowthBoard(gameSystem.GameLib app)
 	{
+		foreach (uGUI.CharaStatus c in uGUI.uGUIMenu.Chara)
+		{
+			this.AddCharaParam(app, c);
+			c.MaxHP = c.MaxMP = c.STR = c.VIT = c.MND = c.SPD = 0;
+		}
+		this.GrowthBoardInit(app);
 	}
 
 	public int[] GetPassiveSkillDescID(int id)

@@ -90,8 +90,15 @@ namespace uGUI
 		public int PosNum;
 	}
 
-	// A place on the growth board; GetRebornData takes one.
+	// A place on the growth board (GetGrowthBoard): the stat it raises (Param: 0 MaxHP, 1 MaxMP,
+	// 2 STR, 3 VIT, 4 MND, 5 SPD, as CharaStatus), by Value, for GP; Open once the member has it.
 	public class Node
 	{
+		public int ID;
+		public int Board;
+		public int Param;
+		public int Value;
+		public int GP;
+		public bool Open;
 	}
 }

@@ -7,7 +7,8 @@ namespace uGUI
 	// The status and growth-board screens, one character of Chara at a time. The game runs them
 	// from menu_uGUIMenu_ctrl: it hands over flicks, calls Run once a frame, plays SoundID
 	// (1 decide, 2 cursor) and asks OnBackButton on a back press. Keys are the game's joyTrg bits:
-	// 1 up, 8 down, 128 left, 64 right, 1024 select.
+	// 1 up, 8 down, 128 left, 64 right, 1024 select. Texts are what the screen shows; a touch on a
+	// row moves the cursor there, a touch on the row under the cursor selects it.
 	public class uGUIMenu : uGUIObject
 	{
 		// Frames the page slides for when the shown character changes.
@@ -39,10 +40,16 @@ namespace uGUI
 		public static List<WeaponData> Weapons { get; private set; }
 		public static List<ItemData> Items { get; private set; }
 		public static int ListCursor { get; private set; }
-		// GrowthBoard_TOP: Cursor runs over the revival items.
+		// GrowthBoard_TOP: Cursor runs over the cells of the character's boards; select opens the
+		// cell under it when the character's GP pay for it, and the cell's stat rises.
 		public static int GP { get; private set; }
 		public static int Boards { get; private set; }
+		public static List<Node> Nodes { get; private set; }
 		public static List<RebornData> Reborn { get; private set; }
+
+		// The rows: the top one's centre, the step down and the height a touch takes.
+		const int ROW_Y = 200, ROW_H = 50;
+		static readonly string[] ParamName = { "HP", "MP", "STR", "VIT", "MND", "SPD" };
 
 		public static bool ActiveFlag => menu;
 		// The game draws its time and gold panel over the menu while no list is open.
@@ -90,6 +97,16 @@ namespace uGUI
 				return;
 			}
 			if (!Enabled) return;
+			for (int i = 0; i < Input.touchCount; i++)
+			{
+				Touch t = Input.GetTouch(i);
+				int row = (int)(Screen.height - t.position.y - ROW_Y + ROW_H / 2) / ROW_H;
+				if (t.phase != TouchPhase.Began || Screen.height - t.position.y < ROW_Y - ROW_H / 2 || row >= Rows) continue;
+				KeyLock = true;
+				if (row == (ListOpen ? ListCursor : Cursor)) Decide();
+				else Move(row - (ListOpen ? ListCursor : Cursor));
+				return;
+			}
 			long key = Glb.Wk.game_system.gameLibWork.joyTrg;
 			if ((key & (1 | 8 | 64 | 128 | 1024)) == 0) return;
 			KeyLock = false;
@@ -129,9 +146,11 @@ namespace uGUI
 			SoundID = 2;
 		}
 
+		static int Rows => Weapons != null ? Weapons.Count : Items != null ? Items.Count : Page == MenuID.Status_TOP ? 4 : Nodes.Count;
+
 		static void Move(int d)
 		{
-			int rows = Weapons != null ? Weapons.Count : Items != null ? Items.Count : Page == MenuID.Status_TOP ? 4 : Reborn.Count;
+			int rows = Rows;
 			if (rows == 0) return;
 			if (ListOpen) ListCursor = (ListCursor + d + rows) % rows;
 			else Cursor = (Cursor + d + rows) % rows;
@@ -140,9 +159,27 @@ namespace uGUI
 
 		static void Decide()
 		{
-			if (Page != MenuID.Status_TOP) return;
 			gameSystem game = Glb.Wk.game_system;
 			int chr = Chara[CharaIndex].ID;
+			if (Page == MenuID.GrowthBoard_TOP)
+			{
+				Node node = Nodes.Count > 0 ? Nodes[Cursor] : null;
+				if (node == null || !game.OpenGrowthNode(chr, node)) return;
+				CharaStatus c = Chara[CharaIndex];
+				switch (node.Param)
+				{
+				case 0: c.MaxHP += node.Value; break;
+				case 1: c.MaxMP += node.Value; break;
+				case 2: c.STR += node.Value; break;
+				case 3: c.VIT += node.Value; break;
+				case 4: c.MND += node.Value; break;
+				default: c.SPD += node.Value; break;
+				}
+				game.updateGrowthBoard(game.gameLibWork);
+				Load();
+				SoundID = 1;
+				return;
+			}
 			if (!ListOpen)
 			{
 				// Read at once: the lists come from the game's shared have_item_list.
@@ -185,9 +222,37 @@ namespace uGUI
 			{
 				GP = game.GetGP(chr);
 				Boards = game.BoardOpenNum(app, chr);
-				// The board's places are not in the game's data, so the list is of every place.
-				Reborn = game.GetRebornData(null);
+				Nodes = game.GetGrowthBoard(chr);
+				Reborn = game.GetRebornData(Nodes.Count > 0 ? Nodes[Cursor] : null);
 			}
+		}
+
+		// What the screen shows, each text at its centre (x, y) on the 960x640 screen: the
+		// character's name and figures, then the rows; the cursor's row is marked.
+		public static List<(int x, int y, string text)> Texts()
+		{
+			List<(int, int, string)> texts = new List<(int, int, string)>();
+			if (!menu || Param == null) return texts;
+			texts.Add((480, 100, Name + "  Lv" + Param[0]));
+			List<string> rows;
+			if (Page == MenuID.GrowthBoard_TOP)
+			{
+				texts.Add((480, 150, "GP " + GP + "  HP " + Param[2] + "  MP " + Param[4] + "  STR " + Param[7] + "  VIT " + Param[8] + "  MND " + Param[10] + "  SPD " + Param[9]));
+				rows = Nodes.Select(n => ParamName[n.Param] + "+" + n.Value + "  " + n.GP + "GP" + (n.Open ? "  済" : "")).ToList();
+			}
+			else
+			{
+				texts.Add((480, 150, "HP " + Param[1] + "/" + Param[2] + "  MP " + Param[3] + "/" + Param[4] + "  ATK " + Param[5] + "  DEF " + Param[6]));
+				rows = Weapons != null ? Weapons.Select(w => w.title).ToList()
+					: Items != null ? Items.Select(it => it.title).ToList()
+					: new[] { Weapon.title }.Concat(Equip.Select(it => it.title)).ToList();
+			}
+			int cursor = ListOpen ? ListCursor : Cursor;
+			for (int i = 0; i < rows.Count; i++)
+			{
+				texts.Add((480, ROW_Y + i * ROW_H, (i == cursor ? "▶" : "") + rows[i]));
+			}
+			return texts;
 		}
 	}
 }
