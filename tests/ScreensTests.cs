@@ -1,0 +1,176 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The field menu's other screens in a new game: the growth board (801,174), the monster book
+// (システム (417,344), then 魔物図鑑 (769,209)), the farm (417,154), the weapons (287,344), the
+// skills list from 作戦 (159,324) and スキル装備 (769,209); the message history off the menu; the
+// trophies' counters.
+public class ScreensTests
+{
+	static gameSystem.GameLib Open(Host host)
+	{
+		Field.Run(host, "key Menu", "wait 5");
+		return host.Game.gameLibWork;
+	}
+
+	// One GP opens the MP cell: MP max rises by its 10 and the cell shows as open; the STR cell,
+	// 2 GP, is refused with none left, and an open cell is not bought twice.
+	[Fact]
+	public void GpSpentOnAGrowthBoardCellRaisesTheMembersStat() => Isolated.Run(typeof(ScreensTests), nameof(GrowthBoard));
+
+	static void GrowthBoard()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Open(host);
+		app.scr_hensu[26403] = 1;
+		Field.Choose(host, 801, 174);
+		Assert.Contains("GP 1  HP 51  MP 7", ScreenText.Read());
+		Field.Choose(host, 480, 250);
+		Assert.Equal(17, Field.Call(host, "chr_para_get", app, 0, 9));
+		Assert.Contains("GP 0  HP 51  MP 17", ScreenText.Read());
+		Assert.Contains("▶MP+10  1GP  済", ScreenText.Read());
+		app.scr_hensu[26403] = 1;
+		host.Run("tap 480 250");
+		host.Run("wait 5");
+		Field.Choose(host, 480, 300);
+		Assert.Equal(17, Field.Call(host, "chr_para_get", app, 0, 9));
+		Assert.Equal(2, Field.Call(host, "chr_para_get", app, 0, 2));
+		Assert.Equal(1, app.scr_hensu[26403]);
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// A monster met is listed in the book by name, and counted once.
+	[Fact]
+	public void AMonsterMetIsListedInTheMonsterBook() => Isolated.Run(typeof(ScreensTests), nameof(MonsterBook));
+
+	static void MonsterBook()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Call(host, "mon_zukan_set", app, 3, 0);
+		Field.Call(host, "mon_zukan_set", app, 3, 0);
+		Open(host);
+		Field.Choose(host, 417, 344);
+		Field.Choose(host, 769, 209);
+		Assert.Contains("(734,333) モンスター3", ScreenText.Read());
+		Assert.DoesNotContain("モンスター2", ScreenText.Read());
+		Assert.Equal(1, app.scr_hensu[3190]);
+		Field.Choose(host, 734, 333);
+		Assert.Contains("No.004", ScreenText.Read());
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// A leaf planted in the first plot grows on the clock; with the plot's start moved back a day
+	// it is ready and a touch harvests its fruit.
+	[Fact]
+	public void ALeafPlantedInTheFarmIsHarvestedOnceItsTimeHasPassed() => Isolated.Run(typeof(ScreensTests), nameof(Farm));
+
+	static void Farm()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		app.item_chk_cnt = 1;
+		Field.Call(host, "item_chk", app, 25, 1);
+		Open(host);
+		Field.Choose(host, 417, 154);
+		Assert.Contains("リーフを植える", ScreenText.Read());
+		Field.Run(host, "tap 195 540", "wait 5", "tap 212 242", "wait 5");
+		Field.Choose(host, 418, 333);
+		Assert.Equal(25, app.scr_hensu[3201]);
+		Assert.Equal(0, Field.Call(host, "item_get", app, 25));
+		Assert.Contains("残り時間", ScreenText.Read());
+		Field.Run(host, "tap 195 540", "wait 5");
+		Assert.Contains("リーフ強化剤が足りません", ScreenText.Read());
+		Field.Run(host, "tap 480 300", "wait 5");
+		Assert.Equal(0, Field.Call(host, "item_get", app, 38));
+		DateTime t = DateTime.UtcNow.AddDays(-1);
+		short[] start = { (short)t.Year, (short)t.Month, (short)t.Day, (short)t.Hour, (short)t.Minute, (short)t.Second };
+		for (int i = 0; i < 6; i++) app.scr_hensu[3210 + i * 3] = start[i];
+		int fruit = app.scr_hensu[3207];
+		Field.Run(host, "wait 2", "tap 195 540", "wait 5");
+		Assert.Contains("収穫した！", ScreenText.Read());
+		Assert.Equal(fruit, Field.Call(host, "item_get", app, 38));
+		Assert.Equal(0, app.scr_hensu[3201]);
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// 武器管理 lists the first group's weapons, the one equipped first and a weapon held; the held
+	// weapon chosen twice is locked, and once more unlocked.
+	[Fact]
+	public void AWeaponChosenInTheWeaponListIsLocked() => Isolated.Run(typeof(ScreensTests), nameof(Weapons));
+
+	static void Weapons()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		int idx = (int)Field.Call(host, "add_have_wep_item", app, 180, 2, new short[] { 0 });
+		int work = (app.scr_hensu[1740 + idx] >> 8) & 255;
+		Open(host);
+		Field.Choose(host, 287, 344);
+		Assert.Contains("武器管理", ScreenText.Read());
+		Field.Choose(host, 360, 298);
+		Assert.Contains("(217,225) アイテム100    (607,225) アイテム180", ScreenText.Read());
+		Field.Choose(host, 607, 225);
+		Assert.Equal(1, Field.Call(host, "get_wep_param", app, work, 14));
+		host.Run("tap 607 225");
+		host.Run("wait 5");
+		Assert.Equal(0, Field.Call(host, "get_wep_param", app, work, 14));
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// The villager's two pages go into the history, which the history key opens and back closes.
+	[Fact]
+	public void TheHistoryHoldsTheLastMessage() => Isolated.Run(typeof(ScreensTests), nameof(History));
+
+	static void History()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		for (int i = 0; i < 9; i++) Field.Run(host, "key RightArrow", "wait 1");
+		Field.Run(host, "tap 776 498", "wait 12", "tap 480 300", "wait 12", "tap 480 300", "wait 12", "key Z", "wait 12");
+		Assert.Equal(1, app.rireki_disp_flg);
+		Assert.Contains("(185,165) やあ、旅の人。", ScreenText.Read());
+		Assert.Contains("南の出口から洞窟へ行けるよ。", ScreenText.Read());
+		Field.Run(host, "back", "wait 5");
+		Assert.Equal(0, app.rireki_disp_flg);
+		Assert.DoesNotContain("やあ、旅の人。", ScreenText.Read());
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// The tenth weapon customised latches trophy 27 (10 of counter 1048), which marks the records.
+	[Fact]
+	public void ACounterPastItsMarkLatchesItsTrophy() => Isolated.Run(typeof(ScreensTests), nameof(Trophy));
+
+	static void Trophy()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		for (int i = 0; i < 9; i++) Field.Call(host, "Update_Counter", app, 1048, 1);
+		Assert.Equal(0, app.scr_flg[1730 + 27]);
+		Assert.Equal(0, Field.Call(host, "rireki_trophy_chk", app));
+		Field.Call(host, "Update_Counter", app, 1048, 1);
+		Assert.Equal(1, app.scr_flg[1730 + 27]);
+		Assert.Equal(0, app.scr_flg[1730 + 28]);
+		Assert.Equal(1, Field.Call(host, "rireki_trophy_chk", app));
+	}
+
+	// The skill equip screen's left panel opens the member's skills; back returns to the panel.
+	[Fact]
+	public void TheSkillEquipScreenOpensTheSkillsAndBackReturnsToIt() => Isolated.Run(typeof(ScreensTests), nameof(Skills));
+
+	static void Skills()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Open(host);
+		Field.Choose(host, 159, 324);
+		Field.Choose(host, 769, 209);
+		Field.Run(host, "key UpArrow", "wait 5", "key RightArrow", "wait 5");
+		Assert.Contains("(144,37) 魔法・スキル", ScreenText.Read());
+		Field.Run(host, "back", "wait 5");
+		Assert.Equal("スキル装備", app.menu_title);
+		Assert.Equal(2, app.selOptSta);
+		Assert.Contains("未装備", ScreenText.Read());
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+}
