@@ -1916,21 +1916,60 @@ public partial class gameSystem{
     }
 
     /// <summary>
-    /// Phase 80: the input of the store's screen (selSys, selGrp, selItm), then its frame. The back
-    /// key comes as _KEY_DIR_SOFT1 while the soft key reads "戻る" (a dialog clears it); it goes one
-    /// screen back, and from the rows back to the title.
+    /// Phase 80: the input of the store's screen (kakin_input), then its frame. The back key comes
+    /// as _KEY_DIR_SOFT1 while the soft key reads "戻る" (a dialog clears it); from the rows it
+    /// returns to the title.
     /// </summary>
     private void pha_kakin(GameLib app)
     {
         _setSoftLabel(app, 0, "戻る");
-        bool back = (app.joyTrg & _KEY_DIR_SOFT1) != 0L;
+        if (kakin_input(app, (app.joyTrg & _KEY_DIR_SOFT1) != 0L))
+        {
+            _setSoftLabel(app, 0, string.Empty);
+            app.gamPha = 7;
+            return;
+        }
+        kakin_menu_draw(app, 0);
+    }
+
+    // The store from the field menu (icon 11, the one crack_chk's flag locks): a level of the menu
+    // stack drawn by kakin_menu_draw (title_jump 0); back from its rows returns to the icons.
+    private void menu_kakin_init(GameLib app)
+    {
+        kakin_menu_init(app);
+        add_menu(new Delegate(menu_kakin_ctrl), new Delegate(menu_kakin_draw), new Delegate(menu_kakin_ret));
+    }
+
+    private void menu_kakin_ctrl(GameLib app)
+    {
+        kakin_input(app, false);
+    }
+
+    private void menu_kakin_draw(GameLib app)
+    {
+        kakin_menu_draw(app, 0);
+    }
+
+    private void menu_kakin_ret(GameLib app)
+    {
+        if (kakin_input(app, true))
+        {
+            app.menu_title = "メニュー";
+            kill_menu();
+        }
+    }
+
+    /// <summary>
+    /// The store's input (selSys, selGrp, selItm); back goes one screen back. True when back
+    /// leaves the rows.
+    /// </summary>
+    private bool kakin_input(GameLib app, bool back)
+    {
         if (app.selSys == 0)
         {
             if (back)
             {
-                _setSoftLabel(app, 0, string.Empty);
-                app.gamPha = 7;
-                return;
+                return true;
             }
             if (app.sys_save[KEY_DIR_ASTER] == 0)
             {
@@ -1966,7 +2005,7 @@ public partial class gameSystem{
             }
             app.selSys = 0;
         }
-        kakin_menu_draw(app, 0);
+        return false;
     }
 
     /// <summary>

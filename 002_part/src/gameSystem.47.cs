@@ -401,7 +401,7 @@ public partial class gameSystem
 	/// The icons: a touch on another icon moves the cursor there, a touch on the icon under the
 	/// cursor (or the select key) opens its screen: 0 items, 1 equipment, 2 farm, 3 status, 4 the
 	/// status pages, 5 growth board, 6 作戦 (formation, tactics, skill equip), 7 weapons, 8 システム
-	/// (save, load, monster book, help, options). Locked icons refuse.
+	/// (save, load, monster book, help, options), 11 the store. Locked icons refuse.
 	/// </summary>
 	void menu_main_ctrl(GameLib app)
 	{
@@ -463,6 +463,7 @@ public partial class gameSystem
 		case 3: menu_stat_init(app); break;
 		case 4: menu_status_init(app); break;
 		case 5: menu_growthBoard_init(app); break;
+		case 11: menu_kakin_init(app); break;
 		case 6:
 			app.menu_title = "作戦";
 			menu_main_pha = 1;
