@@ -457,6 +457,7 @@ public partial class gameSystem
 		case KEY_DIR_ANA_ALL3: pha_btl_ini_map2(app); break;
 		case 75: pha_btl_fbx_load(app); break;
 		case KEY_DIR_20: pha_btl(app); break;
+		case KEY_DIR_ASTER: btl_end_set(app); break;
 		case KEY_DIR_25: pha_name_input(app); break;
 		case 57: pha_new_game(app); break;
 		case 80: pha_kakin(app); break;

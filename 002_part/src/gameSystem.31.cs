@@ -95,7 +95,7 @@ public partial class gameSystem
     
     // Map files by map index (gctrl_map_idx_get: one place per field, so fields 0-28, and index
     // 29 for field 99, past its KEY_DIR_15 fields): read by map_data_read with the types 0 tiles,
-    // 3 scroll stops, 4 warps, 7 heights; 1, 2, 5, 6 unused.
+    // 3 scroll stops, 4 warps, 5 enemy groups by cell (the first map's), 7 heights; 1, 2, 6 unused.
     private string[][] map_ptn_file_tbl = new string[][]{
         new string[]{ "map_000_0", "", "", "map_000_3", "map_000_4", "", "", "map_000_7" },
         new string[]{ "map_001_0", "", "", "map_001_3", "map_001_4", "", "", "map_001_7" },
@@ -105,7 +105,7 @@ public partial class gameSystem
         new string[]{ "map_005_0", "", "", "map_005_3", "map_005_4", "", "", "map_005_7" },
         new string[]{ "map_006_0", "", "", "map_006_3", "map_006_4", "", "", "map_006_7" },
         new string[]{ "map_007_0", "", "", "map_007_3", "map_007_4", "", "", "map_007_7" },
-        new string[]{ "map_008_0", "", "", "map_008_3", "map_008_4", "", "", "map_008_7" },
+        new string[]{ "map_008_0", "", "", "map_008_3", "map_008_4", "map_008_5", "", "map_008_7" },
         new string[]{ "map_009_0", "", "", "map_009_3", "map_009_4", "", "", "map_009_7" },
         new string[]{ "map_010_0", "", "", "map_010_3", "map_010_4", "", "", "map_010_7" },
         new string[]{ "map_011_0", "", "", "map_011_3", "map_011_4", "", "", "map_011_7" },

@@ -983,6 +983,9 @@ public partial class gameSystem
 			return;
 		}
 		int pos = 4;
+		// Each group's cells are also listed (x, y) in the enemy position work, where
+		// emy_all_pop and emy_repop pick a place for its symbol.
+		emy_pos_init(app);
 		for (int j = 0; j < (int)(app.any_buff[2] & 255); j++)
 		{
 			for (int i = 0; i < (int)(app.any_buff[0] & 255); i++)
@@ -991,8 +994,21 @@ public partial class gameSystem
 				if (app.map_emy_data[i][j] >= 0)
 				{
 					app.map_emy_flg = 1;
+					int k = 0;
+					while (app.emy_pos_work_idx_tbl[k] != -1 && app.emy_pos_work_idx_tbl[k] != app.map_emy_data[i][j])
+					{
+						k++;
+					}
+					app.emy_pos_work_idx_tbl[k] = app.map_emy_data[i][j];
+					app.emy_pos_work_tbl[k][app.emy_pos_work_idx_cnt[k] * 2] = (sbyte)i;
+					app.emy_pos_work_tbl[k][app.emy_pos_work_idx_cnt[k] * 2 + 1] = (sbyte)j;
+					app.emy_pos_work_idx_cnt[k]++;
 				}
 			}
+		}
+		if (app.map_emy_flg != 0 && app.monster_all_data == null)
+		{
+			monster_data_all_read(app);
 		}
 	}
 

@@ -895,16 +895,16 @@ public partial class gameSystem
 
         return xf;
     }
-    // x, y, z correction by monster image 0-3: none
-    private float[][] monster_pos_hosei = new float[][]{ new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f } };             //キャラの初期位置のエリアが移動。
-    // x, y, z of enemy areas 0-8, a grid of three by three facing the party, in six blocks (plain, then sizes 1, 3, 4, 2, 8)
+    // x, y, z and angle correction by monster image 0-3: none
+    private float[][] monster_pos_hosei = new float[][]{ new float[]{ 0f, 0f, 0f, 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f, 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f, 0f, 0f, 0f }, new float[]{ 0f, 0f, 0f, 0f, 0f, 0f } };             //キャラの初期位置のエリアが移動。
+    // x, y, z and angles of enemy areas 0-8, a grid of three by three facing the party, in six blocks (plain, then sizes 1, 3, 4, 2, 8)
     public float[,] btl_mon_pos_dat = new float[,]{
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
-        { -1.5f, 0f, 4f }, { 0f, 0f, 4f }, { 1.5f, 0f, 4f }, { -1.5f, 0f, 5.5f }, { 0f, 0f, 5.5f }, { 1.5f, 0f, 5.5f }, { -1.5f, 0f, 7f }, { 0f, 0f, 7f }, { 1.5f, 0f, 7f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
+        { -1.5f, 0f, 4f, 0f, 0f, 0f }, { 0f, 0f, 4f, 0f, 0f, 0f }, { 1.5f, 0f, 4f, 0f, 0f, 0f }, { -1.5f, 0f, 5.5f, 0f, 0f, 0f }, { 0f, 0f, 5.5f, 0f, 0f, 0f }, { 1.5f, 0f, 5.5f, 0f, 0f, 0f }, { -1.5f, 0f, 7f, 0f, 0f, 0f }, { 0f, 0f, 7f, 0f, 0f, 0f }, { 1.5f, 0f, 7f, 0f, 0f, 0f },
     };
 
     private void dcount_dat_set(GameLib app, int idx, int num, int wait = 0)

@@ -601,9 +601,323 @@ public partial class gameSystem
 		__setColor(app, (c << 16) | (c << 8) | c);
 		drawStringCenter("Now Loading...", 480, 310);
 	}
+	/// <summary>
+	/// The battle (phase 34), a frame at a time over btl_pha: 0 makes the fighters and the turn
+	/// order, 5 runs the time bars to the next turn and ends the battle when a side has fallen, 2
+	/// takes a party member's command from the cockpit's keys, 4 plays an attack and applies it
+	/// (btl_act_end), KEY_DIR_5 shows the result and KEY_DIR_2 ends an escape. A fallen party
+	/// (zenmetu_flg) gets the game-over menu, whose choice is carried out after its fade.
+	/// </summary>
 	private void pha_btl(GameLib app)
 	{
-		throw new NotImplementedException("pha_btl");
+		btl_msg_log_ctrl(app);
+		if (app.zenmetu_flg)
+		{
+			if (app.q_active2 != 0 && app.efe_draw_flg == 0)
+			{
+				efe_set(app, 14, 5, 0, 0, 0);
+			}
+			if (app.efe_draw_flg != 0 && (app.efe_draw_flg & 128) == 0)
+			{
+				disp_efe_ctrl(app);
+			}
+			q_select(app);
+			if (!app.zenmetu_flg || app.gamPha != KEY_DIR_20)
+			{
+				app.q_active2 = 0;
+				app.q_selAsk = 0;
+			}
+			return;
+		}
+		switch (app.btl_pha)
+		{
+		case 0: btl_start_set(app); break;
+		case 5: btl_turn_ctrl(app); break;
+		case 2: btl_com_ctrl(app); break;
+		case 4: btl_act_ctrl(app); break;
+		case KEY_DIR_2: btl_end_set(app); return;
+		case KEY_DIR_5: btl_result_ctrl(app); return;
+		}
+		dam_draw(app);
+		btl_cock_draw(app);
+		btl_msg_log_draw(app);
+	}
+
+	// The fighters: the party from its members' parameters, then the monsters of the group
+	// scr_hensu[317] from the monster table, in areas 5 on; then the turn order.
+	private void btl_start_set(GameLib app)
+	{
+		int i, c, n = 0, lv = 0;
+		int[] m;
+		now_monster_set(app, app.scr_hensu[317], 0);
+		monster_set(app, app.scr_hensu[317], 0);
+		btl_mon_name_get(app, app.scr_hensu[317]);
+		for (i = 0; i < app.player_max; i++)
+		{
+			c = app.scr_hensu[269 + i];
+			btl_chr_make(app, 0, chr_para_get(app, c, 8), chr_para_get(app, c, 6), chr_para_get(app, c, 9), chr_para_get(app, c, 7),
+				chr_para_get(app, c, 0), chr_para_get(app, c, 2), chr_para_get(app, c, 1), chr_para_get(app, c, 3),
+				chr_para_get(app, c, 2), chr_para_get(app, c, 3), chr_para_get(app, c, 4), -1, 0, 0, 0, i, app.scr_hensu[738 + c] + 1, 0);
+			lv += app.scr_hensu[738 + c] + 1;
+		}
+		app.btl_chr_lv_ave = (sbyte)(lv / app.player_max);
+		for (i = 0; i < 4; i++)
+		{
+			if (app.now_monster_group_tbl[i] >= 0)
+			{
+				m = app.monster_dat_tbl[n];
+				app.btl_emy_no[n] = app.now_monster_group_tbl[i];
+				btl_chr_make(app, 1, m[6], m[6], m[7], m[7], m[8], m[8], m[9], m[9], m[10], m[11], m[12], m[0], 0, 0, m[1], 5 + n, app.btl_emy_lv[n], 0);
+				monster_skill_tbl_set(app, n, app.btl_emy_no[n], 5);
+				n++;
+			}
+		}
+		app.btl_mst_max = (short)n;
+		btl_brain_set(app);
+		btl_que_tbl_set(app, 0);
+		act_time_ini(app, 0, 1);
+		btl_msg_log_set(app, app.btl_mon_name[0], "があらわれた！", KEY_DIR_ANA_ALL);
+		app.btl_pha = 5;
+	}
+
+	// Between turns: the fighter whose action ended goes to the back of its time bar; a revived
+	// party is brought back; the battle ends when no monster or no member stands; otherwise the
+	// bars run until a fighter may act.
+	private void btl_turn_ctrl(GameLib app)
+	{
+		int i;
+		if (app.act_chr_flg)
+		{
+			app.btl_act_que_time_cnt[app.keep_act_chr_idx] = app.btl_act_stn_time * KEY_DIR_ANA_ALL;
+			app.act_chr_flg = false;
+		}
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if ((app.btl_chr_flg3[i] & 128) != 0)
+			{
+				app.btl_chr_flg3[i] &= ~128;
+				revival_set(app, i, 100);
+				sint_set2(app, app.scr_hensu, 394 + app.scr_hensu[269 + i], 1115 + app.scr_hensu[269 + i], app.btl_chr_hp[i]);
+			}
+		}
+		if (app.btl_mst_max <= 0)
+		{
+			btl_result_set(app);
+			return;
+		}
+		if (living_chr_get(app, 0) == 0)
+		{
+			app.zenmetu_flg = true;
+			app.battle_flg = false;
+			app.battle_end_flg = true;
+			app.selAsk = 1;
+			return;
+		}
+		que_tbl_move_chk(app);
+		if (app.act_chr_flg)
+		{
+			btl_data_ini(app);
+			i = app.btl_act_que_tbl[0];
+			if (i >= app.btl_ply_max)
+			{
+				app.btl_com_dat = 1;
+				app.btl_chr_flg[i] |= 2;
+				app.btl_pha = 4;
+				btl_nor_atk_set(app, srnd(app) % app.btl_ply_max);
+			}
+			else if (app.btl_auto_flg)
+			{
+				auto_brain_set(app, i);
+			}
+			else
+			{
+				semi_auto_msg_get(app, i);
+				app.btl_pha = 2;
+			}
+		}
+	}
+
+	// A normal attack of the fighter at the head of the queue on tag (or the one target_reset
+	// picks for it): its targets and hits (a party member's through nor_atk_tag_set), then its
+	// motion.
+	private void btl_nor_atk_set(GameLib app, int tag)
+	{
+		int i, act = app.btl_act_que_tbl[0];
+		btl_target_reset(app);
+		app.Attack_Target = target_reset(app, tag, 0);
+		if (act < app.btl_ply_max)
+		{
+			app.Attack_Target = (short)nor_atk_tag_set(app, act, app.Attack_Target);
+		}
+		else
+		{
+			skl_target_set(app, app.Attack_Target, 0);
+			for (i = 0; i < app.tag_set_idx_max; i++)
+			{
+				if (app.btl_tag_set_tbl[i] != -1)
+				{
+					atk_hit_chk(app, act, app.btl_tag_set_tbl[i], 0);
+					app.nor_atk_hit_flg[app.btl_tag_set_tbl[i]] = app.attack_hit_flg;
+				}
+			}
+		}
+		nor_atk_act_set(app, act, app.atk_btl_wait);
+	}
+
+	// A party member's command, taken from the cockpit's keys (commands 0-7 by b_key_tbl): 0
+	// attack, 2 defend, 5 escape (while it is allowed), 6 auto battle on and off. An escape under
+	// way counts down in btl_escape_set.
+	private void btl_com_ctrl(GameLib app)
+	{
+		int act = app.btl_act_que_tbl[0];
+		long key = app.joyTrg & (255L << KEY_DIR_14);
+		if ((app.btl_chr_flg[act] & KEY_DIR_10) != 0)
+		{
+			btl_escape_set(app, 0);
+			return;
+		}
+		if (key == 0)
+		{
+			return;
+		}
+		int com = get_sc_key_idx(key) - (KEY_DIR_14 - 14);
+		app.btl_com_pha = (sbyte)(com / 4);
+		app.selBtlBk = get_btl_com_to_idx(app, com, 0);
+		snd_req_sub(app, KEY_DIR_11, 1);
+		switch (com)
+		{
+		case 0:
+			semi_auto_dat_set(app, act, 0, 0);
+			btl_attack_dat_set(app);
+			fast_tag_set(app, 1);
+			btl_nor_atk_set(app, app.selUse + app.btl_ply_max);
+			break;
+		case 2:
+			semi_auto_dat_set(app, act, 2, 0);
+			def_action_set(app);
+			app.btl_pha = 5;
+			break;
+		case 5:
+			if (app.btl_esc_flg || app.scr_flg[142] == 2)
+			{
+				semi_auto_dat_set(app, act, 5, 0);
+				btl_escape_set(app, 0);
+			}
+			break;
+		case 6:
+			app.btl_auto_flg = app.btl_auto_flg_keep = !app.btl_auto_flg_keep;
+			btl_auto_motion_chg(app);
+			if (app.btl_auto_flg)
+			{
+				auto_brain_set(app, act);
+			}
+			break;
+		}
+	}
+
+	// An attack under way: its damage is asked for once (atk_hit_draw_flg), each target hit for
+	// at least 1, and when its time has run out and no figure is still shown, btl_act_end applies
+	// it and ends the action.
+	private void btl_act_ctrl(GameLib app)
+	{
+		int i, tag, dam;
+		int act = app.btl_act_que_tbl[0];
+		if (!app.atk_hit_draw_flg)
+		{
+			app.atk_hit_draw_flg = true;
+			for (i = 0; i < app.tag_set_idx_max; i++)
+			{
+				tag = app.btl_tag_set_tbl[i];
+				if (tag != -1)
+				{
+					dam = 0;
+					if (app.nor_atk_hit_flg[tag])
+					{
+						dam = nor_atk_dam_chk_chk(app, act, tag, btl_damage_get(app, act, tag, 0));
+						if (dam <= 0)
+						{
+							dam = 1;
+						}
+					}
+					dam_draw_req_sub(app, tag, -dam, app.atk_btl_wait, 2);
+				}
+			}
+		}
+		app.btlaniTime -= (short)(1f * ply_speed);
+		if (app.btlaniTime <= 0 && !app.draw_dam_num_chk)
+		{
+			btl_act_end(app, 0);
+		}
+	}
+
+	// A won battle: the rewards (btl_pha_result_ini_set: gold and items), the experience of each
+	// standing member and the levels it brings.
+	private void btl_result_set(GameLib app)
+	{
+		int i, c;
+		btl_pha_result_ini_set(app);
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if (app.btl_chr_hp[i] > 0)
+			{
+				exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
+			}
+		}
+		app.btlaniTime2 = (short)party_lvup_ani_end_chk(app, -1);
+		for (i = 0; i < app.btl_ply_max; i++)
+		{
+			if (app.lvup_cnt[0][i] > 0)
+			{
+				c = app.scr_hensu[269 + i];
+				app.scr_hensu[738 + c] += app.lvup_cnt[0][i];
+				app.lvup_cnt[0][i] = 0;
+				lvup_dat_set(app, c, 1);
+			}
+		}
+	}
+
+	// The result on screen until a press: the experience and gold won and a level gained.
+	private void btl_result_ctrl(GameLib app)
+	{
+		__setColor(app, 0);
+		_fillRect(0, 0, 960, 640);
+		__setColor(app, 16777215);
+		drawStringCenter("戦闘に勝利した！", 480, 220);
+		drawStringCenter(string.Format("経験値 {0}", app.btl_get_exp + app.btl_get_exp_bonus), 480, 280);
+		drawStringCenter(string.Format("{0} G", app.btl_get_gold + app.btl_get_gold_bonus), 480, 330);
+		if (app.btlaniTime2 != 0)
+		{
+			drawStringCenter("レベルアップ！", 480, 380);
+		}
+		// The whole screen is the select key, as for a message window.
+		sys_key_req(10, -screen_ofx, -screen_ofy, screen_width, screen_height, 2, 2);
+		if ((app.joyTrg & _KEY_DIR_SELECT) != 0)
+		{
+			btl_end_set(app);
+		}
+	}
+
+	// Back to the field after a won or fled battle, and after a lost event battle that the
+	// game-over menu ends (phase 47, scr_flg[142] 2): the beaten symbol is taken off, the
+	// field's state is kept (emy_data_save) and the map is loaded again as after a continue.
+	private void btl_end_set(GameLib app)
+	{
+		if (app.btl_mst_max <= 0 && app.btl_emy_pos_num >= 0)
+		{
+			emy_pop_kill(app, app.btl_emy_pos_num);
+		}
+		emy_data_save(app);
+		app.battle_flg = false;
+		app.btl_result_flg = false;
+		shared_data.sys_window_flg &= ~32;
+		shared_data.key_spr_not_draw = 0;
+		if (app.bk_layer_zoom != 0)
+		{
+			layer_zoom[1] = app.bk_layer_zoom;
+		}
+		Project3D.FieldManager.OnBattleEnd();
+		app.continue_flg = 2;
+		app.gamPha = KEY_DIR_SC_UP;
 	}
 	private void pha_btl_ini(GameLib app)
 	{

@@ -709,7 +709,8 @@ public partial class gameSystem
 
 	private void app_image_load()
 	{
-		for (int i = 0; i < 17; i++)
+		// The tables hold the first 10 of the 17 images that app_image_delate frees.
+		for (int i = 0; i < texture_tbl.Length; i++)
 		{
 			this.image_set_tbl(i);
 		}

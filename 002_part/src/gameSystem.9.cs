@@ -877,6 +877,12 @@ public partial class gameSystem
 				{
 					ply_next_pos_init(app);
 				}
+				else
+				{
+					// Touching a symbol enemy starts the encounter effect, whose end starts the
+					// battle (map_effect_mode 1).
+					encounter_chk_3d(app);
+				}
 			}
 			else
 			{

@@ -664,10 +664,10 @@ public partial class gameSystem
         public SByte atk_dam_late; //---- 全員の水平Y回転を追加する
         public Int16 efe_chk_cnt; //---- 行動選択の後に次のキャラがエフェクト参照してるかチェック
         public SByte mov_chk_cnt; //---- 行動選択の後に次のキャラがエフェクト参照してるかチェック    
-        public SByte get_exp_late; //---- 全員の水平Y回転を追加する
-        public SByte get_gold_late; //---- 全員の水平Y回転を追加する
-        public SByte get_exp_late2; //---- 全員の水平Y回転を追加する
-        public SByte get_gold_late2; //---- 全員の水平Y回転を追加する
+        public SByte get_exp_late = 1; //---- 全員の水平Y回転を追加する
+        public SByte get_gold_late = 1; //---- 全員の水平Y回転を追加する
+        public SByte get_exp_late2 = 1; //---- 全員の水平Y回転を追加する
+        public SByte get_gold_late2 = 1; //---- 全員の水平Y回転を追加する
         public SByte damage_wait; //---- ダメージの表示位置の遅延   
         public SByte keep_bgm_no; //---- BGMを戦闘終了まで保持しておく   
         public SByte keep_bgm_wait; //---- BGMを戦闘終了まで保持しておく   

@@ -1,0 +1,61 @@
+using System;
+using Xunit;
+
+// A battle of the first map, from the field through the host: walking into a symbol enemy starts
+// it; the weak monster above the start (cell 5,2) falls to the attack command (900,210), the
+// strong one below it (cell 5,8) beats the party and brings the game-over menu.
+public class BattleTests
+{
+	static gameSystem.GameLib Encounter(Host host, string key)
+	{
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		for (int i = 0; i < 6 && app.gamPha == 13; i++) host.Run("key " + key + " 5");
+		for (int i = 0; i < 100 && app.btl_pha != 2 && !app.zenmetu_flg; i++) host.Run("wait 2");
+		return app;
+	}
+
+	static int Gold(Host host) => (int)Field.Call(host, "sint_get", host.Game.gameLibWork, host.Game.gameLibWork.scr_hensu, 308);
+
+	static int Exp(Host host) => (int)Field.Call(host, "sint_get", host.Game.gameLibWork, host.Game.gameLibWork.scr_hensu, 808 + 2 * host.Game.gameLibWork.scr_hensu[269]);
+
+	[Fact]
+	public void AWonBattleAddsExpAndGoldAndReturnsToTheField() => Isolated.Run(typeof(BattleTests), nameof(Won));
+
+	static void Won()
+	{
+		Host host = Field.Entered();
+		int gold = Gold(host), exp = Exp(host);
+		gameSystem.GameLib app = Encounter(host, "UpArrow");
+		Assert.Equal(34, app.gamPha);
+		Assert.Contains("通常攻撃", ScreenText.Read());
+		for (int i = 0; i < 10 && app.btl_pha == 2; i++) {
+			host.Run("tap 900 210");
+			for (int j = 0; j < 100 && app.btl_pha != 2 && app.btl_pha != gameSystem.KEY_DIR_5; j++) host.Run("wait 2");
+		}
+		host.Run("wait 2");
+		Assert.Contains("戦闘に勝利した！", ScreenText.Read());
+		Assert.True(Gold(host) > gold);
+		Assert.True(Exp(host) > exp);
+		host.Run("tap 480 300");
+		for (int i = 0; i < 60 && app.gamPha != 13; i++) host.Run("wait 2");
+		Assert.Equal(13, app.gamPha);
+		Assert.Equal(0, app.emy_active[0]);
+	}
+
+	[Fact]
+	public void ALostBattleShowsTheGameOverMenuWhoseRetryRestoresTheStart() => Isolated.Run(typeof(BattleTests), nameof(Lost));
+
+	static void Lost()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Encounter(host, "DownArrow");
+		Assert.True(app.zenmetu_flg);
+		host.Run("wait 3");
+		Assert.Contains("リトライする", ScreenText.Read());
+		Field.Choose(host, 478, 347);
+		for (int i = 0; i < 60 && (app.gamPha != 34 || app.btl_pha == 0); i++) host.Run("wait 1");
+		Assert.False(app.zenmetu_flg);
+		Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+		Assert.Contains("があらわれた！", ScreenText.Read());
+	}
+}
