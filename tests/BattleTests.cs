@@ -2,13 +2,14 @@ using System;
 using Xunit;
 
 // A battle of the first map, from the field through the host: walking into a symbol enemy starts
-// it; the weak monster above the start (cell 5,2) falls to the attack command (900,210), the
-// strong one below it (cell 5,8) beats the party and brings the game-over menu.
+// it; from the tile left of the start, the weak monster above (cell 4,2) falls to the attack
+// command (900,210), the strong one below (cell 4,8) beats the party and brings the game-over menu.
 public class BattleTests
 {
 	static gameSystem.GameLib Encounter(Host host, string key)
 	{
 		gameSystem.GameLib app = host.Game.gameLibWork;
+		host.Run("key LeftArrow 10");
 		for (int i = 0; i < 6 && app.gamPha == 13; i++) host.Run("key " + key + " 5");
 		for (int i = 0; i < 100 && app.btl_pha != 2 && !app.zenmetu_flg; i++) host.Run("wait 2");
 		return app;
