@@ -59,4 +59,18 @@ public class BattleTests
 		Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
 		Assert.Contains("があらわれた！", ScreenText.Read());
 	}
+
+	[Fact]
+	public void ATalkWhoseMessageSetsBattleKeysStartsTheBattle() => Isolated.Run(typeof(BattleTests), nameof(Scripted));
+
+	static void Scripted()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Run(host, "key RightArrow 10", "wait 3", "key DownArrow", "wait 3", "tap 776 498", "wait 10", "tap 480 300");
+		for (int i = 0; i < 100 && app.btl_pha != 2; i++) host.Run("wait 2");
+		Assert.Equal(34, app.gamPha);
+		Assert.Equal(8, app.btl_emy_no[0]);
+		Assert.Contains("通常攻撃", ScreenText.Read());
+	}
 }

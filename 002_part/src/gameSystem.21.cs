@@ -888,8 +888,17 @@ public partial class gameSystem
 			app.scr_hensu[0] = 0;
 			app.scr_hensu[3] = 0;
 			app.scr_flg[36] = 0;
-			// The message game the event asked for (msg_game_set) is over with it.
-			app.scr_hensu[276] = 0;
+			// A message that set battle keys (msg_game_set, the group in scr_hensu[317]) starts
+			// its battle as a symbol's touch does, which keeps the keys until it ends; any other
+			// message game is over with the event.
+			if (app.scr_hensu[276] != 0 && app.scr_hensu[317] >= 0) {
+				app.btl_emy_pos_num = -1;
+				efe_set(app, 22, 12, 0, 0, 0);
+				app.map_effect_mode = 1;
+				snd_req_sub(app, 31, 1);
+			} else {
+				app.scr_hensu[276] = 0;
+			}
 		}
 	}
 

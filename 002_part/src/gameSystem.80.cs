@@ -909,6 +909,7 @@ public partial class gameSystem
 		emy_data_save(app);
 		app.battle_flg = false;
 		app.btl_result_flg = false;
+		app.scr_hensu[276] = 0;
 		shared_data.sys_window_flg &= ~32;
 		shared_data.key_spr_not_draw = 0;
 		if (app.bk_layer_zoom != 0)
