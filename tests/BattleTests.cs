@@ -73,4 +73,28 @@ public class BattleTests
 		Assert.Equal(8, app.btl_emy_no[0]);
 		Assert.Contains("通常攻撃", ScreenText.Read());
 	}
+
+	[Fact]
+	public void AnItemChosenInBattleHealsItsTargetAndIsUsedUp() => Isolated.Run(typeof(BattleTests), nameof(Item));
+
+	// Item 0 bought at the shop; the hero comes to the battle hurt (his HP at 10, as a battle
+	// before would leave it) and uses it on himself from the item command (880,450): the list's row
+	// (197,322) taken, then his window (876,185).
+	static void Item()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Run(host, "key UpArrow 10", "wait 10", "tap 480 260", "wait 5", "tap 480 300", "wait 10", "tap 480 280", "wait 10", "tap 480 280", "wait 10", "back", "wait 10", "back", "wait 10");
+		Assert.Equal(1, Field.Call(host, "item_get", app, 0));
+		Field.Call(host, "sint_set2", app, app.scr_hensu, 394 + app.scr_hensu[269], 1115 + app.scr_hensu[269], 10);
+		Encounter(host, "UpArrow");
+		Assert.Equal(10, app.btl_chr_hp[0]);
+		Field.Run(host, "tap 880 450", "wait 10");
+		Assert.Contains("アイテム0", ScreenText.Read());
+		Field.Run(host, "tap 197 322", "wait 3", "tap 197 322", "wait 10", "tap 876 185", "wait 2");
+		Assert.Contains("アイテム0", ScreenText.Read());
+		for (int i = 0; i < 50 && app.btl_pha != 5; i++) host.Run("wait 1");
+		Assert.Equal(0, Field.Call(host, "item_get", app, 0));
+		Assert.Equal(Math.Min(110, app.btl_chr_hp_max[0]), app.btl_chr_hp[0]);
+	}
 }

@@ -633,13 +633,31 @@ public partial class gameSystem
 		{
 		case 0: btl_start_set(app); break;
 		case 5: btl_turn_ctrl(app); break;
-		case 2: btl_com_ctrl(app); break;
+		case 2:
+			if (delegate_idx > 0)
+			{
+				menu_ctrl(app);
+			}
+			else
+			{
+				btl_com_ctrl(app);
+			}
+			break;
+		case 6:
+		case 7: btl_tag_sel_ctrl(app); break;
 		case 4: btl_act_ctrl(app); break;
 		case KEY_DIR_2: btl_end_set(app); return;
 		case KEY_DIR_5: btl_result_ctrl(app); return;
 		}
 		dam_draw(app);
-		btl_cock_draw(app);
+		if (app.btl_pha == 2 && delegate_idx > 0)
+		{
+			menu_exec(app, 1);
+		}
+		else
+		{
+			btl_cock_draw(app);
+		}
 		btl_msg_log_draw(app);
 	}
 
@@ -797,6 +815,9 @@ public partial class gameSystem
 			def_action_set(app);
 			app.btl_pha = 5;
 			break;
+		case 3:
+			menu_item_init(app);
+			break;
 		case 5:
 			if (app.btl_esc_flg || app.scr_flg[142] == 2)
 			{
@@ -815,6 +836,32 @@ public partial class gameSystem
 		}
 	}
 
+	// The target of the item chosen in the list (menu_item_ctrl): a press on a member's window
+	// (phase 6) or an enemy area's (phase 7), as btl_cock_draw lays them out, uses it on that
+	// fighter; back returns to the list.
+	private void btl_tag_sel_ctrl(GameLib app)
+	{
+		int tag = get_sc_key_idx(app.joyTrg & ((1L << 23) - (1L << 14)));
+		if ((app.joyTrg & _KEY_DIR_SOFT1) != 0)
+		{
+			app.btl_pha = app.ret_btl_pha[--app.ret_btl_pha_idx];
+			return;
+		}
+		if (tag < 0)
+		{
+			return;
+		}
+		if (app.btl_pha == 7)
+		{
+			tag = area_emy_idx_get(app, tag);
+		}
+		app.ret_btl_pha_idx--;
+		kill_menu();
+		snd_req_sub(app, KEY_DIR_11, 1);
+		app.selUse = tag;
+		btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+	}
+
 	// An attack under way: its damage is asked for once (atk_hit_draw_flg), each target hit for
 	// at least 1, and when its time has run out and no figure is still shown, btl_act_end applies
 	// it and ends the action.
@@ -828,7 +875,16 @@ public partial class gameSystem
 			for (i = 0; i < app.tag_set_idx_max; i++)
 			{
 				tag = app.btl_tag_set_tbl[i];
-				if (tag != -1)
+				if (tag != -1 && app.btl_com_dat == 3)
+				{
+					// An item heals the amount btl_item_use_dat_set found: SP for one that
+					// restores SP alone, else HP.
+					if (app.btl_damage_point > 0)
+					{
+						dam_draw_req_sub(app, tag, app.btl_damage_point, app.atk_btl_wait, (item_effect_no_tbl[app.have_item_list[app.itemIdx]][2] & 3) == 2 ? 1 : 0);
+					}
+				}
+				else if (tag != -1)
 				{
 					dam = 0;
 					if (app.nor_atk_hit_flg[tag])
