@@ -97,4 +97,22 @@ public class BattleTests
 		Assert.Equal(0, Field.Call(host, "item_get", app, 0));
 		Assert.Equal(Math.Min(110, app.btl_chr_hp_max[0]), app.btl_chr_hp[0]);
 	}
+
+	[Fact]
+	public void ASkillChosenInBattleCostsItsSpAndHitsTheEnemyChosen() => Isolated.Run(typeof(BattleTests), nameof(Skill));
+
+	// The hero's skill 0 from the skill command (900,290): the list's row (197,322), then the
+	// enemy area's window (876,487).
+	static void Skill()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Encounter(host, "UpArrow");
+		int sp = app.btl_chr_sp[0], hp = app.btl_chr_hp[1];
+		Field.Run(host, "tap 900 290", "wait 10");
+		Assert.Contains("スキル0の説明", ScreenText.Read());
+		Field.Run(host, "tap 197 322", "wait 10", "tap 876 487", "wait 2");
+		for (int i = 0; i < 50 && app.btl_pha == 4; i++) host.Run("wait 1");
+		Assert.Equal(sp - 4, app.btl_chr_sp[0]);
+		Assert.True(app.btl_chr_hp[1] < hp);
+	}
 }

@@ -306,7 +306,7 @@ public partial class gameSystem
         {
             //shouki,kaisou,type,level,level3,pad[3],name
             // columns 10-13: unused, hit count (skl_atk_num_get), count cap, parameter
-            new short[] {4,11,11,11, 3,0,0,0, 103,0, 0,1,0,0},
+            new short[] {4,11,0,0, 3,0,0,0, 103,0, 0,1,0,0},
             new short[] {8,17,11,11, 3,0,0,0, 104,0, 0,1,0,0},
             new short[] {8,17,11,11, 3,0,0,0, 105,0, 0,1,0,0},
             new short[] {8,19,11,11, 3,0,0,0, 106,0, 0,1,0,0},

@@ -662,7 +662,8 @@ public partial class gameSystem
 	}
 
 	// The fighters: the party from its members' parameters, then the monsters of the group
-	// scr_hensu[317] from the monster table, in areas 5 on; then the turn order.
+	// scr_hensu[317] from the monster table, in areas 5 on (area_emy_idx_tbl, where a target is
+	// chosen); then the turn order.
 	private void btl_start_set(GameLib app)
 	{
 		int i, c, n = 0, lv = 0;
@@ -679,6 +680,10 @@ public partial class gameSystem
 			lv += app.scr_hensu[738 + c] + 1;
 		}
 		app.btl_chr_lv_ave = (sbyte)(lv / app.player_max);
+		for (i = 0; i < 9; i++)
+		{
+			app.area_emy_idx_tbl[i] = -1;
+		}
 		for (i = 0; i < 4; i++)
 		{
 			if (app.now_monster_group_tbl[i] >= 0)
@@ -686,6 +691,7 @@ public partial class gameSystem
 				m = app.monster_dat_tbl[n];
 				app.btl_emy_no[n] = app.now_monster_group_tbl[i];
 				btl_chr_make(app, 1, m[6], m[6], m[7], m[7], m[8], m[8], m[9], m[9], m[10], m[11], m[12], m[0], 0, 0, m[1], 5 + n, app.btl_emy_lv[n], 0);
+				area_emy_idx_set(app, 5 + n, app.btl_chr_max - 1, m[1]);
 				monster_skill_tbl_set(app, n, app.btl_emy_no[n], 5);
 				n++;
 			}
@@ -815,6 +821,12 @@ public partial class gameSystem
 			def_action_set(app);
 			app.btl_pha = 5;
 			break;
+		case 1:
+			app.itemIdx = app.itemIdxSta = 0;
+			app.selSys = 1;
+			skl_pos_dat_get(app, act, 1);
+			add_menu(new Delegate(btl_skill_ctrl), new Delegate(menu_stat_skill_draw), new Delegate(btl_skill_ret));
+			break;
 		case 3:
 			menu_item_init(app);
 			break;
@@ -836,7 +848,45 @@ public partial class gameSystem
 		}
 	}
 
-	// The target of the item chosen in the list (menu_item_ctrl): a press on a member's window
+	// The skill list of the member whose turn it is (skl_pos_dat_get, drawn by chr_skill_draw): a
+	// press moves the cursor to a row, and a press on the cursor's row takes the skill while its
+	// SP can be paid (skill_use_chk) and asks for its target as the item list does: the members
+	// for a skill of type 10 or more (skl_target_set_sub), else the enemies.
+	private void btl_skill_ctrl(GameLib app)
+	{
+		int act = app.btl_act_que_tbl[0];
+		long key = app.joyTrg & (63L << KEY_DIR_6);
+		int i = get_sc_key_idx(key) - (KEY_DIR_6 - 14) + app.itemIdxSta;
+		if (key == 0 || i >= app.have_item_list_max)
+		{
+			return;
+		}
+		if (app.itemIdx != i)
+		{
+			snd_req_sub(app, KEY_DIR_10, 1);
+			app.itemIdx = i;
+			return;
+		}
+		if (skill_use_chk(app, app.scr_hensu[269 + act], app.have_item_list[i], get_btl_chr_sp_write(app, act), 1) != 0)
+		{
+			return;
+		}
+		snd_req_sub(app, KEY_DIR_11, 1);
+		app.skillIdxSta = app.have_item_list[i];
+		app.btl_com_dat = 2;
+		app.tag_set_flg = false;
+		app.not_flip_cnt = 1;
+		app.ret_btl_pha[app.ret_btl_pha_idx++] = app.btl_pha;
+		app.btl_pha = (skill_data_tbl[app.skillIdxSta][2] >= 10) ? 6 : 7;
+		fast_tag_set_sub(app, (app.btl_pha == 7) ? 1 : 0, 0, skill_data_tbl[app.skillIdxSta][3]);
+	}
+
+	private void btl_skill_ret(GameLib app)
+	{
+		kill_menu();
+	}
+
+	// The target of the skill or item chosen in its list: a press on a member's window
 	// (phase 6) or an enemy area's (phase 7), as btl_cock_draw lays them out, uses it on that
 	// fighter; back returns to the list.
 	private void btl_tag_sel_ctrl(GameLib app)
@@ -859,7 +909,14 @@ public partial class gameSystem
 		kill_menu();
 		snd_req_sub(app, KEY_DIR_11, 1);
 		app.selUse = tag;
-		btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+		if (app.btl_com_dat == 3)
+		{
+			btl_item_use_dat_set(app, app.itemIdx, 1, tag);
+			return;
+		}
+		btl_target_reset(app);
+		skl_target_set(app, tag, skill_data_tbl[app.skillIdxSta][3]);
+		btl_skill_use_dat_set(app, app.itemIdx, tag);
 	}
 
 	// An attack under way: its damage is asked for once (atk_hit_draw_flg), each target hit for
@@ -872,6 +929,10 @@ public partial class gameSystem
 		if (!app.atk_hit_draw_flg)
 		{
 			app.atk_hit_draw_flg = true;
+			if (app.btl_com_dat == 2)
+			{
+				dam_draw_req_sub(app, act, -ace_shouhi_sp_get(app, act, skill_data_tbl[app.skillIdxSta][0], app.skillIdxSta, 0), app.atk_btl_wait, 1);
+			}
 			for (i = 0; i < app.tag_set_idx_max; i++)
 			{
 				tag = app.btl_tag_set_tbl[i];
@@ -883,6 +944,20 @@ public partial class gameSystem
 					{
 						dam_draw_req_sub(app, tag, app.btl_damage_point, app.atk_btl_wait, (item_effect_no_tbl[app.have_item_list[app.itemIdx]][2] & 3) == 2 ? 1 : 0);
 					}
+				}
+				else if (tag != -1 && app.btl_com_dat == 2)
+				{
+					// A skill heals a fighter of the user's side (heel_hp_damage_get) and hurts
+					// the other side's, each for at least 1.
+					if ((tag < app.btl_ply_max) == (act < app.btl_ply_max))
+					{
+						dam = Math.Max(heel_hp_damage_get(app, app.btl_chr_mnd[act] + app.btl_chr_mnd2[act], app.skillIdxSta, act), 1);
+					}
+					else
+					{
+						dam = -Math.Max(btl_damage_get(app, act, tag, 0), 1);
+					}
+					dam_draw_req_sub(app, tag, dam, app.atk_btl_wait, 2);
 				}
 				else if (tag != -1)
 				{
