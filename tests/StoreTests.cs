@@ -31,24 +31,8 @@ public class StoreTests
 		StringWriter log = new StringWriter();
 		Console.SetOut(log);
 		try {
-			Host host = new Host();
-			host.Boot();
+			Host host = OpenStore();
 			gameSystem.GameLib app = host.Game.gameLibWork;
-			host.Run("wait 10");
-			// A game to draw for: a new game (agreeing to the EULA), then back to the title.
-			Press(host, NewGame);
-			Press(host, Agree);
-			Press(host, Agree);
-			Assert.Equal(39, app.gamPha);
-			host.Run("back");
-			Press(host, Agree);
-			Press(host, Agree);
-			host.Run("wait 40");
-			Press(host, Store);
-			Press(host, Store);
-			Assert.Equal(80, app.gamPha);
-			Press(host, Ok);
-			Assert.Equal(1, app.sys_save[47]);
 
 			Press(host, FullGame);
 			Press(host, FullGame);
@@ -86,6 +70,67 @@ public class StoreTests
 		} finally {
 			Console.SetOut(console);
 		}
+	}
+
+	// The lottery's first page (weapons, with premium tickets) and third (ふくびき, with its tickets,
+	// item 479) draw what the tiers of gatya_rare_tbl[0] name, three times over, each result
+	// naming the weapon drawn.
+	[Fact]
+	public void TheFirstPageDrawsWithPremiumTickets() => Isolated.Run(typeof(StoreTests), nameof(FirstPage));
+
+	static void FirstPage() => DrawThrice(0, host => host.Game.GetTicket(host.Game.gameLibWork));
+
+	[Fact]
+	public void TheThirdPageDrawsWithLotteryTickets() => Isolated.Run(typeof(StoreTests), nameof(ThirdPage));
+
+	static void ThirdPage() => DrawThrice(2, host => global::Field.Call(host, "item_get", host.Game.gameLibWork, 479));
+
+	static void DrawThrice(int page, Func<Host, object> tickets)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "store-test-" + Guid.NewGuid()));
+		Host host = OpenStore();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		// The tickets are granted here alone: the store stand-in sells none.
+		global::Field.Call(host, "AddTicket", app, 3);
+		global::Field.Call(host, "item_set", app, 479, 3);
+		Press(host, Lottery);
+		Press(host, Lottery);
+		for (int i = 0; i < page; i++) Press(host, NextPage);
+		Press(host, Draw);
+		int held = Weapons(host, app);
+		for (int i = 1; i <= 3; i++) {
+			Press(host, Yes);
+			Assert.Equal(5, app.selItm);
+			Assert.Equal(3 - i, Convert.ToInt32(tickets(host)));
+			Assert.Equal(held + i, Weapons(host, app));
+			Press(host, Skip);
+			Assert.Contains(Field<string[]>(host, "item_nam_tbl")[app.generate_data[0]], app.code_put_work_str[0]);
+			Press(host, "tap 480 320");
+		}
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// A new game begun (agreeing to the EULA), back to the title, the store opened and its intro taken.
+	static Host OpenStore()
+	{
+		Host host = new Host();
+		host.Boot();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		host.Run("wait 10");
+		Press(host, NewGame);
+		Press(host, Agree);
+		Press(host, Agree);
+		Assert.Equal(39, app.gamPha);
+		host.Run("back");
+		Press(host, Agree);
+		Press(host, Agree);
+		host.Run("wait 40");
+		Press(host, Store);
+		Press(host, Store);
+		Assert.Equal(80, app.gamPha);
+		Press(host, Ok);
+		Assert.Equal(1, app.sys_save[47]);
+		return host;
 	}
 
 	static void Press(Host host, string tap)

@@ -16,9 +16,9 @@ public partial class gameSystem {
 	private static int route_cnt, route_idx;
 	private static int route_old_x = -1, route_old_y = -1;
 	private int[] drag_start_y = new int[3];
-	// linked effects 5100-5106, the lottery reveal of rarity 0-6: (effect, delay) pairs ending at -1; none plays one
+	// linked effects 5100-5107, the lottery reveal of rarity 0-7 (a tier of gatya_rare_tbl[0], shown from 0 or from 1): (effect, delay) pairs ending at -1; none plays one
 	private int[][] anime_link_tbl = new int[][]{
-		new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 },
+		new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 }, new int[]{ -1 },
 	};
 	/// <summary>
 	/// Converts a tap into a target cell and a synthetic direction mask in mjoy. The mask bits are

@@ -71,11 +71,12 @@ public partial class gameSystem {
 	};
 	
 	/// <summary>
-	/// Attack id per [rank][tier].
+	/// Attack id per [rank][tier]. Rank 1 (lottery page 1) has one for each of its seven tiers in
+	/// gatya_rare_tbl[0], as gatya_op_num_tbl does; the seventh repeats the sixth.
 	/// </summary>
 	private short[][] gatya_atk_tbl = new short[][]{
 		new short[]{1, 1, 1, 1, 1, 1},
-		new short[]{7, 7, 9, 7, 7, 9},
+		new short[]{7, 7, 9, 7, 7, 9, 9},
 		new short[]{11, 11, 12, 11, 11, 12},
 		new short[]{14, 14, 16, 14, 14, 16},
 		new short[]{18, 18, 21, 18, 18, 21},
@@ -120,7 +121,7 @@ public partial class gameSystem {
 	/// </summary>
 	private short[][] gatya_op_num_tbl = new short[][]{
 		new short[]{2, 0, 0, 0, 0, 0},
-		new short[]{3, 3, 0, 3, 0, 0},
+		new short[]{3, 3, 0, 3, 0, 0, 0},
 		new short[]{3, 3, 3, 3, 3, 3},
 		new short[]{3, 3, 3, 3, 3, 3},
 		new short[]{3, 3, 3, 3, 3, 3},
@@ -136,7 +137,10 @@ public partial class gameSystem {
 		new short[]{5, 6, 5, 5, 7},
 	};
 	/// <summary>
-	/// Indexed [rank][weapon type][tier]. Each entry is a pool of weapon ids from 100 up.
+	/// Indexed [rank][weapon type][tier]. Each entry is a pool of weapon ids from 100 up. The
+	/// lottery pages draw weapon type 0 of ranks 0 and 1, which have a pool for every tier of
+	/// gatya_rare_tbl[0]; the tiers added hold weapon 100, which has no fixed effects, leaving room
+	/// for the tier's rolled options.
 	/// </summary>
 	private short[][][][] gatya_item_tbl = new short[][][][]{
 		new short[][][]{
@@ -145,6 +149,7 @@ public partial class gameSystem {
 				new short[]{117},
 				new short[]{102, 105, 111, 114, 116, 126, 127},
 				new short[]{100, 105, 107, 108, 112, 113, 116, 127},
+				new short[]{100},
 			},
 			new short[][]{
 				new short[]{111},
@@ -167,7 +172,7 @@ public partial class gameSystem {
 			new short[][]{
 				new short[]{102, 120},
 				new short[]{100, 121},
-			},
+			}.Concat(Enumerable.Repeat(new short[]{100}, 5)).ToArray(),
 			new short[][]{
 				new short[]{120},
 				new short[]{116},
@@ -596,9 +601,10 @@ public partial class gameSystem {
 			// in total.
 			for( i=0 ; i<gatya_op_num_tbl[rank][ret] ; i++ ) {
 				rnd = srnd_i( app, 1, 10000 );
-				// The pool is picked by weight. If the roll passes every weight, this slot adds no
-				// option and k stays the same.
-				for( j=0 ; j<gatya_rare_tbl[1][rank].Length ; j++ ) {
+				// The pool is picked by weight, one a pool. If the roll passes the pools' weights
+				// (a row's last weight is the share of none), this slot adds no option and k stays
+				// the same.
+				for( j=0 ; j<op_pool.Length ; j++ ) {
 					if( rnd < gatya_rare_tbl[1][rank][j] ) {
 						l = srnd_i( app, 1, op_pool[j] );
 						item_op_ary[k,0] = op_tbl_work[j,l];

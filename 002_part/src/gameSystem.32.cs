@@ -22,8 +22,8 @@ public partial class gameSystem {
 	private int twitter_req_time;
 	private int twitter_sel_idx;
 
-	// rarity names 0-6 (six rarities, shown from 0 or from 1)
-	private string[] gatya_rare_str_tbl = new string[]{ "レア0", "レア1", "レア2", "レア3", "レア4", "レア5", "レア6" };
+	// rarity names 0-7 (a tier of gatya_rare_tbl[0], shown from 0 or from 1)
+	private string[] gatya_rare_str_tbl = new string[]{ "レア0", "レア1", "レア2", "レア3", "レア4", "レア5", "レア6", "レア7" };
 
 	//========================================================================
 	// 履歴表示
