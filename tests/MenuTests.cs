@@ -92,6 +92,29 @@ public class MenuTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
+	// The hero's first weapon, taken off, goes back among the held weapons: ユウ's おまかせ装備,
+	// confirmed, puts it on again and ATK rises from 2 to 12.
+	[Fact]
+	public void BestEquipmentPutsTheWeaponTakenOffBackOn() => Isolated.Run(typeof(MenuTests), nameof(BestEquipment));
+
+	static void BestEquipment()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Open(host);
+		Field.Choose(host, 287, 154);
+		Field.Choose(host, 201, 279);
+		Field.Choose(host, 178, 242);
+		Assert.Contains("ATK    (449,569) 2 ", ScreenText.Read());
+		Field.Choose(host, 588, 480);
+		Assert.Contains("装備を最強にしますか？", ScreenText.Read());
+		Field.Choose(host, 418, 333);
+		Assert.Contains("装備を最強にしました。", ScreenText.Read());
+		Assert.Contains("(201,279) アイテム100", ScreenText.Read());
+		Assert.Contains("ATK    (444,569) 12", ScreenText.Read());
+		Assert.Equal(100, app.scr_hensu[514]);
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
 	// 作戦, 隊列: a second member joined, the first is picked and put in the second's cell; the
 	// order holds after the menu closes. 命令: the second tactic for the member holds too.
 	[Fact]

@@ -209,7 +209,8 @@ public partial class gameSystem
 		new int[]{0, 322,  4,32},    	// 	264	絶・水結の純心
 		new int[]{0, 329,  4,63},		//	265	矛盾
 		new int[]{0, 330,  4,32},		//	266	絶・閃流の鉢巻
-		new int[]{0, 331,  4,32},		//	267	絶・炎魔の紋章
+		// item 100, the members' first weapon (ini_ply_data), is a weapon of characters 0-5
+		new int[]{1, 331,  4,63},		//	267	絶・炎魔の紋章
 		new int[]{0, 336,  4,32},		//	268	落日の月冠
 		new int[]{0,  13, 16,63},    	// 	300	教星の帽子
 		new int[]{0,  85, 16,63},    	// 	301	再生の帽子改
