@@ -16,6 +16,14 @@ public static class ScreenText
 		public float x0, y0, x1, y1;
 	}
 
+	// A run of text placed by the host, 28 pixels a glyph from left, centred on the line y.
+	static void AddRun(List<Glyph> glyphs, string text, float left, float y)
+	{
+		for (int i = 0; i < text.Length; i++) {
+			glyphs.Add(new Glyph { ch = text[i], x0 = left + i * 28, x1 = left + i * 28 + 28, y0 = y - 14, y1 = y + 14 });
+		}
+	}
+
 	public static string Read()
 	{
 		List<Glyph> glyphs = new List<Glyph>();
@@ -55,18 +63,12 @@ public static class ScreenText
 		GameObject field = GameObject.Find("NameInput");
 		if (field != null) {
 			Vector3 p = field.transform.localPosition;
-			string text = "[" + NameInput.text + "]";
-			for (int i = 0; i < text.Length; i++) {
-				glyphs.Add(new Glyph { ch = text[i], x0 = 480 + p.x + i * 28, x1 = 480 + p.x + i * 28 + 28, y0 = -p.y - 14, y1 = -p.y + 14 });
-			}
+			AddRun(glyphs, "[" + NameInput.text + "]", 480 + p.x, -p.y);
 		}
 
 		// The uGUI menu screens (status pages, growth board) show their texts, each at its centre.
 		foreach ((int x, int y, string text) in uGUI.uGUIMenu.Texts()) {
-			for (int i = 0; i < text.Length; i++) {
-				float x0 = x - text.Length * 14 + i * 28;
-				glyphs.Add(new Glyph { ch = text[i], x0 = x0, x1 = x0 + 28, y0 = y - 14, y1 = y + 14 });
-			}
+			AddRun(glyphs, text, x - text.Length * 14, y);
 		}
 
 		// A row is the glyphs of one centre line; a gap of more than a glyph's height starts a new

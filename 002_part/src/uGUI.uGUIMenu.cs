@@ -103,8 +103,8 @@ namespace uGUI
 				int row = (int)(Screen.height - t.position.y - ROW_Y + ROW_H / 2) / ROW_H;
 				if (t.phase != TouchPhase.Began || Screen.height - t.position.y < ROW_Y - ROW_H / 2 || row >= Rows) continue;
 				KeyLock = true;
-				if (row == (ListOpen ? ListCursor : Cursor)) Decide();
-				else Move(row - (ListOpen ? ListCursor : Cursor));
+				if (row == RowCursor) Decide();
+				else Move(row - RowCursor);
 				return;
 			}
 			long key = Glb.Wk.game_system.gameLibWork.joyTrg;
@@ -145,6 +145,9 @@ namespace uGUI
 			swipe = SWIPE_FRAMES;
 			SoundID = 2;
 		}
+
+		// The cursor of the rows shown: the open list's, else the page's.
+		static int RowCursor => ListOpen ? ListCursor : Cursor;
 
 		static int Rows => Weapons != null ? Weapons.Count : Items != null ? Items.Count : Page == MenuID.Status_TOP ? 4 : Nodes.Count;
 
@@ -247,10 +250,9 @@ namespace uGUI
 					: Items != null ? Items.Select(it => it.title).ToList()
 					: new[] { Weapon.title }.Concat(Equip.Select(it => it.title)).ToList();
 			}
-			int cursor = ListOpen ? ListCursor : Cursor;
 			for (int i = 0; i < rows.Count; i++)
 			{
-				texts.Add((480, ROW_Y + i * ROW_H, (i == cursor ? "▶" : "") + rows[i]));
+				texts.Add((480, ROW_Y + i * ROW_H, (i == RowCursor ? "▶" : "") + rows[i]));
 			}
 			return texts;
 		}
