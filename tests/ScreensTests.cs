@@ -4,8 +4,8 @@ using Xunit;
 
 // The field menu's other screens in a new game: the growth board (801,174), the monster book
 // (システム (417,344), then 魔物図鑑 (769,209)), the farm (417,154), the weapons (287,344), the
-// skills list from 作戦 (159,324) and スキル装備 (769,209); the message history off the menu; the
-// trophies' counters.
+// skills list from 作戦 (159,324) and スキル装備 (769,209); the quest board a clerk opens; the message
+// history off the menu; the trophies' counters.
 public class ScreensTests
 {
 	static gameSystem.GameLib Open(Host host)
@@ -92,6 +92,32 @@ public class ScreensTests
 		Assert.Contains("収穫した！", ScreenText.Read());
 		Assert.Equal(fruit, Field.Call(host, "item_get", app, 38));
 		Assert.Equal(0, app.scr_hensu[3201]);
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// The clerk (7,3) opens the quest board; the first quest accepted is refused a second time, and
+	// the villager then gives its reward, three leaves, and marks it solved: the board drops it.
+	[Fact]
+	public void AMissionAcceptedOnTheBoardIsRewardedAndLeavesTheBoard() => Isolated.Run(typeof(ScreensTests), nameof(Mission));
+
+	static void Mission()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Run(host, "key UpArrow 10", "wait 3", "key RightArrow 20", "wait 3", "key UpArrow 2", "wait 5", "tap 776 498", "wait 10");
+		Assert.Contains("(147,322) 依頼463", ScreenText.Read());
+		Field.Run(host, "tap 147 322", "wait 5", "tap 332 333", "wait 5");
+		Assert.Contains("クエストを受けました。", ScreenText.Read());
+		Assert.Equal(1, app.scr_flg[863]);
+		Field.Run(host, "tap 480 300", "wait 5", "tap 147 322", "wait 5");
+		Assert.Contains("このクエストはすでに受けています！", ScreenText.Read());
+		Field.Run(host, "tap 480 300", "wait 8", "back", "wait 8");
+		Assert.Equal(0, app.scr_hensu[3]);
+		Field.Run(host, "key DownArrow 2", "wait 5", "tap 776 498", "wait 10", "tap 480 300", "wait 10");
+		Assert.Equal(3, Field.Call(host, "item_get", app, 25));
+		Assert.Equal(2, app.scr_flg[863]);
+		Field.Run(host, "key UpArrow 2", "wait 5", "tap 776 498", "wait 10");
+		Assert.Contains("(147,322) 依頼464", ScreenText.Read());
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 

@@ -700,7 +700,7 @@ public partial class gameSystem
 	/// '\n', up to a code. Codes follow a '\' (92), as the ones msg_game_set reads after its block:
 	/// K ends the page, E the message; B( ) holds the battle keys of msg_game_set; ( ) holds
 	/// commands NAME=n1,n2,... (msg_cmd_get): F=flag,value and H=variable,value write through
-	/// scr_flg_set and scr_hensu_set, A=character shows a hidden character (gchr_flg bit 32, as
+	/// scr_flg_set and scr_hensu_set, I=item,count gives an item (item_chk), A=character shows a hidden character (gchr_flg bit 32, as
 	/// the hero of a new game starts; gchr_visible_ctrl shows it), S=track,number plays through
 	/// scr_snd_req,
 	/// J=label[,map,x,y,facing] jumps as msg_jmp_chk does, and Y=price[,label] is the inn: the
@@ -792,6 +792,9 @@ public partial class gameSystem
 			app.chrMakChk = true;
 		} else if (app.msg_cmd_str == "A" && app.msg_num_cnt >= 1) {
 			app.gchr_flg[app.msg_num[0]] &= ~KEY_DIR_18;
+		} else if (app.msg_cmd_str == "I" && app.msg_num_cnt >= 2) {
+			app.item_chk_cnt = app.msg_num[1];
+			item_chk(app, app.msg_num[0], 1);
 		} else if (app.msg_cmd_str == "S" && app.msg_num_cnt >= 2) {
 			scr_snd_req(app, app.msg_num[0], app.msg_num[1]);
 		} else if (app.msg_cmd_str == "Y" && app.msg_num_cnt >= 1) {
@@ -835,7 +838,9 @@ public partial class gameSystem
 	/// event that the table gives (eve_msg_go_chk) runs its message. A talk (scr_hensu[0] 2, the
 	/// event of the talk record in scr_hensu[3]) runs event 13, a chest, as the chest opens: its
 	/// item once (item_chk, tbox_open) and a dialog saying so; event 22 the map message that
-	/// eve_msg_go_chk found; any other event the message labelled with its number. An event ends
+	/// eve_msg_go_chk found; event 44 the quest board (menu_mission_init), which runs until its back
+	/// key starts the menu pattern's end (scr_hensu[3] 44, [4] 1); any other event the message
+	/// labelled with its number. An event ends
 	/// once its message and dialog have: a map event is marked done (flg_eve_sys_set) and the field
 	/// is the player's. A warp to another map (scr_hensu[6] 6) loads it (worp_map_load).
 	/// </summary>
@@ -874,12 +879,16 @@ public partial class gameSystem
 				}
 			} else if (app.scr_hensu[3] == 22) {
 				app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[306], app.scr_hensu[278]);
+			} else if (app.scr_hensu[3] == 44) {
+				menu_mission_init(app);
 			} else {
 				app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[306], app.scr_hensu[3]);
 				if (app.scr_msg_idx == -1) {
 					app.scr_msg_idx = chk_scr_msg(app, app.scr_hensu[5800], app.scr_hensu[3]);
 				}
 			}
+		} else if (scr_eve_run && app.scr_hensu[3] == 44 && app.scr_hensu[4] == 0) {
+			menu_mission_ctrl(app);
 		} else if (scr_eve_run && app.scr_msg_idx == -1 && app.scr_msg_wait == 0 && app.dialogFlg == 0) {
 			if (app.scr_hensu[0] == 3) {
 				flg_eve_sys_set(app, app.scr_hensu[275]);
@@ -887,6 +896,7 @@ public partial class gameSystem
 			scr_eve_run = false;
 			app.scr_hensu[0] = 0;
 			app.scr_hensu[3] = 0;
+			app.scr_hensu[4] = 0;
 			app.scr_flg[36] = 0;
 			// A message that set battle keys (msg_game_set, the group in scr_hensu[317]) starts
 			// its battle as a symbol's touch does, which keeps the keys until it ends; any other

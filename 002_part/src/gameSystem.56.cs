@@ -30,9 +30,10 @@ public partial class gameSystem
         new int[]{ 0x40000000 | (400 + 258) << 16 }, new int[]{ 0x40000000 | (400 + 259) << 16 }, new int[]{ 0x40000000 | (400 + 260) << 16 }, new int[]{ 0x40000000 | (400 + 261) << 16 },
         new int[]{ 0x40000000 | (400 + 262) << 16 }, new int[]{ 0x40000000 | (400 + 263) << 16 }, new int[]{ 0x40000000 | (400 + 264) << 16 }, new int[]{ 0x40000000 | (400 + 265) << 16 },
     };
-    // by position in quest_narabi_tbl[1]: accepting changes nothing else
+    // by position in quest_narabi_tbl[1]: accepting the first (quest 463) sets scr_flg[110], which field 8's villager
+    // tests to give its reward; the others change nothing else
     private int[][] quest_chg_set = new int[][]{
-        new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
+        new int[]{ 0x30000000 | 110 << 16 | 1 }, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
         new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
         new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},
         new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{}, new int[]{},

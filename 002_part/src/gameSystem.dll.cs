@@ -212,11 +212,17 @@ public partial class gameSystem
 		}
 	}
 
-	// Draws the cockpit parts asked for in req and returns the bits it drew: the open menu level draws
+	// Draws the cockpit parts asked for in req and returns the bits it drew: the quest board (bit
+	// 0x1000, asked for by its ctrl while it runs outside the menu stack); the open menu level draws
 	// itself when its mnuFlg bits are asked for (dialog adds mnuFlg to cptDrw), a screen over the field
 	// menu's icons on the menu's back, and the members' panels take a touch while an item is used.
 	private int cock_wrt(GameLib app, int req)
 	{
+		if ((req & 0x1000) != 0)
+		{
+			menu_mission_draw(app);
+			return 0x1000;
+		}
 		if ((req & app.mnuFlg) == 0 || delegate_idx == 0 || menu_func_tbl[delegate_idx - 1][1] == null)
 		{
 			return 0;
