@@ -40,7 +40,8 @@ public class ScreensTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
-	// A monster met is listed in the book by name, and counted once.
+	// A monster met is listed in the book by name, and counted once; its 出現場所 (568,541) shows
+	// where it lives on the world map, and back returns to the book.
 	[Fact]
 	public void AMonsterMetIsListedInTheMonsterBook() => Isolated.Run(typeof(ScreensTests), nameof(MonsterBook));
 
@@ -58,6 +59,11 @@ public class ScreensTests
 		Assert.Equal(1, app.scr_hensu[3190]);
 		Field.Choose(host, 734, 333);
 		Assert.Contains("No.004", ScreenText.Read());
+		Field.Run(host, "tap 568 541", "wait 10");
+		Assert.Contains("(479,66) マップ" + app.zukan_monster_dat_tbl[5], ScreenText.Read());
+		Field.Run(host, "back", "wait 10");
+		Assert.Equal(0, app.zukan_jump_flg);
+		Assert.DoesNotContain("(479,66)", ScreenText.Read());
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 

@@ -677,7 +677,7 @@ public partial class gameSystem
         
         /* ボタン */
         setFont(0, KEY_DIR_6);
-        for (i = 0; i < 2; i++)
+        for (i = 0; i < 3; i++)
         {
             ang = KEY_DIR_2;
             di = 0;
