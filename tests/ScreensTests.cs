@@ -4,7 +4,8 @@ using Xunit;
 
 // The field menu's other screens in a new game: the growth board (801,174), the monster book
 // (システム (417,344), then 魔物図鑑 (769,209)), the farm (417,154), the weapons (287,344), the
-// skills list from 作戦 (159,324) and スキル装備 (769,209); the quest board a clerk opens; the message
+// skills list from 作戦 (159,324) and スキル装備 (769,209); the quest board a clerk opens, the weapon
+// workshop a smith opens; the message
 // history off the menu; the trophies' counters.
 public class ScreensTests
 {
@@ -148,6 +149,42 @@ public class ScreensTests
 		host.Run("tap 607 225");
 		host.Run("wait 5");
 		Assert.Equal(0, Field.Call(host, "get_wep_param", app, work, 14));
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// The smith (9,3) opens the weapon workshop, at the first talk with 300 and 5 of its materials; the
+	// first custom row (240 and 1) puts its option on the equipped weapon's first slot and spends
+	// them, and is refused with the 60 left; back closes the workshop and the smith's message goes on.
+	[Fact]
+	public void AWeaponCustomisedInTheWorkshopTakesItsOptionAndSpendsItsMaterials() => Isolated.Run(typeof(ScreensTests), nameof(Workshop));
+
+	static void Workshop()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Run(host, "key UpArrow 10", "wait 3", "key RightArrow 40", "wait 3", "key UpArrow 2", "wait 5", "tap 776 498", "wait 10", "tap 480 300", "wait 10");
+		Assert.Contains("武器工房", ScreenText.Read());
+		Assert.Equal(300, app.scr_hensu[3575]);
+		Field.Run(host, "tap 622 31", "wait 5");
+		Field.Choose(host, 360, 298);
+		Field.Choose(host, 612, 228);
+		Field.Run(host, "tap 354 408", "wait 5");
+		Field.Choose(host, 418, 333);
+		int work = app.scr_hensu[1734];
+		Assert.Equal(1, Field.Call(host, "get_wep_param", app, work, 10));
+		Assert.Equal(1, Field.Call(host, "get_wep_param", app, work, 2));
+		Assert.Equal(60, app.scr_hensu[3575]);
+		Assert.Equal(4, app.scr_hensu[3576]);
+		Field.Run(host, "tap 480 300", "wait 5");
+		Field.Choose(host, 360, 298);
+		Field.Choose(host, 612, 228);
+		Assert.Equal(2, app.selEqu);
+		Assert.Equal(0, app.selSys);
+		Field.Run(host, "back", "wait 5", "back", "wait 5", "back", "wait 5");
+		Assert.Contains("またどうぞ。", ScreenText.Read());
+		Field.Run(host, "tap 480 300", "wait 10");
+		Assert.Equal(0, app.scr_flg[36]);
+		Assert.Equal(0, app.scr_hensu[276]);
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 

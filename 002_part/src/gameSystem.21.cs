@@ -670,6 +670,13 @@ public partial class gameSystem
 	/// </summary>
 	private int msg_game_ctrl(GameLib app)
 	{
+		if (app.scr_hensu[276] == 2 && app.scr_hensu[277] == 4) {
+			menu_custom_ctrl(app);
+			return 1;
+		}
+		if (app.scr_hensu[276] == 1) {
+			app.scr_hensu[276] = 0;
+		}
 		if (app.scr_msg_wait == 0 && app.scr_msg_idx != -1) {
 			msg_page_read(app);
 		}
@@ -728,6 +735,10 @@ public partial class gameSystem
 				app.scr_msg_idx = idx;
 				msg_game_set(app);
 				idx = app.scr_msg_idx;
+				if (app.scr_hensu[277] == 4) {
+					menu_custom_init(app);
+					return;
+				}
 				if (idx != -1 && (app.scr_data[idx] & 0xff) == 92 && (app.scr_data[idx + 1] & 0xff) != 0x42 && (app.scr_data[idx + 1] & 0xff) != 40) {
 					break;
 				}

@@ -213,7 +213,8 @@ public partial class gameSystem
 	}
 
 	// Draws the cockpit parts asked for in req and returns the bits it drew: the quest board (bit
-	// 0x1000, asked for by its ctrl while it runs outside the menu stack); the open menu level draws
+	// 0x1000) and the weapon workshop (0x1000000), which their ctrls ask for while they run outside
+	// the menu stack; the open menu level draws
 	// itself when its mnuFlg bits are asked for (dialog adds mnuFlg to cptDrw), a screen over the field
 	// menu's icons on the menu's back, and the members' panels take a touch while an item is used.
 	private int cock_wrt(GameLib app, int req)
@@ -222,6 +223,11 @@ public partial class gameSystem
 		{
 			menu_mission_draw(app);
 			return 0x1000;
+		}
+		if ((req & 0x1000000) != 0 && app.mnuFlg == 0)
+		{
+			menu_custom_draw(app);
+			return 0x1000000;
 		}
 		if ((req & app.mnuFlg) == 0 || delegate_idx == 0 || menu_func_tbl[delegate_idx - 1][1] == null)
 		{
