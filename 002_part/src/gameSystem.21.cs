@@ -666,7 +666,9 @@ public partial class gameSystem
 	/// The message window. The page of the message at scr_msg_idx is read (msg_page_read) and
 	/// shown letter by letter; a tap, the select key that the whole screen is while a message
 	/// shows, shows the rest of the page, and on a page all shown goes on to the next page or ends
-	/// the message. Returns 0 while the message history covers the field, else 1.
+	/// the message. While message game 4, the weapon workshop, runs it takes the window's place;
+	/// once a game has ended (scr_hensu[276] 1) the message goes on. Returns 0 while the message
+	/// history covers the field, else 1.
 	/// </summary>
 	private int msg_game_ctrl(GameLib app)
 	{
@@ -705,7 +707,8 @@ public partial class gameSystem
 	/// <summary>
 	/// Reads one page of the message at scr_msg_idx into scr_msg: Shift-JIS text, a line at each
 	/// '\n', up to a code. Codes follow a '\' (92), as the ones msg_game_set reads after its block:
-	/// K ends the page, E the message; B( ) holds the battle keys of msg_game_set; ( ) holds
+	/// K ends the page, E the message; B( ) holds the keys of msg_game_set (G=4 opens the weapon
+	/// workshop in place of the page); ( ) holds
 	/// commands NAME=n1,n2,... (msg_cmd_get): F=flag,value and H=variable,value write through
 	/// scr_flg_set and scr_hensu_set, I=item,count gives an item (item_chk), A=character shows a hidden character (gchr_flg bit 32, as
 	/// the hero of a new game starts; gchr_visible_ctrl shows it), S=track,number plays through
