@@ -224,7 +224,7 @@ public partial class gameSystem
 			menu_mission_draw(app);
 			return 0x1000;
 		}
-		if ((req & 0x1000000) != 0 && app.mnuFlg == 0)
+		if ((req & 0x1000000) != 0)
 		{
 			menu_custom_draw(app);
 			return 0x1000000;
