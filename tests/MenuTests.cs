@@ -34,6 +34,7 @@ public class MenuTests
 		Field.Choose(host, 545, 154);
 		Assert.Contains("ステータス", ScreenText.Read());
 		Assert.Contains("名前変更", ScreenText.Read());
+		Assert.DoesNotContain("Ｎｏｗ Ｌｏａｄｉｎｇ", ScreenText.Read());
 		Back(host, 1);
 		Assert.Contains("メニュー", ScreenText.Read());
 		Assert.DoesNotContain("名前変更", ScreenText.Read());

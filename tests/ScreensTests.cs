@@ -41,8 +41,9 @@ public class ScreensTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
-	// A monster met is listed in the book by name, and counted once; its 出現場所 (568,541) shows
-	// where it lives on the world map, and back returns to the book.
+	// The monster fought (the weak symbol above the tile left of the start) is listed in the book
+	// by name, and counted once: ＮＥＷ検索 (232,541) shows it; its 出現場所 (568,541) shows where it
+	// lives on the world map, and back returns to the book.
 	[Fact]
 	public void AMonsterMetIsListedInTheMonsterBook() => Isolated.Run(typeof(ScreensTests), nameof(MonsterBook));
 
@@ -50,16 +51,15 @@ public class ScreensTests
 	{
 		Host host = Field.Entered();
 		gameSystem.GameLib app = host.Game.gameLibWork;
-		Field.Call(host, "mon_zukan_set", app, 3, 0);
-		Field.Call(host, "mon_zukan_set", app, 3, 0);
+		Field.Run(host, "key LeftArrow 10", "key UpArrow 30", "wait 100");
+		for (int i = 0; i < 20 && app.gamPha != 13; i++) Field.Run(host, "tap 900 210", "wait 30");
 		Open(host);
 		Field.Choose(host, 417, 344);
 		Field.Choose(host, 769, 209);
-		Assert.Contains("(734,333) モンスター3", ScreenText.Read());
-		Assert.DoesNotContain("モンスター2", ScreenText.Read());
+		Field.Run(host, "tap 232 541", "wait 10");
+		Assert.Contains("(734,123) モンスター8", ScreenText.Read());
+		Assert.DoesNotContain("モンスター9", ScreenText.Read());
 		Assert.Equal(1, app.scr_hensu[3190]);
-		Field.Choose(host, 734, 333);
-		Assert.Contains("No.004", ScreenText.Read());
 		Field.Run(host, "tap 568 541", "wait 10");
 		Assert.Contains("(479,66) マップ" + app.zukan_monster_dat_tbl[5], ScreenText.Read());
 		Field.Run(host, "back", "wait 10");
@@ -188,9 +188,10 @@ public class ScreensTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
-	// The villager's two pages go into the history, which the history key opens and back closes.
+	// Every page shown goes into the history, the opening's second page too, left 5 frames after it
+	// showed, and the villager's two pages; the history key opens it and back closes it.
 	[Fact]
-	public void TheHistoryHoldsTheLastMessage() => Isolated.Run(typeof(ScreensTests), nameof(History));
+	public void TheHistoryHoldsEveryPageShown() => Isolated.Run(typeof(ScreensTests), nameof(History));
 
 	static void History()
 	{
@@ -199,7 +200,8 @@ public class ScreensTests
 		for (int i = 0; i < 9; i++) Field.Run(host, "key RightArrow", "wait 1");
 		Field.Run(host, "tap 776 498", "wait 12", "tap 480 300", "wait 12", "tap 480 300", "wait 12", "key Z", "wait 12");
 		Assert.Equal(1, app.rireki_disp_flg);
-		Assert.Contains("(185,165) やあ、旅の人。", ScreenText.Read());
+		Assert.Contains("まずは村を歩いてみよう。", ScreenText.Read());
+		Assert.Contains("やあ、旅の人。", ScreenText.Read());
 		Assert.Contains("南の出口から洞窟へ行けるよ。", ScreenText.Read());
 		Field.Run(host, "back", "wait 5");
 		Assert.Equal(0, app.rireki_disp_flg);

@@ -691,6 +691,15 @@ public partial class gameSystem
 					app.scr_msg_put_cnt = app.scr_msg_cnt_max;
 				}
 			} else if ((app.joyTrg & _KEY_DIR_SELECT) != 0) {
+				// A page left before scr_msg_draw's countdown has kept it goes into the history now,
+				// under its speaker's name as scr_msg_draw puts it.
+				if (app.scr_msg_draw_chk > 0) {
+					if (app.name_win_idx != -1 && app.name_win_idx != 999 && app.name_win_idx != app.keep_scr_name_idx) {
+						app.now_scr_msg[0] = get_chr_name(app, app.name_win_idx);
+					}
+					Array.Copy(app.now_scr_msg, app.save_now_scr_msg, 11);
+					msg_rireki_set(app);
+				}
 				snd_req_sub(app, 25, 1);
 				scr_msg_clr(app);
 			}

@@ -429,25 +429,26 @@ public partial class gameSystem {
 	/// <summary>
 	/// Character slots do not map in index order. Slot 3 uses bup05, slot 4 uses bup03 and slot 5
 	/// uses bup04, each with its own base number, so keep the three values of each call together.
+	/// The bust-up goes into image img: 4 for the name input, 79 for the status screens.
 	/// </summary>
-	private void set_bup_chr(GameLib app, int chr) {
+	private void set_bup_chr(GameLib app, int chr, int img = 4) {
 		if(chr == 0) {
-			image_ptn_set_name_png(app, "set1", 4, bup00_ptn, 1670, 0, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup00_ptn, 1670, 0, KEY_ALL_WORK_IDX);
 		}
 		else if(chr == 1) {
-			image_ptn_set_name_png(app, "set1", 4, bup01_ptn, 1723, 1, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup01_ptn, 1723, 1, KEY_ALL_WORK_IDX);
 		}
 		else if(chr == 2) {
-			image_ptn_set_name_png(app, "set1", 4, bup02_ptn, 1776, 2, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup02_ptn, 1776, 2, KEY_ALL_WORK_IDX);
 		}
 		else if(chr == 3) {
-			image_ptn_set_name_png(app, "set1", 4, bup05_ptn, 1935, 5, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup05_ptn, 1935, 5, KEY_ALL_WORK_IDX);
 		}
 		else if(chr == 4) {
-			image_ptn_set_name_png(app, "set1", 4, bup03_ptn, 1829, 3, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup03_ptn, 1829, 3, KEY_ALL_WORK_IDX);
 		}
 		else if(chr == 5) {
-			image_ptn_set_name_png(app, "set1", 4, bup04_ptn, 1882, 4, KEY_ALL_WORK_IDX);
+			image_ptn_set_name_png(app, "set1", img, bup04_ptn, 1882, 4, KEY_ALL_WORK_IDX);
 		}
 	}
 	public Rect GetCameraRect() {

@@ -663,7 +663,7 @@ public partial class gameSystem
 
 	// The fighters: the party from its members' parameters, then the monsters of the group
 	// scr_hensu[317] from the monster table, in areas 5 on (area_emy_idx_tbl, where a target is
-	// chosen); then the turn order.
+	// chosen), each entered in the monster book; then the turn order.
 	private void btl_start_set(GameLib app)
 	{
 		int i, c, n = 0, lv = 0;
@@ -693,6 +693,7 @@ public partial class gameSystem
 				btl_chr_make(app, 1, m[6], m[6], m[7], m[7], m[8], m[8], m[9], m[9], m[10], m[11], m[12], m[0], 0, 0, m[1], 5 + n, app.btl_emy_lv[n], 0);
 				area_emy_idx_set(app, 5 + n, app.btl_chr_max - 1, m[1]);
 				monster_skill_tbl_set(app, n, app.btl_emy_no[n], 5);
+				mon_zukan_set(app, app.btl_emy_no[n], 0);
 				n++;
 			}
 		}
@@ -1343,14 +1344,6 @@ public partial class gameSystem
 		__setColor(app, 0);
 		_fillRect(0, 0, 960, 640);
 		btl_no_big_chk(app);
-		// The monsters met are entered in the monster book.
-		for (int i = 0; i < 4; i++)
-		{
-			if (app.now_monster_group_tbl[i] >= 0 && app.now_monster_group_tbl[i] < monster_dat_tbl2.Length)
-			{
-				mon_zukan_set(app, app.now_monster_group_tbl[i], 0);
-			}
-		}
 		draw_now_loading(app, app.sysTim, icade_col_par_get());
 	}
 

@@ -43,6 +43,12 @@ public partial class gameSystem : MonoBehaviour
 			coroutine_make_flg = 0;
 			StartCoroutine(gameLibWork.download_file_name != null ? coroutine_ver_download(gameLibWork) : coroutine_data_download(gameLibWork));
 		}
+		// The status screens' portrait that menu_stat_img_set asks for (chr | 160): the character's
+		// bust-up is loaded into image 79, and their draws stop waiting for it.
+		if (menu_stat_img_set_flg != 0) {
+			set_bup_chr(gameLibWork, menu_stat_img_set_flg & 31, 79);
+			menu_stat_img_set_flg = 0;
+		}
 	}
 
 	void OnApplicationPause(bool pause)
