@@ -3,13 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using Xunit;
 
 public class DownloadTests
 {
 	// The boot against the stand-in server: the version text's EVENT line grants its DATE count of
 	// tickets, shown before the title menu; the ten parts are joined into the data file and
-	// deleted, and the counter is saved as the build's date number.
+	// deleted, and the counter is saved as the build's date number; the dialog with the gauge shows
+	// meanwhile.
 	[Fact]
 	public void TheBootDownloadsTheVersionTextAndTheDataParts() => Isolated.Run(typeof(DownloadTests), nameof(Download));
 
@@ -21,6 +23,7 @@ public class DownloadTests
 			Assert.Equal(8, host.Game.gameLibWork.gamPha);
 			Assert.Equal(3, host.Game.GetTicket(host.Game.gameLibWork));
 		}
+		Assert.Contains("データをダウンロードしています", gauge);
 		Assert.Equal(Enumerable.Range(1, 10).Select(i => (byte)i), File.ReadAllBytes(Path.Combine(saves, "data00.bin")));
 		Assert.Empty(Directory.GetFiles(saves, "*.dat"));
 		Assert.Equal(180329, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(saves, "savedata0")), 33));
@@ -44,6 +47,21 @@ public class DownloadTests
 		Assert.Equal(Enumerable.Range(1, 10).Select(i => (byte)i), File.ReadAllBytes(Path.Combine(saves, "data00.bin")));
 	}
 
+	// Joined parts that do not match the downloaded hash are not taken: the counter stays and the
+	// title opens after the retries.
+	[Fact]
+	public void ADownloadNotMatchingItsHashIsNotTaken() => Isolated.Run(typeof(DownloadTests), nameof(Mismatch));
+
+	static void Mismatch()
+	{
+		string saves = Folder(), served = Served("[START]\n[END]\n", 1);
+		File.WriteAllBytes(Path.Combine(served, "data00_hs.bin"), new byte[16]);
+		using (DownloadServer server = new DownloadServer(served, FreePort())) {
+			Assert.Equal(7, Boot(server.url, saves).Game.gameLibWork.gamPha);
+		}
+		Assert.Equal(0, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(saves, "savedata0")), 33));
+	}
+
 	// With the server down the version text fails four times, a second apart; the boot then opens
 	// the title without tickets and without the data.
 	[Fact]
@@ -59,7 +77,9 @@ public class DownloadTests
 	}
 
 	// Boots with the download server at url until the boot has left phase 0 and the title has
-	// drawn (at most 30 seconds).
+	// drawn (at most 30 seconds), keeping the screen of the last frame that showed the gauge.
+	static string gauge;
+
 	static Host Boot(string url, string saves)
 	{
 		Environment.SetEnvironmentVariable("DOWNLOAD_URL", url);
@@ -68,7 +88,10 @@ public class DownloadTests
 		host.Boot();
 		Environment.SetEnvironmentVariable("DOWNLOAD_URL", null);
 		DateTime end = DateTime.Now.AddSeconds(30);
-		while (host.Game.gameLibWork.gamPha == 0 && DateTime.Now < end) host.Run("wait 1");
+		while (host.Game.gameLibWork.gamPha == 0 && DateTime.Now < end) {
+			host.Run("wait 1");
+			if (host.Game.gameLibWork.draw_gage_flg != 0) gauge = ScreenText.Read();
+		}
 		host.Run("wait 5");
 		return host;
 	}
@@ -78,7 +101,7 @@ public class DownloadTests
 	{
 		string served = Folder();
 		File.WriteAllText(Path.Combine(served, "version.txt"), version);
-		File.WriteAllBytes(Path.Combine(served, "data00_hs.bin"), new byte[16]);
+		File.WriteAllBytes(Path.Combine(served, "data00_hs.bin"), MD5.HashData(Enumerable.Range(1, 10).Select(i => (byte)i).ToArray()));
 		for (int i = first; i <= 10; i++) Part(served, i);
 		return served;
 	}

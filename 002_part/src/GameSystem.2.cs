@@ -429,13 +429,14 @@ public partial class gameSystem
 	}
 
 	// The frame of the current phase: the queued system dialog and an open dialog first (closed
-	// by this frame's press), then the share prompt (which takes the frame's input), then the
-	// handler of app.gamPha. A phase whose handler no file holds yet draws nothing.
+	// by this frame's press; the boot goes on under its download gauge's), then the share prompt
+	// (which takes the frame's input), then the handler of app.gamPha. A phase whose handler no
+	// file holds yet draws nothing.
 	private void paint_sub(GameLib app)
 	{
 		sys_dialog_ctrl(app);
 		dialog_trg = app.joyTrg;
-		if (drawDialog(app) != 0) return;
+		if (drawDialog(app) != 0 && app.draw_gage_flg == 0) return;
 		if (twitter_req_stat != 0) twitter_ctrl(app);
 
 		switch (app.gamPha)

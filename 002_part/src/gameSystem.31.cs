@@ -688,8 +688,9 @@ public partial class gameSystem
     // that the title's screens draw with, the store's lottery art among them. With a download
     // server set, it then fetches the version text, whose EVENT and DATE lines grant tickets at the
     // title, and, while the data of this build is not in place (sys_save[33..36] is not
-    // app_date_ver_num), the data file; a download that fails after its retries is given up. Then
-    // it opens the title. From here on the back key asks to end the game (draw_end_dialog).
+    // app_date_ver_num), the data file, under a dialog with its gauge, checked against its hash; a
+    // download that fails after its retries is given up. Then it opens the title. From here on the
+    // back key asks to end the game (draw_end_dialog).
     private void pha_boot(GameLib app)
     {
         if (!boot_load_flg)
@@ -721,8 +722,16 @@ public partial class gameSystem
             int state = file_down_get_state(app);
             if (state == 1)
             {
+                if (app.download_file_name == null)
+                {
+                    app.draw_gage_flg = 1;
+                    app.draw_gage_len = (short)(data_download_progress + data_download_progress_add);
+                    dialog(app, "データをダウンロードしています");
+                }
                 return;
             }
+            app.draw_gage_flg = 0;
+            app.dialogFlg = 0;
             if (state == 2 && app.download_file_name != null)
             {
                 ver_text_chk(app.download_text);

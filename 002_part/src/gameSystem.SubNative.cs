@@ -158,8 +158,11 @@ public partial class gameSystem
                             // The parts are joined as "<dl_fname>NN_001.dat" to "_010.dat". This
                             // matches the names written above, because local_fname equals fname
                             // for parts.
-                            if (down_file_write_link(path + out_name, 1, 10, path + fname_hs) < 0)
+                            // A failed join or data not matching the hash fails; the next try fetches every part.
+                            if (down_file_write_link(path + out_name, 1, 10, path + fname_hs) < 0 || !chk_md5(path + fname_hs, path + string.Format("{0}{1, 2:d2}_hs.bin", "data", data_download_tbl[data_download_idx])))
                             {
+                                bdat_set(app, app.sys_save, Def.KEY_DIR_19, 0, 4);
+                                data_idx_save(app, app.sys_save, 0, 0, Def.SYS_KEY_BUTTON_ON);
                                 data_download_end_flg = 2;
                                 data_download_progress_add = 0;
                                 data_download_progress_time_out = 0;
