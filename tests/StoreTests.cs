@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -8,9 +9,9 @@ public class StoreTests
 {
 	// Positions on the 960x640 screen: the title's new game and store choices, a question's yes, the intro's ＯＫ, the store's rows
 	// (lottery, full game) and the first button of a two-button page, the lottery's next-page
-	// arrow, its single draw, the question's yes, the draw's skip button.
+	// arrow, its single draw, the question's yes and its other answer, the draw's skip button.
 	const string NewGame = "tap 480 286", Agree = "tap 590 363", Store = "tap 480 501", Ok = "tap 478 460", Lottery = "tap 478 341", FullGame = "tap 478 411",
-		Buy = "tap 478 411", NextPage = "tap 856 226", Draw = "tap 328 474", Yes = "tap 418 333", Skip = "tap 819 130";
+		Buy = "tap 478 411", NextPage = "tap 856 226", Draw = "tap 328 474", Yes = "tap 418 333", No = "tap 418 585", Skip = "tap 819 130";
 
 	// The store from the title, with a new game begun: asking to buy the full game goes to the store stand-in, which
 	// answers unpaid, so the trial stays and no points come; a draw on the lottery's second page
@@ -107,6 +108,30 @@ public class StoreTests
 			Assert.Contains(Field<string[]>(host, "item_nam_tbl")[app.generate_data[0]], app.code_put_work_str[0]);
 			Press(host, "tap 480 320");
 		}
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
+	// After a ふくびき draw the result names the prize whole, centred and without a stray code; the
+	// question to draw again labels its answers as what they do, and the way out spends no ticket.
+	[Fact]
+	public void AfterADrawTheResultNamesThePrizeAndTheWayOutSpendsNothing() => Isolated.Run(typeof(StoreTests), nameof(AfterADraw));
+
+	static void AfterADraw()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "store-test-" + Guid.NewGuid()));
+		Host host = OpenStore();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		global::Field.Call(host, "item_set", app, 479, 3);
+		foreach (string tap in new[] { Lottery, Lottery, NextPage, NextPage, Draw, Yes, Skip }) Press(host, tap);
+		string name = Regex.Escape(Field<string[]>(host, "item_nam_tbl")[app.generate_data[0]]);
+		Assert.Matches(new Regex(@"^\(47\d,240\) " + name + @"(\+\d+)?$", RegexOptions.Multiline), ScreenText.Read());
+		Press(host, "tap 480 320");
+		Assert.Contains("(478,231) 続けて、挑戦しますか？", ScreenText.Read());
+		Assert.Contains("(418,333) 挑戦する", ScreenText.Read());
+		Press(host, No);
+		Press(host, No);
+		Assert.Equal(0, app.selItm);
+		Assert.Equal(2, global::Field.Call(host, "item_get", app, 479));
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 

@@ -1014,7 +1014,8 @@ public partial class gameSystem
 
     /// <summary>
     /// Draws str from sta up to end at x,y. put_flg packs as in get_put_flg: bit 0 centres each
-    /// line on x, bits 8-11 pick the colour and bits 12-14 the bold style of code_string_draw.
+    /// line on x (x 0 on the screen's middle), bits 8-11 pick the colour and bits 12-14 the bold
+    /// style of code_string_draw.
     /// "%C" with a one- or two-digit colour, closed by '%' or not, switches the colour; any other
     /// '%' code of a capital letter and digits is skipped. '\n' starts a line line_h lower
     /// (font_size when 0). Only the first moji_max characters are drawn, which lets a message
@@ -1051,7 +1052,7 @@ public partial class gameSystem
             {
                 col = lcol;
                 put = lput;
-                px = ((put_flg & 1) != 0 && pass != 0) ? x - w / 2 : x;
+                px = ((put_flg & 1) != 0 && pass != 0) ? ((x != 0) ? x : 480) - w / 2 : x;
                 for (j = i; j <= k; j++)
                 {
                     bool code = j < k && str[j] == '%' && j + 1 < k && str[j + 1] >= 'A' && str[j + 1] <= 'Z';

@@ -2147,10 +2147,10 @@ public partial class gameSystem{
         }
         app.item_chk_cnt = 1;
         gatya_play(app, app.kakin_gatya_flg, out ret_wep_idx, false);
-        // A single weapon's result shows the weapon added under its name, as item_chk names one.
+        // A single weapon's result shows the weapon added under its name, its colour codes closed.
         if (app.kakin_gatya_mode == 0 && renzoku == 0 && ret_wep_idx >= 0)
         {
-            app.code_put_work_str[0] = get_have_wep_name_code(app, ret_wep_idx, 1);
+            app.code_put_work_str[0] = get_have_wep_name_code(app, ret_wep_idx, 0);
         }
         app.genCnt = 0;
         app.selItm = 5;
