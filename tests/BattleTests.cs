@@ -2,8 +2,9 @@ using System;
 using Xunit;
 
 // A battle of the first map, from the field through the host: walking into a symbol enemy starts
-// it; from the tile left of the start, the weak monster above (cell 4,2) falls to the attack
-// command (900,210), the strong one below (cell 4,8) beats the party and brings the game-over menu.
+// it; from the tile left of the start, the weak monster above (cell 4,2) falls to the third attack
+// command (900,210) and has struck the hero before it, the strong one below (cell 4,8) beats the
+// party and brings the game-over menu.
 public class BattleTests
 {
 	static gameSystem.GameLib Encounter(Host host, string key)
@@ -41,6 +42,7 @@ public class BattleTests
 		for (int i = 0; i < 60 && app.gamPha != 13; i++) host.Run("wait 2");
 		Assert.Equal(13, app.gamPha);
 		Assert.Equal(0, app.emy_active[0]);
+		Assert.True((int)Field.Call(host, "chr_para_get", app, 0, 6) < (int)Field.Call(host, "chr_para_get", app, 0, 8));
 	}
 
 	[Fact]

@@ -75,13 +75,15 @@ public class MenuTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
-	// Taking the weapon off in its slot's list (外す) lowers ATK on the screen.
+	// Taking the weapon off in its slot's list (外す) lowers ATK on the screen; the armour bought at
+	// shop 1 (item 220, the drum's row (480,400)), put on in the 防具 slot (174,469), raises DEF by 80.
 	[Fact]
 	public void EquippingChangesTheMembersStats() => Isolated.Run(typeof(MenuTests), nameof(Equip));
 
 	static void Equip()
 	{
 		Host host = Field.Entered();
+		Field.Run(host, "key UpArrow 10", "wait 10", "tap 480 260", "wait 5", "tap 480 300", "wait 10", "tap 480 280", "wait 10", "tap 480 400", "wait 10", "back", "wait 10", "back", "wait 10");
 		gameSystem.GameLib app = Open(host);
 		Field.Choose(host, 287, 154);
 		Assert.Contains("(444,569) 12", ScreenText.Read());
@@ -89,6 +91,11 @@ public class MenuTests
 		Field.Choose(host, 178, 242);
 		Assert.Equal(2, Field.Call(host, "chr_para_get", app, 0, 0));
 		Assert.Contains("ATK    (449,569) 2 ", ScreenText.Read());
+		Assert.Contains("DEF    (449,609) 2 ", ScreenText.Read());
+		Field.Choose(host, 174, 469);
+		Field.Choose(host, 217, 242);
+		Assert.Equal(220, app.scr_hensu[522]);
+		Assert.Contains("DEF    (444,609) 82", ScreenText.Read());
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 

@@ -15,23 +15,24 @@ public class ScreensTests
 		return host.Game.gameLibWork;
 	}
 
-	// One GP opens the MP cell: MP max rises by its 10 and the cell shows as open; the STR cell,
-	// 2 GP, is refused with none left, and an open cell is not bought twice.
+	// The villager's reward for quest 463 (accepted at the clerk) gives 2 GP. One opens the MP cell:
+	// MP max rises by its 10 and the cell shows as open; the STR cell, 2 GP, is refused with one
+	// left, and an open cell is not bought twice.
 	[Fact]
 	public void GpSpentOnAGrowthBoardCellRaisesTheMembersStat() => Isolated.Run(typeof(ScreensTests), nameof(GrowthBoard));
 
 	static void GrowthBoard()
 	{
 		Host host = Field.Entered();
+		Field.Run(host, "key UpArrow 10", "wait 3", "key RightArrow 20", "wait 3", "key UpArrow 2", "wait 5", "tap 776 498", "wait 10", "tap 147 322", "wait 5", "tap 332 333", "wait 5",
+			"tap 480 300", "wait 8", "back", "wait 8", "key DownArrow 2", "wait 5", "tap 776 498", "wait 10", "tap 480 300", "wait 10");
 		gameSystem.GameLib app = Open(host);
-		app.scr_hensu[26403] = 1;
 		Field.Choose(host, 801, 174);
-		Assert.Contains("GP 1  HP 51  MP 7", ScreenText.Read());
+		Assert.Contains("GP 2  HP 51  MP 7", ScreenText.Read());
 		Field.Choose(host, 480, 250);
 		Assert.Equal(17, Field.Call(host, "chr_para_get", app, 0, 9));
-		Assert.Contains("GP 0  HP 51  MP 17", ScreenText.Read());
+		Assert.Contains("GP 1  HP 51  MP 17", ScreenText.Read());
 		Assert.Contains("▶MP+10  1GP  済", ScreenText.Read());
-		app.scr_hensu[26403] = 1;
 		host.Run("tap 480 250");
 		host.Run("wait 5");
 		Field.Choose(host, 480, 300);

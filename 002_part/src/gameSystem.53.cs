@@ -422,8 +422,8 @@ public partial class gameSystem
             new short[] {0,0,0,0,10,0},new short[] {0,0,0,0,55,0},new short[] {0,0,0,0,100,0},new short[] {0,0,500,0,0,0},new short[] {0,0,0,0,-25,20},
             new short[] {0,0,0,0,25,25},new short[] {0,0,0,0,-10,0},new short[] {0,0,0,0,60,25},
         // all_stat_add reads 8 columns of the rows of items 100-399: no bonus in columns 6-7 and
-        // in the rows past the 119 above
-        }.Select(r => r.Concat(new short[2]).ToArray()).Concat(Enumerable.Range(0, 181).Select(n => new short[8])).ToArray();
+        // in the rows past the 119 above but the accessory 300 that shop 1 sells (INT +25%)
+        }.Select(r => r.Concat(new short[2]).ToArray()).Concat(Enumerable.Range(219, 181).Select(i => new short[]{ 0, 0, 0, 0, (short)(i == 300 ? 25 : 0), 0, 0, 0 })).ToArray();
     private short[] wep_str_tbl = new short[]
         {
             10,20,40,60,120,200,380,600,750,900,1200,
@@ -442,8 +442,8 @@ public partial class gameSystem
     // by item id 0-480 (have_item_list_err_chk): the name, and two description lines at 2 * id and 2 * id + 1
     private static string[] item_nam_tbl = Enumerable.Range(0, 481).Select(n => "アイテム" + n).ToArray();
     private static string[] item_setumei_tbl = Enumerable.Range(0, 962).Select(n => (n & 1) == 0 ? "アイテム" + (n >> 1) + "の説明" : "").ToArray();
-    // by item id 0-99: the price in gold at a shop, which buys the item back for half
-    private static int[] item_price_tbl = Enumerable.Range(0, 100).Select(n => (n + 1) * 20).ToArray();
+    // by item id 0-399: the price in gold at a shop, which buys the item back for half; the equipment 100-399 at 40
+    private static int[] item_price_tbl = Enumerable.Range(0, 100).Select(n => (n + 1) * 20).Concat(Enumerable.Repeat(40, 300)).ToArray();
 
 
     //==============================================================================
