@@ -56,6 +56,8 @@ public partial class gameSystem
         // locally under "data" instead of dl_fname.
         string fname = string.Format("{0}{1, 2:d2}_hs.bin", dl_fname, data_download_tbl[data_download_idx]);
         string local_fname = string.Format("{0}{1, 2:d2}_hs.bin", "data", data_download_tbl[data_download_idx]);
+        // local_fname names the parts below; the hash file keeps its name for chk_md5.
+        string hash_fname = local_fname;
         www_load_size = 0;
         photon_www_time_out = DateTime.Now;
         photon_www_time_out = photon_www_time_out.AddSeconds(10);
@@ -159,7 +161,7 @@ public partial class gameSystem
                             // matches the names written above, because local_fname equals fname
                             // for parts.
                             // A failed join or data not matching the hash fails; the next try fetches every part.
-                            if (down_file_write_link(path + out_name, 1, 10, path + fname_hs) < 0 || !chk_md5(path + fname_hs, path + string.Format("{0}{1, 2:d2}_hs.bin", "data", data_download_tbl[data_download_idx])))
+                            if (down_file_write_link(path + out_name, 1, 10, path + fname_hs) < 0 || !chk_md5(path + fname_hs, path + hash_fname))
                             {
                                 bdat_set(app, app.sys_save, Def.KEY_DIR_19, 0, 4);
                                 data_idx_save(app, app.sys_save, 0, 0, Def.SYS_KEY_BUTTON_ON);
