@@ -135,6 +135,29 @@ public class StoreTests
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
 
+	// With no game begun the work holds no weapon list, which counts as full: a draw on the first
+	// page shows the full list's screen, keeps the ticket and saves nothing; a tap returns to the page.
+	[Fact]
+	public void WithNoGameBegunADrawShowsTheFullListAndSpendsNothing() => Isolated.Run(typeof(StoreTests), nameof(NoGame));
+
+	static void NoGame()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "store-test-" + Guid.NewGuid());
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+		Host host = new Host();
+		host.Boot();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		host.Run("wait 10");
+		global::Field.Call(host, "AddTicket", app, 1);
+		foreach (string tap in new[] { Store, Store, Ok, Lottery, Lottery, Draw, Yes }) Press(host, tap);
+		Assert.Contains("(478,282) アイテムがいっぱいなので、これ以上", ScreenText.Read());
+		Assert.Equal(1, host.Game.GetTicket(app));
+		Assert.False(File.Exists(Path.Combine(dir, "savedata5")));
+		Press(host, "tap 480 320");
+		Assert.Equal(0, app.selItm);
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
+
 	// A new game begun (agreeing to the EULA), back to the title, the store opened and its intro taken.
 	static Host OpenStore()
 	{

@@ -2072,9 +2072,10 @@ public partial class gameSystem{
                 app.selItm = 9;
             }
         }
-        else if (app.selItm == 3)
+        else if (app.selItm == 3 || app.selItm == 6)
         {
-            if (back || (trg & (1L << KEY_DIR_2)) != 0L)
+            // The help closes on its key 16, the full list's screen on its key 14.
+            if (back || (trg & (1L << ((app.selItm == 3) ? KEY_DIR_2 : 14))) != 0L)
             {
                 app.selItm = 0;
             }
@@ -2143,6 +2144,12 @@ public partial class gameSystem{
         if (!pay)
         {
             dialog(app, (app.kakin_gatya_flg == 1) ? "所持しているふくびきチケットが足りません！" : "所持しているSEPが足りません！");
+            return;
+        }
+        // A prize that the held weapon list has no room for is not drawn: nothing is paid or saved.
+        if (get_have_wep_num(app) >= get_now_wep_have_max(app))
+        {
+            app.selItm = 6;
             return;
         }
         app.item_chk_cnt = 1;

@@ -391,7 +391,7 @@ public partial class gameSystem
 
 	//------------------------------------------------------------------------------------------
 	// Weapons that may be held, equipped ones included: the 150 entries of the held list
-	// (scr_hensu[1740..1889]), so add_have_wep_item always finds a free entry.
+	// (scr_hensu[1740..1889]). A work with no game begun holds 0 there, so it counts as full.
 	//------------------------------------------------------------------------------------------
 
 	private int get_now_wep_have_max( gameSystem.GameLib app ){
