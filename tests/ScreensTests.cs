@@ -190,7 +190,8 @@ public class ScreensTests
 	}
 
 	// Every page shown goes into the history, the opening's second page too, left 5 frames after it
-	// showed, and the villager's two pages; the history key opens it and back closes it.
+	// showed, and the villager's two pages under his name (\(N=14)), which his talk shows in the name
+	// window, the narration under none; the history key opens it and back closes it.
 	[Fact]
 	public void TheHistoryHoldsEveryPageShown() => Isolated.Run(typeof(ScreensTests), nameof(History));
 
@@ -199,9 +200,13 @@ public class ScreensTests
 		Host host = Field.Entered();
 		gameSystem.GameLib app = host.Game.gameLibWork;
 		for (int i = 0; i < 9; i++) Field.Run(host, "key RightArrow", "wait 1");
-		Field.Run(host, "tap 776 498", "wait 12", "tap 480 300", "wait 12", "tap 480 300", "wait 12", "key Z", "wait 12");
+		Field.Run(host, "tap 776 498", "wait 12");
+		Assert.Contains("(174,408) 村人", ScreenText.Read());
+		Field.Run(host, "tap 480 300", "wait 12", "tap 480 300", "wait 12", "key Z", "wait 12");
 		Assert.Equal(1, app.rireki_disp_flg);
+		Assert.Contains("(204,69) 旅立ちの朝がきた。", ScreenText.Read());
 		Assert.Contains("まずは村を歩いてみよう。", ScreenText.Read());
+		Assert.Contains("(140,133) 村人", ScreenText.Read());
 		Assert.Contains("やあ、旅の人。", ScreenText.Read());
 		Assert.Contains("南の出口から洞窟へ行けるよ。", ScreenText.Read());
 		Field.Run(host, "back", "wait 5");

@@ -9,10 +9,12 @@ public partial class gameSystem
 {
     // by character 0-7: scr_flg offset of the name (count byte, then up to 31 UTF-8 bytes), 6000-6255 used by nothing else
     private int[] name_flg_tbl = new int[]{ 6000, 6032, 6064, 6096, 6128, 6160, 6192, 6224 };
-    // names of characters 0-13: 0-6 the player's to change, the others fixed (spe_item_list names 8, 11, 13)
+    // names of characters 0-13: 0-6 the player's to change, the others fixed (spe_item_list names 8, 11, 13);
+    // 14-18 the speakers of field 8's messages (\(N=idx))
     private static string[] chr_name_tbl = new string[]{
         "キャラ0", "キャラ1", "キャラ2", "キャラ3", "キャラ4", "キャラ5", "キャラ6",
         "キャラ7", "キャラ8", "キャラ9", "キャラ10", "キャラ11", "キャラ12", "キャラ13",
+        "村人", "宿屋", "道具屋", "見張り", "鍛冶屋",
     };
     private int trppy_data_ana_ach_hidx;
     private int trppy_data_ana_ach_fidx;

@@ -512,7 +512,7 @@ public partial class gameSystem{
 		app.makParCnt=0;
 		app.set_par_flg=0;
 		app.name_kao_set_flg=0;
-		app.name_win_cod=999;
+		app.name_win_cod=app.name_win_idx=999;
 		app.name_win_cod_old=999;
 		app.next_clear_pos = -1;
 		app.yad_plate_flg=0;

@@ -652,7 +652,7 @@ public partial class gameSystem
 		}
 		if (app.scr_hensu[277] != 5) {
 			app.name_kao_set_flg = 0;
-			app.name_win_cod 	= 999;
+			app.name_win_cod 	= app.name_win_idx = 999;
 			app.name_win_cod_old 	= 999;
 		}
 
@@ -720,7 +720,9 @@ public partial class gameSystem
 	/// workshop in place of the page); ( ) holds
 	/// commands NAME=n1,n2,... (msg_cmd_get): F=flag,value and H=variable,value write through
 	/// scr_flg_set and scr_hensu_set, I=item,count gives an item (item_chk), A=character shows a hidden character (gchr_flg bit 32, as
-	/// the hero of a new game starts; gchr_visible_ctrl shows it), S=track,number plays through
+	/// the hero of a new game starts; gchr_visible_ctrl shows it), N=character names the speaker
+	/// (get_chr_name: scr_name_draw's window and the history's name line; 999 none, as a message
+	/// game's keys and an event's end leave it), S=track,number plays through
 	/// scr_snd_req,
 	/// J=label[,map,x,y,facing] jumps as msg_jmp_chk does, and Y=price[,label] is the inn: the
 	/// party is healed (all_ply_kaifuku) for the price in gold, or short of it jumps to the label. A message label ('\' and digits) or the
@@ -815,6 +817,8 @@ public partial class gameSystem
 			app.chrMakChk = true;
 		} else if (app.msg_cmd_str == "A" && app.msg_num_cnt >= 1) {
 			app.gchr_flg[app.msg_num[0]] &= ~KEY_DIR_18;
+		} else if (app.msg_cmd_str == "N" && app.msg_num_cnt >= 1) {
+			app.name_win_cod = app.name_win_idx = (short)app.msg_num[0];
 		} else if (app.msg_cmd_str == "I" && app.msg_num_cnt >= 2) {
 			app.item_chk_cnt = app.msg_num[1];
 			item_chk(app, app.msg_num[0], 1);
@@ -917,6 +921,7 @@ public partial class gameSystem
 				flg_eve_sys_set(app, app.scr_hensu[275]);
 			}
 			scr_eve_run = false;
+			app.name_win_cod = app.name_win_idx = 999;
 			app.scr_hensu[0] = 0;
 			app.scr_hensu[3] = 0;
 			app.scr_hensu[4] = 0;
