@@ -117,4 +117,24 @@ public class BattleTests
 		Assert.Equal(sp - 4, app.btl_chr_sp[0]);
 		Assert.True(app.btl_chr_hp[1] < hp);
 	}
+
+	[Fact]
+	public void TheWeakMonstersConditionRecordUsesItsSkillOnAMember() => Isolated.Run(typeof(BattleTests), nameof(Think));
+
+	// The weak monster's row of condition records (btl_mst_thk, set1_022 field 13) fires on its
+	// second turn: its skill 0, named in the battle's message, strikes the hero; the battle goes on
+	// to its end.
+	static void Think()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = Encounter(host, "UpArrow");
+		for (int i = 0; i < 300 && !ScreenText.Read().Contains("スキル0"); i++) host.Run(app.btl_pha == 2 ? "tap 900 210" : "wait 1");
+		int hp = app.btl_chr_hp[0];
+		Assert.Equal(2, app.btl_chr_turn[1]);
+		for (int i = 0; i < 50 && app.btl_pha == 4; i++) host.Run("wait 1");
+		Assert.True(app.btl_chr_hp[0] < hp);
+		for (int i = 0; i < 300 && app.btl_pha != gameSystem.KEY_DIR_5; i++) host.Run(app.btl_pha == 2 ? "tap 900 210" : "wait 1");
+		host.Run("wait 2");
+		Assert.Contains("戦闘に勝利した！", ScreenText.Read());
+	}
 }

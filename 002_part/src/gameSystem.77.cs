@@ -6,8 +6,9 @@ public partial class gameSystem {
     // is the one of field f. These are the monsters no map group holds.
     private int[] map_not_set_monster_tbl = Enumerable.Range(29, 273).ToArray();
     private int map_not_set_monster_tbl_cnt = 273;
-    // per monster, five skills: the skills 80-82 that no player group holds, -120 for none as btl_init sets
-    private short[][] monster_skill_tbl = Enumerable.Range(0, 302).Select(m => new short[] { 80, 81, 82, -120, -120 }).ToArray();
+    // per monster, five skills: the skills 80-82 that no player group holds, -120 for none as btl_init sets;
+    // monster 8 (the first map's weak one) has skill 0, which strikes a member, in place of 80
+    private short[][] monster_skill_tbl = Enumerable.Range(0, 302).Select(m => new short[] { (short)(m == 8 ? 0 : 80), 81, 82, -120, -120 }).ToArray();
     // random groups 0-28, group f of field f: monster f, 1 to 3 of them, no limited monster
     private static short[][] monster_group_tbl = Enumerable.Range(0, 29).Select(f => new short[] { (short)f, (short)f, (short)f, (short)f, 1, 3, -1, -1 }).ToArray();
     // per monster: image (emy_chr_img_tbl holds images 0-3), size kind, scale %, level, -, habitat point (field)

@@ -605,7 +605,9 @@ public partial class gameSystem
 	/// The battle (phase 34), a frame at a time over btl_pha: 0 makes the fighters and the turn
 	/// order, 5 runs the time bars to the next turn and ends the battle when a side has fallen, 2
 	/// takes a party member's command from the cockpit's keys, 4 plays an attack and applies it
-	/// (btl_act_end), KEY_DIR_5 shows the result and KEY_DIR_2 ends an escape. A fallen party
+	/// (btl_act_end), 30, 26 and 29 carry out a monster's condition record (a speech counted down,
+	/// its skill played as in 4, the turn order going on), KEY_DIR_5 shows the result and
+	/// KEY_DIR_2 ends an escape. A fallen party
 	/// (zenmetu_flg) gets the game-over menu, whose choice is carried out after its fade.
 	/// </summary>
 	private void pha_btl(GameLib app)
@@ -646,6 +648,16 @@ public partial class gameSystem
 		case 6:
 		case 7: btl_tag_sel_ctrl(app); break;
 		case 4: btl_act_ctrl(app); break;
+		case 26: btl_emy_skill_set(app); break;
+		case 29: app.btl_pha = 5; break;
+		case 30:
+			app.btlaniTime -= (short)(1f * ply_speed);
+			if (app.btlaniTime <= 0)
+			{
+				app.btlaniTime = 0;
+				btl_emy_event_set(app);
+			}
+			break;
 		case KEY_DIR_2: btl_end_set(app); return;
 		case KEY_DIR_5: btl_result_ctrl(app); return;
 		}
@@ -663,7 +675,8 @@ public partial class gameSystem
 
 	// The fighters: the party from its members' parameters, then the monsters of the group
 	// scr_hensu[317] from the monster table, in areas 5 on (area_emy_idx_tbl, where a target is
-	// chosen), each entered in the monster book; then the turn order.
+	// chosen), each entered in the monster book, its row of condition records (btl_mst_thk) the
+	// table's field 13; then the turn order.
 	private void btl_start_set(GameLib app)
 	{
 		int i, c, n = 0, lv = 0;
@@ -691,6 +704,7 @@ public partial class gameSystem
 				m = app.monster_dat_tbl[n];
 				app.btl_emy_no[n] = app.now_monster_group_tbl[i];
 				btl_chr_make(app, 1, m[6], m[6], m[7], m[7], m[8], m[8], m[9], m[9], m[10], m[11], m[12], m[0], 0, 0, m[1], 5 + n, app.btl_emy_lv[n], 0);
+				app.btl_mst_thk[n] = (short)m[19];
 				area_emy_idx_set(app, 5 + n, app.btl_chr_max - 1, m[1]);
 				monster_skill_tbl_set(app, n, app.btl_emy_no[n], 5);
 				mon_zukan_set(app, app.btl_emy_no[n], 0);
@@ -745,6 +759,11 @@ public partial class gameSystem
 			i = app.btl_act_que_tbl[0];
 			if (i >= app.btl_ply_max)
 			{
+				app.startbtlaniTime = 0;
+				if (btl_emy_event_set(app))
+				{
+					return;
+				}
 				app.btl_com_dat = 1;
 				app.btl_chr_flg[i] |= 2;
 				app.btl_pha = 4;
@@ -760,6 +779,36 @@ public partial class gameSystem
 				app.btl_pha = 2;
 			}
 		}
+	}
+
+	// The acting enemy's condition records (btl_mon_thk_tbl, its row btl_mst_thk): the first that
+	// fires is carried out by emy_event_chk (phase 30 a speech, 26 its skill, 29 its event over);
+	// false when none fires.
+	private bool btl_emy_event_set(GameLib app)
+	{
+		int act = app.btl_act_que_tbl[0];
+		sbyte[] ev = emy_think_chk(app, app.btl_ply_max, app.btl_emy_max, act - app.btl_ply_max, act);
+		if (ev[1] >= app.btl_emy_max)
+		{
+			return false;
+		}
+		emy_event_chk(app, ev[1], 1 + ev[0] * 6, 0);
+		return true;
+	}
+
+	// The skill that emy_event_chk committed for the acting enemy, played as a member's skill
+	// (btl_act_ctrl, command 2) on the target it chose, its name in the battle's message.
+	private void btl_emy_skill_set(GameLib app)
+	{
+		int act = app.btl_act_que_tbl[0];
+		app.skillIdxSta = app.btl_chr_skill[act];
+		btl_target_reset(app);
+		skl_target_set(app, app.btl_chr_skill_tag[act], skill_data_tbl[app.skillIdxSta][3]);
+		app.btl_com_dat = 2;
+		app.btlaniTime = KEY_DIR_SC_UP;
+		app.btl_pha = 4;
+		btl_msg_log_set(app, skill_name_tbl[app.skillIdxSta], string.Empty, -1);
+		app.btl_skl_msg_flg = true;
 	}
 
 	// A normal attack of the fighter at the head of the queue on tag (or the one target_reset

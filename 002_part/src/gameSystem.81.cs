@@ -7,8 +7,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 public partial class gameSystem {
 
-    // monster behaviour rows by btl_mst_thk: [0], then condition records of 6 up to a -1; row 0 has none
-    private short[][] btl_mon_thk_tbl = new short[][]{ new short[]{ 0 } };
+    // monster behaviour rows by btl_mst_thk: [0], then condition records of 6 up to a -1; row 0 has none,
+    // row 1 (the first map's weak monster) uses skill 0 (action 107) on its second turn (condition 11)
+    private short[][] btl_mon_thk_tbl = new short[][]{ new short[]{ 0 }, new short[]{ 0, 11, 2, 107, 0, 0, 0, -1 } };
     private short[] un_learning_skl_list = new short[]{};
     /// <summary>
     /// Per background: [0] is the layer count, then 10 values per layer: signed pattern count, base
