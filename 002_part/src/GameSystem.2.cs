@@ -1008,7 +1008,7 @@ public partial class gameSystem
 		}
 
 
-		window_draw(app, x, y, w, h, at, mo, 100);
+		window_draw(app, x, y, w, h, at, mo, co);
 
 		if (active)
 		{
