@@ -450,7 +450,7 @@ public partial class gameSystem
 						{
 							pos_sx *= -1;
 						}
-						app.scr_x += pos_sx + app.add_scr_y_work;
+						app.scr_x += pos_sx + app.add_scr_x_work;
 					}
 					if ((pos_sy + app.add_scr_y_work) <= max_worp)
 					{
