@@ -220,7 +220,7 @@ public partial class gameSystem {
 		Rect vert = cinfo.vert;
 		bool flipped = cinfo.flipped;
 		x += vert.x * sx;
-		y -= vert.y * sx;
+		y -= vert.y * sy;
 		x2 = x + vert.width * sx;
 		y3 = y - vert.height * sy;
 		FontStrReqPos fontStrReqPos = new FontStrReqPos();
@@ -724,7 +724,7 @@ public partial class gameSystem {
 			if (num == 0) {
 				cam_vec.y += 0.01f;
 				cam_vec.x += 0.01f;
-			} else if (num == 1) {
+			} else if (num == 2) {
 				cam_vec.x -= 0.01f;
 				cam_vec.y -= 0.01f;
 			}
