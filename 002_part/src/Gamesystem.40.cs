@@ -98,7 +98,7 @@ public partial class gameSystem
 					app.gchr_y[num] = app.gchr_object_y[num] = (short)((int)app.gchr_object_y[num] + (int)app.gchr_spd_y[num] / KEY_DIR_18);
 					if((int)app.gchr_spd_y[num] / KEY_DIR_18 == 0)
 					{
-						app.gchr_y[num] = (short)((int)app.ply_act_mov_pos[arrIdx + 1] - (int)app.gchr_atr_size_y[num] / 2);
+						app.gchr_y[num] = (short)((int)app.ply_act_mov_pos[arrIdx + 1] - ((int)app.gchr_atr_size_y[num] - 1));
 					}
 					if(num < 2)
 					{
