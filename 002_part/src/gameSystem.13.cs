@@ -112,7 +112,7 @@ public partial class gameSystem
                     // the check below.
                     app.efe_draw_flg = 0;
                 }
-                if (app.efe_end_next_pha != 0)
+                if (app.efe_end_next_pha != 0 && app.efe_end_next_pha != -1)
                 {
                     app.gamPha = app.efe_end_next_pha;
                     app.efe_end_next_pha = -1;
@@ -1157,7 +1157,7 @@ public partial class gameSystem
                 {
                     online = csr[1];
                     csr[1] += dsp_max;
-                    if (csr[1] > max)
+                    if (csr[1] >= max)
                     {
                         csr[1] = 0;
                         csr[0] = csr[0] % dsp_max;
