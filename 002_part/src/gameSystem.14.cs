@@ -38,7 +38,7 @@ public partial class gameSystem{
         int f_get = tbox_data[i+1];					//アイテム取得フラグ
         int item   = tbox_data[i+2];					//アイテムＩＤ
         // Only records with a nonzero flag or item, placed on a real map (not -1), count toward
-        // the overall total. Every record still gets a slot and a per-map count.
+        // the overall total. Every record still gets a slot; records on a real map get a per-map count.
         if(f_get != 0 || item != 0) {
           if(mapno != -1)
             tbox_all_box_cnt++;		//マップ宝箱全数カウンタ
@@ -48,14 +48,14 @@ public partial class gameSystem{
         // 15.
         if(mapno >= 100) 
           mapno %= 100;
-        if(map_item_max_sum[mapno] == -1) {
+        if(mapno >= 0 && map_item_max_sum[mapno] == -1) {
           // Round the running slot count up to a multiple of 8 so each map's boxes start on a
           // fresh 8-slot boundary, e.g. a map whose first box arrives at cnt 3 starts at 8, and
           // one arriving at 13 starts at 16. Only the first record seen for a map sets its start.
           cnt = (cnt+7)/8*8;
           map_item_max_sum[mapno] = cnt;
         }
-        if(mapno < map_item_max_tbl.Length)
+        if(mapno >= 0 && mapno < map_item_max_tbl.Length)
           map_item_max_tbl[mapno] = map_item_max_tbl[mapno]+1;
         i += KEY_DIR_1;
         sum++;
@@ -337,14 +337,14 @@ public partial class gameSystem{
           ply_stat_one_draw(app, dx, dy, i, 5, act);
           if(key_req == 1) {
             if(ofs_mode == 0)
-              sys_key_req(KEY_DIR_13 + i, dx + screen_ofx, dy + screen_ofy, 160, 174, 1, 2);
+              sys_key_req(KEY_DIR_13 + i, dx + screen_ofx, dy + screen_ofy, 174, 106, 1, 2);
             else
-              sys_key_req(KEY_DIR_13 + i, dx, dy, 160, 174, 1, 2);
+              sys_key_req(KEY_DIR_13 + i, dx, dy, 174, 106, 1, 2);
           } else if(key_req == 2) {
             if(ofs_mode == 0)
-              sys_key_req(KEY_DIR_14 + i, dx + screen_ofx, dy + screen_ofy, 160, 174, 1, 2);
+              sys_key_req(KEY_DIR_14 + i, dx + screen_ofx, dy + screen_ofy, 174, 106, 1, 2);
             else
-              sys_key_req(KEY_DIR_14 + i, dx, dy, 160, 174, 1, 2);
+              sys_key_req(KEY_DIR_14 + i, dx, dy, 174, 106, 1, 2);
           }
         }
       } else if(mode == 1) {
