@@ -673,11 +673,11 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Appends without a duplicate check, up to a count of 700.
+    /// Appends without a duplicate check, up to a count of 400.
     /// </summary>
     private void have_item_list_add(GameLib app, int item_no)
     {
-        if (app.scr_hensu[1302] < 700)
+        if (app.scr_hensu[1302] < 400)
         {
             int cnt = (int)app.scr_hensu[1302];
             app.scr_hensu[1303 + cnt] = (short)item_no;
