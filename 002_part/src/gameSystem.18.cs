@@ -847,10 +847,10 @@ public partial class gameSystem{
 					dat = bskill_pw_get(app, chr, skl_no, Int32.Parse(str.Substring(i + 1, bpos - 1)), 0, 0);
 				}
 				s += get_str_large_num(app, dat, 1);
-				// Jumps past the closing marker and makes it the new copy start. Example: "Heals
-				// &30& HP" gives "Heals " + the text for 30 + " HP", and i moves from 6 to 10.
-				i = i + bpos + 1;
-				bpos = i;
+				// Moves to the closing marker and makes the character after it the new copy start. Example: "Heals
+				// &30& HP" gives "Heals " + the text for 30 + " HP", and i moves from 6 to 9.
+				i = i + bpos;
+				bpos = i + 1;
 			} else if(str[i] == '$') {
 					if (bpos != 0) {
 						s += str.Substring(bpos, i - bpos);
@@ -869,8 +869,8 @@ public partial class gameSystem{
 					dat = 0;
 				}
 				s += spe_skill_setumei_add(app,skl_no,dat);
-				i = i + bpos + 1;
-				bpos = i;
+				i = i + bpos;
+				bpos = i + 1;
 			}
 		}
 		// Copies the tail after the last marker; i equals slen here.
