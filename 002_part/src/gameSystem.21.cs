@@ -433,6 +433,7 @@ public partial class gameSystem
 			if (start >= 0) {
 				r = 1;
 				f = 0;
+				sb.Length = 0;
 				do {
 					c = get_scr_code(app, start + r, 0);
 					if (c >= KEY_DIR_SHARP && c <= 57) {
