@@ -279,11 +279,6 @@ public partial class gameSystem
 			{
 				rmax = 1;
 			}
-			// With rmax 1 every roll is 0, so a rnot of 0 would make the loop below never end.
-			if (rmax == 1 && rnot == 0)
-			{
-				rnot = -1;
-			}
 			if (rnot == -2)
 			{
 				if (typ == 0)
@@ -294,6 +289,11 @@ public partial class gameSystem
 				{
 					rnot = (int)(app.scr_hensu[ridx] & 65535);
 				}
+			}
+			// With rmax 1 every roll is 0, so a rnot of 0 would make the loop below never end.
+			if (rmax == 1 && rnot == 0)
+			{
+				rnot = -1;
 			}
 			int value;
 			do
