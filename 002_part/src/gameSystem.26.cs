@@ -204,10 +204,9 @@ public partial class gameSystem
                             sys_key_req(10, x, y, (get_sys_image_size(0,0)+KEY_DIR_26)*key_zoom/100, (get_sys_image_size(0,1)+KEY_DIR_26)*key_zoom/100, 1, 2);
                         }
 
-                        // Resets the fade value at the end of each visible pass. Layouts 3 and 4
+                        // Layouts 3 and 4 reset the fade value and
                         // draw the remaining buttons at full scale.
-                        app.cock_draw_alpha = 100;
-                        if(app.sys_save[KEY_DIR_14] > 2) scale = 100;
+                        if(app.sys_save[KEY_DIR_14] > 2) { app.cock_draw_alpha = 100; scale = 100; }
 
                         if(kakin_taiken_flg) {
                             x = 110 - screen_ofx + menu_ofs_x;
