@@ -292,9 +292,12 @@ public partial class gameSystem{
                                     ofs_y + KEY_DIR_SC_UP, 80, 80, 0
                                 );
 
-                                draw_ptn_sub(app, item[i * 2 + 1], 480 + str_getWidth(str) / 2 + 10,
-                                    ofs_y + KEY_DIR_SC_UP, 80, 80, 0
-                                );
+                                if (i * 2 + 1 < item.Length)
+                                {
+                                    draw_ptn_sub(app, item[i * 2 + 1], 480 + str_getWidth(str) / 2 + 10,
+                                        ofs_y + KEY_DIR_SC_UP, 80, 80, 0
+                                    );
+                                }
                             }
                         }
                     }
