@@ -1233,8 +1233,8 @@ public partial class gameSystem {
 		sbyte top_obj_on;
 
 		top_obj_on = 0;
-		// Non-positive values skip the area lookup and reset the type to 0.
-		if( app.scr_hensu[299] <= 0 ) {
+		// Non-positive values and 99 skip the area lookup and reset the type to 0.
+		if( app.scr_hensu[299] <= 0 || app.scr_hensu[299] == 99 ) {
 			if( app.scr_hensu[299] == 99 ) {
 				app.map_top_obj_on = 0;
 			}else {
