@@ -437,7 +437,7 @@ public partial class gameSystem {
 			ii += (dat * 100);
 			ret = app.shop_buy_num_list[ii];
 			
-			for( kk = ii; kk < app.shop_price_list[dat]-1; kk++ )
+			for( kk = ii; kk < (dat * 100) + app.shop_price_list[dat]-1; kk++ )
 			{
 				app.shop_buy_num_list[kk] = app.shop_buy_num_list[kk+1];
 			}
