@@ -1201,7 +1201,7 @@ public partial class gameSystem
 	{
 		int p;
 
-		if (num == 0)
+		if ((num == 0) || (app.scr_flg[159] == (sbyte)0))
 		{
 			return;
 		}
@@ -1229,8 +1229,7 @@ public partial class gameSystem
 			// from a plain on.
 			if(app.scr_flg[i] == 1)
 			{
-				num = (srnd(app) % num) + 100;
-				app.scr_flg[i] = (sbyte)num;
+				app.scr_flg[i] = (sbyte)((srnd(app) % num) + 100);
 			}
 		}
 	}
