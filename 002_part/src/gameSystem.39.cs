@@ -71,6 +71,7 @@ public partial class gameSystem
 				speed = 0;
 			}
 			code = (sbyte)app.gchr_old_move[num];
+			dirCode = code;
 		}
 		app.gchr_spd[num] = (short)speed;
 		app.gchr_move_muki[num] = (sbyte)((byte)code & 15);
@@ -615,7 +616,7 @@ public partial class gameSystem
 			{
 				step = spd * 65536;
 			}
-			if (app.chg_key_flg != 0L || ((app.ply_efe_num >= 3 || app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0))
+			if (app.chg_key_flg != 0L || ((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0))
 			{
 			}
 			else if (diffFx != 0 && diffFy != 0)
