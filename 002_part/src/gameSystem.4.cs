@@ -839,7 +839,7 @@ public partial class gameSystem
 			wy = oy;
 			for (j = spy; j < ey; j++)
 			{
-				if ((app.map_ex_data[i][j] & 63) != 255)
+				if ((app.map_ex_data[i][j] & 255) != 255)
 				{
 					// The overlay sprite number is 3032 plus the low 6 bits of map_ex_data. Each
 					// sprite uses four consecutive all_ptn entries, masked to 16 bits.
