@@ -714,11 +714,11 @@ public partial class gameSystem
 		int spd = 0;
 		// Even directions use x and odd directions use y. A result of 0 means no correction, so a
 		// pos of exactly 60 also reads as none.
-		if(cod == 0 && (app.gchr_move_muki[num] & 1) == 1){
+		if(cod == 0 && (app.gchr_move_muki[num] & 1) == 0){
 			if(pos - app.gchr_x[num] > 0){
 				spd = pos - 60;
 			}
-		} else if(cod == 1 && (app.gchr_move_muki[num] & 1) == 0){
+		} else if(cod == 1 && (app.gchr_move_muki[num] & 1) == 1){
 			if(pos - app.gchr_y[num] > 0){
 				spd = pos - 60;
 			}
