@@ -282,7 +282,10 @@ public partial class gameSystem
         if (var_s2 > 0)
         {
             if (soubi_status_chk(app, app.plyIdx, 53248) == 0)
+            {
                 var_s2 = 0;
+                app.spike_time = 0;
+            }
             else
             {
                 var_s2--;
