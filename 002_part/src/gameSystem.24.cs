@@ -164,7 +164,7 @@ public partial class gameSystem
                             else if (app.scr_hensu[3] == gameSystem.KEY_DIR_26)
                             {
                                 //船停留位置再セット2016/05/20
-                                app.gchr_muki[999] = app.scr_flg[gameSystem.KEY_DIR_17] = app.gchr_muki[app.chr_mov_num];
+                                app.scr_flg[gameSystem.KEY_DIR_17] = app.gchr_muki[app.chr_mov_num];
                                 world_ride_pos_set(app, 2, 2, app.scr_flg[gameSystem.KEY_DIR_17]);
                             }
                             else

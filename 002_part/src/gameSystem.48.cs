@@ -165,8 +165,8 @@ public partial class gameSystem
                        app.air_ship_ofy = 0;
                        app.scr_flg[KEY_DIR_17] = 3;
                        app.scr_flg[65] = 1;
-                       app.scr_hensu[95] = app.gchr_x[999] = app.gchr_x[app.plyIdx] = (short)(rikka_jump_pos_tbl[work][0]*60);
-                       app.scr_hensu[96] = app.gchr_y[999] = app.gchr_y[app.plyIdx] = (short)(rikka_jump_pos_tbl[work][1]*60);
+                       app.scr_hensu[95] = app.gchr_x[app.plyIdx] = (short)(rikka_jump_pos_tbl[work][0]*60);
+                       app.scr_hensu[96] = app.gchr_y[app.plyIdx] = (short)(rikka_jump_pos_tbl[work][1]*60);
                        world_flg_ride_map_set(app,3,1);
                        world_ride_pos_set(app,2,0,app.scr_hensu[95]);
                        world_ride_pos_set(app,2,1,app.scr_hensu[96]);
