@@ -375,7 +375,7 @@ public partial class gameSystem
         }
         else
         {
-            IdrawImageNumCut(app.all_idx[ptn], cx, cy, app.all_ptn[pp], app.all_ptn[pp + 1], cwh, cht);
+            IdrawImageNumCut(app.all_idx[ptn], cx, cy, app.all_ptn[pp] + (cx - x), app.all_ptn[pp + 1] + (cy - y), cwh, cht);
         }
     }
 
