@@ -548,7 +548,7 @@ public partial class gameSystem {
 				tmp = get_equ_wep_atk(app, chr_idx, 0);
 				draw_kazu_str_sub(app, tmp, 1, dmy_x + 266, dmy_y + 161 + 360 - 60, 1, 8, 22);
 				drawString_sub(app, "ＤＥＦ", dmy_x + 8, dmy_y + 161 + 400 - 60, 8);
-				tmp = app.scr_hensu[490 + chr_idx] + app.scr_hensu[570 + chr_idx] + app.scr_hensu[944 + chr_idx];
+				tmp = app.scr_hensu[490 + chr_idx] + app.scr_hensu[570 + chr_idx] + app.scr_hensu[944 + chr_idx] + app.scr_hensu[976 + chr_idx];
 				// Armor ids 220 and up add table defense; id 225 reads amr_def_tbl[5].
 				if (app.scr_hensu[522 + chr_idx] >= 220) {
 					tmp += amr_def_tbl[app.scr_hensu[522 + chr_idx] - 220];

@@ -66,15 +66,15 @@ public partial class gameSystem
         switch (this.GetSkillLevel(app, chr, id))
         {
             case 0:
-                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 1, 1);
+                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id * 3) + 1, 1);
                 break;
             case 1:
-                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 1, 0);
-                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 1 + 1, 1);
+                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id * 3) + 1, 0);
+                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id * 3) + 1 + 1, 1);
                 break;
             case 2:
-                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 1 + 1, 0);
-                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id) + 2 + 1, 1);
+                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id * 3) + 1 + 1, 0);
+                sint_bit_set(app, app.scr_hensu, (3229 + chr * 32), 32, (id * 3) + 2 + 1, 1);
                 break;
         }
 
@@ -1086,7 +1086,7 @@ public partial class gameSystem
 
         sub_window_draw(app, x + 110 + 148, y + 20 + (40), 138, 1);
         drawString_sub(app, "DEF", x + 110 + 148 + 10 - 4, y + 20 + 4 + 40, 8);
-        a = app.scr_hensu[chr + 490] + app.scr_hensu[chr + 570] + app.scr_hensu[chr + 944];
+        a = app.scr_hensu[chr + 490] + app.scr_hensu[chr + 570] + app.scr_hensu[chr + 944] + app.scr_hensu[chr + 976];
         // Armour ids start at 220. Lower values, including -1 for empty, add no table defence.
         if (app.scr_hensu[522 + chr] >= 220)
         { //0xdc
