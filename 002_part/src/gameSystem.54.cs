@@ -182,7 +182,9 @@ public partial class gameSystem
     private string GetWeaponName(GameLib app, int ID, int index)
     {
         var atk = get_have_wep_atk(app, index, 2);
-        return atk == 0 ? item_nam_tbl[ID] : $"{item_nam_tbl[ID]}+{get_have_wep_atk(app, index, 2)}";
+        // index is a held weapon's slot at scr_hensu[1740]; its low byte plus 100 is the item id.
+        var name = item_nam_tbl[(app.scr_hensu[1740 + index] & 0xff) + 100];
+        return atk == 0 ? name : $"{name}+{get_have_wep_atk(app, index, 2)}";
     }
 
     private string GetWeaponATK(GameLib app, int ID, int index)
