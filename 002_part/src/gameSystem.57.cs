@@ -130,7 +130,7 @@ public partial class gameSystem
                     i = 10;
                 }
             }
-            if (i >= 10)
+            if (i < 10)
             {
                 return;
             }
@@ -152,10 +152,10 @@ public partial class gameSystem
 
         else if (size == 2)
         {
-            for (int i = 0; i < 9; i++)
-            {
-                app.area_emy_idx_tbl[i] = (sbyte)(idx);
-            }
+            app.area_emy_idx_tbl[area] = (sbyte)(idx);
+            app.area_emy_idx_tbl[area + 1] = (sbyte)(idx);
+            app.area_emy_idx_tbl[area + 3] = (sbyte)(idx);
+            app.area_emy_idx_tbl[area + 4] = (sbyte)(idx);
         }
         else if (size == 3)
         {
