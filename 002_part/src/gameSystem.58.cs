@@ -1459,17 +1459,17 @@ public partial class gameSystem{
             for(int loop = 0; loop < app.btl_ply_max; loop++) {
                 if(app.btl_chr_alpha[loop]!=0) {
                     if((app.btl_chr_flg[loop]&524288)==0) {
-                        g3d_col_set_chr(app, app.btl_act_que_tbl[0],
-                                        app.btl_chr_col[app.btl_act_que_tbl[0],0],
-                                        app.btl_chr_col[app.btl_act_que_tbl[0],1],
-                                        1.0f,
+                        g3d_col_set_chr(app, loop,
+                                        app.btl_chr_col[loop,0],
+                                        app.btl_chr_col[loop,1],
+                                        app.btl_chr_col[loop,2],
                                         1.0f, 0);
                     } else {
-                        g3d_col_set_chr(app, app.btl_act_que_tbl[0],
-                                        app.btl_chr_col[app.btl_act_que_tbl[0],0],
-                                        app.btl_chr_col[app.btl_act_que_tbl[0],1],
-                                        0.0f,
-                                        1.0f, 0);
+                        g3d_col_set_chr(app, loop,
+                                        app.btl_chr_col[loop,0],
+                                        app.btl_chr_col[loop,1],
+                                        app.btl_chr_col[loop,2],
+                                        0.0f, 0);
                     }
                     // Same position reset and rotation rule as btl_alpha_pos_reset, applied during
                     // phase 6.
