@@ -52,7 +52,7 @@ public partial class gameSystem
 				}
 				app.dam_ref_flg = true;
 			}
-			if (app.ref_dam_pt != 0)
+			else if (app.ref_dam_pt != 0)
 			{
 				// The value is negated before damage_counter_stop and negated back after it. It is
 				// then cleared so it cannot be applied twice.
