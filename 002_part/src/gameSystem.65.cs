@@ -173,8 +173,8 @@ public partial class gameSystem
     }
     
     /// <summary>
-    /// Returns 1 on the first set bit among bits 1 to 156 of the character's block at 3229 + cha *
-    /// KEY_DIR_18, otherwise 0.
+    /// Returns 1 when bit skill_no + 1 among bits 1 to 156 of the character's block at 3229 + cha *
+    /// KEY_DIR_18 is set, otherwise 0.
     /// </summary>
     private int cha_skill_master_chk(GameLib app, int cha, int skill_no)
     {
@@ -182,7 +182,7 @@ public partial class gameSystem
 
         for (a = 0; a < 156; a++)
         {
-            if (sint_bit_get(app, app.scr_hensu, 3229 + cha * KEY_DIR_18, KEY_DIR_18, a + 1) != 0)
+            if (a == skill_no && sint_bit_get(app, app.scr_hensu, 3229 + cha * KEY_DIR_18, KEY_DIR_18, a + 1) != 0)
             {
                 b = 1;
                 break;
