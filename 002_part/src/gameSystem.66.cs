@@ -272,7 +272,7 @@ public partial class gameSystem{
 								((int)(app.btl_chr_height[app.req_dam_tbl[i][0]]* app.btl_chr_scale[app.req_dam_tbl[i][0], 1]) >> 1) - screen_ofy;
 							//空中の場合の補正
 							if( (app.btl_chr_flg2[app.req_dam_tbl[i][0]]&0x02000000) != 0 ){
-								y = pos_y_get(app,app.req_dam_tbl[i][0],app.btl_chr_down_y[app.req_dam_tbl[i][0]]) -(app.btl_chr_height[app.req_dam_tbl[i][0]]/2);
+								y = pos_y_get(app,app.req_dam_tbl[i][0],app.btl_chr_down_y[app.req_dam_tbl[i][0]]) -(app.btl_chr_height[app.req_dam_tbl[i][0]]/2) - screen_ofy;
 							}
 							
 							hit_type = app.req_dam_tbl_num[i];
