@@ -312,7 +312,7 @@ public partial class gameSystem {
 //add 2016/05/11↑
 					if( ( app.btl_chr_stat[i] & 1059840 ) == 0 &&
 						( app.btl_chr_flg[i] & 17301540 ) == 0 &&
-						app.btl_chr_hp[idx] > 0 &&
+						app.btl_chr_hp[i] > 0 && app.btl_chr_hp[idx] > 0 &&
 						( app.btl_chr_flg3[idx] & 8192 ) == 0 ) {			//かばわれてる最中でないこと
 						// Only players are scanned, and the lowest index that qualifies wins. The
 						// method returns -1 when none qualifies.
