@@ -308,10 +308,10 @@ public partial class gameSystem
 				// Even facings move along x and odd ones along y. For example, facing 2 with
 				// worpWalk 8 adds 120 to x. worpWalk below 4 gives no shift.
 				if( (muki & 1) == 0 ) {
-					x += (short)( ((muki -1) *(app.worpWalk/4)) *60 );
+					x += (short)( (((muki & 2) -1) *(app.worpWalk/4)) *60 );
 					app.gchr_old_x[ num ] = app.gchr_object_x[ num ] = app.gchr_x[ num ] = x;
 				} else {
-					y += (short)( ((2-muki) *(app.worpWalk/4)) *60 );
+					y += (short)( ((1-(muki & 2)) *(app.worpWalk/4)) *60 );
 					app.gchr_old_y[ num ] = app.gchr_object_y[ num ] = app.gchr_y[ num ] = y;
 				}
 			} else if( worp_flg != 0 ) {
