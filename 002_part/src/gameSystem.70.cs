@@ -952,6 +952,10 @@ public partial class gameSystem
                 break;
             }
         }
+        if (ii == 0)
+        {
+            app.btl_act_que_tbl[0] = (Int16)idx;
+        }
     }
     /// <summary>
     /// Inflicts random ailments on one fighter. mode selects how many choices are in the pool and
