@@ -626,8 +626,8 @@ public partial class gameSystem
 				// Integer maths truncates at each step, so chained factors are not one combined
 				// percentage. With scr_flg[140] == 2, def 100 becomes 110 and then 101, not 101.2;
 				// otherwise 100 becomes 70 and then 65.
-				hp = hp * 120 / 100;
-				hpmax = hpmax * 120 / 100;
+				hp = (int)System.Math.Min((long)hp * 120 / 100, 99999999L);
+				hpmax = (int)System.Math.Min((long)hpmax * 120 / 100, 99999999L);
 				if (def != -1)
 				{
 					def = def * 110 / 100;
@@ -668,8 +668,8 @@ public partial class gameSystem
 			}
 			if (app.scr_flg[96] != 0)
 			{
-				hp = hp * 200 / 100;
-				hpmax = hpmax * 200 / 100;
+				hp = (int)System.Math.Min((long)hp * 200 / 100, 99999999L);
+				hpmax = (int)System.Math.Min((long)hpmax * 200 / 100, 99999999L);
 				str = str * 120 / 100;
 			}
 			// Random starting action-queue time: enemies use srnd % 2 and everyone else uses srnd
