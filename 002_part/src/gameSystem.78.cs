@@ -206,7 +206,7 @@ public partial class gameSystem {
 									}
 									else {
 										app.steal_msg[(int)app.steal_msg_idx] = string.Format("{0}を盗んだ", gameSystem.item_nam_tbl[(int)app.steal_item_no[(int)app.steal_msg_idx]]);
-										this.medal_add(app, this.get_have_item_num(app, 49, 0, 0) + 1, ans);
+										this.medal_add(app, 1, ans);
 									}
 								}
 								else if ((int)app.steal_item_no[(int)app.steal_msg_idx] == 93 || (int)app.steal_item_no[(int)app.steal_msg_idx] == 94) {
