@@ -330,7 +330,7 @@ public partial class gameSystem
                     {
                         app.gchr_x[num] = app.move_pos_x[num5][app.move_pos_idx[num5]];
                         app.gchr_y[num] = app.move_pos_y[num5][app.move_pos_idx[num5]];
-                        if (app.move_muki[num5][app.move_pos_idx[num5]] != 127)
+                        if (app.move_muki[num5][app.move_pos_idx[num5]] != 127 && app.move_muki[num5][app.move_pos_idx[num5]] != -1)
                         {
                             // hack 向きを変えない
                             app.gchr_muki[num] = app.move_muki[num5][app.move_pos_idx[num5]];
@@ -495,7 +495,7 @@ public partial class gameSystem
                             gchr_visible_ctrl(app, num, 0, 1);
                             num14 = 1;
                         }
-                        else
+                        else if (num24 != 255)
                         {
                             app.gchr_muki[num] = app.move_muki[num5][app.move_pos_idx[num5]];
                             if (app.gchr_s_chr[num] == -1 || (num24 != -1 && num24 != 127))
@@ -557,7 +557,10 @@ public partial class gameSystem
                         if ((app.move_flg_clr[num5][app.move_pos_idx[num5]] & 32L) != 0L)
                         {
                             app.gchr_s_chr[num] = 99;
-                            app.gchr_muki[num] = app.move_muki[num5][app.move_pos_idx[num5]];
+                            if (app.move_muki[num5][app.move_pos_idx[num5]] != -1)
+                            {
+                                app.gchr_muki[num] = app.move_muki[num5][app.move_pos_idx[num5]];
+                            }
                             app.gchr_move_muki_dir[num] = 0;
                             gchr_visible_ctrl(app, num, 1, 2);
                         }
