@@ -1201,7 +1201,7 @@ public partial class gameSystem
 			{
 				chr_btl_animation_all_stop(app, i, -1);
 				GSYS.cobj_data_obj[i].transform.rotation = new Quaternion(0, 0, 0, 0);
-				GSYS.cobj_data_obj[i].transform.position.Set(0, 0, 0);
+				GSYS.cobj_data_obj[i].transform.position = new Vector3(0, 0, 0);
 				g3d_del_req(GSYS.cobj_data_obj[i]);
 				an = GSYS.cobj_data_obj[i].GetComponentsInChildren<Animator>();
 				foreach (Animator am in an) am.cullingMode = AnimatorCullingMode.CullCompletely;
