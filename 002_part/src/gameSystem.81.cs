@@ -133,6 +133,7 @@ float x_mv,y_mv;
 		if(buf_kouka_chk!=0){
 			para_chg_dat_set(app,app.btl_act_que_tbl[0],buf_kouka_chk,buf_num,0,5,8,11,KEY_DIR_11,1);
 			two_draw_flg=1;
+			buf_num+=6;
 		}
 	}
 	if(app.btl_chr_add_agl[(int)app.btl_act_que_tbl[0]]!=KEY_DIR_11 || app.btl_chr_add_str[(int)app.btl_act_que_tbl[0]]!=KEY_DIR_11 || app.btl_chr_add_def[(int)app.btl_act_que_tbl[0]]!=KEY_DIR_11 || app.btl_chr_add_mnd[(int)app.btl_act_que_tbl[0]]!=KEY_DIR_11){
