@@ -606,7 +606,7 @@ public partial class gameSystem
 			}
 			if(n != -1){
 				clearCharBustupPosition(chr);
-				if(app.bupImg[pos] == chr){
+				if(chkBustupChr(app, chr, -1) != -1){
 					chr = 0;
 				}
 			}
@@ -1150,9 +1150,9 @@ public partial class gameSystem
 				// S
 				case 3:
 					// 文字はRGBを乗算で計算
-					col = getRGBColorCalc(col, rgb);
-					cols = getRGBColorCalc(cols, rgb);
-					drawLayoutStr(app, li, lir, ref rect, sca, col, cols, dtype, zoomX);
+					int scol = getRGBColorCalc(col, rgb);
+					int scols = (cols != 0x000000) ? getRGBColorCalc(cols, rgb) : cols;
+					drawLayoutStr(app, li, lir, ref rect, sca, scol, scols, dtype, zoomX);
 					break;
 				// B
 				case 4:
