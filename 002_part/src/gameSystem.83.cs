@@ -824,7 +824,7 @@ public partial class gameSystem
 
 			try
 			{
-				fileStream = new FileStream(mem_path + fileName, FileMode.OpenOrCreate, FileAccess.Write);
+				fileStream = new FileStream(mem_path + fileName, FileMode.Create, FileAccess.Write);
 				fileStream.Write(byteData, 0, len);
 			}
 			catch (Exception e)
@@ -945,7 +945,7 @@ public partial class gameSystem
 
 			try
 			{
-				fileStream = new FileStream(mem_path + fileName, FileMode.OpenOrCreate, FileAccess.Write);
+				fileStream = new FileStream(mem_path + fileName, FileMode.Create, FileAccess.Write);
 				fileStream.Write(byteData, 0, len);
 			}
 			catch (Exception e)
