@@ -298,8 +298,8 @@ public partial class gameSystem {
 								Glb.Wk.touch_particle.make_particle(mv_x, mv_y, 0, 499.9f);
 							}
 
-							set_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
-							if (touch.phase == TouchPhase.Began)
+							if (key_newidx[i] != -1) set_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
+							if (touch.phase == TouchPhase.Began && key_newidx[i] != -1)
 							{
 								set_first_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
 							}
@@ -347,7 +347,7 @@ public partial class gameSystem {
 								if (old_mv_x[key_newidx[j]] == -1) continue;
 
 								//キータッチデータのはずっと渡されている値があるらしいので、それで渡されてないやつを探し出し
-								onTouchEventSub(key_newidx[j], old_mv_x[j], old_mv_y[j], 1);
+								onTouchEventSub(key_newidx[j], old_mv_x[key_newidx[j]], old_mv_y[key_newidx[j]], 1);
 
 								//キーを使ったカウンタを進める
 								tile--;
@@ -359,12 +359,12 @@ public partial class gameSystem {
 							idx = key_newidx[type];
 							if (idx != -1 && old_mv_x[idx] != -1)
 							{
-								onTouchEventSub(idx, old_mv_x[type], old_mv_y[type], 1);
+								onTouchEventSub(idx, old_mv_x[idx], old_mv_y[idx], 1);
 							}
 						}
 
 
-						set_last_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
+						if (key_newidx[i] != -1) set_last_touch_pos(key_newidx[i], key_newx[i], key_newy[i]);
 
 						//旧タッチ数を操作
 						sys_key_old_cnt = tile;
@@ -595,10 +595,10 @@ public partial class gameSystem {
 						Glb.Wk.touch_particle.make_particle(mv_x, mv_y, 0, 499.9f);
 					}
 
-					set_touch_pos(key_newidx[0], key_newx[0], key_newy[0]);
+					if (key_newidx[0] != -1) set_touch_pos(key_newidx[0], key_newx[0], key_newy[0]);
 
 					//最初に押したタッチ位置を記憶する
-					if (Input.GetMouseButtonDown(0))
+					if (Input.GetMouseButtonDown(0) && key_newidx[0] != -1)
 					{
 						set_first_touch_pos(key_newidx[0], key_newx[0], key_newy[0]);
 					}
@@ -652,7 +652,7 @@ public partial class gameSystem {
 						}
 					}
 
-					set_last_touch_pos(key_newidx[0], key_newx[0], key_newy[0]);
+					if (key_newidx[0] != -1) set_last_touch_pos(key_newidx[0], key_newx[0], key_newy[0]);
 					//旧キータッチ数に現タッチ数を
 					sys_key_old_cnt = tile;
 					//戻す
