@@ -503,9 +503,10 @@ public partial class gameSystem
 					}
 					tmpLRHold *= 100;
 					if( (int)(tmpLRHold) >= 20 ){
-						// Bit 10 of l2r2_flg is not set here, so this reports down on every call
-						// while the trigger is held and the bit is clear.
+						// Bit 10 of l2r2_flg is set here, so this reports down once until the
+						// trigger is released and the bit is cleared.
 						if( (l2r2_flg & (1<<no)) == 0 ){
+							l2r2_flg |= (1<<no);
 							return( true );
 						}
 					}
@@ -1078,8 +1079,10 @@ public partial class gameSystem
 			}
 		}else{
 			// Only real slots get the draw offset added.
-			x += (int)(draw_ofx);
-			y += (int)(draw_ofy);
+			if( x != -1 || y != -1 || szx != -1 || szy != -1 ){
+				x += (int)(draw_ofx);
+				y += (int)(draw_ofy);
+			}
 			sx = x;
 			sy = y;
 			
