@@ -130,7 +130,7 @@ public partial class gameSystem
 					int otherIdx = chr_idx_search(app, num, newX, newY, 0);
 					if (otherIdx == 256 || (otherIdx != -1 && (app.gchr_char_type[otherIdx] == 2 || app.gchr_char_type[otherIdx] == 12)))
 					{
-						hitAtr |= 170;
+						hitAtr |= 85;
 					}
 				}
 			}
