@@ -216,8 +216,11 @@ public partial class gameSystem
 			sys_key_flg = 0;
 			sys_menu_csr_select = 2;
 			if( key_patch_flag != 0 ){
-				sys_menu_csr_select_idx = i = check_key_dim_tbl[ check_dim_key_csr_x ][ check_dim_key_csr_y ];
-				sys_key_chk( (int)sys_button_key[ i, 0 ], (int)sys_button_key[ i, 1 ], 1 );
+				i = check_key_dim_tbl[ check_dim_key_csr_x ][ check_dim_key_csr_y ];
+				if( i != -1 ){
+					sys_menu_csr_select_idx = i;
+					sys_key_chk( (int)sys_button_key[ i, 0 ], (int)sys_button_key[ i, 1 ], 1 );
+				}
 			}else{
 				scut_joy = icade_joy_data_get( icade_btn_num );
 				if( icade_btn_on_cnt > 0 ){
