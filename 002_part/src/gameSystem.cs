@@ -556,7 +556,7 @@ public partial class gameSystem
         emy = app.gchr_y[app.plyIdx] / app.map_cel_size;
         emgp = monster_group_get( app, emx, emy );
         
-        if( emgp >= 0 || app.scr_flg[KEY_DIR_23] == 1 )
+        if( emgp >= 0 )
         {
             int mon_base = mon_tbl[emgp * 2];
             haichi_idx = mon_base;
@@ -601,7 +601,7 @@ public partial class gameSystem
         emy = app.gchr_y[app.plyIdx] / app.map_cel_size;
         emgp = app.map_emy_data[emx][emy];
         
-        if( emgp >= 0 || app.scr_flg[KEY_DIR_23] == 1 )
+        if( emgp >= 0 )
         {
             int mon_base = mon_tbl[emgp * 2];
             haichi_idx = mon_base;
@@ -902,11 +902,11 @@ public partial class gameSystem
         
         i = 0;
         
-        for (; y1 < sy_ - bh; y1 += bh)
+        for (; y1 <= sy_ - bh; y1 += bh)
         {
-            r = r1 + ((r2 - r1) * i / (sy - 1));
-            g = g1 + ((g2 - g1) * i / (sy - 1));
-            b = b1 + ((b2 - b1) * i / (sy - 1));
+            r = r1 + ((r2 - r1) * i / (sy > 1 ? sy - 1 : 1));
+            g = g1 + ((g2 - g1) * i / (sy > 1 ? sy - 1 : 1));
+            b = b1 + ((b2 - b1) * i / (sy > 1 ? sy - 1 : 1));
 
             __setColor(app, (r << 16) + (g << 8) + b);
 
