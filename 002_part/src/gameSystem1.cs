@@ -272,8 +272,8 @@ public partial class gameSystem
 				y1 = y + (j / x_line )*wht;
 			}
 			else {
-				x1 = x + ( j  )*xwh;
-				y1 = y + (j  )*wht;
+				x1 = x + ( j % x_line )*xwh;
+				y1 = y + (j / x_line )*wht;
 			}
 
 			int alpha_val = 100;
