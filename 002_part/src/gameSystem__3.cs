@@ -32,15 +32,15 @@ public partial class gameSystem {
             // When scr_flg[37] is 2 the player is skipped here, and char_disp_sub draws it
             // instead.
             if (i == app.plyIdx && app.scr_flg[37] == 2) continue;
-            switch (app.gchr_spc_type[n]) {
+            switch (app.gchr_spc_type[i]) {
             case 1:
-                if (rinsetu_chk(app, n, 60) != 0) {
-                    gchr_rinsetu_idx = n;
+                if (rinsetu_chk(app, i, 60) != 0) {
+                    gchr_rinsetu_idx = i;
                 }
                 break;
             case 2:
-                if (rinsetu_chk(app, n, 60) != 0) {
-                    gchr_rinsetu_idx = n;
+                if (rinsetu_chk(app, i, 60) != 0) {
+                    gchr_rinsetu_idx = i;
                 }
                 break;
             default:
