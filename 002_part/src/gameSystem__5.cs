@@ -94,7 +94,7 @@ public partial class gameSystem {
 
         if (app.scr_flg[13] != 0
             && ((x + ex) > (app.scr_x - ofs - 60))
-            && (x < (app.view_x + ofs + app.scr_put_dot_size_x + 60))
+            && (x < (app.scr_x + ofs + app.scr_put_dot_size_x + 60))
             && ((y + ey) > (app.scr_y - ofs - 60))
             && (y < (app.scr_y + ofs + app.scr_put_dot_size_y + 60))) {
             return true;
