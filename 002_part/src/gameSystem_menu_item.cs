@@ -400,10 +400,10 @@ public partial class gameSystem
                             }
                             if(save_btm_dpt == app.itemIdx) {
                                 if((app.joyCnt & 1L) != 0) {
-                                    // Jumps forward mouse_high - 2 entries, then steps back 2 at a
-                                    // time to stay in the same column. Example: 5 items, index 1,
-                                    // 8 per page gives 7, then 5, then 3.
-                                    app.itemIdx += mouse_high - 2;
+                                    // Jumps to the last row of the page in the same column, then
+                                    // steps back 2 at a time while past the end. Example: 5 items,
+                                    // index 1, 8 per page gives 7, then 5, then 3.
+                                    app.itemIdx = app.itemIdxSta + mouse_high - 2 + app.itemIdx % 2;
                                     while(app.itemIdx >= app.have_item_list_max) {
                                         app.itemIdx -= 2;
                                     }
@@ -765,6 +765,7 @@ public partial class gameSystem
         } else {		// 捨てる確認中
             app.mnuFlg &= (~134217728);
             app.use_item_num = -1;
+            app.genCnt = 0;
         }
     }
 
