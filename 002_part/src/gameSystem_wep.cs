@@ -787,7 +787,7 @@ public partial class gameSystem
 									if( i%2 == 0 ){
 										wk[6+i/2] |= (short)((sbyte)(wep_fast_kouka_tbl[no-100][i*2]&0xff)<<8);
 									}else{
-										wk[6+i/2] |= (sbyte)(wep_fast_kouka_tbl[no-100][i*2]&0xff);
+										wk[6+i/2] |= (short)(wep_fast_kouka_tbl[no-100][i*2]&0xff);
 									}
 								}else{
 									wk2[1+(i*2+1)] = wep_fast_kouka_tbl[no-100][i*2+1];
@@ -819,7 +819,7 @@ public partial class gameSystem
 						}
 						if( para.Length > 3 ){
 							wk[3] = (short)(((sbyte)para[4]&0xff)<<8);
-							wk[6] |= (sbyte)(para[3]&0xff);
+							wk[6] |= (short)(para[3]&0xff);
 						}
 						if( para.Length > 5 ){
 							wk[4] = (short)(((sbyte)para[6]&0xff)<<8);
@@ -827,7 +827,7 @@ public partial class gameSystem
 						}
 						if( para.Length > 7 ){
 							wk[5] = (short)(((sbyte)para[8]&0xff)<<8);
-							wk[7] |= (sbyte)(para[7]&0xff);
+							wk[7] |= (short)(para[7]&0xff);
 						}
 					}
 
@@ -1660,13 +1660,13 @@ public partial class gameSystem
 				n = list_wk.FindIndex( (short list_idx) => {
 					return( (app.scr_hensu[1740+list_idx] & 0xff) == item );
 				} );
-				// Walks back from the last member and inserts just after the first one the new
-				// entry beats on slot count, or on param 1 when the counts are equal. If it beats
-				// none, it goes to the front of its group.
+				// Walks back from the last member and inserts just after the first one that beats
+				// the new entry on slot count, or on param 1 when the counts are equal. If none
+				// beats it, it goes to the front of its group.
 				for( j=m; j>=n; j-- ){
-					if( k > get_wep_slot_num( app, (short)((app.scr_hensu[1740+list_wk[j]]>>8)&0xff) ) ||
+					if( k < get_wep_slot_num( app, (short)((app.scr_hensu[1740+list_wk[j]]>>8)&0xff) ) ||
 						( k == get_wep_slot_num( app, (short)((app.scr_hensu[1740+list_wk[j]]>>8)&0xff) ) &&
-						    l > get_wep_param( app, (short)((app.scr_hensu[1740+list_wk[j]]>>8)&0xff), 1 ) ) ){
+						    l < get_wep_param( app, (short)((app.scr_hensu[1740+list_wk[j]]>>8)&0xff), 1 ) ) ){
 						list_wk.Insert( j+1, list[i] );
 						break;
 					}
