@@ -68,7 +68,8 @@ public class MenuTests
 		Assert.Equal(36, Field.Call(host, "chr_para_get", app, 0, 6));
 		Assert.Equal(1, Field.Call(host, "item_get", app, 0));
 		Assert.Contains("36", ScreenText.Read());
-		host.Run("tap 460 600");
+		// the panel takes a touch near its right edge too
+		host.Run("tap 550 600");
 		host.Run("wait 3");
 		Assert.Equal(51, Field.Call(host, "chr_para_get", app, 0, 6));
 		Assert.Equal(0, Field.Call(host, "item_get", app, 0));

@@ -250,4 +250,20 @@ public class ScreensTests
 		Assert.Contains("未装備", ScreenText.Read());
 		Assert.Equal(0, EngineLoop.exceptions);
 	}
+
+	// The status pages' weapon list names each held weapon by its item, not by its place in the list.
+	[Fact]
+	public void TheStatusPagesWeaponListNamesTheWeaponsHeld() => Isolated.Run(typeof(ScreensTests), nameof(StatusWeapons));
+
+	static void StatusWeapons()
+	{
+		Host host = Field.Entered();
+		gameSystem.GameLib app = host.Game.gameLibWork;
+		Field.Call(host, "add_have_wep_item", app, 100, 2, new short[] { 0 });
+		Open(host);
+		Field.Choose(host, 673, 154);
+		Field.Run(host, "tap 480 200", "wait 5");
+		Assert.Contains("(480,250) アイテム100", ScreenText.Read());
+		Assert.Equal(0, EngineLoop.exceptions);
+	}
 }
