@@ -57,7 +57,7 @@ public partial class gameSystem
     };
     private int[] ply_next_lv2 = new int[]{ 9900, };
     
-    // per difficulty scr_flg[140] 0-3: 2 scales enemies by 120 (gameSystem.74.cs), 3 one step more
+    // per difficulty scr_flg[140] 0-3: 2 scales enemies by 120 (gameSystem.BattleInit.cs), 3 one step more
     private int[] slv_late = new int[]{ 100, 100, 120, 140, };
     
     private void id_drawImageNum(GameLib app, int idx, int x, int y)

@@ -61,7 +61,7 @@ public partial class gameSystem
 	};
 
 	// world map cell of each field's entrance, by field (scr_hensu[299] or [260], 0-28 and 99), past 28 { 0, 0 }
-	// as field 0; gameSystem.17.cs reads map_bit_tbl by the row it finds here, so both have 100 rows
+	// as field 0; gameSystem.TrophiesAndMiniMapParts.cs reads map_bit_tbl by the row it finds here, so both have 100 rows
 	private short[][] map_pos_tbl = new short[][]{
 		new short[]{ 0, 0 }, new short[]{ 15, 15 }, new short[]{ 40, 15 }, new short[]{ 65, 15 }, new short[]{ 90, 15 }, new short[]{ 115, 15 },
 		new short[]{ 140, 15 }, new short[]{ 165, 15 }, new short[]{ 15, 55 }, new short[]{ 40, 55 }, new short[]{ 65, 55 }, new short[]{ 90, 55 },
