@@ -248,22 +248,22 @@ public partial class gameSystem : MonoBehaviour {
 	void btl_statu_reset(GameLib app,int idx,int flg){
 		btl_stat_flg_set(app,idx,flg,1);
 		if((flg & 0x200) != 0){
-			stat_counter_set(app,idx,1,(int)0,(int)0);
+			stat_counter_set(app,idx,1,0,0);
 		}
 		if((flg & 0x400) != 0){
-			stat_counter_set(app,idx,2,(int)0,(int)0);
+			stat_counter_set(app,idx,2,0,0);
 		}
 		if((flg & 0x800) != 0){
-			stat_counter_set(app,idx,4,(int)0,(int)0);
+			stat_counter_set(app,idx,4,0,0);
 		}
 		if((flg & 0x1000) != 0){
-			stat_counter_set(app,idx,52,(int)0,(int)0);
+			stat_counter_set(app,idx,52,0,0);
 		}
 		if((flg & 0x8000) != 0){
-			stat_counter_set(app,idx,38,(int)0,(int)0);
+			stat_counter_set(app,idx,38,0,0);
 		}
 		if((flg & 0x2000) != 0){
-			stat_counter_set(app,idx,37,(int)0,(int)0);
+			stat_counter_set(app,idx,37,0,0);
 		}
 		if((flg & 0x11) != 0){
 			app.btl_chr_add_agl[idx] = 0;
@@ -278,14 +278,14 @@ public partial class gameSystem : MonoBehaviour {
 			app.btl_chr_add_mnd[idx] = 0;
 		}
 		if((flg & 0x10000) != 0){
-			stat_counter_set(app,idx,54,(int)0,(int)0);
+			stat_counter_set(app,idx,54,0,0);
 		}
 		if((flg & 0x20000) != 0){
-			stat_counter_set(app,idx,55,(int)0,(int)0);
+			stat_counter_set(app,idx,55,0,0);
 			app.btl_chr_add_agl2[idx] = 0;
 		}
 		if((flg & 0x40000) != 0){
-			stat_counter_set(app,idx,56,(int)0,(int)0);
+			stat_counter_set(app,idx,56,0,0);
 		}
 	}
 	
@@ -312,7 +312,7 @@ public partial class gameSystem : MonoBehaviour {
 			// well.
 			if((app.btl_chr_flg[idx] & 2048) != 0 
 				|| soubi_kouka_chk(app,idx,77) != 0
-				|| (idx < app.btl_ply_max && srnd(app)%(int)100 < kabau_per || ((app.btl_chr_stat[idx] & 524288) != 0 || (app.btl_chr_flg[idx] & 1048576) != 0 || (app.btl_chr_flg3[idx]&0x10000000) != 0))){
+				|| (idx < app.btl_ply_max && srnd(app)%100 < kabau_per || ((app.btl_chr_stat[idx] & 524288) != 0 || (app.btl_chr_flg[idx] & 1048576) != 0 || (app.btl_chr_flg3[idx]&0x10000000) != 0))){
 
 				// other_flg bit 8 marks a counter in progress, and setting it here blocks a second
 				// one.
@@ -422,7 +422,7 @@ public partial class gameSystem : MonoBehaviour {
 		// is non-zero.
 		if(app.btl_chr_hp[idx] <= 0 || (app.btl_chr_flg[idx] & 131072) != 0){
 			if((app.other_flg & KEY_DIR_SHARP) == 0){
-				if(srnd(app)%(int)100 < datk_rand_get(app,app.btl_act_que_tbl[0])){
+				if(srnd(app)%100 < datk_rand_get(app,app.btl_act_que_tbl[0])){
 					res = living_chr_get(app,1);
 					if(res != 0){
 						for(j=0;j<app.tuigeki_tag_keep_idx;j++){

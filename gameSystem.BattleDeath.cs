@@ -110,11 +110,11 @@ public partial class gameSystem
         {
             if ((app.btl_chr_flg2[idx] & 16777216) != 0)
             {
-                btl_chr_color_req_set(app, idx, 102, 102, (int)(255), KEY_DIR_16, 0);
+                btl_chr_color_req_set(app, idx, 102, 102, 255, KEY_DIR_16, 0);
             }
             else
             {
-                btl_chr_color_req_set(app, idx, (int)(255), (int)(255), (int)(255), KEY_DIR_16, 0);
+                btl_chr_color_req_set(app, idx, 255, 255, 255, KEY_DIR_16, 0);
             }
         }
 
@@ -332,7 +332,7 @@ public partial class gameSystem
                     if (work > 0)
                     {
 
-                        percent -= (int)5 + (((int)work - 1) * 2);
+                        percent -= 5 + (((int)work - 1) * 2);
                     }
                 }
 
@@ -791,7 +791,7 @@ public partial class gameSystem
             {
                 if ((app.scr_flg[sub_quest_mon_cnt[por_mon, 1]] == 1) && (app.btl_emy_no[idx - app.btl_ply_max] == sub_quest_mon_cnt[por_mon, 4]))
                 {
-                    if ((sub_quest_mon_cnt[por_mon, 7] == -1) || ((app.scr_hensu[(int)(260)]) == sub_quest_mon_cnt[por_mon, 7]))
+                    if ((sub_quest_mon_cnt[por_mon, 7] == -1) || ((app.scr_hensu[260]) == sub_quest_mon_cnt[por_mon, 7]))
                     {
                         if (((sub_quest_mon_cnt[por_mon, 5] == 0) && ((mode == 4) || (mode != 3))) || ((sub_quest_mon_cnt[por_mon, 5] == 1) && ((mode == 4) || (mode == 3))))
                         {

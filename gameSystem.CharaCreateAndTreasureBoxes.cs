@@ -199,7 +199,7 @@ public partial class gameSystem
 					x += char_def2;
 				}
 				if( char_spd > 100 ) {
-                    app.gchr_ofs_y[ num ] = (sbyte)( (int)char_spd - (int)100);
+                    app.gchr_ofs_y[ num ] = (sbyte)( (int)char_spd - 100);
 				} else {
 					y += char_spd;
 				}
@@ -382,7 +382,7 @@ public partial class gameSystem
 			wk_x = get_map_item_cnt(app, app.scr_hensu[299], app.scr_hensu[300]);
 
 			//宝箱
-			if ((wk_y < (int)64) && (wk_y < wk_x )&& (tbox_open_chk(app, app.scr_hensu[299], wk_y ) != 0))
+			if ((wk_y < 64) && (wk_y < wk_x )&& (tbox_open_chk(app, app.scr_hensu[299], wk_y ) != 0))
 			{
 				//開けた
 				tbx_open_set(app,num, 1);
@@ -647,7 +647,7 @@ public partial class gameSystem
         int sprRate = 100;
 		// chr_ptn holds six entries per pattern: source x, source y, width, height, origin x and
 		// origin y.
-		pat *= (int)6;
+		pat *= 6;
 		h		= (int)( chr_ptn[ pat +3 ] );
 		ox		= (int)( chr_ptn[ pat +4 ] );
 		oy		= (int)( chr_ptn[ pat +5 ] );
@@ -713,7 +713,7 @@ public partial class gameSystem
 	private void draw_chr( GameLib app, int idx, int x, int y, short pat, int kage, int kage_ofy ) {
 		int w, h, ox, oy;
 		int[] src_data = new int[4];
-		pat *= (int)6;
+		pat *= 6;
 		h		= (int)( chr_ptn[ pat +3 ] );
 		ox		= (int)( chr_ptn[ pat +4 ] );
 		oy		= (int)( chr_ptn[ pat +5 ] );

@@ -517,7 +517,7 @@ public partial class gameSystem
 		Slb.SndDrv.req_wait = (int)wait;
 	}
 
-	private void bgm_req(GameLib app, int no, int mode = 0, int wait = 0, int loop_flg = (int)1)
+	private void bgm_req(GameLib app, int no, int mode = 0, int wait = 0, int loop_flg = 1)
 	{
 		if ((app.sys_save[2] != 0) && (app.sys_save[KEY_DIR_6] == 0))
 		{

@@ -1005,7 +1005,7 @@ public partial class gameSystem {
 				// emy_pos_area. The pair is used as is, while emy_pos_area_set divides its
 				// coordinates by 60.
 				app.emy_pos_work_idx_area[ii] = (sbyte)(Project3D.FieldManager.GetMapArea(new Vector3((float)(app.emy_pos_work_tbl[ii][0] & 0xFF),
-				                                                  (float)(2.0f),
+				                                                  2.0f,
 				                                                  (float)(app.emy_pos_work_tbl[ii][1] & 0xFF))) + 1);
 			}
 		}
@@ -1019,7 +1019,7 @@ public partial class gameSystem {
 		int pre_area = app.emy_pos_area;
 		
 		app.emy_pos_area = Project3D.FieldManager.GetMapArea(new Vector3((float)(x/60),
-	                                                                     (float)(2.0f),
+	                                                                     2.0f,
 	                                                                     (float)(y/60))) + 1;
 		
 		if( pre_area != app.emy_pos_area )

@@ -542,17 +542,17 @@ public partial class gameSystem
             if (sys_touch_on_buff[sys_touch_now_idx, i, 0] == 0)
             {
                 sys_key_button_on((int)sys_touch_on_buff[sys_touch_now_idx, i, 1],
-                                 (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], (int)1);
+                                 (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], 1);
             }
             else if (sys_touch_on_buff[sys_touch_now_idx, i, 0] == 1)
             {
                 sys_key_button_move((int)sys_touch_on_buff[sys_touch_now_idx, i, 1],
-                                   (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], (int)1);
+                                   (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], 1);
             }
             else if (sys_touch_on_buff[sys_touch_now_idx, i, 0] == 2)
             {
                 sys_key_button_off((int)sys_touch_on_buff[sys_touch_now_idx, i, 1],
-                                  (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], (int)1);
+                                  (int)sys_touch_on_buff[sys_touch_now_idx, i, 2], 1);
             }
         }
         if (sys_button_key[KEY_DIR_MOVE, 4] != -1)

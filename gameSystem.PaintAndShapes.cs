@@ -41,7 +41,7 @@ public partial class gameSystem
 		// "1803291956" still fits in Int32, and dividing by 10000 drops the hour and minute,
 		// giving 180329.
 		app_date_ver_num = Int32.Parse(app_date_ver) / 10000;
-		app.init_flg = (int)0;
+		app.init_flg = 0;
 		//メモリの初期化
 		app_mem_init( app );
 		gctrl_mem_init( app );
@@ -64,7 +64,7 @@ public partial class gameSystem
 		app.srnd_y[0] = 362436069L;
 		app.srnd_z[0] = 521288629L;
 		app.srnd_w[0] = 88675123L;
-		app.srnd_push_idx = (int)0;
+		app.srnd_push_idx = 0;
 		// Millisecond is 0 to 999, so slot 1 is seeded with 1 to 1000 and never 0.
 		set_seed( app , 1 , (int)System.DateTime.Now.Millisecond + 1 );
 		//ゲーム進行状態の初期化
@@ -87,7 +87,7 @@ public partial class gameSystem
 		app.nearest_mode = 0;
 		app.color_kye_mode = 1;
 		app.sync_time = 90;
-		app.cut_cancel_flg = (int)0;
+		app.cut_cancel_flg = 0;
 		for( int i = 0 ; i < 80 ; i++ )
 			app.img_type_tbl[ i ] = (sbyte)0;
 		app.intFlg = app._intEve = false;

@@ -22,7 +22,7 @@ public partial class gameSystem
 		int p;
 		int s1;
 		int s2 = 0;
-		int s3 = (int)80;
+		int s3 = 80;
 		switch (app.mnuFlg)
 		{
 			case 0:
@@ -56,10 +56,10 @@ public partial class gameSystem
 							}
 							;
 							if ((int)app.selGrp != 2) {
-								this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+								this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 							}
 							else {
-								this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+								this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 							}
 							;
 							// Setting s2 stops the button 8 and 9 checks below from acting in the
@@ -70,7 +70,7 @@ public partial class gameSystem
 					}
 				}
 				else if (((app.joyCnt & 1225L) == (0)) && (((app.joyTrg) & (4063232L)) != (0))) {
-					app.show_chr = (sbyte)(this.get_sc_key_idx(app.joyTrg & 4063232L) - (int)3);
+					app.show_chr = (sbyte)(this.get_sc_key_idx(app.joyTrg & 4063232L) - 3);
 					app.selOptSta = (byte)(1);
 					i = 1;
 				}
@@ -101,25 +101,25 @@ public partial class gameSystem
 						}
 						;
 						if ((int)app.selGrp != 2) {
-							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 						}
 						else {
-							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 						}
 						;
 					}
 					else if (((app.joyCnt & 0x00040) != 0) || (i == 3)) {
 						this.snd_req_sub(app, KEY_DIR_10, (byte)(1));
 						app.selGrp++;
-						if ((int)app.selGrp >= (int)(3)) {
+						if ((int)app.selGrp >= 3) {
 							app.selGrp = (short)(0);
 						}
 						;
 						if ((int)app.selGrp != 2) {
-							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 						}
 						else {
-							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), (int)(3));
+							this.sel_ctrl_init(app, (byte)(0), (int)(app.show_chr), 3);
 						}
 						;
 					}
@@ -152,10 +152,10 @@ public partial class gameSystem
 			case 1:
 				// j is the start of the last six-item page. With 13 items it is 12. With 12 items
 				// it is 6, because 12 would be an empty page.
-				j = (int)(app.have_item_list_max / (int)6 * (int)6);
+				j = (int)(app.have_item_list_max / 6 * 6);
 
 				if (j == app.have_item_list_max) {
-					j -= (int)6;
+					j -= 6;
 				}
 				;
 				s1 = this.menu_flick_chk(app, (int)(app.itemIdxSta), (int)(j));
@@ -163,17 +163,17 @@ public partial class gameSystem
 				if (s1 == (0)) {
 					// The page count rounds up, so 13 items make 3 pages. The touch row sits at y
 					// = s3 + 76, which is 156. A positive return is a 1-based page number.
-					s1 = this.page_window_touch_ctrl(app, (int)((int)480), (int)(s3 + 78 - (int)2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.have_item_list_max + (int)6 - (int)1) / (int)6), (int)(app.itemIdxSta / (int)6), (byte)(1));
+					s1 = this.page_window_touch_ctrl(app, (int)(480), (int)(s3 + 78 - 2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.have_item_list_max + 6 - 1) / 6), (int)(app.itemIdxSta / 6), (byte)(1));
 					if (s1 > (0)) {
-						this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.itemIdxSta), (int)(6), (byte)(1));
+						this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.itemIdxSta), 6, (byte)(1));
 					}
 					;
 				}
 				else if ((int)s1 == 2) {
-					this.menu_flick_set(app, (int)(0), (int)(app.itemIdxSta), (int)(6), (byte)(1), (byte)(1));
+					this.menu_flick_set(app, 0, (int)(app.itemIdxSta), 6, (byte)(1), (byte)(1));
 				}
 				else if ((int)s1 == 3) {
-					this.menu_flick_set(app, (int)(j / (int)6), (int)(app.itemIdxSta), (int)(6), (byte)(1), (byte)(1));
+					this.menu_flick_set(app, (int)(j / 6), (int)(app.itemIdxSta), 6, (byte)(1), (byte)(1));
 				}
 				;
 				if (((int)s1 == (0)) && ((app.have_item_list_max) > (0))) {
@@ -236,17 +236,17 @@ public partial class gameSystem
 									// cell 1736. Lower ids take bits 8 to 15 of scr_hensu[1740 +
 									// id]. The same lookup is repeated wherever p or k is derived
 									// from an item id.
-									p = (short)(app.scr_hensu[(int)1734 + (int)(app.have_item_list[(int)app.itemIdx] - 150)]);
+									p = (short)(app.scr_hensu[1734 + (int)(app.have_item_list[(int)app.itemIdx] - 150)]);
 								}
 								else {
-									p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+									p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 								}
 								;
-								app.custom_base_exp = this.get_wep_param(app, (int)(p), (int)(0));
-								app.custom_base_lv = (short)this.get_wep_param(app, (int)(p), (int)(1));
-								app.shop_price_list[(int)0] = (short)(0);
-								app.shop_buy_num_list[(int)0] = (short)(0);
-								app.custom_exp_list[(int)0] = (short)(0);
+								app.custom_base_exp = this.get_wep_param(app, (int)(p), 0);
+								app.custom_base_lv = (short)this.get_wep_param(app, (int)(p), 1);
+								app.shop_price_list[0] = (short)(0);
+								app.shop_buy_num_list[0] = (short)(0);
+								app.custom_exp_list[0] = (short)(0);
 								app.custom_add_lv = (short)(0);
 								app.custom_add_lv2 = (short)(0);
 								s2 = 0;
@@ -275,11 +275,11 @@ public partial class gameSystem
 										s1 = (short)(app.scr_hensu[514 + (int)(app.shop_item_list[(int)j] - 150)]);
 									}
 									else {
-										p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> (int)8 & 255);
-										s1 = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] & 0x00ff) + (int)100;
+										p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> 8 & 255);
+										s1 = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] & 0x00ff) + 100;
 									}
 									;
-									i = (int)this.get_wep_param(app, (int)(p), (int)(1));
+									i = (int)this.get_wep_param(app, (int)(p), 1);
 
 									// A negative param 1 leaves the entry's experience at 0.
 									if ((int)i >= 0) {
@@ -302,7 +302,7 @@ public partial class gameSystem
 												m = this.get_wep_param(app, (int)(p), (int)(2 + (int)i));
 											}
 											else {
-												m = this.get_wep_param(app, (int)(p), (int)(2 + (int)i)) / (int)5;
+												m = this.get_wep_param(app, (int)(p), (int)(2 + (int)i)) / 5;
 											}
 											;
 										}
@@ -323,8 +323,8 @@ public partial class gameSystem
 									;
 									// Each list entry takes two cells, at j*2 and j*2+1, so
 									// shop_price_list must hold at least 2*mnuMax entries.
-									app.shop_price_list[(int)j * (int)2] = (n);
-									app.shop_price_list[(int)j * (int)2 + (int)1] = (l);
+									app.shop_price_list[(int)j * 2] = (n);
+									app.shop_price_list[(int)j * 2 + 1] = (l);
 									j++;
 								}
 								;
@@ -341,11 +341,11 @@ public partial class gameSystem
 								p = (short)(app.scr_hensu[1734 + (int)(app.have_item_list[(int)app.itemIdx] - 150)]);
 							}
 							else {
-								p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+								p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 							}
 							;
 							// Adding 1 and masking with 1 turns 0 into 1 and 1 into 0.
-							this.set_wep_param(app, (int)(p), (int)(14), (int)(this.get_wep_param(app, (int)(p), (int)(14)) + (int)1 & 1));
+							this.set_wep_param(app, (int)(p), 14, (int)(this.get_wep_param(app, (int)(p), 14) + 1 & 1));
 							app.lock_ani_wep_idx = (short)(p);
 							app.lock_ani_time = (short)(4);
 						}
@@ -354,7 +354,7 @@ public partial class gameSystem
 					else {
 						j = (int)app.itemIdx;
 
-						this.item_csr_ctrl3(app, (int)(3), (int)(app.have_item_list_max), (int)(2), ref app.itemIdx, ref app.itemIdxSta);
+						this.item_csr_ctrl3(app, 3, (int)(app.have_item_list_max), 2, ref app.itemIdx, ref app.itemIdxSta);
 
 						if ((int)j == app.itemIdx) {
 							if (((app.joyCnt) & (1L)) != (0)) {
@@ -363,7 +363,7 @@ public partial class gameSystem
 								// backs off 2 at a time to stay inside the list; with 15 items, 12
 								// becomes 16 and then 14. Bit 8 returns to the top row of the page
 								// in the same column.
-								app.itemIdx = (short)((app.itemIdx + (int)6 - (int)2));
+								app.itemIdx = (short)((app.itemIdx + 6 - 2));
 
 								while (((int)app.itemIdx) >= ((int)app.have_item_list_max)) {
 									app.itemIdx -= (short)2;
@@ -375,7 +375,7 @@ public partial class gameSystem
 								;
 							}
 							else if (((app.joyCnt) & (8L)) != (0)) {
-								app.itemIdx = (short)((int)app.itemIdxSta + (int)app.itemIdx % (int)2);
+								app.itemIdx = (short)((int)app.itemIdxSta + (int)app.itemIdx % 2);
 							}
 							;
 							if ((int)j != app.itemIdx) {
@@ -393,7 +393,7 @@ public partial class gameSystem
 				// When the page changes by flick, the cursor keeps its offset within the page
 				// unless a jump target is pending. A value of -1 means no jump, and it is restored
 				// once the jump is used. The cursor is then clamped to the last item.
-				s1 = this.menu_flick_ctrl(app, ref app.itemIdxSta, (int)(6));
+				s1 = this.menu_flick_ctrl(app, ref app.itemIdxSta, 6);
 
 				if (s1 != (0)) {
 					if ((int)app.menu_flick_jump_idx >= 0) {
@@ -410,7 +410,7 @@ public partial class gameSystem
 					}
 					;
 					if ((int)app.itemIdx >= (int)(app.have_item_list_max)) {
-						app.itemIdx = (short)((int)app.have_item_list_max - (int)1);
+						app.itemIdx = (short)((int)app.have_item_list_max - 1);
 					}
 					;
 				}
@@ -423,26 +423,26 @@ public partial class gameSystem
 						switch (app.selSys)
 						{
 							case 0:
-								j = (int)(app.mnuMax / (int)6 * (int)6);
+								j = (int)(app.mnuMax / 6 * 6);
 
 								if (j == app.mnuMax) {
-									j -= (int)6;
+									j -= 6;
 								}
 								;
 								s1 = this.menu_flick_chk(app, (int)(app.menu_idx_start), (int)(j));
 
 								if (s1 == (0)) {
-									s1 = this.page_window_touch_ctrl(app, (int)((int)480), (int)(s3 + 78 - (int)2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.mnuMax + (int)6 - (int)1) / (int)6), (int)(app.menu_idx_start / (int)6), (byte)(1));
+									s1 = this.page_window_touch_ctrl(app, (int)(480), (int)(s3 + 78 - 2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.mnuMax + 6 - 1) / 6), (int)(app.menu_idx_start / 6), (byte)(1));
 									if (s1 > (0)) {
-										this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.menu_idx_start), (int)(6), (byte)(1));
+										this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.menu_idx_start), 6, (byte)(1));
 									}
 									;
 								}
 								else if ((int)s1 == 2) {
-									this.menu_flick_set(app, (int)(0), (int)(app.menu_idx_start), (int)(6), (byte)(1), (byte)(1));
+									this.menu_flick_set(app, 0, (int)(app.menu_idx_start), 6, (byte)(1), (byte)(1));
 								}
 								else if ((int)s1 == 3) {
-									this.menu_flick_set(app, (int)(j / (int)6), (int)(app.menu_idx_start), (int)(6), (byte)(1), (byte)(1));
+									this.menu_flick_set(app, (int)(j / 6), (int)(app.menu_idx_start), 6, (byte)(1), (byte)(1));
 								}
 								;
 								if (((int)s1 == (0)) && ((app.mnuMax) > (0))) {
@@ -464,19 +464,19 @@ public partial class gameSystem
 											p = (short)(app.scr_hensu[1734 + (int)(app.shop_item_list[(int)app.menu_csr] - 150)]);
 										}
 										else {
-											p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)app.menu_csr]] >> (int)8 & 255);
+											p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)app.menu_csr]] >> 8 & 255);
 										}
 										;
 										// A weapon whose param 14 is nonzero (the flag toggled in
 										// group 2) can never be marked.
-										if ((int)this.get_wep_param(app, (int)(p), (int)(14)) == (0)) {
+										if ((int)this.get_wep_param(app, (int)(p), 14) == (0)) {
 											this.snd_req_sub(app, KEY_DIR_11, (byte)(1));
 											// The mark flag flips between 0 and 1. shop_all_price
 											// counts the marked weapons, not a cost.
-											app.shop_buy_num_list[(int)app.menu_csr] = (short)((int)app.shop_buy_num_list[(int)app.menu_csr] + (int)1 & 1);
+											app.shop_buy_num_list[(int)app.menu_csr] = (short)((int)app.shop_buy_num_list[(int)app.menu_csr] + 1 & 1);
 											if ((int)app.shop_buy_num_list[(int)app.menu_csr] == (0)) {
 												app.shop_all_price--;
-												this.custom_slot_add(app, (int)(app.menu_csr), (int)(1));
+												this.custom_slot_add(app, (int)(app.menu_csr), 1);
 												if ((int)app.custom_exp_list[(int)app.menu_csr] > (0)) {
 													// The experience gain is the entry's value scaled by
 													// KEY_DIR_ANA_ALL percent and floored at 1.
@@ -485,7 +485,7 @@ public partial class gameSystem
 													// amounts, so the totals return to where they were
 													// as long as KEY_DIR_ANA_ALL has not changed in
 													// between.
-													l = app.custom_exp_list[(int)app.menu_csr] * KEY_DIR_ANA_ALL / (int)100;
+													l = app.custom_exp_list[(int)app.menu_csr] * KEY_DIR_ANA_ALL / 100;
 
 													if (l <= (0)) {
 														l = 1;
@@ -503,9 +503,9 @@ public partial class gameSystem
 											}
 											else {
 												app.shop_all_price++;
-												this.custom_slot_add(app, (int)(app.menu_csr), (int)(0));
+												this.custom_slot_add(app, (int)(app.menu_csr), 0);
 												if ((int)app.custom_exp_list[(int)app.menu_csr] > (0)) {
-													l = app.custom_exp_list[(int)app.menu_csr] * KEY_DIR_ANA_ALL / (int)100;
+													l = app.custom_exp_list[(int)app.menu_csr] * KEY_DIR_ANA_ALL / 100;
 
 													if (l <= (0)) {
 														l = 1;
@@ -526,7 +526,7 @@ public partial class gameSystem
 												p = (short)app.scr_hensu[1734 + (int)(
 													app.have_item_list[(int)app.itemIdx] - 150)];
 											} else {
-												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 											}
 											app.custom_add_lv = (short)(0);
 											app.custom_sub_exp = (short)(0);
@@ -588,7 +588,7 @@ public partial class gameSystem
 												p = (short)app.scr_hensu[1734 + (int)(
 													app.have_item_list[(int)app.itemIdx] - 150)];
 											} else {
-												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 											}
 											k = (l = 0);
 											i = 0;
@@ -610,15 +610,15 @@ public partial class gameSystem
 													p = (short)(app.scr_hensu[1734 + (int)(app.shop_item_list[(int)j] - 150)]);
 												}
 												else {
-													p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> (int)8 & 255);
+													p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> 8 & 255);
 												}
 												;
-												if ((int)this.get_wep_param(app, (int)(p), (int)(14)) == (0)) {
+												if ((int)this.get_wep_param(app, (int)(p), 14) == (0)) {
 													app.shop_all_price++;
 													app.shop_buy_num_list[(int)j] = (short)(1);
-													this.custom_slot_add(app, (int)(j), (int)(0));
+													this.custom_slot_add(app, (int)(j), 0);
 													if ((int)app.custom_exp_list[(int)j] > (0)) {
-														k = app.custom_exp_list[(int)j] * KEY_DIR_ANA_ALL / (int)100;
+														k = app.custom_exp_list[(int)j] * KEY_DIR_ANA_ALL / 100;
 
 														if (k <= (0)) {
 															k = 1;
@@ -642,7 +642,7 @@ public partial class gameSystem
 												p = (short)app.scr_hensu[1734 + (int)(
 													app.have_item_list[(int)app.itemIdx] - 150)];
 											} else {
-												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 											}
 											app.custom_add_lv = (short)(0);
 											app.custom_sub_exp = (short)(0);
@@ -652,7 +652,7 @@ public partial class gameSystem
 											;
 											app.selBtl = (byte)(1);
 										}
-										else if (((int)app.shop_all_price) > ((int)0)) {
+										else if (((int)app.shop_all_price) > (0)) {
 											this.snd_req_sub(app, KEY_DIR_11, (byte)(1));
 											app.shop_all_price = (short)(0);
 											app.custom_add_exp = (short)(0);
@@ -677,7 +677,7 @@ public partial class gameSystem
 												p = (short)app.scr_hensu[1734 + (int)(
 													app.have_item_list[(int)app.itemIdx] - 150)];
 											} else {
-												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+												p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 											}
 											k = (l = 0);
 											i = 0;
@@ -699,10 +699,10 @@ public partial class gameSystem
 													p = (short)(app.scr_hensu[1734 + (int)(app.shop_item_list[(int)j] - 150)]);
 												}
 												else {
-													p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> (int)8 & 255);
+													p = (short)(app.scr_hensu[1740 + (int)app.shop_item_list[(int)j]] >> 8 & 255);
 												}
 												;
-												if ((int)this.get_wep_param(app, (int)(p), (int)(14)) == (0)) {
+												if ((int)this.get_wep_param(app, (int)(p), 14) == (0)) {
 													app.shop_buy_num_list[(int)j] = (short)(0);
 												}
 												;
@@ -716,13 +716,13 @@ public partial class gameSystem
 									else {
 										j = (int)app.menu_csr;
 
-										this.item_csr_ctrl3(app, (int)(3), (int)(app.mnuMax), (int)(2), ref app.menu_csr, ref app.menu_idx_start);
+										this.item_csr_ctrl3(app, 3, (int)(app.mnuMax), 2, ref app.menu_csr, ref app.menu_idx_start);
 
 										if ((int)j == app.menu_csr) {
 											if (((app.joyCnt) & (1L)) != (0)) {
 												// This wraps within the page in the same way as the
 												// weapon list.
-												app.menu_csr = (short)((app.menu_csr + (int)6 - (int)2));
+												app.menu_csr = (short)((app.menu_csr + 6 - 2));
 
 												while (((int)app.menu_csr) >= ((int)app.mnuMax)) {
 													app.menu_csr -= (short)2;
@@ -734,7 +734,7 @@ public partial class gameSystem
 												;
 											}
 											else if (((app.joyCnt) & (8L)) != (0)) {
-												app.menu_csr = (short)((int)app.menu_idx_start + (int)app.menu_csr % (int)2);
+												app.menu_csr = (short)((int)app.menu_idx_start + (int)app.menu_csr % 2);
 											}
 											;
 											if ((int)j != app.menu_csr) {
@@ -749,7 +749,7 @@ public partial class gameSystem
 								;
 								j = (int)app.menu_idx_start;
 
-								s1 = this.menu_flick_ctrl(app, ref app.menu_idx_start, (int)(6));
+								s1 = this.menu_flick_ctrl(app, ref app.menu_idx_start, 6);
 
 								if (s1 != (0)) {
 									if ((int)app.menu_flick_jump_idx >= 0) {
@@ -766,7 +766,7 @@ public partial class gameSystem
 									}
 									;
 									if ((int)app.menu_csr >= (int)(app.mnuMax)) {
-										app.menu_csr = (short)((int)app.mnuMax - (int)1);
+										app.menu_csr = (short)((int)app.mnuMax - 1);
 									}
 									;
 								}
@@ -826,26 +826,26 @@ public partial class gameSystem
 						{
 							case 0:
 								// Groups other than 0 show pages of eight instead of six.
-								j = (int)(app.mnuMax / (int)8 * (int)8);
+								j = (int)(app.mnuMax / 8 * 8);
 
 								if (j == app.mnuMax) {
-									j -= (int)8;
+									j -= 8;
 								}
 								;
 								s1 = this.menu_flick_chk(app, (int)(app.menu_idx_start), (int)(j));
 
 								if (s1 == (0)) {
-									s1 = this.page_window_touch_ctrl(app, (int)((int)480), (int)(s3 + 78 - (int)2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.mnuMax + (int)8 - (int)1) / (int)8), (int)(app.menu_idx_start / (int)8), (byte)(1));
+									s1 = this.page_window_touch_ctrl(app, (int)(480), (int)(s3 + 78 - 2), (int)(KEY_DIR_10), (int)(KEY_DIR_26), (int)((app.mnuMax + 8 - 1) / 8), (int)(app.menu_idx_start / 8), (byte)(1));
 									if (s1 > (0)) {
-										this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.menu_idx_start), (int)(8), (byte)(1));
+										this.page_window_touch_jump_set(app, (int)(s1 - 1), (int)(app.menu_idx_start), 8, (byte)(1));
 									}
 									;
 								}
 								else if ((int)s1 == 2) {
-									this.menu_flick_set(app, (int)(0), (int)(app.menu_idx_start), (int)(8), (byte)(1), (byte)(1));
+									this.menu_flick_set(app, 0, (int)(app.menu_idx_start), 8, (byte)(1), (byte)(1));
 								}
 								else if ((int)s1 == 3) {
-									this.menu_flick_set(app, (int)(j / (int)8), (int)(app.menu_idx_start), (int)(8), (byte)(1), (byte)(1));
+									this.menu_flick_set(app, (int)(j / 8), (int)(app.menu_idx_start), 8, (byte)(1), (byte)(1));
 								}
 								;
 								if ((int)s1 == (0)) {
@@ -863,7 +863,7 @@ public partial class gameSystem
 									}
 									;
 									if ((((app.joyTrg) & (_KEY_DIR_SELECT)) != (0)) || (i == 1)) {
-										if (((int)app.mnuMax) > ((int)0)) {
+										if (((int)app.mnuMax) > (0)) {
 											// A non-positive result from custom_price_chk blocks
 											// the item. A positive result is kept in i as the
 											// largest quantity allowed.
@@ -886,7 +886,7 @@ public partial class gameSystem
 													k = (short)app.scr_hensu[1734 + (int)(
 														app.have_item_list[(int)app.itemIdx] - 150)];
 												} else {
-													k = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+													k = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 												}
 												// Item 9998 raises the level toward a cap of 999. At
 												// 999 it goes to selSys 5. Otherwise the quantity
@@ -895,14 +895,14 @@ public partial class gameSystem
 												// example, a level of 990 with a count of 20 gives
 												// 9.
 												if ((int)app.shop_item_list[(int)app.menu_csr] == 9998) {
-													if ((int)this.get_wep_param(app, (int)(k), (int)(1)) >= 999) {
+													if ((int)this.get_wep_param(app, (int)(k), 1) >= 999) {
 														app.selSys = (short)(5);
 													}
 													else {
 														app.custom_add_lv = (byte)(1);
 														app.selSys = (short)(8);
 														app.selBtlBk = (byte)(1);
-														app.custom_add_lv2 = (short)(999 - this.get_wep_param(app, (int)(k), (int)(1)));
+														app.custom_add_lv2 = (short)(999 - this.get_wep_param(app, (int)(k), 1));
 														if ((int)app.custom_add_lv2 > (int)i) {
 															app.custom_add_lv2 = (short)(i);
 														}
@@ -928,30 +928,30 @@ public partial class gameSystem
 														;
 														app.selBtlBk = (byte)(1);
 														app.selItm = (short)(0);
-														app.slot_param_lv[(int)0] = (short)(app.selItm);
+														app.slot_param_lv[0] = (short)(app.selItm);
 														app.shop_all_price = (short)(app.selItm);
 													}
 													;
 												}
 												else {
-													j = (int)this.get_slot_idx(app, (int)(app.have_item_list[(int)app.itemIdx]), (int)(this.custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], (int)0]));
+													j = (int)this.get_slot_idx(app, (int)(app.have_item_list[(int)app.itemIdx]), (int)(this.custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], 0]));
 
 													app.shop_all_price = (short)(-1);
 													// A result of -1 from get_slot_idx, or an option
 													// kind from KEY_DIR_13 to KEY_DIR_15, needs a fresh
 													// slot. Such a slot cannot be added when the weapon
 													// already has 4, so that case goes to selSys 4.
-													if (((int)j == -1) || ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] <= KEY_DIR_15))))
+													if (((int)j == -1) || ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] <= KEY_DIR_15))))
 													{
-														if (((int)this.get_wep_slot_num(app, (int)(k))) == ((int)4)) {
+														if (((int)this.get_wep_slot_num(app, (int)(k))) == (4)) {
 															app.selSys = (short)(4);
 														}
 														else {
-															app.shop_all_price = (short)(this.chk_have_wep_slot_pos(app, (int)(app.have_item_list[(int)app.itemIdx]), (int)(0)));
+															app.shop_all_price = (short)(this.chk_have_wep_slot_pos(app, (int)(app.have_item_list[(int)app.itemIdx]), 0));
 
-															l = (int)this.wep_option_lv_max(app, custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ]);
+															l = (int)this.wep_option_lv_max(app, custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ]);
 
-															if ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] <= KEY_DIR_15)))
+															if ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] <= KEY_DIR_15)))
 															{
 																k = 1;
 															}
@@ -961,9 +961,9 @@ public partial class gameSystem
 																// of 10 and 3 levels per use, it takes 4 uses. The
 																// count from custom_price_chk is capped at that
 																// number.
-																k = l / custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ];
+																k = l / custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ];
 
-																if ((l % custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ]) != (0)) {
+																if ((l % custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ]) != (0)) {
 																	k++;
 																}
 																;
@@ -977,11 +977,11 @@ public partial class gameSystem
 															// (custom_data_tbl column 1) on the chosen slot.
 															// shop_all_price holds that slot index here, not a
 															// price.
-															app.slot_param_lv[(int)app.shop_all_price] = (short)(custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ]);
-															if ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)0   ] <= KEY_DIR_15))) {
+															app.slot_param_lv[(int)app.shop_all_price] = (short)(custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ]);
+															if ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] >= KEY_DIR_13) && ((custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   0   ] <= KEY_DIR_15))) {
 																// Option kinds KEY_DIR_13 to KEY_DIR_15 are always
 																// applied exactly once.
-																i = (int)(1);
+																i = 1;
 															}
 															;
 														}
@@ -990,16 +990,16 @@ public partial class gameSystem
 													else
 													{
 														app.shop_all_price = (short)j;
-														app.slot_param_lv[(int)j] = (short)(custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ]);
+														app.slot_param_lv[(int)j] = (short)(custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ]);
 														// The option already has a slot, so only the
 														// remaining headroom counts. With a maximum of 10, a
 														// current level of 7 and 2 levels per use, 3 levels
 														// are left, and rounding up gives 2 uses.
 														l = (int)this.wep_option_lv_max(app, (int)(this.get_wep_param(app,
-															 (int)(k), (int)10 + (int)j))) - this.get_wep_param(app, (int)(k), (int)(2 + (int)j));
+															 (int)(k), 10 + (int)j))) - this.get_wep_param(app, (int)(k), (int)(2 + (int)j));
 
-														k = l / (int)custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], (int)1];
-														if ((l % custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], (int)1]) != (0)) {
+														k = l / (int)custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], 1];
+														if ((l % custom_data_tbl[(int)app.shop_item_list[(int)app.menu_csr], 1]) != (0)) {
 															k++;
 														}
 														;
@@ -1029,7 +1029,7 @@ public partial class gameSystem
 										}
 										;
 										if (app.selUse == (0)) {
-											j = (int)(0);
+											j = 0;
 										}
 										else {
 											j = (int)wep_para_use_tbl[app.selUse - 1];
@@ -1042,13 +1042,13 @@ public partial class gameSystem
 									else {
 										j = (int)app.menu_csr;
 
-										this.item_csr_ctrl3(app, (int)(4), (int)(app.mnuMax), (int)(2), ref app.menu_csr, ref app.menu_idx_start);
+										this.item_csr_ctrl3(app, 4, (int)(app.mnuMax), 2, ref app.menu_csr, ref app.menu_idx_start);
 
 										if ((int)j == app.menu_csr) {
 											if (((app.joyCnt) & (1L)) != (0)) {
 												// This wraps the same way on pages of eight, where
 												// adding 6 moves three rows down.
-												app.menu_csr = (short)((app.menu_csr + (int)8 - (int)2));
+												app.menu_csr = (short)((app.menu_csr + 8 - 2));
 
 												while (((int)app.menu_csr) >= ((int)app.mnuMax)) {
 													app.menu_csr -= (short)2;
@@ -1060,7 +1060,7 @@ public partial class gameSystem
 												;
 											}
 											else if (((app.joyCnt) & (8L)) != (0)) {
-												app.menu_csr = (short)((int)app.menu_idx_start + (int)app.menu_csr % (int)2);
+												app.menu_csr = (short)((int)app.menu_idx_start + (int)app.menu_csr % 2);
 											}
 											;
 											if ((int)j != app.menu_csr) {
@@ -1075,7 +1075,7 @@ public partial class gameSystem
 								;
 								j = (int)app.menu_idx_start;
 
-								s1 = this.menu_flick_ctrl(app, ref app.menu_idx_start, (int)(8));
+								s1 = this.menu_flick_ctrl(app, ref app.menu_idx_start, 8);
 
 								if (s1 != (0)) {
 									if ((int)app.menu_flick_jump_idx >= 0) {
@@ -1092,7 +1092,7 @@ public partial class gameSystem
 									}
 									;
 									if ((int)app.menu_csr >= (int)(app.mnuMax)) {
-										app.menu_csr = (short)((int)app.mnuMax - (int)1);
+										app.menu_csr = (short)((int)app.mnuMax - 1);
 									}
 									;
 								}
@@ -1119,10 +1119,10 @@ public partial class gameSystem
 								// when select was not pressed this frame.
 								if ((((app.joyTrg) & (_KEY_DIR_SELECT))) == (0)) {
 									if (this.Input_GetButtonDown(8)) {
-										i = (int)(5);
+										i = 5;
 									}
 									else if (this.Input_GetButtonDown(9)) {
-										i = (int)(4);
+										i = 4;
 									}
 									;
 								}
@@ -1173,7 +1173,7 @@ public partial class gameSystem
 									;
 									// The previewed slot level equals the quantity times the
 									// per-use level from custom_data_tbl column 1.
-									app.slot_param_lv[(int)app.shop_all_price] = (short)((int)app.custom_add_lv*custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ]);
+									app.slot_param_lv[(int)app.shop_all_price] = (short)((int)app.custom_add_lv*custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ]);
 								}
 								else if (((int)app.shop_item_list[(int)app.menu_csr] != 9999) && ((((app.joyCnt) & (64L))) != (0) || ((int)(i) == (3)) || ((int)(i) == (5)))) {
 									// Stepping up by 10 stops at l, while stepping up by 1 wraps
@@ -1197,10 +1197,10 @@ public partial class gameSystem
 										this.snd_req_sub(app, KEY_DIR_10, (byte)(1));
 									}
 									;
-									app.slot_param_lv[(int)app.shop_all_price] = (short)((int)app.custom_add_lv*custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   (int)1   ]);
+									app.slot_param_lv[(int)app.shop_all_price] = (short)((int)app.custom_add_lv*custom_data_tbl[  (int)app.shop_item_list[(int)app.menu_csr],   1   ]);
 								}
 								else if ((((app.joyCnt) & (9L))) != (0)) {
-									app.selBtlBk = (byte)(((int)app.selBtlBk + (int)1) & 1);
+									app.selBtlBk = (byte)(((int)app.selBtlBk + 1) & 1);
 
 									this.snd_req_sub(app, KEY_DIR_10, (byte)(1));
 								}
@@ -1247,7 +1247,7 @@ public partial class gameSystem
 										;
 									}
 									else if (((app.joyCnt) & (9L)) != (0)) {
-										app.selAsk = (short)((int)app.selAsk + (int)1 & 1);
+										app.selAsk = (short)((int)app.selAsk + 1 & 1);
 
 										this.snd_req_sub(app, KEY_DIR_10, (byte)(1));
 									}
@@ -1300,7 +1300,7 @@ public partial class gameSystem
 									// The chosen slot is stored in both slot_param_lv[0] and
 									// shop_all_price for the later preview.
 									if ((int)k != (int)app.selItm) {
-										app.slot_param_lv[(int)0] = (short)(app.selItm);
+										app.slot_param_lv[0] = (short)(app.selItm);
 										app.shop_all_price = (short)(app.selItm);
 									}
 									;
@@ -1314,12 +1314,12 @@ public partial class gameSystem
 										p = (short)(app.scr_hensu[1734 + (int)(app.have_item_list[(int)app.itemIdx] - 150)]);
 									}
 									else {
-										p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> (int)8 & 255);
+										p = (short)(app.scr_hensu[1740 + (int)app.have_item_list[(int)app.itemIdx]] >> 8 & 255);
 									}
 									;
 									// The 999 cap is rechecked every frame against the weapon's
 									// current level, so the upper bound l can only shrink here.
-									j = 999 - this.get_wep_param(app, (int)(p), (int)(1));
+									j = 999 - this.get_wep_param(app, (int)(p), 1);
 
 									if ((int)(l) > (int)j) {
 										l = j;
@@ -1388,7 +1388,7 @@ public partial class gameSystem
 										;
 									}
 									else if ((((app.joyCnt) & (9L))) != (0)) {
-										app.selBtlBk = (byte)(((int)app.selBtlBk + (int)1) & 1);
+										app.selBtlBk = (byte)(((int)app.selBtlBk + 1) & 1);
 
 										this.snd_req_sub(app, KEY_DIR_10, (byte)(1));
 									}
@@ -1433,7 +1433,7 @@ public partial class gameSystem
 		int i, j, k, n, x, y, v, p, w, lv, sel, col, max, sta, csr;
 		int pitch = 6;
 		int h = 110;
-		int s3 = (int)80;
+		int s3 = 80;
 		short[] list;
 		string[] grp_str = new string[]{"合成", "カスタム", "管理"};
 		// The count steps from left to right and the keys that carry them (16 -1, 17 +1, 18 -10,
