@@ -713,7 +713,7 @@ public partial class gameSystem {
 						// selOdr 0 only closes the prompt. Any other value carries out the action
 						// for selOpt: 1 spends boosters, 2 spends 100 points, and 4 plants through
 						// reset_flg.
-						if ( app.selOdr == 0 ) {	// YES
+						if ( app.selOdr == 0 ) {	// NO
 							app.mnuFlg &= ~0x20000000;
 						} else {
 							
