@@ -118,9 +118,9 @@ public partial class gameSystem
 	/// </summary>
 	private void soubi_list_set_sub(GameLib app, int soubi_chr, int mode)
 	{
-		int num = item_type_tbl[soubi_type_tbl[mode]];
-		int num2 = 1 << soubi_chr;
-		int num3 = 1 << soubi_chr;
+		int type_mask = item_type_tbl[soubi_type_tbl[mode]];
+		int chr_bit = 1 << soubi_chr;
+		int chr_bit2 = 1 << soubi_chr;
 		app.have_item_list_max = 0;
 		// have_item_list_max is counted up from here, so callers read entries
 		// 1..have_item_list_max-1 as items.
@@ -136,11 +136,11 @@ public partial class gameSystem
 				}
 				// Weapon stock entries keep the item number minus 100 in the low byte. For
 				// example, 0x05 gives item 105.
-				int num4 = (app.scr_hensu[1740 + i] & 0xFF) + 100;
+				int item_no = (app.scr_hensu[1740 + i] & 0xFF) + 100;
 				// For mode 0 and 1, if the character already has something in this slot, only
 				// items with the same item_dat_tbl[..][1] value qualify. An empty slot (negative)
 				// accepts any match.
-				if ((item_dat_tbl[num4][0] & num) != 0 && (item_dat_tbl[num4][3] & (1 << soubi_chr)) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[num4][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
+				if ((item_dat_tbl[item_no][0] & type_mask) != 0 && (item_dat_tbl[item_no][3] & (1 << soubi_chr)) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[item_no][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
 				{
 					// Stores the stock slot index i, not the item number, unlike the other two
 					// branches.
@@ -154,7 +154,7 @@ public partial class gameSystem
 			// the order in which items are listed.
 			for (int j = 220; j < 300; j++)
 			{
-				if (item_get(app, soubi_item_narabi_chg_tbl[j - 100]) > 0 && (item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][0] & num) != 0 && (item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][3] & num3) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
+				if (item_get(app, soubi_item_narabi_chg_tbl[j - 100]) > 0 && (item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][0] & type_mask) != 0 && (item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][3] & chr_bit2) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[soubi_item_narabi_chg_tbl[j - 100]][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
 				{
 					app.have_item_list[app.have_item_list_max++] = (short)soubi_item_narabi_chg_tbl[j - 100];
 				}
@@ -165,7 +165,7 @@ public partial class gameSystem
 			// Any other mode scans item numbers 0..399 in plain numeric order.
 			for (int k = 0; k < 400; k++)
 			{
-				if (item_get(app, k) > 0 && (item_dat_tbl[k][0] & num) != 0 && (item_dat_tbl[k][3] & num2) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[k][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
+				if (item_get(app, k) > 0 && (item_dat_tbl[k][0] & type_mask) != 0 && (item_dat_tbl[k][3] & chr_bit) != 0 && (mode > 1 || app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr] < 0 || item_dat_tbl[k][1] == item_dat_tbl[app.scr_hensu[soubi_idx_tbl[mode] + soubi_chr]][1]))
 				{
 					app.have_item_list[app.have_item_list_max++] = (short)k;
 				}
@@ -190,27 +190,27 @@ public partial class gameSystem
 
 	private void item_reset(GameLib app, int dsp, int retu, int mode)
 	{
-		int[] array = new int[6] { 0, 1, 2, 3, 4, 5 };
+		int[] grp_tbl = new int[6] { 0, 1, 2, 3, 4, 5 };
 		app.have_item_list_max = 0;
-		// array maps selGrp to itself (0..5 to 0..5).
-		item_list_make(app, array[app.selGrp]);
-		int num;
+		// grp_tbl maps selGrp to itself (0..5 to 0..5).
+		item_list_make(app, grp_tbl[app.selGrp]);
+		int round_cnt;
 		if (mode == 0)
 		{
 			// Rounds the count up to whole rows. For example, 7 items with retu 2 gives 8.
-			num = ((retu != 1) ? ((app.have_item_list_max + (retu - 1)) / retu * retu) : app.have_item_list_max);
-			if (num < dsp * retu)
+			round_cnt = ((retu != 1) ? ((app.have_item_list_max + (retu - 1)) / retu * retu) : app.have_item_list_max);
+			if (round_cnt < dsp * retu)
 			{
 				if (app.itemIdx > 0 && app.itemIdx == app.have_item_list_max)
 				{
 					app.itemIdx--;
 				}
 			}
-			else if (app.itemIdxSta + dsp * retu >= num)
+			else if (app.itemIdxSta + dsp * retu >= round_cnt)
 			{
 				// If an item vanished and the count is now an exact number of rows, the last row
 				// is gone. The view and cursor move up one row together.
-				if (app.itemIdxSta + dsp * retu != num && app.have_item_list_max % retu == 0)
+				if (app.itemIdxSta + dsp * retu != round_cnt && app.have_item_list_max % retu == 0)
 				{
 					app.itemIdxSta -= retu;
 					app.itemIdx -= retu;
@@ -256,80 +256,80 @@ public partial class gameSystem
 		{
 			return 0;
 		}
-		int num = item_get(app, item_no);
+		int have_num = item_get(app, item_no);
 		// With mode set, item 51 takes its count from scr_flg[1711] instead of stock.
 		if (mode != 0 && item_no == 51)
 		{
-			num = app.scr_flg[1711];
+			have_num = app.scr_flg[1711];
 		}
 		if (flg == 2)
 		{
-			num = 0;
+			have_num = 0;
 		}
 		// The 0x200 and 0x400 branches below are reached only when the item also carries bit 0x1,
 		// because the outer mask 0x10F excludes them.
 		if ((item_dat_tbl[item_no][0] & 0x10F) != 0 && (flg == 0 || flg == 2))
 		{
-			int num2 = 514;
+			int soubi_base = 514;
 			if ((item_dat_tbl[item_no][0] & 2) != 0)
 			{
-				num2 = 522;
+				soubi_base = 522;
 			}
 			else if ((item_dat_tbl[item_no][0] & 4) != 0)
 			{
-				num2 = 3192;
+				soubi_base = 3192;
 			}
 			else if ((item_dat_tbl[item_no][0] & 8) != 0)
 			{
-				num2 = 530;
+				soubi_base = 530;
 			}
 			else if ((item_dat_tbl[item_no][0] & 0x100) != 0)
 			{
-				num2 = 466;
+				soubi_base = 466;
 			}
 			else if ((item_dat_tbl[item_no][0] & 0x200) != 0)
 			{
-				num2 = 594;
+				soubi_base = 594;
 			}
 			else if ((item_dat_tbl[item_no][0] & 0x400) != 0)
 			{
-				num2 = 1219;
+				soubi_base = 1219;
 			}
 			// scr_hensu[269..274] lists party members. The first negative entry ends the list.
 			for (int i = 0; i < 6; i++)
 			{
-				int num3 = app.scr_hensu[269 + i];
-				if (num3 < 0)
+				int mem_no = app.scr_hensu[269 + i];
+				if (mem_no < 0)
 				{
 					break;
 				}
-				if (app.scr_hensu[num2 + num3] == item_no)
+				if (app.scr_hensu[soubi_base + mem_no] == item_no)
 				{
-					num++;
+					have_num++;
 				}
 				// Slot base 530 also checks the five other bases, so an item that fits several of
 				// those slots is counted wherever it is equipped.
-				if (num2 == 530)
+				if (soubi_base == 530)
 				{
-					if (app.scr_hensu[466 + num3] == item_no)
+					if (app.scr_hensu[466 + mem_no] == item_no)
 					{
-						num++;
+						have_num++;
 					}
-					if (app.scr_hensu[594 + num3] == item_no)
+					if (app.scr_hensu[594 + mem_no] == item_no)
 					{
-						num++;
+						have_num++;
 					}
-					if (app.scr_hensu[1219 + num3] == item_no)
+					if (app.scr_hensu[1219 + mem_no] == item_no)
 					{
-						num++;
+						have_num++;
 					}
-					if (app.scr_hensu[1227 + num3] == item_no)
+					if (app.scr_hensu[1227 + mem_no] == item_no)
 					{
-						num++;
+						have_num++;
 					}
-					if (app.scr_hensu[1235 + num3] == item_no)
+					if (app.scr_hensu[1235 + mem_no] == item_no)
 					{
-						num++;
+						have_num++;
 					}
 				}
 			}
@@ -343,47 +343,47 @@ public partial class gameSystem
 					{
 						continue;
 					}
-					if (app.scr_hensu[num2 + j] == item_no)
+					if (app.scr_hensu[soubi_base + j] == item_no)
 					{
-						num++;
+						have_num++;
 					}
-					if (num2 == 530)
+					if (soubi_base == 530)
 					{
 						if (app.scr_hensu[466 + j] == item_no)
 						{
-							num++;
+							have_num++;
 						}
 						if (app.scr_hensu[594 + j] == item_no)
 						{
-							num++;
+							have_num++;
 						}
 						if (app.scr_hensu[1219 + j] == item_no)
 						{
-							num++;
+							have_num++;
 						}
 						if (app.scr_hensu[1227 + j] == item_no)
 						{
-							num++;
+							have_num++;
 						}
 						if (app.scr_hensu[1235 + j] == item_no)
 						{
-							num++;
+							have_num++;
 						}
 					}
 				}
 			}
 		}
-		return num;
+		return have_num;
 	}
 
 	/// <summary>
 	/// Returns the palette for boss image img_no at variant pal_ofs, or -1 when there is none.
-	/// Images 0..15 use array2, 16..25 always return -1, and 26..35 use array. For example, (1, 1)
-	/// gives 72 and (26, 0) gives 64.
+	/// Images 0..15 use pal_tbl_lo, 16..25 always return -1, and 26..35 use pal_tbl_hi. For example,
+	/// (1, 1) gives 72 and (26, 0) gives 64.
 	/// </summary>
 	private int bos_pal_num_get(GameLib app, int img_no, int pal_ofs)
 	{
-		int[][] array = new int[10][]
+		int[][] pal_tbl_hi = new int[10][]
 		{
 			new int[2] { 64, 73 },
 			new int[1] { 65 },
@@ -396,7 +396,7 @@ public partial class gameSystem
 			new int[1] { -1 },
 			new int[1] { -1 }
 		};
-		int[][] array2 = new int[16][]
+		int[][] pal_tbl_lo = new int[16][]
 		{
 			new int[1] { 48 },
 			new int[2] { 67, 72 },
@@ -417,33 +417,33 @@ public partial class gameSystem
 		};
 		if (img_no < 26)
 		{
-			if (16 <= img_no || array2[img_no].Length <= pal_ofs)
+			if (16 <= img_no || pal_tbl_lo[img_no].Length <= pal_ofs)
 			{
 				return -1;
 			}
-			return array2[img_no][pal_ofs];
+			return pal_tbl_lo[img_no][pal_ofs];
 		}
 		img_no -= 26;
-		if (10 <= img_no || array[img_no].Length <= pal_ofs)
+		if (10 <= img_no || pal_tbl_hi[img_no].Length <= pal_ofs)
 		{
 			return -1;
 		}
-		return array[img_no][pal_ofs];
+		return pal_tbl_hi[img_no][pal_ofs];
 	}
 
-	private bool move_play_chk(GameLib app, int num)
+	private bool move_play_chk(GameLib app, int chr_idx)
 	{
 		// Only true while a script message waits in state 3 or mov_next_flg is set.
-		if ((app.scr_msg_wait == 3 || app.mov_next_flg) && (app.move_act_flg == 0 || (move_chr_chk(app, app.plyIdx) >= 0 && num == app.plyIdx)))
+		if ((app.scr_msg_wait == 3 || app.mov_next_flg) && (app.move_act_flg == 0 || (move_chr_chk(app, app.plyIdx) >= 0 && chr_idx == app.plyIdx)))
 		{
 			return true;
 		}
 		return false;
 	}
 
-	private bool move_char_chk(GameLib app, int num)
+	private bool move_char_chk(GameLib app, int chr_idx)
 	{
-		if ((app.scr_msg_wait == 3 || app.mov_next_flg) && (app.move_act_flg != 0 || move_chr_chk(app, num) >= 0))
+		if ((app.scr_msg_wait == 3 || app.mov_next_flg) && (app.move_act_flg != 0 || move_chr_chk(app, chr_idx) >= 0))
 		{
 			return true;
 		}
@@ -470,23 +470,23 @@ public partial class gameSystem
 		app.npc_eve_req = -1;
 	}
 
-	private void move_chr_set_cnt(GameLib app, int num, int cnt)
+	private void move_chr_set_cnt(GameLib app, int move_idx, int cnt)
 	{
-		app.MoveChrSetCnt[num] += cnt;
+		app.MoveChrSetCnt[move_idx] += cnt;
 	}
 
 	/// <summary>
-	/// Returns the move slot already held by num, or claims a free one and resets its step count.
+	/// Returns the move slot already held by chr_idx, or claims a free one and resets its step count.
 	/// ofs_idx receives the slot's current step count. Returns -1 when all 16 slots are taken.
 	/// </summary>
-	private int move_chr_make_idx_get(GameLib app, int num, ref int ofs_idx)
+	private int move_chr_make_idx_get(GameLib app, int chr_idx, ref int ofs_idx)
 	{
-		int num2 = move_chr_chk(app, num);
-		if (num2 == -1)
+		int move_idx = move_chr_chk(app, chr_idx);
+		if (move_idx == -1)
 		{
 			// Ids below 200 are field characters and need bit 1 of gchr_flg. Ids 200 and up skip
 			// this check.
-			if (num < 200 && (app.gchr_flg[num] & 1) == 0)
+			if (chr_idx < 200 && (app.gchr_flg[chr_idx] & 1) == 0)
 			{
 				return -1;
 			}
@@ -495,7 +495,7 @@ public partial class gameSystem
 				if (app.MoveChr[i] == -1)
 				{
 					app.MoveChrSetCnt[i] = 0;
-					app.MoveChr[i] = num;
+					app.MoveChr[i] = chr_idx;
 					app.move_chr_cnt++;
 					ofs_idx = app.MoveChrSetCnt[i];
 					return i;
@@ -504,17 +504,17 @@ public partial class gameSystem
 		}
 		else
 		{
-			ofs_idx = app.MoveChrSetCnt[num2];
-			return num2;
+			ofs_idx = app.MoveChrSetCnt[move_idx];
+			return move_idx;
 		}
 		return -1;
 	}
 
-	private int move_chr_chk(GameLib app, int num)
+	private int move_chr_chk(GameLib app, int chr_idx)
 	{
 		for (int i = 0; i < 16; i++)
 		{
-			if (app.MoveChr[i] == num)
+			if (app.MoveChr[i] == chr_idx)
 			{
 				return i;
 			}
@@ -522,33 +522,33 @@ public partial class gameSystem
 		return -1;
 	}
 
-	private void move_chr_kill(GameLib app, int num)
+	private void move_chr_kill(GameLib app, int chr_idx)
 	{
 		// The count is rebuilt from scratch while slots are freed, so it always matches the slots
 		// still in use.
 		app.move_chr_cnt = 0;
 		for (int i = 0; i < 16; i++)
 		{
-			if (app.MoveChr[i] == num)
+			if (app.MoveChr[i] == chr_idx)
 			{
-				if (num < 200)
+				if (chr_idx < 200)
 				{
 					// Ends any warp walk for the player, and passes a pending after-move event on
 					// to npc_eve_req.
-					if (num == app.plyIdx && app.worpWalk != 0)
+					if (chr_idx == app.plyIdx && app.worpWalk != 0)
 					{
 						app.worpWalk = 0;
 					}
-					if (app.move_aft_eve == num)
+					if (app.move_aft_eve == chr_idx)
 					{
 						app.npc_eve_req = app.move_aft_eve;
 						app.move_aft_eve = -1;
 					}
 					// Restores the speed saved when the move began and makes the facing direction
 					// stick again.
-					app.gchr_spd[num] = app.move_chr_spd_mem[i];
-					app.gchr_move_muki[num] = app.gchr_muki[num];
-					FieldManager.SetDirLock(num, dirlock: false, 0);
+					app.gchr_spd[chr_idx] = app.move_chr_spd_mem[i];
+					app.gchr_move_muki[chr_idx] = app.gchr_muki[chr_idx];
+					FieldManager.SetDirLock(chr_idx, dirlock: false, 0);
 				}
 				app.MoveChr[i] = -1;
 				app.move_pos_idx[i] = (app.move_pos_cnt[i] = 0);
@@ -573,14 +573,14 @@ public partial class gameSystem
 			return;
 		}
 		// Camera path 201 takes priority over 200. Both drive object 9999.
-		int num = 201;
-		int num3 = move_chr_chk(app, num);
-		if (num3 == -1)
+		int cam_no = 201;
+		int move_idx = move_chr_chk(app, cam_no);
+		if (move_idx == -1)
 		{
-			num = 200;
-			num3 = move_chr_chk(app, num);
+			cam_no = 200;
+			move_idx = move_chr_chk(app, cam_no);
 		}
-		if (num3 == -1)
+		if (move_idx == -1)
 		{
 			return;
 		}
@@ -595,69 +595,69 @@ public partial class gameSystem
 				app.view_y = app.view_object_y;
 			}
 		}
-		else if (app.move_wait_time[num3] > 0)
+		else if (app.move_wait_time[move_idx] > 0)
 		{
-			app.move_wait_time[num3]--;
+			app.move_wait_time[move_idx]--;
 		}
-		else if (app.move_pos_idx[num3] < app.move_pos_cnt[num3])
+		else if (app.move_pos_idx[move_idx] < app.move_pos_cnt[move_idx])
 		{
-			int num4 = app.move_muki_chr[num3][app.move_pos_idx[num3]];
+			int muki_chr = app.move_muki_chr[move_idx][app.move_pos_idx[move_idx]];
 			// A direction of 99 turns the ground flag on, -1 leaves it unchanged, and any other
 			// value turns it off.
-			if (num4 == 99)
+			if (muki_chr == 99)
 			{
 				FieldManager.SetGroundFlag(9999, value: true);
 			}
-			else if (num4 != -1)
+			else if (muki_chr != -1)
 			{
 				FieldManager.SetGroundFlag(9999, value: false);
 			}
-			int num5 = app.move_pos_x[num3][app.move_pos_idx[num3]];
-			int num6 = app.move_pos_y[num3][app.move_pos_idx[num3]];
-			app.view_object_x = num5;
-			app.view_object_y = num6;
+			int obj_x = app.move_pos_x[move_idx][app.move_pos_idx[move_idx]];
+			int obj_y = app.move_pos_y[move_idx][app.move_pos_idx[move_idx]];
+			app.view_object_x = obj_x;
+			app.view_object_y = obj_y;
 			// Script positions are 60 units per world unit, for example 120 becomes 2.0. Jump
 			// steps place the camera at once; other steps move it over the step's time.
-			if (app.move_jmp[num3][app.move_pos_idx[num3]] != 0)
+			if (app.move_jmp[move_idx][app.move_pos_idx[move_idx]] != 0)
 			{
-				app.view_x = num5;
-				app.view_y = num6;
+				app.view_x = obj_x;
+				app.view_y = obj_y;
 				FieldManager.ObjectPosSet(9999, (float)app.view_x / 60f, 9999f, (float)app.view_y / 60f, 0f, 0f);
 			}
 			else if (app.view_x != app.view_object_x || app.view_y != app.view_object_y)
 			{
-				FieldManager.SetMovePos(9999, (float)(app.view_object_x - app.view_x) / 60f, 9999f, (float)(app.view_object_y - app.view_y) / 60f, move_time_3d_calc(app.move_time[num3][app.move_pos_idx[num3]]));
+				FieldManager.SetMovePos(9999, (float)(app.view_object_x - app.view_x) / 60f, 9999f, (float)(app.view_object_y - app.view_y) / 60f, move_time_3d_calc(app.move_time[move_idx][app.move_pos_idx[move_idx]]));
 			}
-			app.view_spd = app.move_spd[num3][app.move_pos_idx[num3]];
-			app.move_wait_time[num3] = app.move_wait[num3][app.move_pos_idx[num3]];
-			app.move_pos_idx[num3]++;
+			app.view_spd = app.move_spd[move_idx][app.move_pos_idx[move_idx]];
+			app.move_wait_time[move_idx] = app.move_wait[move_idx][app.move_pos_idx[move_idx]];
+			app.move_pos_idx[move_idx]++;
 			// The slot is freed at once when the last step needs no wait and the camera is already
 			// on target.
-			if (app.move_lop_flg[num3] == 0 && app.move_wait_time[num3] == 0 && app.move_pos_idx[num3] >= app.move_pos_cnt[num3] && app.view_x == app.view_object_x && app.view_y == app.view_object_y)
+			if (app.move_lop_flg[move_idx] == 0 && app.move_wait_time[move_idx] == 0 && app.move_pos_idx[move_idx] >= app.move_pos_cnt[move_idx] && app.view_x == app.view_object_x && app.view_y == app.view_object_y)
 			{
-				move_chr_kill(app, num);
+				move_chr_kill(app, cam_no);
 			}
 		}
-		else if (app.move_lop_flg[num3] != 0)
+		else if (app.move_lop_flg[move_idx] != 0)
 		{
-			app.move_pos_idx[num3] = 0;
+			app.move_pos_idx[move_idx] = 0;
 		}
 		else
 		{
 			FieldManager.SetGroundFlag(9999, value: true);
-			move_chr_kill(app, num);
+			move_chr_kill(app, cam_no);
 		}
 	}
 
 	private void world_map_show_init(GameLib app)
 	{
-		int num = get_now_world(app);
+		int world_no = get_now_world(app);
 		// zukan_jump_flg holds a world number plus 1; 0 means the current world.
 		if (app.zukan_jump_flg > 0)
 		{
-			num = app.zukan_jump_flg - 1;
+			world_no = app.zukan_jump_flg - 1;
 		}
-		image_ptn_set_name_png(app, "set", 1, worldmap_ptn, 1303, world_map_img_tbl[num], 120);
+		image_ptn_set_name_png(app, "set", 1, worldmap_ptn, 1303, world_map_img_tbl[world_no], 120);
 		// Map positions are stored times 60 and scaled by these factors. For example, 6000 ×
 		// 0.05449438 is about 327 px from the map's left edge.
 		app.map_scale_f = 0.05449438f;
@@ -668,23 +668,23 @@ public partial class gameSystem
 
 	private void world_map_show(GameLib app)
 	{
-		int num = 16;
-		int num2 = 230;
-		int num5 = 0;
-		int num6 = 0;
-		int num7 = get_now_world(app);
+		int map_x = 16;
+		int map_y = 230;
+		int ofs_x = 0;
+		int ofs_y = 0;
+		int world_no = get_now_world(app);
 		if (app.zukan_jump_flg != 0)
 		{
-			num7 = app.zukan_jump_flg - 1;
+			world_no = app.zukan_jump_flg - 1;
 		}
-		int num9;
-		int num10;
+		int pt_x;
+		int pt_y;
 		draw_menu_back(app);
 		app.menu_ret_posy_ofs = 180;
 		menu_title_draw(app, 88, 16, null, -1);
 		window_draw(app, 12, 74, 616, 114, 1024, 0, 100);
 		window_draw(app, 12, 190, 616, 632, 2048, 0, 100);
-		draw_ptn_sub2f(app, 1303, num, num2, 1f, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+		draw_ptn_sub2f(app, 1303, map_x, map_y, 1f, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		// mnuFlg bit 0x100000 means warp-destination selection mode.
 		if ((app.mnuFlg & 0x100000) == 0)
 		{
@@ -713,39 +713,39 @@ public partial class gameSystem
 		__setColor(app, 15851975);
 		setShadowColor(app, 0);
 		setHutiColor(app, 0);
-		int num8 = world_point_tbl.Length;
-		for (int k = 0; k < num8; k++)
+		int point_cnt = world_point_tbl.Length;
+		for (int k = 0; k < point_cnt; k++)
 		{
 			// A point is shown only if it has coordinates, lies in this world, and its bit
 			// (map_bit_tbl index plus 1) is set in the flag block read from scr_hensu[312].
-			if (world_point_tbl[k][0] < 0 || world_point_tbl[k][1] < 0 || num7 != world_point_tbl[k][4] || map_bit_tbl[k][0] == -1 || sint_bit_get(app, app.scr_hensu, 312, 3, map_bit_tbl[k][0] + 1) == 0)
+			if (world_point_tbl[k][0] < 0 || world_point_tbl[k][1] < 0 || world_no != world_point_tbl[k][4] || map_bit_tbl[k][0] == -1 || sint_bit_get(app, app.scr_hensu, 312, 3, map_bit_tbl[k][0] + 1) == 0)
 			{
 				continue;
 			}
-			num9 = num + world_point_tbl[k][0];
-			num10 = num2 + world_point_tbl[k][1];
+			pt_x = map_x + world_point_tbl[k][0];
+			pt_y = map_y + world_point_tbl[k][1];
 			if (world_point_tbl[k][2] >= 0)
 			{
 				if ((app.mnuFlg & 0x100000) == 0 || app.shop_item_list[app.menu_csr] != k)
 				{
-					draw_ptn(app, point_col_tb[world_point_tbl[k][2]], num9 - get_ptn_width(app, point_col_tb[world_point_tbl[k][2]]) / 2, num10 - get_ptn_height(app, point_col_tb[world_point_tbl[k][2]]) / 2);
+					draw_ptn(app, point_col_tb[world_point_tbl[k][2]], pt_x - get_ptn_width(app, point_col_tb[world_point_tbl[k][2]]) / 2, pt_y - get_ptn_height(app, point_col_tb[world_point_tbl[k][2]]) / 2);
 				}
 				else
 				{
-					draw_ptn_sub2(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]], num9 - get_ptn_width(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]]) / 2, num10 - get_ptn_height(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]]) / 2, 100, 100, 0, 100, icade_col_par_get(), 0, 0, 0, 0, 0, 0);
+					draw_ptn_sub2(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]], pt_x - get_ptn_width(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]]) / 2, pt_y - get_ptn_height(app, point_col_tb[world_point_tbl[app.shop_item_list[app.menu_csr]][2]]) / 2, 100, 100, 0, 100, icade_col_par_get(), 0, 0, 0, 0, 0, 0);
 				}
 			}
 		}
 		setFont(0, 16);
 		// Labels are drawn in a second pass so no icon covers a label.
-		for (int k2 = 0; k2 < num8; k2++)
+		for (int k2 = 0; k2 < point_cnt; k2++)
 		{
-			if (world_point_tbl[k2][0] < 0 || world_point_tbl[k2][1] < 0 || num7 != world_point_tbl[k2][4] || map_bit_tbl[k2][0] == -1 || sint_bit_get(app, app.scr_hensu, 312, 3, map_bit_tbl[k2][0] + 1) == 0)
+			if (world_point_tbl[k2][0] < 0 || world_point_tbl[k2][1] < 0 || world_no != world_point_tbl[k2][4] || map_bit_tbl[k2][0] == -1 || sint_bit_get(app, app.scr_hensu, 312, 3, map_bit_tbl[k2][0] + 1) == 0)
 			{
 				continue;
 			}
-			num9 = num + world_point_tbl[k2][0] + num5;
-			num10 = num2 + world_point_tbl[k2][1] + num6;
+			pt_x = map_x + world_point_tbl[k2][0] + ofs_x;
+			pt_y = map_y + world_point_tbl[k2][1] + ofs_y;
 			if (world_point_tbl[k2][3] != 0)
 			{
 				// The backing box is the text width plus 10. For example, 60 px of text gets a 70
@@ -755,15 +755,15 @@ public partial class gameSystem
 				// Otherwise the values are offsets from the point.
 				if ((world_point_str_pos_tbl[k2, 0] & 0x8000) != 0 && (world_point_str_pos_tbl[k2, 0] & 0x4000) == 0)
 				{
-					int num11 = world_point_str_pos_tbl[k2, 0] & 0x7FF;
-					int num12 = world_point_str_pos_tbl[k2, 1] & 0x7FF;
-					fillRectGradationRGB(num11 - x2 / 2, num12 - 15, x2, 16, 1708084, 1708084, 70, 70, 0);
-					drawString_sub(app, mini_map_str[k2], num11, num12, 5);
+					int str_x = world_point_str_pos_tbl[k2, 0] & 0x7FF;
+					int str_y = world_point_str_pos_tbl[k2, 1] & 0x7FF;
+					fillRectGradationRGB(str_x - x2 / 2, str_y - 15, x2, 16, 1708084, 1708084, 70, 70, 0);
+					drawString_sub(app, mini_map_str[k2], str_x, str_y, 5);
 				}
 				else
 				{
-					fillRectGradationRGB(num9 + world_point_str_pos_tbl[k2, 0] - x2 / 2, num10 + world_point_str_pos_tbl[k2, 1], x2, 16, 1708084, 1708084, 70, 70, 0);
-					drawString_sub(app, mini_map_str[k2], num9 + world_point_str_pos_tbl[k2, 0], num10 + world_point_str_pos_tbl[k2, 1], 5);
+					fillRectGradationRGB(pt_x + world_point_str_pos_tbl[k2, 0] - x2 / 2, pt_y + world_point_str_pos_tbl[k2, 1], x2, 16, 1708084, 1708084, 70, 70, 0);
+					drawString_sub(app, mini_map_str[k2], pt_x + world_point_str_pos_tbl[k2, 0], pt_y + world_point_str_pos_tbl[k2, 1], 5);
 				}
 			}
 		}
@@ -772,8 +772,8 @@ public partial class gameSystem
 		{
 			for (int l = 0; l < map_jump_btn_pos.Length; l++)
 			{
-				int num13 = 100;
-				int num14 = 16;
+				int win_alpha = 100;
+				int win_mode = 16;
 				int col = 0;
 				__setColor(app, 16777215);
 				// Buttons past mnuMax are drawn dimmed and get no touch area.
@@ -781,24 +781,24 @@ public partial class gameSystem
 				{
 					if (app.menu_csr == l)
 					{
-						num14 |= 0x4000;
+						win_mode |= 0x4000;
 						col = 0;
 						__setColor(app, 16776960);
 						if (app.genFlg != 0)
 						{
 							// While the confirmation is open (genFlg), the selected button uses
 							// frame style 0x10010.
-							num14 = 65552;
+							win_mode = 65552;
 						}
 					}
 					if (app.selOdr == -1)
 					{
-						num13 = 50;
+						win_alpha = 50;
 						__setColor(app, 9737364);
 					}
-					window_draw(app, 12 + map_jump_btn_pos[l][0], 190 + map_jump_btn_pos[l][1], map_jump_btn_pos[l][2], map_jump_btn_pos[l][3], num14, col, num13);
+					window_draw(app, 12 + map_jump_btn_pos[l][0], 190 + map_jump_btn_pos[l][1], map_jump_btn_pos[l][2], map_jump_btn_pos[l][3], win_mode, col, win_alpha);
 					drawString_sub(app, app.menu_one_page_data[l], 12 + map_jump_btn_pos[l][0] + map_jump_btn_pos[l][2] / 2, 190 + map_jump_btn_pos[l][1] + 8, 9);
-					if (num13 == 100)
+					if (win_alpha == 100)
 					{
 						// sys_key_req_hosei_flg is switched off only while the button area is
 						// registered.
@@ -809,8 +809,8 @@ public partial class gameSystem
 				}
 				else
 				{
-					num13 = 50;
-					window_draw(app, 12 + map_jump_btn_pos[l][0], 190 + map_jump_btn_pos[l][1], map_jump_btn_pos[l][2], map_jump_btn_pos[l][3], num14, col, num13);
+					win_alpha = 50;
+					window_draw(app, 12 + map_jump_btn_pos[l][0], 190 + map_jump_btn_pos[l][1], map_jump_btn_pos[l][2], map_jump_btn_pos[l][3], win_mode, col, win_alpha);
 				}
 			}
 		}
@@ -860,47 +860,47 @@ public partial class gameSystem
 				// vehicle's own position.
 				if (app.scr_hensu[299] == 20 || app.scr_hensu[299] == 21 || app.scr_hensu[299] == 28)
 				{
-					num9 = (short)((float)num + (float)(map_pos_tbl[app.scr_hensu[299]][0] * 60) * app.map_scale_f + (float)num5);
-					num10 = (short)((float)num2 + (float)(map_pos_tbl[app.scr_hensu[299]][1] * 60) * app.map_scale_f2 + (float)num6);
+					pt_x = (short)((float)map_x + (float)(map_pos_tbl[app.scr_hensu[299]][0] * 60) * app.map_scale_f + (float)ofs_x);
+					pt_y = (short)((float)map_y + (float)(map_pos_tbl[app.scr_hensu[299]][1] * 60) * app.map_scale_f2 + (float)ofs_y);
 				}
 				else if (world_flg_ride_map_get(app, 1) != 0)
 				{
-					num9 = (short)((float)num + (float)world_ride_pos_get(app, 0, 0) * app.map_scale_f + (float)num5);
-					num10 = (short)((float)num2 + (float)world_ride_pos_get(app, 0, 1) * app.map_scale_f2 + (float)num6);
+					pt_x = (short)((float)map_x + (float)world_ride_pos_get(app, 0, 0) * app.map_scale_f + (float)ofs_x);
+					pt_y = (short)((float)map_y + (float)world_ride_pos_get(app, 0, 1) * app.map_scale_f2 + (float)ofs_y);
 				}
 				else
 				{
-					num9 = (short)((float)num + (float)world_ride_pos_get(app, 1, 0) * app.map_scale_f + (float)num5);
-					num10 = (short)((float)num2 + (float)world_ride_pos_get(app, 1, 1) * app.map_scale_f2 + (float)num6);
+					pt_x = (short)((float)map_x + (float)world_ride_pos_get(app, 1, 0) * app.map_scale_f + (float)ofs_x);
+					pt_y = (short)((float)map_y + (float)world_ride_pos_get(app, 1, 1) * app.map_scale_f2 + (float)ofs_y);
 				}
-				draw_ptn(app, 115 + app.sysTim / 6 % 2, num9 - get_ptn_width(app, 115) / 2, num10 - get_ptn_height(app, 115) / 2);
+				draw_ptn(app, 115 + app.sysTim / 6 % 2, pt_x - get_ptn_width(app, 115) / 2, pt_y - get_ptn_height(app, 115) / 2);
 			}
 			if (app.zukan_jump_flg == 0 && app.scr_hensu[251] != -1 && app.scr_hensu[252] != -1)
 			{
-				num9 = (short)((float)num + (float)app.scr_hensu[251] * app.map_scale_f + (float)num5);
-				num10 = (short)((float)num2 + (float)app.scr_hensu[252] * app.map_scale_f2 + (float)num6);
-				draw_ptn(app, 117 + app.sysTim / 6 % 2, num9 - get_ptn_width(app, 117) / 2, num10 - get_ptn_height(app, 117) / 2);
+				pt_x = (short)((float)map_x + (float)app.scr_hensu[251] * app.map_scale_f + (float)ofs_x);
+				pt_y = (short)((float)map_y + (float)app.scr_hensu[252] * app.map_scale_f2 + (float)ofs_y);
+				draw_ptn(app, 117 + app.sysTim / 6 % 2, pt_x - get_ptn_width(app, 117) / 2, pt_y - get_ptn_height(app, 117) / 2);
 			}
-			if (app.zukan_jump_flg == 0 && app.scr_hensu[258] >= 0 && app.scr_hensu[258] < num8 && num7 == world_point_tbl[app.scr_hensu[258]][4])
+			if (app.zukan_jump_flg == 0 && app.scr_hensu[258] >= 0 && app.scr_hensu[258] < point_cnt && world_no == world_point_tbl[app.scr_hensu[258]][4])
 			{
-				num9 = num + world_point_tbl[app.scr_hensu[258]][0] + num5;
-				num10 = num2 + world_point_tbl[app.scr_hensu[258]][1] + num6;
+				pt_x = map_x + world_point_tbl[app.scr_hensu[258]][0] + ofs_x;
+				pt_y = map_y + world_point_tbl[app.scr_hensu[258]][1] + ofs_y;
 				// The current-target marker cycles frames 110..112, one every 3 ticks.
-				int num15 = 110 + app.sysTim / 3 % 3;
-				draw_ptn(app, num15, num9 - get_ptn_width(app, num15) / 2, num10 - get_ptn_height(app, num15) / 2);
+				int ptn_no = 110 + app.sysTim / 3 % 3;
+				draw_ptn(app, ptn_no, pt_x - get_ptn_width(app, ptn_no) / 2, pt_y - get_ptn_height(app, ptn_no) / 2);
 			}
 		}
-		string[] array5;
+		string[] sel_str;
 		if ((app.mnuFlg & 0x100000) != 0 && app.genFlg != 0)
 		{
-			array5 = new string[2]
+			sel_str = new string[2]
 			{
 				string.Format(menu_sel_str_tbl[16][0], mini_map_str[app.shop_item_list[app.selOpt]]),
 				menu_sel_str_tbl[16][1]
 			};
 			fillRectRGB(0, 0, 960, 640, 2130706432, 0, 1);
 			// (selAsk + 1) & 1 flips the highlighted answer between 0 and 1.
-			sel_window_draw(app, 8, 205, array5, menu_sel_ans_str_tbl[16], 2, (app.selAsk + 1) & 1, 15, 1, 0);
+			sel_window_draw(app, 8, 205, sel_str, menu_sel_ans_str_tbl[16], 2, (app.selAsk + 1) & 1, 15, 1, 0);
 		}
 		if (app.zukan_jump_flg != 0 && app.zukan_monster_dat_tbl[5] != -1)
 		{
@@ -919,30 +919,30 @@ public partial class gameSystem
 			{
 				if (app.scr_flg[90] == 0)
 				{
-					int num16 = 14;
-					int num17 = 100;
-					int num18 = 16;
+					int key_no = 14;
+					int win_alpha = 100;
+					int win_mode = 16;
 					int col2 = 0;
 					__setColor(app, 16777215);
 					if (app.sys_save[31] != 0)
 					{
-						num18 |= 0x4000;
+						win_mode |= 0x4000;
 						col2 = 0;
 						__setColor(app, 16776960);
 					}
 					if (app.selOdr == -1)
 					{
-						num16 = 0;
-						num17 = 50;
+						key_no = 0;
+						win_alpha = 50;
 						__setColor(app, 9737364);
 					}
-					window_draw(app, 204, 758, 230, 46, num18, col2, num17);
+					window_draw(app, 204, 758, 230, 46, win_mode, col2, win_alpha);
 					drawString_sub(app, "ワープ", 318, 768, 9);
-					// When selOdr is -1, num16 becomes 0, so the warp button stays dimmed and gets
+					// When selOdr is -1, key_no becomes 0, so the warp button stays dimmed and gets
 					// no touch area.
-					if (num16 != 0)
+					if (key_no != 0)
 					{
-						sys_key_req(num16, 204, 758, 230, 46, 1, 2);
+						sys_key_req(key_no, 204, 758, 230, 46, 1, 2);
 					}
 				}
 			}
