@@ -133,13 +133,13 @@ public partial class gameSystem
                         {
                             // Character 1 is used as the partner here. Facing is recomputed only
                             // when the move direction differs from the facing.
-                            short num01 = 1;
+                            short partner_idx = 1;
                             if (app.gchr_move_muki[app.chr_mov_num] != app.gchr_muki[app.chr_mov_num])
                             {
-                                app.gchr_muki[app.chr_mov_num] = move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[num01], app.gchr_y[num01]);
+                                app.gchr_muki[app.chr_mov_num] = move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[partner_idx], app.gchr_y[partner_idx]);
                             }
-                            app.chr_mov_x = app.gchr_object_x[num01];
-                            app.chr_mov_y = app.gchr_object_y[num01];
+                            app.chr_mov_x = app.gchr_object_x[partner_idx];
+                            app.chr_mov_y = app.gchr_object_y[partner_idx];
                         }
                         app.chr_mov_dis = 60;
                         app.chr_mov_cod = app.gchr_muki[app.chr_mov_num];
@@ -183,13 +183,13 @@ public partial class gameSystem
                         {
                             // The value returned by talk_chk is used directly as a character index
                             // for facing and target.
-                            int num02 = talk_chk(app, app.plyIdx, app.gchr_x[app.chr_mov_num], app.gchr_y[app.chr_mov_num], app.gchr_move_muki[app.chr_mov_num], gameSystem.SYS_KEY_BUTTON_ON);
+                            int talk_chr = talk_chk(app, app.plyIdx, app.gchr_x[app.chr_mov_num], app.gchr_y[app.chr_mov_num], app.gchr_move_muki[app.chr_mov_num], gameSystem.SYS_KEY_BUTTON_ON);
                             if (app.gchr_move_muki[app.chr_mov_num] != app.gchr_muki[app.chr_mov_num])
                             {
-                                app.gchr_muki[app.chr_mov_num] = move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[num02], app.gchr_y[num02]);
+                                app.gchr_muki[app.chr_mov_num] = move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[talk_chr], app.gchr_y[talk_chr]);
                             }
-                            app.chr_mov_x = app.gchr_object_x[num02];
-                            app.chr_mov_y = app.gchr_object_y[num02];
+                            app.chr_mov_x = app.gchr_object_x[talk_chr];
+                            app.chr_mov_y = app.gchr_object_y[talk_chr];
                         }
                         app.chr_mov_dis = 60;
                         app.chr_mov_cod = app.gchr_muki[app.chr_mov_num];
@@ -254,17 +254,17 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Returns true while character num is the one being moved. It resumes code reading once there
+    /// Returns true while character chr_idx is the one being moved. It resumes code reading once there
     /// is no target (-1) or the target cell is reached.
     /// </summary>
-    bool chr_mov_code_get(GameLib app, int num)
+    bool chr_mov_code_get(GameLib app, int chr_idx)
     {
         bool ret = false;
 
-        if (app.chr_mov_flg == 1 && app.chr_mov_num == num)
+        if (app.chr_mov_flg == 1 && app.chr_mov_num == chr_idx)
         {
             if (app.chr_mov_x == -1 || app.chr_mov_y == -1 ||
-                (app.chr_mov_x == app.gchr_x[num] && app.chr_mov_y == app.gchr_y[num]))
+                (app.chr_mov_x == app.gchr_x[chr_idx] && app.chr_mov_y == app.gchr_y[chr_idx]))
             {
                 app.chr_mov_flg = 2;
             }
