@@ -6,23 +6,23 @@ using UnityEngine.Android;
 public partial class gameSystem
 {
     private int[][] ply_act_ach_tbl = new int[][] { new int[] { 0, 18, 17, 16, 15, 14, 13, 12, 13, 14, 15, 16, 17, 18, 0, 0, 0, 0, 0, 0, 0, 0 }, new int[] { 0, 25, 24, 23, 22, 21, 20, 19, 20, 21, 22, 23, 24, 25, 0, 0, 0, 0, 0, 0, 0, 0 }, new int[] { 0, 40, 39, 38, 37, 36, 35, 34, 33, 32, 40, 39, 38, 37, 36, 35, 34, 33, 32, 0, 0, 0 }};
-	private int ply_act_go(GameLib app, int num)
+	private int ply_act_go(GameLib app, int chr_idx)
 	{
-		int n6 = 0;
+		int ret = 0;
 		int mod;
-		int n;
+		int add_y;
 		int chr_i;
 		int talk_flg;
 		int arrIdx;
 		int diff;
-		int width;
-		int height;
+		int center_x;
+		int bottom_y;
 		int speed;
 		
-		if(num < 2)
+		if(chr_idx < 2)
 		{
-			arrIdx = (num + 1) * 2;
-			if(num == app.plyIdx && app.gchr_hp[num] == 0)
+			arrIdx = (chr_idx + 1) * 2;
+			if(chr_idx == app.plyIdx && app.gchr_hp[chr_idx] == 0)
 			{
 				return 1;
 			}
@@ -34,19 +34,19 @@ public partial class gameSystem
 		
 		chr_i = 0;
 		app.ply_act_time_out++;
-		if(num > 2 && ((app.scr_hensu[3700]) & KEY_DIR_2) > 0)
+		if(chr_idx > 2 && ((app.scr_hensu[3700]) & KEY_DIR_2) > 0)
 		{
 			return 1;
 		}
-		if((app.scr_hensu[3700] & 4096) > 0 && num != app.plyIdx)
+		if((app.scr_hensu[3700] & 4096) > 0 && chr_idx != app.plyIdx)
 		{
 			return 1;
 		}
 		if(app.ply_act_flg == 4)
 		{
-			if(app.gchr_y[num] >= app.ply_act_mov_pos[arrIdx + 1])
+			if(app.gchr_y[chr_idx] >= app.ply_act_mov_pos[arrIdx + 1])
 			{
-				if(num == 1)
+				if(chr_idx == 1)
 				{
 					app.ply_act_flg = 2;
 				}
@@ -54,84 +54,84 @@ public partial class gameSystem
 				{
 					app.ply_act_flg = 3;
 				}
-				ply_act_init(app, num, (int)app.ply_act_flg);
+				ply_act_init(app, chr_idx, (int)app.ply_act_flg);
 			}
 			else
 			{
-				n = 10;
-				app.gchr_y[num] = app.gchr_object_y[num] = (short)((int)app.gchr_object_y[num] + n);
+				add_y = 10;
+				app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short)((int)app.gchr_object_y[chr_idx] + add_y);
 			}
 		}
 		else if(app.ply_act_flg == 2 || app.ply_act_flg == 3)
 		{
-			width = (int)app.gchr_x[num] + (int)app.gchr_atr_size_x[num] / 2;
-			height = (int)app.gchr_y[num] + ((int)app.gchr_atr_size_y[num] - 1);
-			if(width >= (int)app.ply_act_mov_pos[arrIdx] - 8 && width <= (int)app.ply_act_mov_pos[arrIdx] + 8 && height >= (int)app.ply_act_mov_pos[arrIdx + 1] - 8 && height <= (int)app.ply_act_mov_pos[arrIdx + 1] + 8)
+			center_x = (int)app.gchr_x[chr_idx] + (int)app.gchr_atr_size_x[chr_idx] / 2;
+			bottom_y = (int)app.gchr_y[chr_idx] + ((int)app.gchr_atr_size_y[chr_idx] - 1);
+			if(center_x >= (int)app.ply_act_mov_pos[arrIdx] - 8 && center_x <= (int)app.ply_act_mov_pos[arrIdx] + 8 && bottom_y >= (int)app.ply_act_mov_pos[arrIdx + 1] - 8 && bottom_y <= (int)app.ply_act_mov_pos[arrIdx + 1] + 8)
 			{
-				app.gchr_x[num] = app.gchr_object_x[num] = (short)(app.ply_act_mov_pos[arrIdx] - app.gchr_atr_size_x[num] / 2);
-				app.gchr_y[num] = app.gchr_object_y[num] = (short)(app.ply_act_mov_pos[arrIdx + 1] - ((int)app.gchr_atr_size_y[num] - 1));
-				if(num < 2)
+				app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = (short)(app.ply_act_mov_pos[arrIdx] - app.gchr_atr_size_x[chr_idx] / 2);
+				app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short)(app.ply_act_mov_pos[arrIdx + 1] - ((int)app.gchr_atr_size_y[chr_idx] - 1));
+				if(chr_idx < 2)
 				{
-					app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-					app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+					app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+					app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 				}
-				app.gchr_spd_x[num] = 0;
-				app.gchr_spd_y[num] = 0;
+				app.gchr_spd_x[chr_idx] = 0;
+				app.gchr_spd_y[chr_idx] = 0;
 				app.ply_act_flg = -1;
 			}
 			else
 			{
-				if(width < (int)app.ply_act_mov_pos[arrIdx] - 8 || width > (int)app.ply_act_mov_pos[arrIdx] + 8)
+				if(center_x < (int)app.ply_act_mov_pos[arrIdx] - 8 || center_x > (int)app.ply_act_mov_pos[arrIdx] + 8)
 				{
-					app.gchr_x[num] = app.gchr_object_x[num] = (short)((int)app.gchr_object_x[num] + (int)app.gchr_spd_x[num] / KEY_DIR_18);
-					if((int)app.gchr_spd_x[num] / KEY_DIR_18 == 0)
+					app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = (short)((int)app.gchr_object_x[chr_idx] + (int)app.gchr_spd_x[chr_idx] / KEY_DIR_18);
+					if((int)app.gchr_spd_x[chr_idx] / KEY_DIR_18 == 0)
 					{
-						app.gchr_x[num] = (short)((int)app.ply_act_mov_pos[arrIdx] - (int)app.gchr_atr_size_x[num] / 2);
+						app.gchr_x[chr_idx] = (short)((int)app.ply_act_mov_pos[arrIdx] - (int)app.gchr_atr_size_x[chr_idx] / 2);
 					}
-					if(num < 2)
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
 					}
 				}
-				if(height < (int)app.ply_act_mov_pos[arrIdx + 1] - 8 || height > (int)app.ply_act_mov_pos[arrIdx + 1] + 8)
+				if(bottom_y < (int)app.ply_act_mov_pos[arrIdx + 1] - 8 || bottom_y > (int)app.ply_act_mov_pos[arrIdx + 1] + 8)
 				{
-					app.gchr_y[num] = app.gchr_object_y[num] = (short)((int)app.gchr_object_y[num] + (int)app.gchr_spd_y[num] / KEY_DIR_18);
-					if((int)app.gchr_spd_y[num] / KEY_DIR_18 == 0)
+					app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short)((int)app.gchr_object_y[chr_idx] + (int)app.gchr_spd_y[chr_idx] / KEY_DIR_18);
+					if((int)app.gchr_spd_y[chr_idx] / KEY_DIR_18 == 0)
 					{
-						app.gchr_y[num] = (short)((int)app.ply_act_mov_pos[arrIdx + 1] - ((int)app.gchr_atr_size_y[num] - 1));
+						app.gchr_y[chr_idx] = (short)((int)app.ply_act_mov_pos[arrIdx + 1] - ((int)app.gchr_atr_size_y[chr_idx] - 1));
 					}
-					if(num < 2)
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+						app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 					}
 				}
 			}
 		}
 		else if(app.ply_act_flg == 6)
 		{
-			if(num == app.ply_sub_num && ((app.scr_hensu[3700] & 4) > 0))
+			if(chr_idx == app.ply_sub_num && ((app.scr_hensu[3700] & 4) > 0))
 			{
 				return 1;
 			}
 			if(app.throw_ofs > 0)
 			{
-				if(app.gchr_spd_y[num] > 0)
+				if(app.gchr_spd_y[chr_idx] > 0)
 				{
-					app.throw_ofs = (short)((int)app.throw_ofs - (int)app.gchr_spd_y[num]);
+					app.throw_ofs = (short)((int)app.throw_ofs - (int)app.gchr_spd_y[chr_idx]);
 				}
 				else
 				{
-					app.throw_ofs = (short)((int)app.throw_ofs + (int)app.gchr_spd_y[num]);
+					app.throw_ofs = (short)((int)app.throw_ofs + (int)app.gchr_spd_y[chr_idx]);
 				}
 			}
 			if(app.throw_ofs < 0)
 			{
 				app.throw_ofs = 0;
 			}
-			app.gchr_y[num] = app.gchr_object_y[num] = (short)(app.gchr_object_y[num] + app.gchr_spd_y[num]);
+			app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short)(app.gchr_object_y[chr_idx] + app.gchr_spd_y[chr_idx]);
 			if(app.ply_act_mov_sub[arrIdx + 1] != 0)
 			{
-				diff = (int)app.ply_act_mov_pos[arrIdx] - app.gchr_x[num];
+				diff = (int)app.ply_act_mov_pos[arrIdx] - app.gchr_x[chr_idx];
 				if(diff < 0)
 				{
 					diff = (int)diff * -1;
@@ -139,11 +139,11 @@ public partial class gameSystem
 					{
 						diff = KEY_DIR_2;
 					}
-					app.gchr_x[num] = (short)((int)app.gchr_x[num] - diff);
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if(num < 2)
+					app.gchr_x[chr_idx] = (short)((int)app.gchr_x[chr_idx] - diff);
+					app.gchr_object_x[chr_idx] = app.gchr_x[chr_idx];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
 					}
 				}
 				else if(diff > 0)
@@ -152,31 +152,31 @@ public partial class gameSystem
 					{
 						diff = KEY_DIR_2;
 					}
-					app.gchr_x[num] = (short)((int)app.gchr_x[num] + diff);
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if(num < 2)
+					app.gchr_x[chr_idx] = (short)((int)app.gchr_x[chr_idx] + diff);
+					app.gchr_object_x[chr_idx] = app.gchr_x[chr_idx];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
 					}
 				}
-				if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] <= (int)app.ply_act_mov_sub[arrIdx + 1])
+				if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[chr_idx] <= (int)app.ply_act_mov_sub[arrIdx + 1])
 				{
 					app.ply_act_time_out = 0;
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_sub[arrIdx + 1];
+					app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = app.ply_act_mov_sub[arrIdx + 1];
 					app.ply_act_mov_sub[arrIdx + 1] = 0;
 					if((int)app.gchr_muki[app.plyIdx] == 1)
 					{
-						app.gchr_spd_y[num] = (short)(-(int)app.gchr_spd_y[num] / 2);
+						app.gchr_spd_y[chr_idx] = (short)(-(int)app.gchr_spd_y[chr_idx] / 2);
 					}
 					else
 					{
-						app.gchr_spd_y[num] = (short)((int)app.gchr_spd_y[num] * -1 * 2);
+						app.gchr_spd_y[chr_idx] = (short)((int)app.gchr_spd_y[chr_idx] * -1 * 2);
 					}
 				}
 			}
 			else
 			{
-				diff = (int)app.ply_act_mov_pos[arrIdx] - app.gchr_x[num];
+				diff = (int)app.ply_act_mov_pos[arrIdx] - app.gchr_x[chr_idx];
 				if(diff < 0)
 				{
 					diff = (int)diff * -1;
@@ -184,11 +184,11 @@ public partial class gameSystem
 					{
 						diff = KEY_DIR_2;
 					}
-					app.gchr_x[num] = (short) ((int)app.gchr_x[num] - diff);
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if(num < 2)
+					app.gchr_x[chr_idx] = (short) ((int)app.gchr_x[chr_idx] - diff);
+					app.gchr_object_x[chr_idx] = app.gchr_x[chr_idx];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
 					}
 				}
 				else if(diff > 0)
@@ -197,27 +197,27 @@ public partial class gameSystem
 					{
 						diff = KEY_DIR_2;
 					}
-					app.gchr_x[num] = (short) ((int)app.gchr_x[num] + diff);
-					app.gchr_object_x[num] = app.gchr_x[num];
-					if(num < 2)
+					app.gchr_x[chr_idx] = (short) ((int)app.gchr_x[chr_idx] + diff);
+					app.gchr_object_x[chr_idx] = app.gchr_x[chr_idx];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
 					}
 				}
-				if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] >= app.ply_act_mov_pos[arrIdx + 1])
+				if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[chr_idx] >= app.ply_act_mov_pos[arrIdx + 1])
 				{
 					app.ply_act_time_out = 0;
 					mod = app.scr_hensu[3700];
-					app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[arrIdx];
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[arrIdx + 1];
-					if(num < 2)
+					app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = app.ply_act_mov_pos[arrIdx];
+					app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = app.ply_act_mov_pos[arrIdx + 1];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-						app.ply_fmov_y[num] = (int) app.gchr_y[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+						app.ply_fmov_y[chr_idx] = (int) app.gchr_y[chr_idx] << 16;
 					}
-					n6 = 99;
-					ply_act_end(app, num);
-					if(app.gchr_char_type[num] == 0)
+					ret = 99;
+					ply_act_end(app, chr_idx);
+					if(app.gchr_char_type[chr_idx] == 0)
 					{
 						if((mod & 16) == 0)
 						{
@@ -226,35 +226,35 @@ public partial class gameSystem
 						}
 						else
 						{
-							n6 = 0;
+							ret = 0;
 							if((mod & 2) > 0)
 							{
-								n6 = 1;
+								ret = 1;
 							}
 						}
 					}
-					else if(app.gchr_char_type[num] == 1 && app.gchr_dmg[num] == -1)
+					else if(app.gchr_char_type[chr_idx] == 1 && app.gchr_dmg[chr_idx] == -1)
 					{
-						app.gchr_dmg[num] = 0;
+						app.gchr_dmg[chr_idx] = 0;
 					}
 				}
 			}
 		}
 		else if(app.ply_act_flg == 7)
 		{
-			if(num == app.ply_sub_num && ( ((app.scr_hensu[3700] & 4) > 0) ))
+			if(chr_idx == app.ply_sub_num && ( ((app.scr_hensu[3700] & 4) > 0) ))
 			{
 				return 1;
 			}
 			if(app.throw_ofs > 0)
 			{
-				if(app.gchr_spd_y[num] > 0)
+				if(app.gchr_spd_y[chr_idx] > 0)
 				{
-					app.throw_ofs = (short)((int)app.throw_ofs - (int)app.gchr_spd_y[num]);
+					app.throw_ofs = (short)((int)app.throw_ofs - (int)app.gchr_spd_y[chr_idx]);
 				}
 				else
 				{
-					app.throw_ofs = (short)((int)app.throw_ofs + (int)app.gchr_spd_y[num]);
+					app.throw_ofs = (short)((int)app.throw_ofs + (int)app.gchr_spd_y[chr_idx]);
 				}
 			}
 			if(app.throw_ofs < 0)
@@ -274,28 +274,28 @@ public partial class gameSystem
 					speed = 3;
 					break;
 			}
-			app.gchr_x[num] = app.gchr_object_x[num] = (short)((int)app.gchr_object_x[num] + app.gchr_spd_x[num]);
-			app.gchr_y[num] = app.gchr_object_y[num] = (short)((int)app.gchr_object_y[num] + ply_act_ach_tbl[speed][(int)app.ply_act_ach_cnt]);
-			if(num < 2)
+			app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = (short)((int)app.gchr_object_x[chr_idx] + app.gchr_spd_x[chr_idx]);
+			app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short)((int)app.gchr_object_y[chr_idx] + ply_act_ach_tbl[speed][(int)app.ply_act_ach_cnt]);
+			if(chr_idx < 2)
 			{
-				app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-				app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+				app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+				app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 			}
 			app.ply_act_ach_cnt++;
 			if(app.ply_act_time_out > KEY_DIR_26 || (int)app.ply_act_ach_cnt > (int) app.ply_act_ach_max)
 			{
 				app.ply_act_time_out = 0;
 				mod = app.scr_hensu[3700];
-				app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[arrIdx];
-				app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[arrIdx + 1];
-				if(num < 2)
+				app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = app.ply_act_mov_pos[arrIdx];
+				app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = app.ply_act_mov_pos[arrIdx + 1];
+				if(chr_idx < 2)
 				{
-					app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-					app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+					app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+					app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 				}
-				n6 = 99;
-				ply_act_end(app, num);
-				if(app.gchr_char_type[num] == 0)
+				ret = 99;
+				ply_act_end(app, chr_idx);
+				if(app.gchr_char_type[chr_idx] == 0)
 				{
 					if((mod & 16) == 0)
 					{
@@ -304,66 +304,66 @@ public partial class gameSystem
 					}
 					else
 					{
-						n6 = 0;
+						ret = 0;
 						if((mod & 2) > 0)
 						{
-							n6 = 1;
+							ret = 1;
 						}
 					}
 				}
-				else if(app.gchr_char_type[num] == 1 && app.gchr_dmg[num] == -1)
+				else if(app.gchr_char_type[chr_idx] == 1 && app.gchr_dmg[chr_idx] == -1)
 				{
-					app.gchr_dmg[num] = 0;
+					app.gchr_dmg[chr_idx] = 0;
 				}
 			}
 		}
 		else if(app.ply_act_flg == 9)
 		{
-			speed = (int)app.gchr_spd[num];
+			speed = (int)app.gchr_spd[chr_idx];
 			if(speed == 0)
 			{
 				speed = 5;
 			}
-			app.gchr_y[num] = app.gchr_object_y[num] = (short) ((int)app.gchr_object_y[num] + speed);
-			if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[num] >= app.gchr_object_y[app.plyIdx])
+			app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short) ((int)app.gchr_object_y[chr_idx] + speed);
+			if(app.ply_act_time_out > KEY_DIR_26 || app.gchr_y[chr_idx] >= app.gchr_object_y[app.plyIdx])
 			{
 				app.ply_act_time_out = 0;
-				app.gchr_y[num] = app.gchr_object_y[num] = app.gchr_object_y[app.plyIdx];
-				n6 = 99;
+				app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = app.gchr_object_y[app.plyIdx];
+				ret = 99;
 				chr_i = 9;
-				if(app.gchr_char_type[num] == 0)
+				if(app.gchr_char_type[chr_idx] == 0)
 				{
-					n6 = 0;
+					ret = 0;
 				}
-				else if(app.gchr_char_type[num] == 1)
+				else if(app.gchr_char_type[chr_idx] == 1)
 				{
-					if(app.gchr_dmg[num] == -1)
+					if(app.gchr_dmg[chr_idx] == -1)
 					{
-						app.gchr_dmg[num] = 0;
+						app.gchr_dmg[chr_idx] = 0;
 					}
-					n6 = 0;
+					ret = 0;
 				}
 				
-				if(n6 != 0 && (((int) app.scr_hensu[3700]) & 8) != 0)
+				if(ret != 0 && (((int) app.scr_hensu[3700]) & 8) != 0)
 				{
-					chr_lift_save(app, (short)app.scr_hensu[299], (short)app.scr_hensu[300], num, 0);
+					chr_lift_save(app, (short)app.scr_hensu[299], (short)app.scr_hensu[300], chr_idx, 0);
 				}
-				ply_act_end(app, num);
+				ply_act_end(app, chr_idx);
 			}
 		}
 		else if (app.ply_act_flg >= 11 && app.ply_act_flg <= KEY_DIR_SC_DN)
 		{
-		    mod = sub_dis_get(app, (int) app.gchr_x[num], (int) app.gchr_y[num], (int) app.ply_act_mov_pos[arrIdx], (int) app.ply_act_mov_pos[arrIdx + 1]);
-			if(num < 2)
+		    mod = sub_dis_get(app, (int) app.gchr_x[chr_idx], (int) app.gchr_y[chr_idx], (int) app.ply_act_mov_pos[arrIdx], (int) app.ply_act_mov_pos[arrIdx + 1]);
+			if(chr_idx < 2)
 			{
-				app.draw_fall_line = (int) app.draw_fall_line_fall[num];
+				app.draw_fall_line = (int) app.draw_fall_line_fall[chr_idx];
 			}
 			if(app.ply_act_time_out > KEY_DIR_26 || (mod <= KEY_DIR_2 || mod >= (int)app.inhala_dis) || app.draw_fall_line != 0)
 			{
-				if(app.ply_act_num == num || (num < 2 && (app.scr_hensu[3700] & 4096) != 0))
+				if(app.ply_act_num == chr_idx || (chr_idx < 2 && (app.scr_hensu[3700] & 4096) != 0))
 				{
 					int plyNum = -1;
-					if (num == 0)
+					if (chr_idx == 0)
 					{
 						if((app.scr_hensu[3700] & 4) != 0 || ((app.scr_hensu[3700] & 8) != 0 && app.old_ply_act_num != -1))
 						{
@@ -387,7 +387,7 @@ public partial class gameSystem
 							if(plyNum != -1)
 							{
 								int x_pos = (int)app.ply_act_mov_pos[arrIdx];
-								int y_pos = (int)app.gchr_y[plyNum] - (int)app.gchr_y[num];
+								int y_pos = (int)app.gchr_y[plyNum] - (int)app.gchr_y[chr_idx];
 								y_pos += (int)app.ply_act_mov_pos[arrIdx + 1];
 								app.gchr_x[plyNum] = app.gchr_object_x[plyNum] = (short)x_pos;
 								app.gchr_y[plyNum] = app.gchr_object_y[plyNum] = (short)y_pos;
@@ -396,39 +396,39 @@ public partial class gameSystem
 					}
 					
 					app.ply_act_time_out = 0;
-					app.gchr_x[num] = app.gchr_object_x[num] = app.ply_act_mov_pos[arrIdx];
-					app.gchr_y[num] = app.gchr_object_y[num] = app.ply_act_mov_pos[arrIdx + 1];
-					if(num < 2)
+					app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = app.ply_act_mov_pos[arrIdx];
+					app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = app.ply_act_mov_pos[arrIdx + 1];
+					if(chr_idx < 2)
 					{
-						app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-						app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+						app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+						app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 					}
 					
 					if(app.ply_act_flg != KEY_DIR_SC_DN)
 					{
-						app.chr_eve_num = num;
-						app.draw_fall_line = (int)app.gchr_y[num] + (int)app.gchr_atr_size_y[num] + 2;
+						app.chr_eve_num = chr_idx;
+						app.draw_fall_line = (int)app.gchr_y[chr_idx] + (int)app.gchr_atr_size_y[chr_idx] + 2;
 						app.chr_eve_fal_siz++;
-						app.gchr_y[num] = app.gchr_object_y[num] = (short) ((int)app.gchr_object_y[num] + app.chr_eve_fal_siz);
+						app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short) ((int)app.gchr_object_y[chr_idx] + app.chr_eve_fal_siz);
 						if(plyNum != -1)
 						{
 							app.chr_eve_num_sub = plyNum;
 							app.gchr_y[plyNum] = app.gchr_object_y[plyNum] = (short) ((int)app.gchr_object_y[plyNum] + app.chr_eve_fal_siz);
 						}
-						if(num < 2)
+						if(chr_idx < 2)
 						{
-							app.draw_fall_line_fall[num] = app.draw_fall_line;
+							app.draw_fall_line_fall[chr_idx] = app.draw_fall_line;
 						}
 					}
 					
 					if(app.draw_fall_line == 0 || app.chr_eve_fal_siz >= 10)
 					{
-						ply_act_end(app, num);
-						if(num == app.plyIdx)
+						ply_act_end(app, chr_idx);
+						if(chr_idx == app.plyIdx)
 						{
 							app.separate_flg = 1;
 						}
-						if((num < 2 && (app.scr_hensu[3700] & 2) != 0) && (app.scr_hensu[3700] & 128) != 0)
+						if((chr_idx < 2 && (app.scr_hensu[3700] & 2) != 0) && (app.scr_hensu[3700] & 128) != 0)
 						{
 							app.worpPosX = app.scr_hensu[3732 + app.plyIdx];
 							app.worpPosY = app.scr_hensu[3734 + app.plyIdx];
@@ -446,33 +446,33 @@ public partial class gameSystem
 						}
 						else
 						{
-							if(num == app.plyIdx)
+							if(chr_idx == app.plyIdx)
 							{
 								app.mapEV_clr_cansel = 2;
 							}
-							worp_pos_para_set(app, num);
+							worp_pos_para_set(app, chr_idx);
 						}
 					}
 				}
 			}
 			else
 			{
-				app.gchr_x[num] = app.gchr_object_x[num] = (short) ((int)app.gchr_object_x[num] + ((int)app.gchr_spd_x[num] / KEY_DIR_18));
-				app.gchr_y[num] = app.gchr_object_y[num] = (short) ((int)app.gchr_object_y[num] + ((int)app.gchr_spd_y[num] / KEY_DIR_18));
-				if(num < 2)
+				app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = (short) ((int)app.gchr_object_x[chr_idx] + ((int)app.gchr_spd_x[chr_idx] / KEY_DIR_18));
+				app.gchr_y[chr_idx] = app.gchr_object_y[chr_idx] = (short) ((int)app.gchr_object_y[chr_idx] + ((int)app.gchr_spd_y[chr_idx] / KEY_DIR_18));
+				if(chr_idx < 2)
 				{
-					app.ply_fmov_x[num] = (int)app.gchr_x[num] << 16;
-					app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
+					app.ply_fmov_x[chr_idx] = (int)app.gchr_x[chr_idx] << 16;
+					app.ply_fmov_y[chr_idx] = (int)app.gchr_y[chr_idx] << 16;
 				}
 			}
 			app.inhala_dis = mod;
 		}
 		
 		
-		if(num != app.ply_act_num && ((app.scr_hensu[3700] & KEY_DIR_SC_UP) > 0))
+		if(chr_idx != app.ply_act_num && ((app.scr_hensu[3700] & KEY_DIR_SC_UP) > 0))
 		{
-			app.gchr_x[app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[num];
-			app.gchr_y[app.ply_act_num] = app.gchr_object_y[app.ply_act_num] = (short)((int)app.gchr_y[num] - (int)app.gchr_atr_size_y[num] + 8);
+			app.gchr_x[app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[chr_idx];
+			app.gchr_y[app.ply_act_num] = app.gchr_object_y[app.ply_act_num] = (short)((int)app.gchr_y[chr_idx] - (int)app.gchr_atr_size_y[chr_idx] + 8);
 			if(app.ply_act_num < 2)
 			{
 				app.ply_fmov_x[app.ply_act_num] = (int)app.gchr_x[app.ply_act_num] << 16;
@@ -480,10 +480,10 @@ public partial class gameSystem
 			}
 		}
 		
-		if(n6 == 99)
+		if(ret == 99)
 		{
-			n6 = talk_flg = 0;
-			arrIdx = squ_hit_chk(app, num, (int)app.gchr_object_x[num], (int)app.gchr_object_y[num], 2);
+			ret = talk_flg = 0;
+			arrIdx = squ_hit_chk(app, chr_idx, (int)app.gchr_object_x[chr_idx], (int)app.gchr_object_y[chr_idx], 2);
 			if(arrIdx == app.worp_chr_idx)
 			{
 				arrIdx = -1;
@@ -492,22 +492,22 @@ public partial class gameSystem
 			{
 				arrIdx = -1;
 			}
-			if(arrIdx != -1 && (app.squ_hit_cnt > 1 || app.gchr_muki[arrIdx] != 127 || chr_succes_chk(app, num, arrIdx, 0) != 0))
+			if(arrIdx != -1 && (app.squ_hit_cnt > 1 || app.gchr_muki[arrIdx] != 127 || chr_succes_chk(app, chr_idx, arrIdx, 0) != 0))
 			{
-				if(map_floor_chk(app, num, (int)app.gchr_object_x[num], (int)app.gchr_object_y[num], (int)app.gchr_muki[num], 2) != 0)
+				if(map_floor_chk(app, chr_idx, (int)app.gchr_object_x[chr_idx], (int)app.gchr_object_y[chr_idx], (int)app.gchr_muki[chr_idx], 2) != 0)
 				{
 					arrIdx = -1;
 				}
 				else
 				{
-					if(app.gchr_char_type[num] == 1)
+					if(app.gchr_char_type[chr_idx] == 1)
 					{
 						app.scr_hensu[13] = 4;
 					}
-					app.scr_hensu[11] = (short) num;
+					app.scr_hensu[11] = (short) chr_idx;
 					if(Scr_event_go_chk(app, (short) arrIdx))
 					{
-						n6 = 2;
+						ret = 2;
 					}
 					else
 					{
@@ -526,13 +526,13 @@ public partial class gameSystem
 					arrIdx = app.ply_sub_num;
 				}
 				
-				app.gchr_move_muki[num] = app.gchr_muki[arrIdx];
+				app.gchr_move_muki[chr_idx] = app.gchr_muki[arrIdx];
 				app.lif_thw_flg = 1;
-				arrIdx = talk_chk(app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], (int)app.gchr_muki[arrIdx], 3);
+				arrIdx = talk_chk(app, chr_idx, (int)app.gchr_x[chr_idx], (int)app.gchr_y[chr_idx], (int)app.gchr_muki[arrIdx], 3);
 				app.lif_thw_flg = 0;
-				if(arrIdx >= 0 && arrIdx <= app.atrWlk[3] && app.gchr_char_type[num] != 1)
+				if(arrIdx >= 0 && arrIdx <= app.atrWlk[3] && app.gchr_char_type[chr_idx] != 1)
 				{
-					if(num == 1)
+					if(chr_idx == 1)
 					{
 						ply_efe_draw_clr(app);
 						app.map_name_pha = 0;
@@ -540,29 +540,29 @@ public partial class gameSystem
 					talk_flg = 1;
 				}
 			}
-			if(chr_i != 9 && app.gchr_char_type[num] != 0 && talk_flg == 0)
+			if(chr_i != 9 && app.gchr_char_type[chr_idx] != 0 && talk_flg == 0)
 			{
-				chr_lift_save(app, (short)app.scr_hensu[299], (short)app.scr_hensu[300], num, 1);
+				chr_lift_save(app, (short)app.scr_hensu[299], (short)app.scr_hensu[300], chr_idx, 1);
 			}
 		}
-		return n6;
+		return ret;
 	}
-	// Starts action flg of character num for ply_act_go (ply_act_end stops it): a new timeout and arc
+	// Starts action flg of character chr_idx for ply_act_go (ply_act_end stops it): a new timeout and arc
 	// count; a character other than the player becomes the acting one.
-	private void ply_act_init(GameLib app, int num, int flg)
+	private void ply_act_init(GameLib app, int chr_idx, int flg)
 	{
 		app.ply_act_flg = flg;
 		app.ply_act_time_out = 0;
 		app.ply_act_ach_cnt = 0;
-		if(num != app.plyIdx)
+		if(chr_idx != app.plyIdx)
 		{
-			app.ply_act_num = num;
+			app.ply_act_num = chr_idx;
 		}
 	}
-	private void ply_act_end(GameLib app, int num)
+	private void ply_act_end(GameLib app, int chr_idx)
 	{
 		shared_data.syswindow_key_on_wait += 2;
-		if(num == app.plyIdx)
+		if(chr_idx == app.plyIdx)
 		{
 			if((app.scr_hensu[3700] & KEY_DIR_2) > 0)
 			{
@@ -573,24 +573,24 @@ public partial class gameSystem
 		else
 		{
 			app.scr_hensu[3700] = (short)((app.scr_hensu[3700] & ~1036));
-			if(num > 2)
+			if(chr_idx > 2)
 			{
 				app.scr_hensu[3700] = (short)((int)app.scr_hensu[3700] & ~32);
 			}
 			app.ply_act_num = -1;
 		}
-		app.gchr_spd_x[num] = app.gchr_spd_y[num] = 0;
-		chr_height_set(app, num);
-		app.gchr_flg[num] &= ~64;
+		app.gchr_spd_x[chr_idx] = app.gchr_spd_y[chr_idx] = 0;
+		chr_height_set(app, chr_idx);
+		app.gchr_flg[chr_idx] &= ~64;
 		app.ply_act_flg = -1;
 		app.worpWalkOld = app.worpWalk = 0;
 	}
 	private void ply_main_chg(GameLib app)
 	{
-		int n;
+		int old_muki;
 		int i;
 		int n3;
-		int n4;
+		int old_y;
 		int plyIdx = (int) app.scr_hensu[269 + app.plyIdx];
 		if(app.scr_hensu[305] == 0)
 		{
@@ -618,14 +618,14 @@ public partial class gameSystem
 			if((app.scr_hensu[3700] & 2) == 0)
 			{
 				n3 = (int)app.gchr_object_x[0];
-				n4 = (int)app.gchr_object_y[0];
+				old_y = (int)app.gchr_object_y[0];
 				app.gchr_x[0] = app.gchr_object_x[0] = app.gchr_old_x[0] = app.gchr_object_x[1];
 				app.gchr_y[0] = app.gchr_object_y[0] = app.gchr_old_y[0] = app.gchr_object_y[1];
 				app.gchr_x[1] = app.gchr_object_x[1] = app.gchr_old_x[1] = (short)n3;
-				app.gchr_y[1] = app.gchr_object_y[1] = app.gchr_old_y[1] = (short)n4;
-				n = (int)app.gchr_muki[app.plyIdx];
+				app.gchr_y[1] = app.gchr_object_y[1] = app.gchr_old_y[1] = (short)old_y;
+				old_muki = (int)app.gchr_muki[app.plyIdx];
 				app.gchr_move_muki[app.plyIdx] = app.gchr_muki[app.plyIdx] = app.gchr_muki[app.ply_sub_num];
-				app.gchr_move_muki[app.ply_sub_num] = app.gchr_muki[app.ply_sub_num] = (sbyte)n;
+				app.gchr_move_muki[app.ply_sub_num] = app.gchr_muki[app.ply_sub_num] = (sbyte)old_muki;
 				chr_height_set(app, app.ply_sub_num);
 				app.ply_fmov_x[0] = (int)app.gchr_x[0] << 16;
 				app.ply_fmov_y[0] = (int)app.gchr_y[0] << 16;
@@ -724,27 +724,27 @@ public partial class gameSystem
 		}
 		return result;
 	}
-	private int chr_dis_get(GameLib app, int num1, int num2, int mod)
+	private int chr_dis_get(GameLib app, int chr_idx, int trg_idx, int mod)
 	{
-		int y = (int)app.gchr_object_x[num1] + ((int)app.gchr_atr_size_x[num1] / 2);
-		int y2 = (int)app.gchr_object_y[num1] + ((int)app.gchr_atr_size_y[num1] / 2);
+		int src_x = (int)app.gchr_object_x[chr_idx] + ((int)app.gchr_atr_size_x[chr_idx] / 2);
+		int src_y = (int)app.gchr_object_y[chr_idx] + ((int)app.gchr_atr_size_y[chr_idx] / 2);
 		int dis;
 		if(mod == 0)
 		{
-			dis = sub_dis_get(app, y, y2, (int)app.gchr_object_x[num2] + ((int)app.gchr_atr_size_x[num2] / 2), (int)app.gchr_object_y[num2] + ((int)app.gchr_atr_size_y[num2] / 2));
+			dis = sub_dis_get(app, src_x, src_y, (int)app.gchr_object_x[trg_idx] + ((int)app.gchr_atr_size_x[trg_idx] / 2), (int)app.gchr_object_y[trg_idx] + ((int)app.gchr_atr_size_y[trg_idx] / 2));
 		}
 		else
 		{
-			dis = sub_dis_get_light(app, y, y2, (int)app.gchr_object_x[num2] + ((int)app.gchr_atr_size_x[num2] / 2), (int)app.gchr_object_y[num2] + ((int)app.gchr_atr_size_y[num2] / 2));
+			dis = sub_dis_get_light(app, src_x, src_y, (int)app.gchr_object_x[trg_idx] + ((int)app.gchr_atr_size_x[trg_idx] / 2), (int)app.gchr_object_y[trg_idx] + ((int)app.gchr_atr_size_y[trg_idx] / 2));
 		}
 		return dis;
 	}
-	private int chr_wid_range_chk(GameLib app, int num, int trg, int vec, int siz)
+	private int chr_wid_range_chk(GameLib app, int chr_idx, int trg, int vec, int siz)
 	{
-		int srcL = (int) app.gchr_x[num];
-		int srcT = (int) app.gchr_y[num];
-		int srcR = (int) app.gchr_x[num] + ((int) app.gchr_atr_size_x[num] - 1);
-		int srcB = (int) app.gchr_y[num] + ((int) app.gchr_atr_size_y[num] - 1);
+		int srcL = (int) app.gchr_x[chr_idx];
+		int srcT = (int) app.gchr_y[chr_idx];
+		int srcR = (int) app.gchr_x[chr_idx] + ((int) app.gchr_atr_size_x[chr_idx] - 1);
+		int srcB = (int) app.gchr_y[chr_idx] + ((int) app.gchr_atr_size_y[chr_idx] - 1);
 		switch(vec)
 		{
 		case 0:
