@@ -66,36 +66,36 @@ public partial class gameSystem
 	{
 		// 13 values. Index 11 is the energy slot that GetEnergy reads, and index 12 takes two
 		// slots per character starting at 746.
-		int[] array = new int[13];
+		int[] para_tbl = new int[13];
 		// Stored 0-based, shown 1-based.
-		array[0] = (int)(app.scr_hensu[738 + chr] + 1);
-		array[1] = this.chr_para_get(app, chr, 6);
-		array[2] = this.chr_para_get(app, chr, 8);
-		array[3] = this.chr_para_get(app, chr, 7);
-		array[4] = this.chr_para_get(app, chr, 9);
-		array[5] = this.get_equ_wep_atk(app, chr, 0);
-		int[] array2 = array;
-		int num = 6;
-		int num2 = (int)(app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr]);
-		int num3;
+		para_tbl[0] = (int)(app.scr_hensu[738 + chr] + 1);
+		para_tbl[1] = this.chr_para_get(app, chr, 6);
+		para_tbl[2] = this.chr_para_get(app, chr, 8);
+		para_tbl[3] = this.chr_para_get(app, chr, 7);
+		para_tbl[4] = this.chr_para_get(app, chr, 9);
+		para_tbl[5] = this.get_equ_wep_atk(app, chr, 0);
+		int[] para_ref = para_tbl;
+		int para_idx = 6;
+		int def_base = (int)(app.scr_hensu[490 + chr] + app.scr_hensu[570 + chr] + app.scr_hensu[944 + chr] + app.scr_hensu[976 + chr]);
+		int amr_def;
 		// The armor table applies only to values of 220 or more, offset by 220. For example, 225
 		// reads amr_def_tbl[5].
 		if ((int)app.scr_hensu[522 + chr] >= 220)
 		{
-			num3 = (int)this.amr_def_tbl[(int)app.scr_hensu[522 + chr] - 220];
+			amr_def = (int)this.amr_def_tbl[(int)app.scr_hensu[522 + chr] - 220];
 		}
 		else
 		{
-			num3 = 0;
+			amr_def = 0;
 		}
-		array2[num] = num2 + num3;
-		array[7] = this.chr_para_get(app, chr, 2);
-		array[8] = this.chr_para_get(app, chr, 3);
-		array[9] = (int)(app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr]);
-		array[10] = (int)(app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr]);
-		array[11] = (int)app.scr_hensu[26403 + chr];
-		array[12] = this.sint_get(app, app.scr_hensu, 746 + chr * 2);
-		return array;
+		para_ref[para_idx] = def_base + amr_def;
+		para_tbl[7] = this.chr_para_get(app, chr, 2);
+		para_tbl[8] = this.chr_para_get(app, chr, 3);
+		para_tbl[9] = (int)(app.scr_hensu[506 + chr] + app.scr_hensu[578 + chr] + app.scr_hensu[952 + chr]);
+		para_tbl[10] = (int)(app.scr_hensu[498 + chr] + app.scr_hensu[586 + chr] + app.scr_hensu[960 + chr]);
+		para_tbl[11] = (int)app.scr_hensu[26403 + chr];
+		para_tbl[12] = this.sint_get(app, app.scr_hensu, 746 + chr * 2);
+		return para_tbl;
 	}
 
 	public string GetName(gameSystem.GameLib app, int id)
@@ -118,14 +118,14 @@ public partial class gameSystem
 	{
 		// Three names per job, chosen by level tier lv / 5 capped at 2. For example, job 2 at
 		// level 7 gives index 7, and any level of 10 or more gives tier 2.
-		int num = job * 3;
-		int num2 = lv / 5;
-		if (num2 >= 3)
+		int job_idx = job * 3;
+		int lv_tier = lv / 5;
+		if (lv_tier >= 3)
 		{
-			num2 = 2;
+			lv_tier = 2;
 		}
-		num += num2;
-		return this.job_str_tbl[num];
+		job_idx += lv_tier;
+		return this.job_str_tbl[job_idx];
 	}
 
 	/// <summary>
@@ -135,15 +135,15 @@ public partial class gameSystem
 	/// </summary>
 	private void menu_stat_skill_ctrl(gameSystem.GameLib app)
 	{
-		// num becomes 2 when a shortcut key switched the character this frame. That forces the
+		// sc_chr_chg becomes 2 when a shortcut key switched the character this frame. That forces the
 		// character-change reset below even when selPos is not 0.
-		int num = 0;
+		int sc_chr_chg = 0;
 		// Page size of the skill list: 8 entries, laid out 2 per row as passed to item_csr_ctrl3.
-		int num3 = 8;
-		int num4 = 0;
+		int page_size = 8;
+		int key_used = 0;
 		// Character at entry. Any change to show_chr during this frame, by shortcut or by wrap, is
 		// detected against this value.
-		int num6 = (int)app.show_chr;
+		int entry_chr = (int)app.show_chr;
 		if (app.bcombo_list_show != 0)
 		{
 			this.menu_bcombo_ctrl(app);
@@ -173,43 +173,43 @@ public partial class gameSystem
 						// bcombo_work_bk[1] holds an item id of 300 or more. Its entry in
 						// ace_use_skill_type_tbl is a run of triples: kind, the value matched
 						// against skill_data_tbl[..][6], and the skill type.
-						int num7 = (int)app.bcombo_work_bk[1];
+						int item_id = (int)app.bcombo_work_bk[1];
 						app.have_item_list_max = 0;
-						int num8 = this.ace_use_skill_type_tbl[num7 - 300].Length / 3;
-						for (int i = 0; i < num8; i++)
+						int triple_max = this.ace_use_skill_type_tbl[item_id - 300].Length / 3;
+						for (int i = 0; i < triple_max; i++)
 						{
 							// Kind-0 triples apply to every category except 4 and scan the skill
 							// range chosen by item_dat_tbl[item][1]. Kind-1 triples apply only to
 							// category 4 and scan range 4 plus the character's value at 269 +
 							// show_chr.
-							if ((int)app.use_zoku_tbl[(int)app.selGrp] != 4 && this.ace_use_skill_type_tbl[num7 - 300][i * 3] == 0)
+							if ((int)app.use_zoku_tbl[(int)app.selGrp] != 4 && this.ace_use_skill_type_tbl[item_id - 300][i * 3] == 0)
 							{
-								int num9 = this.skl_start_tbl[this.item_dat_tbl[num7][1]];
-								while (num9 < this.skl_start_tbl[this.item_dat_tbl[num7][1]] + this.skl_max_tbl[this.item_dat_tbl[num7][1]])
+								int skill_idx = this.skl_start_tbl[this.item_dat_tbl[item_id][1]];
+								while (skill_idx < this.skl_start_tbl[this.item_dat_tbl[item_id][1]] + this.skl_max_tbl[this.item_dat_tbl[item_id][1]])
 								{
-									if ((int)this.skill_type_tbl[num9] == (int)this.ace_use_skill_type_tbl[num7 - 300][i * 3 + 2] && this.skill_data_tbl[num9][6] == (short)this.ace_use_skill_type_tbl[num7 - 300][i * 3 + 1])
+									if ((int)this.skill_type_tbl[skill_idx] == (int)this.ace_use_skill_type_tbl[item_id - 300][i * 3 + 2] && this.skill_data_tbl[skill_idx][6] == (short)this.ace_use_skill_type_tbl[item_id - 300][i * 3 + 1])
 									{
 										short[] have_item_list = app.have_item_list;
-										short num10 = app.have_item_list_max;
-										app.have_item_list_max = (short)(num10 + 1);
-										have_item_list[(int)num10] = (short)num9;
+										short list_idx = app.have_item_list_max;
+										app.have_item_list_max = (short)(list_idx + 1);
+										have_item_list[(int)list_idx] = (short)skill_idx;
 									}
-									num9++;
+									skill_idx++;
 								}
 							}
-							else if ((int)app.use_zoku_tbl[(int)app.selGrp] == 4 && this.ace_use_skill_type_tbl[num7 - 300][i * 3] == 1)
+							else if ((int)app.use_zoku_tbl[(int)app.selGrp] == 4 && this.ace_use_skill_type_tbl[item_id - 300][i * 3] == 1)
 							{
-								int num9 = this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]];
-								while (num9 < this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]] + this.skl_max_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]])
+								int skill_idx = this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]];
+								while (skill_idx < this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]] + this.skl_max_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]])
 								{
-									if ((int)this.skill_type_tbl[num9] == (int)this.ace_use_skill_type_tbl[num7 - 300][i * 3 + 2] && this.skill_data_tbl[num9][6] == (short)this.ace_use_skill_type_tbl[num7 - 300][i * 3 + 1])
+									if ((int)this.skill_type_tbl[skill_idx] == (int)this.ace_use_skill_type_tbl[item_id - 300][i * 3 + 2] && this.skill_data_tbl[skill_idx][6] == (short)this.ace_use_skill_type_tbl[item_id - 300][i * 3 + 1])
 									{
 										short[] have_item_list2 = app.have_item_list;
-										short num10 = app.have_item_list_max;
-										app.have_item_list_max = (short)(num10 + 1);
-										have_item_list2[(int)num10] = (short)num9;
+										short list_idx = app.have_item_list_max;
+										app.have_item_list_max = (short)(list_idx + 1);
+										have_item_list2[(int)list_idx] = (short)skill_idx;
 									}
-									num9++;
+									skill_idx++;
 								}
 							}
 						}
@@ -227,9 +227,9 @@ public partial class gameSystem
 				{
 					app.selPos = 1;
 				}
-				// num4 = 1 marks this frame's input as consumed by a shortcut, so the cursor and
+				// key_used = 1 marks this frame's input as consumed by a shortcut, so the cursor and
 				// page handling below is skipped.
-				num4 = 1;
+				key_used = 1;
 			}
 			else if ((app.joyTrg & 267386880L) != 0L)
 			{
@@ -243,7 +243,7 @@ public partial class gameSystem
 				}
 				else
 				{
-					num4 = 1;
+					key_used = 1;
 				}
 				app.selPos = 1;
 			}
@@ -253,58 +253,58 @@ public partial class gameSystem
 				if ((int)app.show_chr != sc_key_idx)
 				{
 					app.show_chr = (sbyte)sc_key_idx;
-					num = 2;
+					sc_chr_chg = 2;
 					app.selPos = 1;
 				}
 			}
 		}
-		if (num4 == 0)
+		if (key_used == 0)
 		{
 			if ((int)app.selPos == 2 && app.menu_pos_add_x == 0)
 			{
-				int num11 = this.sel_ctrl(app);
-				if (num11 != (int)app.selGrp)
+				int new_grp = this.sel_ctrl(app);
+				if (new_grp != (int)app.selGrp)
 				{
-					app.selGrp = num11;
+					app.selGrp = new_grp;
 					app.itemIdx = 0;
 					app.itemIdxSta = 0;
 					if (app.selSys != 0)
 					{
 						// Rebuilds the list for the newly chosen category with the same triple
 						// rules as the shortcut path above.
-						int num12 = (int)app.bcombo_work_bk[1];
+						int item_id = (int)app.bcombo_work_bk[1];
 						app.have_item_list_max = 0;
-						int num13 = this.ace_use_skill_type_tbl[num12 - 300].Length / 3;
-						for (int j = 0; j < num13; j++)
+						int triple_max = this.ace_use_skill_type_tbl[item_id - 300].Length / 3;
+						for (int j = 0; j < triple_max; j++)
 						{
-							if ((int)app.use_zoku_tbl[(int)app.selGrp] != 4 && this.ace_use_skill_type_tbl[num12 - 300][j * 3] == 0)
+							if ((int)app.use_zoku_tbl[(int)app.selGrp] != 4 && this.ace_use_skill_type_tbl[item_id - 300][j * 3] == 0)
 							{
-								int num9 = this.skl_start_tbl[this.item_dat_tbl[num12][1]];
-								while (num9 < this.skl_start_tbl[this.item_dat_tbl[num12][1]] + this.skl_max_tbl[this.item_dat_tbl[num12][1]])
+								int skill_idx = this.skl_start_tbl[this.item_dat_tbl[item_id][1]];
+								while (skill_idx < this.skl_start_tbl[this.item_dat_tbl[item_id][1]] + this.skl_max_tbl[this.item_dat_tbl[item_id][1]])
 								{
-									if ((int)this.skill_type_tbl[num9] == (int)this.ace_use_skill_type_tbl[num12 - 300][j * 3 + 2] && this.skill_data_tbl[num9][6] == (short)this.ace_use_skill_type_tbl[num12 - 300][j * 3 + 1])
+									if ((int)this.skill_type_tbl[skill_idx] == (int)this.ace_use_skill_type_tbl[item_id - 300][j * 3 + 2] && this.skill_data_tbl[skill_idx][6] == (short)this.ace_use_skill_type_tbl[item_id - 300][j * 3 + 1])
 									{
 										short[] have_item_list3 = app.have_item_list;
-										short num10 = app.have_item_list_max;
-										app.have_item_list_max = (short)(num10 + 1);
-										have_item_list3[(int)num10] = (short)num9;
+										short list_idx = app.have_item_list_max;
+										app.have_item_list_max = (short)(list_idx + 1);
+										have_item_list3[(int)list_idx] = (short)skill_idx;
 									}
-									num9++;
+									skill_idx++;
 								}
 							}
-							else if ((int)app.use_zoku_tbl[(int)app.selGrp] == 4 && this.ace_use_skill_type_tbl[num12 - 300][j * 3] == 1)
+							else if ((int)app.use_zoku_tbl[(int)app.selGrp] == 4 && this.ace_use_skill_type_tbl[item_id - 300][j * 3] == 1)
 							{
-								int num9 = this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]];
-								while (num9 < this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]] + this.skl_max_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]])
+								int skill_idx = this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]];
+								while (skill_idx < this.skl_start_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]] + this.skl_max_tbl[4 + (int)app.scr_hensu[269 + (int)app.show_chr]])
 								{
-									if ((int)this.skill_type_tbl[num9] == (int)this.ace_use_skill_type_tbl[num12 - 300][j * 3 + 2] && this.skill_data_tbl[num9][6] == (short)this.ace_use_skill_type_tbl[num12 - 300][j * 3 + 1])
+									if ((int)this.skill_type_tbl[skill_idx] == (int)this.ace_use_skill_type_tbl[item_id - 300][j * 3 + 2] && this.skill_data_tbl[skill_idx][6] == (short)this.ace_use_skill_type_tbl[item_id - 300][j * 3 + 1])
 									{
 										short[] have_item_list4 = app.have_item_list;
-										short num10 = app.have_item_list_max;
-										app.have_item_list_max = (short)(num10 + 1);
-										have_item_list4[(int)num10] = (short)num9;
+										short list_idx = app.have_item_list_max;
+										app.have_item_list_max = (short)(list_idx + 1);
+										have_item_list4[(int)list_idx] = (short)skill_idx;
 									}
-									num9++;
+									skill_idx++;
 								}
 							}
 						}
@@ -341,7 +341,7 @@ public partial class gameSystem
 			}
 			else
 			{
-				if ((int)app.selPos == 0 || num == 2)
+				if ((int)app.selPos == 0 || sc_chr_chg == 2)
 				{
 					if (app.menu_pos_add_x == 0)
 					{
@@ -371,7 +371,7 @@ public partial class gameSystem
 								// Jumps to the bottom row of the current page, then steps back a
 								// row until it lands inside the list. For example, with itemIdxSta
 								// 8 and 11 entries: 14, then 12, then 10.
-								app.itemIdx = app.itemIdxSta + num3 - 2;
+								app.itemIdx = app.itemIdxSta + page_size - 2;
 								while (app.itemIdx >= (int)app.have_item_list_max)
 								{
 									app.itemIdx -= 2;
@@ -389,7 +389,7 @@ public partial class gameSystem
 							app.selPos = 1;
 							app.itemIdx = app.itemIdxSta;
 						}
-						if (num6 != (int)app.show_chr)
+						if (entry_chr != (int)app.show_chr)
 						{
 							this.snd_req_sub(app, 24, 1);
 							this.menu_flick_init(app);
@@ -404,7 +404,7 @@ public partial class gameSystem
 								app.selGrp = 0;
 								this.sel_ctrl_init(app, 1, (int)app.selGrp, (int)app.use_zoku_max);
 							}
-							if (num == 2)
+							if (sc_chr_chg == 2)
 							{
 								app.selPos = 2;
 								if ((int)app.have_item_list_max > 0)
@@ -419,24 +419,24 @@ public partial class gameSystem
 				}
 				// Start index of the last page, where a list that exactly fills its pages does not
 				// get an extra empty page. For example, 20 entries give 16 and 16 entries give 8.
-				int num14 = (int)(app.have_item_list_max / num3 * num3);
-				if (num14 == (int)app.have_item_list_max)
+				int last_page_sta = (int)(app.have_item_list_max / page_size * page_size);
+				if (last_page_sta == (int)app.have_item_list_max)
 				{
-					num14 -= num3;
+					last_page_sta -= page_size;
 				}
-				int num15 = this.menu_flick_chk(app, (int)app.itemIdxSta, num14);
+				int num15 = this.menu_flick_chk(app, (int)app.itemIdxSta, last_page_sta);
 				if (num15 == 0)
 				{
 					// Page count is the entry count divided by 8, rounded up. The touch control
 					// returns a 1-based page, and touching the current page only resets the touch
 					// state.
-					num15 = this.page_window_touch_ctrl(app, 480, 184, 28, 36, ((int)app.have_item_list_max + num3 - 1) / num3, (int)app.itemIdxSta / num3, 1);
+					num15 = this.page_window_touch_ctrl(app, 480, 184, 28, 36, ((int)app.have_item_list_max + page_size - 1) / page_size, (int)app.itemIdxSta / page_size, 1);
 					if (num15 > 0)
 					{
-						if (num15 - 1 != (int)app.itemIdxSta / num3)
+						if (num15 - 1 != (int)app.itemIdxSta / page_size)
 						{
 							this.snd_req_sub(app, 25, 1);
-							this.menu_flick_set(app, num15 - 1, (int)app.itemIdxSta, num3, 0, 1);
+							this.menu_flick_set(app, num15 - 1, (int)app.itemIdxSta, page_size, 0, 1);
 						}
 						else
 						{
@@ -446,15 +446,15 @@ public partial class gameSystem
 				}
 				else if (num15 == 2)
 				{
-					this.menu_flick_set(app, 0, (int)app.itemIdxSta, num3, 1, 1);
+					this.menu_flick_set(app, 0, (int)app.itemIdxSta, page_size, 1, 1);
 				}
 				else if (num15 == 3)
 				{
-					this.menu_flick_set(app, num14 / num3, (int)app.itemIdxSta, num3, 1, 1);
+					this.menu_flick_set(app, last_page_sta / page_size, (int)app.itemIdxSta, page_size, 1, 1);
 				}
 				if (num15 == 0)
 				{
-					if ((app.joyTrg & 1024L) == 0L && num == 0)
+					if ((app.joyTrg & 1024L) == 0L && sc_chr_chg == 0)
 					{
 						int itemIdx = (int)app.itemIdx;
 						this.item_csr_ctrl3(app, 4, (int)app.have_item_list_max, 2, ref app.itemIdx, ref app.itemIdxSta);
@@ -476,7 +476,7 @@ public partial class gameSystem
 									{
 										// Same bottom-row landing as on entry, but it keeps the
 										// column through itemIdx % 2.
-										app.itemIdx = app.itemIdxSta + num3 - 2 + app.itemIdx % 2;
+										app.itemIdx = app.itemIdxSta + page_size - 2 + app.itemIdx % 2;
 										while (app.itemIdx >= (int)app.have_item_list_max)
 										{
 											app.itemIdx -= 2;
@@ -509,7 +509,7 @@ public partial class gameSystem
 					}
 				}
 				int itemIdxSta = (int)app.itemIdxSta;
-				num15 = this.menu_flick_ctrl(app, ref app.itemIdxSta, num3);
+				num15 = this.menu_flick_ctrl(app, ref app.itemIdxSta, page_size);
 				if (num15 != 0)
 				{
 					if (app.menu_flick_jump_idx >= 0)
@@ -563,21 +563,21 @@ public partial class gameSystem
 		if ((app.mnuFlg & 8192) == 0)
 		{
 			sbyte b = app.show_chr;
-			int num2 = (int)b;
-			int num3 = (int)b;
+			int cur_chr = (int)b;
+			int lock_chr = (int)b;
 			// -1 passes no cursor character. A character is passed only on the character row and
 			// when sys_save[31] is nonzero, the opposite of the condition that turns on uGUIMenu
 			// key mode.
 			if ((int)app.selPos != 0 || app.sys_save[31] == 0)
 			{
-				num2 = -1;
+				cur_chr = -1;
 			}
 			if (app.selSys == 1 || app.selSys >= 3)
 			{
-				this.party_stat_draw(app, num2, num3, 1, 0, 0, 1);
+				this.party_stat_draw(app, cur_chr, lock_chr, 1, 0, 0, 1);
 				return;
 			}
-			this.party_stat_draw(app, num2, num3, 1, 2, 0, 1);
+			this.party_stat_draw(app, cur_chr, lock_chr, 1, 2, 0, 1);
 		}
 	}
 
@@ -651,9 +651,9 @@ public partial class gameSystem
 		for (int i = 0; i < 5; i++)
 		{
 			short[] have_item_list = app.have_item_list;
-			short num = app.have_item_list_max;
-			app.have_item_list_max = (short)(num + 1);
-			have_item_list[(int)num] = (short)i;
+			short list_idx = app.have_item_list_max;
+			app.have_item_list_max = (short)(list_idx + 1);
+			have_item_list[(int)list_idx] = (short)i;
 		}
 		app.list_camera_cancel = 0;
 		app.menu_title = "命令";
@@ -661,9 +661,9 @@ public partial class gameSystem
 
 	private void menu_tactics_ctrl(gameSystem.GameLib app)
 	{
-		// num is 2 when a shortcut moved to another row, and 1 when the current row's shortcut was
+		// sc_key_ret is 2 when a shortcut moved to another row, and 1 when the current row's shortcut was
 		// pressed again, which opens the tactic list.
-		int num = 0;
+		int sc_key_ret = 0;
 		if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 1032192L) != 0L)
 		{
 			int sc_key_idx = this.get_sc_key_idx(app.joyTrg & 1032192L);
@@ -672,38 +672,38 @@ public partial class gameSystem
 				app.selSys = sc_key_idx;
 				this.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
 				this.snd_req_sub(app, 24, 1);
-				num = 2;
+				sc_key_ret = 2;
 			}
 			else
 			{
-				num = 1;
+				sc_key_ret = 1;
 			}
 		}
-		if (num == 2)
+		if (sc_key_ret == 2)
 		{
 			this.tactics_cur_init(app);
 		}
 		if (app.selGrp == 0)
 		{
-			if (num != 2 && ((app.joyTrg & 1024L) != 0L || num == 1))
+			if (sc_key_ret != 2 && ((app.joyTrg & 1024L) != 0L || sc_key_ret == 1))
 			{
 				this.snd_req_sub(app, 25, 1);
 				app.selGrp = 1;
 				this.tactics_cur_init(app);
 				return;
 			}
-			if (num == 0)
+			if (sc_key_ret == 0)
 			{
-				int num2 = (int)app.selSys;
+				int old_sel = (int)app.selSys;
 				app.selSys = this.sel_ctrl(app);
-				if (num2 != (int)app.selSys)
+				if (old_sel != (int)app.selSys)
 				{
 					this.tactics_cur_init(app);
 					return;
 				}
 			}
 		}
-		else if (num == 0)
+		else if (sc_key_ret == 0)
 		{
 			app.itemIdx = this.item_list_ctrl(app, (int)app.itemIdx, (int)app.itemIdxSta, 0, 5, 0);
 			if ((app.joyTrg & 1024L) != 0L)
@@ -715,14 +715,14 @@ public partial class gameSystem
 					// per party position.
 					for (sbyte b = 0; b < app.player_max; b += 1)
 					{
-						int num3 = (int)app.scr_hensu[269 + (int)b];
-						app.scr_hensu[1013 + num3] = (short)app.itemIdx;
+						int chr_id = (int)app.scr_hensu[269 + (int)b];
+						app.scr_hensu[1013 + chr_id] = (short)app.itemIdx;
 					}
 				}
 				else
 				{
-					int num3 = (int)app.scr_hensu[269 + (int)app.selSys - 1];
-					app.scr_hensu[1013 + num3] = (short)app.itemIdx;
+					int chr_id = (int)app.scr_hensu[269 + (int)app.selSys - 1];
+					app.scr_hensu[1013 + chr_id] = (short)app.itemIdx;
 				}
 				app.selGrp = 0;
 				return;
@@ -734,10 +734,10 @@ public partial class gameSystem
 
 	private void menu_tactics_draw(gameSystem.GameLib app)
 	{
-		int num = 80;
+		int win_y = 80;
 		// Three strings per tactic (title, description, action rates). Tactic t's title is at t *
 		// 3, so each stored tactic must be 0 to 4.
-		string[] array = new string[]
+		string[] tactic_str_tbl = new string[]
 		{
 			"全力で戦え！",
 			"スキルを多用し戦う。",
@@ -755,54 +755,54 @@ public partial class gameSystem
 			"防御・回復のみを行う。",
 			"攻撃：ｘ\u3000スキル：○\u3000アイテム：○"
 		};
-		this.window_draw(app, 32, num, 896, 76, 1, 0, 100);
-		this.window_draw(app, 32, num + 82, 896, 374, 1, 0, 100);
-		int num2 = 70;
-		int num3 = 26;
-		int num4 = num + 82 + 14;
+		this.window_draw(app, 32, win_y, 896, 76, 1, 0, 100);
+		this.window_draw(app, 32, win_y + 82, 896, 374, 1, 0, 100);
+		int row_h = 70;
+		int line_h = 26;
+		int rows_y = win_y + 82 + 14;
 		for (int i = 0; i < app.player_max + 1; i++)
 		{
-			int num5 = 16;
-			int num6 = 0;
+			int cur_mode = 16;
+			int win_col = 0;
 			this.__setColor(app, 2892051);
 			this.setShadowColor(app, 0);
 			if (i == (int)app.selSys && app.selOptSta != 0)
 			{
-				num5 |= 16384;
-				num6 = 0;
+				cur_mode |= 16384;
+				win_col = 0;
 				if (app.selGrp != 0)
 				{
-					num5 &= -16385;
-					num5 |= 65536;
+					cur_mode &= -16385;
+					cur_mode |= 65536;
 				}
 				this.__setColor(app, 16776960);
 			}
 			// Rows are 70 pixels apart. The last argument ties row i to key index 14 + i.
-			this.draw_win_cur_area(app, 54, num + 82 + 14 + i * num2, 286, 66, num5, num6, 100, (long)(14 + i));
+			this.draw_win_cur_area(app, 54, win_y + 82 + 14 + i * row_h, 286, 66, cur_mode, win_col, 100, (long)(14 + i));
 			if (i == 0)
 			{
-				this.drawString_sub(app, "一括設定", 98, num4 + 22 + i * num2, 8);
+				this.drawString_sub(app, "一括設定", 98, rows_y + 22 + i * row_h, 8);
 			}
 			else
 			{
-				int num7 = (int)app.scr_hensu[269 + i - 1];
-				this.drawString_sub(app, this.get_chr_name(app, num7), 78, num4 + 10 + i * num2, 8);
-				this.drawString_sub(app, array[(int)app.scr_hensu[1013 + num7] * 3], 78, num4 + 10 + num3 + i * num2, 8);
+				int chr_id = (int)app.scr_hensu[269 + i - 1];
+				this.drawString_sub(app, this.get_chr_name(app, chr_id), 78, rows_y + 10 + i * row_h, 8);
+				this.drawString_sub(app, tactic_str_tbl[(int)app.scr_hensu[1013 + chr_id] * 3], 78, rows_y + 10 + line_h + i * row_h, 8);
 			}
 		}
 		this.__setColor(app, 16777215);
-		this.drawString_sub(app, "作戦を変更するキャラを選んでください", 480, num + 16, 9);
-		this.drawString_sub(app, "行動率\u3000◎：高い\u3000〇：普通\u3000△：低い\u3000×：しない", 480, num + 16 + 26, 9);
-		this.drag_area_set(0, 354, num + 82 + 14 - 50, 550, 430, 0, 50, 5, 1, 550, 66, 0, 70);
-		int num8 = -1;
+		this.drawString_sub(app, "作戦を変更するキャラを選んでください", 480, win_y + 16, 9);
+		this.drawString_sub(app, "行動率\u3000◎：高い\u3000〇：普通\u3000△：低い\u3000×：しない", 480, win_y + 16 + 26, 9);
+		this.drag_area_set(0, 354, win_y + 82 + 14 - 50, 550, 430, 0, 50, 5, 1, 550, 66, 0, 70);
+		int stop_sel = -1;
 		if (app.selGrp == 0)
 		{
-			num8 = -2;
+			stop_sel = -2;
 		}
-		this.item_list_draw(app, 354, num + 82 + 14, 550, 66, 0, 70, app.have_item_list, array, ref app.itemIdxSta, 5, (int)app.have_item_list_max, 1, (int)app.itemIdx, num8, 0, -1);
+		this.item_list_draw(app, 354, win_y + 82 + 14, 550, 66, 0, 70, app.have_item_list, tactic_str_tbl, ref app.itemIdxSta, 5, (int)app.have_item_list_max, 1, (int)app.itemIdx, stop_sel, 0, -1);
 		if (app.selGrp == 0)
 		{
-			this.fillRectRGB(354, num + 82 + 14, 550, 346, 2130706432, 0, 1);
+			this.fillRectRGB(354, win_y + 82 + 14, 550, 346, 2130706432, 0, 1);
 		}
 	}
 
@@ -1113,14 +1113,14 @@ public partial class gameSystem
 		// chr must be 0 to 3. For example, chr 1 gives 509 - 467 = 42. Unlisted types give -1.
 		if (type == 0)
 		{
-			int[] array = new[]
+			int[] icon_tbl = new[]
 			{
 				468,
 				509,
 				508,
 				510
 			};
-			return array[chr] - 467;
+			return icon_tbl[chr] - 467;
 		}
 		if (type == 1)
 		{
@@ -1140,7 +1140,7 @@ public partial class gameSystem
 			// The table value must be 1, 2, 4 or 8, or the dictionary lookup throws
 			// KeyNotFoundException. Unlike the overload above, types 2 and 3 give 3 here, and
 			// other types give 1.
-			short num = app.scr_hensu[3504 + chr];
+			short job = app.scr_hensu[3504 + chr];
 			return new Dictionary<int, int>
 			{
 				{
@@ -1159,7 +1159,7 @@ public partial class gameSystem
 					8,
 					508
 				}
-			}[(int)this.chr_soubi_job_tbl[(int)num, 0]] - 467;
+			}[(int)this.chr_soubi_job_tbl[(int)job, 0]] - 467;
 		}
 		if (type == 1)
 		{
