@@ -11,11 +11,11 @@ public partial class gameSystem
 
 	private void sel_window_draw_sub(GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int[] btn_enable_tbl, int sel_max, int sel, int key_start, int key_add, int cur_use, int ico_mode, int str_ofs = 0)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = sel_max - 1;
-		string[] array = new string[5];
-		int[] array2 = new int[4] { 468, 509, 508, 510 };
+		int layout_kind = 0;
+		int mark_max = 0;
+		int pos_row = sel_max - 1;
+		string[] mark_str_tbl = new string[5];
+		int[] icon_tbl = new int[4] { 468, 509, 508, 510 };
 		// For "%P" or "%P2", the button strings are replaced by one portrait marker per player,
 		// kept in a 5-slot array, so more than 5 entries would overflow it. "%P2" marks players
 		// whose scr_hensu[269+i] is 0 as "%P0", which draws them dimmed.
@@ -23,32 +23,32 @@ public partial class gameSystem
 		{
 			if (ico_mode == 0 || ico_mode == 4)
 			{
-				num2 = player_num_get(app);
+				mark_max = player_num_get(app);
 			}
 			else
 			{
-				num2 = sel_max;
+				mark_max = sel_max;
 			}
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < mark_max; i++)
 			{
 				if (btn_str_tbl[0] == "%P2" && app.scr_hensu[269 + i] == 0)
 				{
-					array[i] = "%P0";
+					mark_str_tbl[i] = "%P0";
 					continue;
 				}
-				array[i] = "%P";
+				mark_str_tbl[i] = "%P";
 			}
-			btn_str_tbl = array;
+			btn_str_tbl = mark_str_tbl;
 			// This picks the sel_btn_pos_tbl row for portrait layouts. Mode 5 always uses row 10;
 			// otherwise the row is sel_max+4, e.g. 3 buttons use row 7. Text buttons use row
 			// sel_max-1.
 			if (ico_mode == 5)
 			{
-				num3 = 10;
+				pos_row = 10;
 			}
 			else
 			{
-				num3 += 5;
+				pos_row += 5;
 			}
 		}
 		if (str_tbl != null)
@@ -85,12 +85,12 @@ public partial class gameSystem
 		{
 			__setColor(app, 2892051);
 			int col_par = 0;
-			int num4 = 16;
+			int win_mode = 16;
 			int num5 = 100;
 			if (l == sel && (app.sys_save[31] != 0 || cur_use != 0))
 			{
 				col_par = 0;
-				num4 |= 0x4000;
+				win_mode |= 0x4000;
 				__setColor(app, 16776960);
 			}
 			if (btn_enable_tbl != null && btn_enable_tbl[l] != 0)
@@ -109,7 +109,7 @@ public partial class gameSystem
 					}
 					// In portrait modes num5 becomes a variant index: 0 normal, 1 dimmed, 2
 					// selected, 3 selected and dimmed.
-					if ((num4 & 0x4000) != 0)
+					if ((win_mode & 0x4000) != 0)
 					{
 						col_par = icade_col_par_get();
 						num5 = ((num5 == 100) ? 2 : 3);
@@ -120,43 +120,43 @@ public partial class gameSystem
 						num5 = ((num5 == 100) ? 0 : 1);
 					}
 				}
-				// num records the layout kind so the touch area below matches the drawn shape: 0
+				// layout_kind records the layout kind so the touch area below matches the drawn shape: 0
 				// text, 1 portrait row, 2 vertical list, 3 horizontal face tiles.
-				num = 1;
+				layout_kind = 1;
 				if (ico_mode == 0)
 				{
-					menu_bup_draw_sub(app, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y + 124, app.scr_hensu[269 + l], 7, 0, num5, 0, -1);
+					menu_bup_draw_sub(app, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y + 124, app.scr_hensu[269 + l], 7, 0, num5, 0, -1);
 				}
 				else if (ico_mode == 2)
 				{
-					draw_ptn_sub2(app, 469, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2] + 5, y + 124, 133, 133, 0, 100, col_par, 0, 0, 0, 0, 0, 0);
+					draw_ptn_sub2(app, 469, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2] + 5, y + 124, 133, 133, 0, 100, col_par, 0, 0, 0, 0, 0, 0);
 				}
 				else if (ico_mode == 3 || ico_mode == 5)
 				{
-					window_draw(app, x, y + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], 72, num4, col_par, num5);
-					// array2 holds 4 icons, so modes 3 and 5 support at most 4 rows.
-					draw_ptn_sub2(app, array2[l], x + 86, y + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2] + 16, 75, 75, 0, 100, 100, 0, 0, 0, 0, 0, 0);
-					drawString_sub(app, wep_grp_str_tbl[l], x + 174, y + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2] + 22, 8);
-					num = 2;
+					window_draw(app, x, y + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], 72, win_mode, col_par, num5);
+					// icon_tbl holds 4 icons, so modes 3 and 5 support at most 4 rows.
+					draw_ptn_sub2(app, icon_tbl[l], x + 86, y + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2] + 16, 75, 75, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+					drawString_sub(app, wep_grp_str_tbl[l], x + 174, y + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2] + 22, 8);
+					layout_kind = 2;
 				}
 				else if (ico_mode == 4 || ico_mode == 6)
 				{
-					window_draw(app, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y, sel_btn_pos_tbl[num3, 1], 72, num4, col_par, num5);
+					window_draw(app, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y, sel_btn_pos_tbl[pos_row, 1], 72, win_mode, col_par, num5);
 					// This centres the face in the tile, e.g. a 200-wide tile and a 120-wide image
 					// give an offset of 40.
-					int num6 = (sel_btn_pos_tbl[num3, 1] - get_ptn_width(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]])) / 2;
-					int num7 = (72 - get_ptn_height(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]])) / 2;
-					draw_ptn(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]], x + sel_btn_pos_tbl[num3, 0] + num6 + l * sel_btn_pos_tbl[num3, 2], y + num7);
-					num = 3;
+					int face_ofx = (sel_btn_pos_tbl[pos_row, 1] - get_ptn_width(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]])) / 2;
+					int face_ofy = (72 - get_ptn_height(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]])) / 2;
+					draw_ptn(app, menu_face_tbl[2, (int)app.scr_hensu[269 + l]], x + sel_btn_pos_tbl[pos_row, 0] + face_ofx + l * sel_btn_pos_tbl[pos_row, 2], y + face_ofy);
+					layout_kind = 3;
 				}
 			}
 			else
 			{
-				int num8 = y + 170;
-				int num9 = 46;
-				window_draw(app, x + sel_btn_pos_tbl[num3, 0], num8 + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], num9, num4, col_par, num5);
-				drawString_sub(app, btn_str_tbl[l], x + sel_btn_pos_tbl[num3, 0] + sel_btn_pos_tbl[num3, 1] / 2, num8 + l * sel_btn_pos_tbl[num3, 2] + (num9 - font_size) / 2, 9);
-				num = 0;
+				int btn_top = y + 170;
+				int btn_ht = 46;
+				window_draw(app, x + sel_btn_pos_tbl[pos_row, 0], btn_top + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], btn_ht, win_mode, col_par, num5);
+				drawString_sub(app, btn_str_tbl[l], x + sel_btn_pos_tbl[pos_row, 0] + sel_btn_pos_tbl[pos_row, 1] / 2, btn_top + l * sel_btn_pos_tbl[pos_row, 2] + (btn_ht - font_size) / 2, 9);
+				layout_kind = 0;
 			}
 			// A key_start of -1 draws the buttons without registering any touch areas.
 			if (key_start == -1)
@@ -166,47 +166,47 @@ public partial class gameSystem
 			// Disabled buttons are drawn grey but get no touch area.
 			if (btn_enable_tbl == null || btn_enable_tbl[l] == 0)
 			{
-				if (num == 0)
+				if (layout_kind == 0)
 				{
 					// With key_add 0, key codes ascend from key_start; otherwise they descend.
 					if (key_add == 0)
 					{
-						sys_key_req(key_start + l, x + sel_btn_pos_tbl[num3, 0], y + 170 + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], 46, 1, 2);
+						sys_key_req(key_start + l, x + sel_btn_pos_tbl[pos_row, 0], y + 170 + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], 46, 1, 2);
 					}
 					else
 					{
-						sys_key_req(key_start - l, x + sel_btn_pos_tbl[num3, 0], y + 170 + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], 46, 1, 2);
+						sys_key_req(key_start - l, x + sel_btn_pos_tbl[pos_row, 0], y + 170 + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], 46, 1, 2);
 					}
 				}
-				else if (num == 1)
+				else if (layout_kind == 1)
 				{
 					if (key_add == 0)
 					{
-						sys_key_req(key_start + l, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y + 123, sel_btn_pos_tbl[num3, 1], 90, 1, 2);
+						sys_key_req(key_start + l, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y + 123, sel_btn_pos_tbl[pos_row, 1], 90, 1, 2);
 					}
 					else
 					{
-						sys_key_req(key_start - l, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y + 123, sel_btn_pos_tbl[num3, 1], 90, 1, 2);
+						sys_key_req(key_start - l, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y + 123, sel_btn_pos_tbl[pos_row, 1], 90, 1, 2);
 					}
 				}
-				else if (num == 2)
+				else if (layout_kind == 2)
 				{
 					if (key_add == 0)
 					{
-						sys_key_req(key_start + l, x, y + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], 72, 1, 2);
+						sys_key_req(key_start + l, x, y + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], 72, 1, 2);
 					}
 					else
 					{
-						sys_key_req(key_start - l, x, y + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], sel_btn_pos_tbl[num3, 1], 72, 1, 2);
+						sys_key_req(key_start - l, x, y + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], sel_btn_pos_tbl[pos_row, 1], 72, 1, 2);
 					}
 				}
 				else if (key_add == 0)
 				{
-					sys_key_req(key_start + l, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y, sel_btn_pos_tbl[num3, 1], 72, 1, 2);
+					sys_key_req(key_start + l, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y, sel_btn_pos_tbl[pos_row, 1], 72, 1, 2);
 				}
 				else
 				{
-					sys_key_req(key_start - l, x + sel_btn_pos_tbl[num3, 0] + l * sel_btn_pos_tbl[num3, 2], y, sel_btn_pos_tbl[num3, 1], 72, 1, 2);
+					sys_key_req(key_start - l, x + sel_btn_pos_tbl[pos_row, 0] + l * sel_btn_pos_tbl[pos_row, 2], y, sel_btn_pos_tbl[pos_row, 1], 72, 1, 2);
 				}
 			}
 		}
@@ -256,8 +256,8 @@ public partial class gameSystem
 		// e.g. old 0b0110 and returned 0b0010 leave 0b0100.
 		int cptDrw = app.cptDrw;
 		app.cptDrw = 0;
-		int num = cock_wrt(app, cptDrw);
-		app.cptDrw |= cptDrw & ~num;
+		int drawn_bits = cock_wrt(app, cptDrw);
+		app.cptDrw |= cptDrw & ~drawn_bits;
 		procSetumeiWinCtrl(app);
 		black_draw_chk(app);
 		if (app.btl_pha == 17)
