@@ -603,20 +603,20 @@ public partial class gameSystem
 	// Colours a field enemy model with its set coln of btl_mon_tex_tbl[id]: material 108 takes the first
 	// texture and every other numbered material the second, as for the field's symbol enemies.
 	public static void set_material_obj( GameObject model, int id, int coln ){
-		Texture2D[] t2 = new Texture2D[ btl_mon_tex_tbl[id][coln].Length ];
-		for( int k = 0; k < t2.Length; k++ ){
-			string n = "mon/" + btl_mon_tex_tbl[id][coln][k];
+		Texture2D[] mon_tex = new Texture2D[ btl_mon_tex_tbl[id][coln].Length ];
+		for( int k = 0; k < mon_tex.Length; k++ ){
+			string tex_name = "mon/" + btl_mon_tex_tbl[id][coln][k];
 			if (GSYS.assetBundleResources != null)
-				t2[k] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(n) + ".png") as Texture2D;
+				mon_tex[k] = GSYS.assetBundleResources.LoadAsset(GSYS.getFileNameAssetBundleResources(tex_name) + ".png") as Texture2D;
 			else
-				t2[k] = Resources.Load( n ) as Texture2D;
+				mon_tex[k] = Resources.Load( tex_name ) as Texture2D;
 		}
 		foreach( Renderer r in model.GetComponentsInChildren<Renderer>() ){
 			foreach( Material m in r.materials ){
-				int i = GSYS.tex_name_to_no( m.name );
-				int j = ( i == 108 ) ? 0 : 1;
-				if( i >= 0 && j < t2.Length ){
-					set_material_tex( m, t2[j] );
+				int tex_no = GSYS.tex_name_to_no( m.name );
+				int tex_idx = ( tex_no == 108 ) ? 0 : 1;
+				if( tex_no >= 0 && tex_idx < mon_tex.Length ){
+					set_material_tex( m, mon_tex[tex_idx] );
 				}
 			}
 		}
@@ -1085,15 +1085,15 @@ public partial class gameSystem
 	}
 
 	public void req_end(){
-		int		l = this.cam_layer;
+		int		end_layer = this.cam_layer;
 
 		if( gameLibWork.btl_cam_obj_res != null ){
-			l = this.cam_layer + KEY_DIR_2 + 1 + 1;			// MAX-1
+			end_layer = this.cam_layer + KEY_DIR_2 + 1 + 1;			// MAX-1
 		}
-		if( l > 1 ){
-			--l;				// MAX-1に戻さないとずれる
+		if( end_layer > 1 ){
+			--end_layer;				// MAX-1に戻さないとずれる
 		}
-		this.end_cam_layer = l;
+		this.end_cam_layer = end_layer;
 	}
 
 //描画色を設定する
