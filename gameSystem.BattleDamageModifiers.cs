@@ -63,15 +63,15 @@ public partial class gameSystem {
 				app.btl_chr_vector[idx] = 0;
 				M_postRotate2(app.scr_hensu[0x10D + idx], 0f, 180f, 0f);
 			}
-			int num = app.scr_hensu[0x10D + idx];
+			int chr_no = app.scr_hensu[0x10D + idx];
 			// HP表示
-			sint_set2(app, app.scr_hensu, 0x18A + num, 0x45B + num, app.btl_chr_hp[idx]);
-			obj_ani_end_set(app, 3, num, 1);
+			sint_set2(app, app.scr_hensu, 0x18A + chr_no, 0x45B + chr_no, app.btl_chr_hp[idx]);
+			obj_ani_end_set(app, 3, chr_no, 1);
 			app.btl_ply_death--;
-			int num2 = soubi_kouka_chk(app, idx, 0x6F);
-			if (num2 != 0)
+			int kouka_val = soubi_kouka_chk(app, idx, 0x6F);
+			if (kouka_val != 0)
 			{
-				para_all_up_set(app, idx, num2, 0);
+				para_all_up_set(app, idx, kouka_val, 0);
 			}
 		}
 		else
@@ -114,33 +114,33 @@ public partial class gameSystem {
 	private int skill_use_chk(gameSystem.GameLib app, int chr, int skill_no, int sp, int mode)
 	{
 		// 0:使用可能/1:使用不可/2:SP不足/3:zokuがあってない
-		int num = 0;
+		int ret = 0;
 		// While a skill is selected, every other skill is refused. -1 means no selection.
 		if (app.btl_skl_use_select == -1 || app.btl_skl_use_select == (short)skill_no)
 		{
-			if (num == 0)
+			if (ret == 0)
 			{
 				// In mode 1 only 0 or 1 is ever returned, and each failing check overwrites the
 				// result with 1.
 				if (mode == 1)
 				{
-					int num2 = this.btl_narabi_idx_get(app, chr);
+					int narabi_idx = this.btl_narabi_idx_get(app, chr);
 					// While a fusion action is running, the SP cost is not checked.
 					if (app.btl_fusion_act_flg == 0)
 					{
-						int num3 = this.ace_shouhi_sp_get(app, num2, (int)this.skill_data_tbl[skill_no][0], skill_no, 0);
-						if (sp < num3)
+						int need_sp = this.ace_shouhi_sp_get(app, narabi_idx, (int)this.skill_data_tbl[skill_no][0], skill_no, 0);
+						if (sp < need_sp)
 						{
-							num = 1;
+							ret = 1;
 						}
 					}
 					if (this.skill_data_tbl[skill_no][11] == -106 && this.living_chr_get(app, 0) <= 1 && this.skill_data_tbl[skill_no][8] != 0x19)
 					{
-						num = 1;
+						ret = 1;
 					}
 					if (this.skill_data_tbl[skill_no][2] == 0x13)
 					{
-						num = 1;
+						ret = 1;
 					}
 					if (this.skill_data_tbl[skill_no][9] == 0x183)
 					{
@@ -148,7 +148,7 @@ public partial class gameSystem {
 						{
 							if (this.sint_get(app, app.scr_hensu, 0x134) <= 0)
 							{
-								num = 1;
+								ret = 1;
 							}
 						}
 						else
@@ -156,45 +156,45 @@ public partial class gameSystem {
 							// With a negative column 12, any positive stock passes. Otherwise the
 							// stock must be at least column 12 times the enemy count (col 13 = 1)
 							// or times 10 (col 13 = 2): 5 with 3 enemies needs 15.
-							int num4 = 1;
-							int num5 = (int)this.skill_data_tbl[skill_no][12];
+							int stock_mul = 1;
+							int stock_need = (int)this.skill_data_tbl[skill_no][12];
 							if (this.skill_data_tbl[skill_no][13] == 1)
 							{
-								num4 = app.btl_emy_max;
+								stock_mul = app.btl_emy_max;
 							}
 							else if (this.skill_data_tbl[skill_no][13] == 2)
 							{
-								num5 *= 10;
+								stock_need *= 10;
 							}
-							if (this.sint_get(app, app.scr_hensu, 0x134) < num5 * num4)
+							if (this.sint_get(app, app.scr_hensu, 0x134) < stock_need * stock_mul)
 							{
-								num = 1;
+								ret = 1;
 							}
 						}
 					}
 					// Skills with effect 0x34 are usable only while btl_esc_flg is set.
 					if (!app.btl_esc_flg && this.skill_data_tbl[skill_no][8] == 0x34)
 					{
-						num = 1;
+						ret = 1;
 					}
-					int num6 = 0;
-					while (num6 < this.btl_one_skill_tbl.Length)
+					int one_skill_idx = 0;
+					while (one_skill_idx < this.btl_one_skill_tbl.Length)
 					{
 						// The bit number in btl_one_skill_flg is the skill's position in
 						// btl_one_skill_tbl. A set bit blocks the skill.
-						if (this.btl_one_skill_tbl[num6] == skill_no && (app.btl_one_skill_flg[num2] & 1 << num6) != 0)
+						if (this.btl_one_skill_tbl[one_skill_idx] == skill_no && (app.btl_one_skill_flg[narabi_idx] & 1 << one_skill_idx) != 0)
 						{
-							num = 1;
+							ret = 1;
 							break;
 						}
-						num6++;
+						one_skill_idx++;
 					}
 					if (this.skill_data_tbl[skill_no][9] == 0x182)
 					{
 						// A column 12 value of -1 means only the column 13 item is required.
 						if ((this.skill_data_tbl[skill_no][12] != -1 && this.item_get(app, (int)this.skill_data_tbl[skill_no][12]) == 0) || this.item_get(app, (int)this.skill_data_tbl[skill_no][13]) == 0)
 						{
-							num = 1;
+							ret = 1;
 						}
 					}
 				}
@@ -202,37 +202,37 @@ public partial class gameSystem {
 				{
 					if (this.skill_data_tbl[skill_no][2] != 0xA && this.skill_data_tbl[skill_no][2] != 0xC && this.skill_data_tbl[skill_no][8] != 0xFD && this.skill_data_tbl[skill_no][9] != 0xFD && this.skill_data_tbl[skill_no][8] != 0x88 && this.skill_data_tbl[skill_no][9] != 0x88)
 					{
-						num = 1;
+						ret = 1;
 					}
 					else if ((this.skill_data_tbl[skill_no][2] == 0xA && (this.skill_data_tbl[skill_no][8] == 0x104 || this.skill_data_tbl[skill_no][8] == 0x105)) || this.skill_data_tbl[skill_no][3] == 2)
 					{
-						num = 1;
+						ret = 1;
 					}
 					else if (sp < this.ace_shouhi_sp_get(app, this.btl_narabi_idx_get(app, chr), (int)this.skill_data_tbl[skill_no][0], skill_no, 0))
 					{
-						num = 2;
+						ret = 2;
 					}
 					if (this.skill_data_tbl[skill_no][9] == 0x182)
 					{
 						if ((this.skill_data_tbl[skill_no][12] != -1 && this.item_get(app, (int)this.skill_data_tbl[skill_no][12]) == 0) || this.item_get(app, (int)this.skill_data_tbl[skill_no][13]) == 0)
 						{
-							num = 1;
+							ret = 1;
 						}
 					}
 					// The element check runs after the SP check, so a skill short of SP with a
 					// mismatched element reports 3, not 2.
-					if (num != 1 && this.chr_zoku_chk(app, chr, skill_no) == 0)
+					if (ret != 1 && this.chr_zoku_chk(app, chr, skill_no) == 0)
 					{
-						num = 3;
+						ret = 3;
 					}
 				}
 			}
 		}
 		else
 		{
-			num = 1;
+			ret = 1;
 		}
-		return num;
+		return ret;
 	}
 
 	private int add_para_hosei_dam_get(gameSystem.GameLib app, int use_idx, int target_idx, int dam, int mode)
@@ -240,12 +240,12 @@ public partial class gameSystem {
 		// Work in long so that products like damage times a percentage cannot overflow int. Every
 		// step applies to the running value, so the steps compound and their order changes the
 		// truncated result: 1000 with +20% then -10% gives 1080, not 1100.
-		long num2 = (long)dam;
+		long work_dam = (long)dam;
 		int i = 0;
-		int num5 = 1;
-		while (i < num5)
+		int loop_max = 1;
+		while (i < loop_max)
 		{
-			long num7;
+			long kouka_per;
 			if (mode == 0)
 			{
 				// 物理ダメージ
@@ -256,11 +256,11 @@ public partial class gameSystem {
 					{
 						// A positive bonus counts the first term twice: add_str 10 and add_str2 5
 						// give +25%. A net penalty uses the plain sum.
-						num2 += num2 * (long)(app.btl_chr_add_str[use_idx] * 2 + app.btl_chr_add_str2[use_idx]) / 100L;
+						work_dam += work_dam * (long)(app.btl_chr_add_str[use_idx] * 2 + app.btl_chr_add_str2[use_idx]) / 100L;
 					}
 					else
 					{
-						num2 += num2 * (long)(app.btl_chr_add_str[use_idx] + app.btl_chr_add_str2[use_idx]) / 100L;
+						work_dam += work_dam * (long)(app.btl_chr_add_str[use_idx] + app.btl_chr_add_str2[use_idx]) / 100L;
 					}
 				}
 				// 全キャラ守備
@@ -268,56 +268,56 @@ public partial class gameSystem {
 				{
 					if (app.btl_chr_add_def[target_idx] + app.btl_chr_add_def2[target_idx] != 0)
 					{
-						num2 -= num2 * (long)(app.btl_chr_add_def[target_idx] + app.btl_chr_add_def2[target_idx]) / 100L;
+						work_dam -= work_dam * (long)(app.btl_chr_add_def[target_idx] + app.btl_chr_add_def2[target_idx]) / 100L;
 					}
 				}
 				if (app.btl_com_dat == 9 && use_idx < app.btl_ply_max)
 				{
 					if (this.skill_data_tbl[app.skillIdxSta][3] == 0xD || this.skill_data_tbl[app.skillIdxSta][2] == 2 || this.skill_data_tbl[app.skillIdxSta][2] == 1)
 					{
-						long num6 = (long)this.soubi_kouka_chk(app, use_idx, 0xC0);
-						if (num6 != 0L)
+						long skl_kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0xC0);
+						if (skl_kouka_per != 0L)
 						{
-							num2 += num2 * num6 / 100L;
+							work_dam += work_dam * skl_kouka_per / 100L;
 						}
 					}
 					else
 					{
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0xC1);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0xC1);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
 					}
 				}
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x4B);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x4B);
+				if (kouka_per != 0L)
 				{
-					num2 -= num2 * num7 / 100L;
+					work_dam -= work_dam * kouka_per / 100L;
 				}
-				num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x4B);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x4B);
+				if (kouka_per != 0L)
 				{
-					num2 -= num2 * num7 / 100L;
+					work_dam -= work_dam * kouka_per / 100L;
 				}
-				num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x71);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x71);
+				if (kouka_per != 0L)
 				{
-					num2 -= num2 * num7 / 100L;
+					work_dam -= work_dam * kouka_per / 100L;
 				}
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x42);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x42);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
-				num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x42);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x42);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 				if ((app.btl_chr_stat[use_idx] & 0x10000) != 0)
 				{
-					num2 -= num2 * 20L / 100L;
+					work_dam -= work_dam * 20L / 100L;
 				}
 				if (app.btl_com_dat == 9 || app.btl_com_dat == 2 || app.btl_com_dat == 1)
 				{
@@ -325,80 +325,80 @@ public partial class gameSystem {
 					{
 						if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 						{
-							int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x22);
-							if (num8 != -1)
+							int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x22);
+							if (wep_per != -1)
 							{
-								num2 += num2 * (long)num8 / 100L;
+								work_dam += work_dam * (long)wep_per / 100L;
 							}
 						}
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x75);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x75);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x79);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x79);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					else if ((app.btl_com_dat == 9 || app.btl_com_dat == 2 || app.btl_com_dat == 1) && (((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 2) || (app.btl_com_dat == 1 && this.get_btl_chr_zoku(app, use_idx) == 2)))
 					{
 						if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 						{
-							int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x23);
-							if (num8 != -1)
+							int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x23);
+							if (wep_per != -1)
 							{
-								num2 += num2 * (long)num8 / 100L;
+								work_dam += work_dam * (long)wep_per / 100L;
 							}
 						}
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x76);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x76);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x7A);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x7A);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					else
 					{
 						if ((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 0x10)
 						{
-							num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x7B);
-							if (num7 != 0L)
+							kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x7B);
+							if (kouka_per != 0L)
 							{
-								num2 -= num2 * num7 / 100L;
+								work_dam -= work_dam * kouka_per / 100L;
 							}
 						}
 						else if (((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 4) || (app.btl_com_dat == 1 && this.get_btl_chr_zoku(app, use_idx) == 3))
 						{
 							if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 							{
-								int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x25);
-								if (num8 != -1)
+								int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x25);
+								if (wep_per != -1)
 								{
-									num2 += num2 * (long)num8 / 100L;
+									work_dam += work_dam * (long)wep_per / 100L;
 								}
 							}
-							num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x88);
-							if (num7 != 0L)
+							kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x88);
+							if (kouka_per != 0L)
 							{
-								num2 += num2 * num7 / 100L;
+								work_dam += work_dam * kouka_per / 100L;
 							}
-							num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x9C);
-							if (num7 != 0L)
+							kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x9C);
+							if (kouka_per != 0L)
 							{
-								num2 -= num2 * num7 / 100L;
+								work_dam -= work_dam * kouka_per / 100L;
 							}
 						}
 					}
 				}
 				if ((app.btl_chr_flg3[target_idx] & 0x40) != 0)
 				{
-					num2 /= 3L;
+					work_dam /= 3L;
 				}
 			}
 			else if (mode == 1)
@@ -409,11 +409,11 @@ public partial class gameSystem {
 				{
 					if (app.btl_chr_add_mnd[use_idx] + app.btl_chr_add_mnd2[use_idx] > 0)
 					{
-						num2 += num2 * (long)(app.btl_chr_add_mnd[use_idx] * 2 + app.btl_chr_add_mnd2[use_idx]) / 100L;
+						work_dam += work_dam * (long)(app.btl_chr_add_mnd[use_idx] * 2 + app.btl_chr_add_mnd2[use_idx]) / 100L;
 					}
 					else
 					{
-						num2 += num2 * (long)(app.btl_chr_add_mnd[use_idx] + app.btl_chr_add_mnd2[use_idx]) / 100L;
+						work_dam += work_dam * (long)(app.btl_chr_add_mnd[use_idx] + app.btl_chr_add_mnd2[use_idx]) / 100L;
 					}
 				}
 				// 全キャラ魔防
@@ -426,11 +426,11 @@ public partial class gameSystem {
 						// and mdef2 0 raise the damage by 20%.
 						if (app.btl_chr_add_mdef[target_idx] + app.btl_chr_add_mdef2[target_idx] < 0)
 						{
-							num2 -= num2 * (long)(app.btl_chr_add_mdef[target_idx] * 2 + app.btl_chr_add_mdef2[target_idx]) / 100L;
+							work_dam -= work_dam * (long)(app.btl_chr_add_mdef[target_idx] * 2 + app.btl_chr_add_mdef2[target_idx]) / 100L;
 						}
 						else
 						{
-							num2 -= num2 * (long)(app.btl_chr_add_mdef[target_idx] + app.btl_chr_add_mdef2[target_idx]) / 100L;
+							work_dam -= work_dam * (long)(app.btl_chr_add_mdef[target_idx] + app.btl_chr_add_mdef2[target_idx]) / 100L;
 						}
 					}
 				}
@@ -439,122 +439,122 @@ public partial class gameSystem {
 				{
 					if ((app.btl_chr_stat[use_idx] & 0x40000) != 0)
 					{
-						num2 -= num2 * 20L / 100L;
+						work_dam -= work_dam * 20L / 100L;
 					}
 					if (this.skill_data_tbl[app.skillIdxSta][1] == 1)
 					{
 						if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 						{
-							int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x22);
-							if (num8 != -1)
+							int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x22);
+							if (wep_per != -1)
 							{
-								num2 += num2 * (long)num8 / 100L;
+								work_dam += work_dam * (long)wep_per / 100L;
 							}
 						}
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x75);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x75);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x79);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x79);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					else if (this.skill_data_tbl[app.skillIdxSta][1] == 2)
 					{
 						if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 						{
-							int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x23);
-							if (num8 != -1)
+							int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x23);
+							if (wep_per != -1)
 							{
-								num2 += num2 * (long)num8 / 100L;
+								work_dam += work_dam * (long)wep_per / 100L;
 							}
 						}
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x76);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x76);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x7A);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x7A);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					else if (this.skill_data_tbl[app.skillIdxSta][1] == 0x10)
 					{
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x7B);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x7B);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					else if (this.skill_data_tbl[app.skillIdxSta][1] == 4)
 					{
 						if (use_idx < app.btl_ply_max && target_idx >= app.btl_ply_max)
 						{
-							int num8 = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x25);
-							if (num8 != -1)
+							int wep_per = this.get_wep_param_chk(app, app.scr_hensu[0x6C6 + app.scr_hensu[0x10D + use_idx]], 0x25);
+							if (wep_per != -1)
 							{
-								num2 += num2 * (long)num8 / 100L;
+								work_dam += work_dam * (long)wep_per / 100L;
 							}
 						}
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x88);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x88);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
-						num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x9C);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x9C);
+						if (kouka_per != 0L)
 						{
-							num2 -= num2 * num7 / 100L;
+							work_dam -= work_dam * kouka_per / 100L;
 						}
 					}
 					if (!app.bcombo_ply_flg)
 					{
-						num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x17);
-						if (num7 != 0L)
+						kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x17);
+						if (kouka_per != 0L)
 						{
-							num2 += num2 * num7 / 100L;
+							work_dam += work_dam * kouka_per / 100L;
 						}
 					}
 				}
-				num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x99);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x99);
+				if (kouka_per != 0L)
 				{
-					num2 -= num2 * num7 / 100L;
+					work_dam -= work_dam * kouka_per / 100L;
 				}
 				if ((app.btl_chr_flg3[target_idx] & 0x80000) != 0)
 				{
-					num2 /= 2L;
+					work_dam /= 2L;
 				}
 			}
 			if (target_idx >= app.btl_ply_max)
 			{
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0xC3);
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0xC3);
 				// Monsters with element 0 take the 0xC2 equipment bonus, and all others take 0xC3,
 				// never both.
-				if (num7 != 0L && app.btl_mst_zoku[target_idx - app.btl_ply_max] != 0)
+				if (kouka_per != 0L && app.btl_mst_zoku[target_idx - app.btl_ply_max] != 0)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 				if (app.btl_mst_zoku[target_idx - app.btl_ply_max] == 0)
 				{
-					num7 = (long)this.soubi_kouka_chk(app, use_idx, 0xC2);
-					if (num7 != 0L)
+					kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0xC2);
+					if (kouka_per != 0L)
 					{
-						num2 += num2 * num7 / 100L;
+						work_dam += work_dam * kouka_per / 100L;
 					}
 				}
 				if (this.skill_data_tbl[app.skillIdxSta][8] == 0xDE && (app.monster_dat_tbl[target_idx - app.btl_ply_max][7] & 0x400) != 0)
 				{
-					num2 += num2 / 2L;
+					work_dam += work_dam / 2L;
 				}
 				if ((app.btl_fusion_act_flg == 1 || app.btl_fusion_act_flg == 3) && app.btl_fusion_dam_up != 0)
 				{
-					num2 += num2 * (long)app.btl_fusion_dam_up / 100L;
+					work_dam += work_dam * (long)app.btl_fusion_dam_up / 100L;
 				}
 			}
 			else if (app.scr_flg[0x8E] == 1)
@@ -566,35 +566,35 @@ public partial class gameSystem {
 				int num12 = 3 * num9 + num11;
 				if (num12 == 2)
 				{
-					num2 *= 2L;
+					work_dam *= 2L;
 				}
 			}
 			if ((app.btl_chr_stat[target_idx] & 0x10000) != 0 && ((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 1 || (app.btl_com_dat == 1 && this.get_btl_chr_zoku(app, use_idx) == 1)))
 			{
-				num2 += num2 * 20L / 100L;
+				work_dam += work_dam * 20L / 100L;
 			}
 			if ((app.btl_chr_stat[target_idx] & 0x20000) != 0 && ((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 2 || (app.btl_com_dat == 1 && this.get_btl_chr_zoku(app, use_idx) == 2)))
 			{
-				num2 += num2 * 20L / 100L;
+				work_dam += work_dam * 20L / 100L;
 			}
 			if ((app.btl_chr_stat[target_idx] & 0x40000) != 0 && ((app.btl_com_dat == 9 || app.btl_com_dat == 2) && this.skill_data_tbl[app.skillIdxSta][1] == 4 || (app.btl_com_dat == 1 && this.get_btl_chr_zoku(app, use_idx) == 3)))
 			{
-				num2 += num2 * 20L / 100L;
+				work_dam += work_dam * 20L / 100L;
 			}
 			// This +20% for the 0x20000 state applies on every hit and stacks with the
 			// element-matched +20% above, so 100 can become 144.
 			if ((app.btl_chr_stat[target_idx] & 0x20000) != 0)
 			{
-				num2 += num2 * 20L / 100L;
+				work_dam += work_dam * 20L / 100L;
 			}
 			int num13 = this.weak_zoku_action_chk(app, use_idx, target_idx);
 			if (num13 == 2)
 			{
-				num2 += num2 * 50L / 100L;
+				work_dam += work_dam * 50L / 100L;
 			}
 			else if (num13 == 1)
 			{
-				num2 -= num2 * 50L / 100L;
+				work_dam -= work_dam * 50L / 100L;
 			}
 			if (this.skill_data_tbl[app.skillIdxSta][8] == 0xC1)
 			{
@@ -605,64 +605,64 @@ public partial class gameSystem {
 				{
 					num13 += num13 * 60 / 100;
 				}
-				num2 = num2 * (long)num13 / 200L;
+				work_dam = work_dam * (long)num13 / 200L;
 			}
 			if ((app.btl_chr_flg2[target_idx] & 0x4) != 0)
 			{
 				if (this.skill_data_tbl[app.skillIdxSta][8] == 0x7F || this.skill_data_tbl[app.skillIdxSta][9] == 0x7F)
 				{
-					num2 += num2 * 5L / 10L;
+					work_dam += work_dam * 5L / 10L;
 				}
 			}
 			else if (this.skill_data_tbl[app.skillIdxSta][9] == 0xB6)
 			{
-				num2 = num2 * (long)this.skill_data_tbl[app.skillIdxSta][12] / 100L;
+				work_dam = work_dam * (long)this.skill_data_tbl[app.skillIdxSta][12] / 100L;
 			}
 			if ((app.btl_chr_flg2[use_idx] & 0x800) != 0)
 			{
-				num2 += num2 * 30L / 100L;
+				work_dam += work_dam * 30L / 100L;
 			}
 			if ((app.btl_chr_flg2[use_idx] & 0x100) != 0)
 			{
 				// This adds twice the value, so the damage triples (100 becomes 300), not doubles.
-				num2 += num2 * 2L;
+				work_dam += work_dam * 2L;
 			}
 			if ((app.btl_chr_flg[target_idx] & 0x200) != 0)
 			{
-				num2 /= 2L;
+				work_dam /= 2L;
 			}
 			if ((app.btl_chr_flg2[target_idx] & 0x100) != 0)
 			{
-				num2 += num2 / 2L;
+				work_dam += work_dam / 2L;
 			}
 			if ((app.btl_chr_flg3[use_idx] & 0x400000) != 0)
 			{
-				num2 += num2;
+				work_dam += work_dam;
 			}
 			if (app.btl_com_dat == 1 && (app.btl_chr_flg2[target_idx] & 0x400000) != 0)
 			{
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x25);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x25);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 			}
 			if ((app.btl_chr_stat[use_idx] & 0x80000) != 0)
 			{
-				num2 += num2 * 30L / 100L;
+				work_dam += work_dam * 30L / 100L;
 			}
 			else if ((app.btl_chr_stat[use_idx] & 0x100) != 0)
 			{
 				// Subtracting a quarter leaves 75% (100 becomes 75).
-				num2 -= num2 >> 2;
+				work_dam -= work_dam >> 2;
 			}
 			if ((app.btl_chr_flg2[target_idx] & 0x4000000) != 0)
 			{
-				num2 >>= 1;
+				work_dam >>= 1;
 			}
 			if ((app.btl_chr_stat[target_idx] & 0x80000) != 0)
 			{
-				num2 += num2 * 30L / 100L;
+				work_dam += work_dam * 30L / 100L;
 			}
 			// The 30% bonus for the target's turned state only applies between opposite sides,
 			// never to attacks on an ally.
@@ -670,12 +670,12 @@ public partial class gameSystem {
 			{
 				if (app.btl_chr_vector[target_idx] != 0)
 				{
-					num2 += num2 * 30L / 100L;
+					work_dam += work_dam * 30L / 100L;
 				}
 			}
 			if (app.nakama_kougeki_flg)
 			{
-				num2 >>= 1;
+				work_dam >>= 1;
 			}
 			if (app.skl_combo_num > 0)
 			{
@@ -687,53 +687,53 @@ public partial class gameSystem {
 				}
 				// The combo count is capped at 200 and divided by 5 before the /25, so 200 gives
 				// +160% (100 becomes 260) and 50 gives +40%. Counts under 5 add nothing.
-				num2 += num2 * (long)(skl_combo_num / 5) / 0x19L;
+				work_dam += work_dam * (long)(skl_combo_num / 5) / 0x19L;
 			}
 			if (app.btl_com_dat == 9 || app.btl_com_dat == 2)
 			{
 				if (this.skill_data_tbl[app.skillIdxSta][9] == 0xA3 && !app.btl_esc_flg)
 				{
-					num2 >>= 1;
+					work_dam >>= 1;
 				}
 			}
 			if ((this.skill_data_tbl[app.skillIdxSta][8] == 0xC0 || this.skill_data_tbl[app.skillIdxSta][9] == 0xC0) && app.btl_chr_pos[target_idx] != 0)
 			{
-				num2 >>= 1;
+				work_dam >>= 1;
 			}
 			if ((app.btl_chr_flg[use_idx] & 0x800000) != 0)
 			{
-				num2 += num2;
+				work_dam += work_dam;
 			}
 			// 攻撃＆魔法ダメージ倍率
 			if ((app.btl_chr_flg2[use_idx] & 0x80000000) != 0)
 			{
-				num2 *= 8L;
+				work_dam *= 8L;
 			}
 			else if ((app.btl_chr_flg2[use_idx] & 0x2000000) != 0)
 			{
-				num2 /= 2L;
+				work_dam /= 2L;
 			}
 			// 攻撃＆魔法ダメージ倍率 逆パターン
 			if ((app.btl_chr_flg2[target_idx] & 0x80000000) != 0)
 			{
-				num2 /= 2L;
+				work_dam /= 2L;
 			}
 			else if ((app.btl_chr_flg2[target_idx] & 0x2000000) != 0)
 			{
-				num2 *= 2L;
+				work_dam *= 2L;
 			}
 			// 師匠
 			if (app.sensei_flg)
 			{
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x14);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x14);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 			}
 			if (app.btl_up_damage[use_idx] != 0)
 			{
-				num2 += num2 * (long)app.btl_up_damage[use_idx] / 100L;
+				work_dam += work_dam * (long)app.btl_up_damage[use_idx] / 100L;
 			}
 			if (this.soubi_kouka_chk(app, use_idx, 0x50) != 0)
 			{
@@ -745,38 +745,38 @@ public partial class gameSystem {
 				{
 					skl_combo_num = 400;
 				}
-				num2 += num2 * (long)skl_combo_num / 100L;
+				work_dam += work_dam * (long)skl_combo_num / 100L;
 			}
-			num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x15);
-			if (num7 != 0L)
+			kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x15);
+			if (kouka_per != 0L)
 			{
-				num2 += num2 * num7 / 100L;
+				work_dam += work_dam * kouka_per / 100L;
 			}
-			num7 = (long)this.soubi_kouka_chk(app, target_idx, 0x73);
-			if (num7 != 0L)
+			kouka_per = (long)this.soubi_kouka_chk(app, target_idx, 0x73);
+			if (kouka_per != 0L)
 			{
-				num2 -= num2 * num7 / 100L;
+				work_dam -= work_dam * kouka_per / 100L;
 			}
 			if (app.btl_com_dat == 9)
 			{
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0x1C);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0x1C);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 			}
 			if (app.btl_com_dat == 9 || app.bcombo_ply_flg)
 			{
-				num7 = (long)this.soubi_kouka_chk(app, use_idx, 0xD);
-				if (num7 != 0L)
+				kouka_per = (long)this.soubi_kouka_chk(app, use_idx, 0xD);
+				if (kouka_per != 0L)
 				{
-					num2 += num2 * num7 / 100L;
+					work_dam += work_dam * kouka_per / 100L;
 				}
 			}
 			if (app.bcombo_ply_flg)
 			{
 				// A battle combo removes a sixth (120 becomes 100).
-				num2 -= num2 / 6L;
+				work_dam -= work_dam / 6L;
 			}
 			i++;
 		}
@@ -787,17 +787,17 @@ public partial class gameSystem {
 			{
 				// Player-side targets get a per-slot percentage from a byte table, so the factor
 				// ranges from 0 to 255%.
-				num2 = num2 * (long)((ulong)this.buturi_dam_bairitu[(int)app.scr_hensu[0x10D + target_idx]]) / 100L;
+				work_dam = work_dam * (long)((ulong)this.buturi_dam_bairitu[(int)app.scr_hensu[0x10D + target_idx]]) / 100L;
 			}
 			else if ((app.monster_dat_tbl[target_idx - app.btl_ply_max][7] & 0x2000) != 0)
 			{
-				num2 /= 2L;
+				work_dam /= 2L;
 			}
 			else if ((app.monster_dat_tbl[target_idx - app.btl_ply_max][7] & 0x40) != 0)
 			{
 				// This forces the result to exactly 1 after all bonuses, but the chain-skill step
 				// below can still change it.
-				num2 = 1L;
+				work_dam = 1L;
 			}
 		}
 		else
@@ -805,30 +805,30 @@ public partial class gameSystem {
 			// 魔法ダメージ
 			if (target_idx < app.btl_ply_max)
 			{
-				num2 = num2 * (long)((ulong)this.mahou_dam_bairitu[(int)app.scr_hensu[0x10D + target_idx]]) / 100L;
+				work_dam = work_dam * (long)((ulong)this.mahou_dam_bairitu[(int)app.scr_hensu[0x10D + target_idx]]) / 100L;
 			}
 		}
 		// 連続技
-		int num14 = this.skill_data_tbl[app.skillIdxSta][8];
-		int num15 = this.skill_data_tbl[app.skillIdxSta][9];
-		if (num14 == 190 || num15 == 190)
+		int skl_kouka = this.skill_data_tbl[app.skillIdxSta][8];
+		int skl_kouka2 = this.skill_data_tbl[app.skillIdxSta][9];
+		if (skl_kouka == 190 || skl_kouka2 == 190)
 		{
 			if (this.skill_data_tbl[app.skillIdxSta][3] == 0xD || this.skill_data_tbl[app.skillIdxSta][3] == 0xF || this.skill_data_tbl[app.skillIdxSta][3] == 0xB || this.skill_data_tbl[app.skillIdxSta][3] == 6 || this.skill_data_tbl[app.skillIdxSta][3] == 8 || this.skill_data_tbl[app.skillIdxSta][2] == 2 || this.skill_data_tbl[app.skillIdxSta][2] == 1)
 			{
-				if (num15 == 229)
+				if (skl_kouka2 == 229)
 				{
 					// Each request after the first adds half the current damage: with dam_req_num
 					// 3, 100 becomes 200. dam_req_num is not advanced on this path.
-					num2 += (num2 >> 1) * (long)(app.dam_req_num - 1);
+					work_dam += (work_dam >> 1) * (long)(app.dam_req_num - 1);
 				}
 				else
 				{
 					// Each earlier request takes off 5% (dam_req_num 4 gives -20%) before the
 					// counter moves on for the next hit.
-					num2 -= num2 * (long)(app.dam_req_num * 5) / 100L;
+					work_dam -= work_dam * (long)(app.dam_req_num * 5) / 100L;
 					// For these skills the counter only advances while the same target is being
 					// hit, so hits spread over several targets keep the same reduction.
-					if (num15 == 0xC9 || ((this.skill_data_tbl[app.skillIdxSta][2] == 2 || this.skill_data_tbl[app.skillIdxSta][2] == 1) && this.skill_data_tbl[app.skillIdxSta][3] != 0))
+					if (skl_kouka2 == 0xC9 || ((this.skill_data_tbl[app.skillIdxSta][2] == 2 || this.skill_data_tbl[app.skillIdxSta][2] == 1) && this.skill_data_tbl[app.skillIdxSta][3] != 0))
 					{
 						if (app.dam_req_idx == target_idx)
 						{
@@ -842,8 +842,8 @@ public partial class gameSystem {
 				}
 			}
 		}
-		num2 = this.long_damage_counter_stop(app, num2);
-		dam = (int)num2;
+		work_dam = this.long_damage_counter_stop(app, work_dam);
+		dam = (int)work_dam;
 		return dam;
 	}
 }
