@@ -165,25 +165,25 @@ public partial class gameSystem
 			cenx *= 2;
 			ceny *= 2;
 		}
-		float b = 1f;
+		float col_a = 1f;
 		float f = 1f;
-		float d = f;
-		float num = f;
-		float num2 = f;
+		float col_r = f;
+		float col_b = f;
+		float col_g = f;
 		// rgb_alpha is a percentage applied equally to all three colour channels. For example, 50
 		// gives (0.5, 0.5, 0.5).
 		if (rgb_alpha != 100)
 		{
-			float num3 = (float)rgb_alpha / 100f;
-			num = num3;
-			num2 = num3;
-			d = num3;
+			float rgb_rate = (float)rgb_alpha / 100f;
+			col_b = rgb_rate;
+			col_g = rgb_rate;
+			col_r = rgb_rate;
 		}
 		// flg reaches drawImage unchanged only when alpha is not 100. At full alpha, 4096 becomes
 		// 16, 8192 is kept and forces the channels to 0.3, and every other flg is cleared to 0.
 		if (alpha != 100)
 		{
-			b = (float)alpha / 100f;
+			col_a = (float)alpha / 100f;
 		}
 		else if (flg == 4096)
 		{
@@ -191,16 +191,16 @@ public partial class gameSystem
 		}
 		else if (flg == 8192)
 		{
-			float b2 = 0.3f;
-			num = b2;
-			num2 = b2;
-			d = b2;
+			float gray = 0.3f;
+			col_b = gray;
+			col_g = gray;
+			col_r = gray;
 		}
 		else
 		{
 			flg = 0;
 		}
-		Color color = new Color(d, num2, num, b);
+		Color color = new Color(col_r, col_g, col_b, col_a);
 		this.drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, turn, sizex / 2, sizey / 2, color, color, color, color, flg, this.shared_data.sprite_hanten_flg);
 	}
 
@@ -235,9 +235,9 @@ public partial class gameSystem
 		}
 		float a = 1f;
 		// rgb is packed as 0xRRGGBB. For example, 0xFF8000 gives (1.0, 0.502, 0.0).
-		float num = (float)(rgb >> 16 & 255) / 255f;
-		float num2 = (float)(rgb >> 8 & 255) / 255f;
-		float num3 = (float)(rgb & 255) / 255f;
+		float col_r = (float)(rgb >> 16 & 255) / 255f;
+		float col_g = (float)(rgb >> 8 & 255) / 255f;
+		float col_b = (float)(rgb & 255) / 255f;
 		if (alpha != 100)
 		{
 			a = (float)alpha / 100f;
@@ -250,7 +250,7 @@ public partial class gameSystem
 		{
 			flg = 0;
 		}
-		Color color = new Color(num, num2, num3, a);
+		Color color = new Color(col_r, col_g, col_b, a);
 		this.drawImage(no, x, y, cutx, cuty, sizex, sizey, zoomx, zoomy, turn, sizex / 2, sizey / 2, color, color, color, color, flg, this.shared_data.sprite_hanten_flg);
 	}
 
@@ -284,32 +284,32 @@ public partial class gameSystem
 			ceny *= 2;
 		}
 		float a = 1f;
-		float num = 1f;
-		float d = 1f;
-		float num2 = d;
-		float num3 = d;
-		float num4 = d;
-		float num5 = d;
-		float num6 = d;
+		float col2_a = 1f;
+		float col2_r = 1f;
+		float col2_b = col2_r;
+		float col_r = col2_r;
+		float col_g = col2_r;
+		float col_b = col2_r;
+		float col2_g = col2_r;
 		if (rgb_alpha != 100)
 		{
-			float num7 = (float)rgb_alpha / 100f;
-			num5 = num7;
-			num4 = num7;
-			num3 = num7;
+			float rgb_rate = (float)rgb_alpha / 100f;
+			col_b = rgb_rate;
+			col_g = rgb_rate;
+			col_r = rgb_rate;
 		}
 		if (rgb_alpha2 != 100)
 		{
-			float num8 = (float)rgb_alpha2 / 100f;
-			num2 = num8;
-			num6 = num8;
-			d = num8;
+			float rgb_rate2 = (float)rgb_alpha2 / 100f;
+			col2_b = rgb_rate2;
+			col2_g = rgb_rate2;
+			col2_r = rgb_rate2;
 		}
 		// alpha2 is read only when alpha is not 100. At full alpha, both corner pairs stay opaque.
 		if (alpha != 100)
 		{
 			a = (float)alpha / 100f;
-			num = (float)alpha2 / 100f;
+			col2_a = (float)alpha2 / 100f;
 		}
 		else if (flg == 4096)
 		{
@@ -317,13 +317,13 @@ public partial class gameSystem
 		}
 		else if (flg == 8192)
 		{
-			float num9 = 0.3f;
-			num2 = num9;
-			num6 = num9;
-			d = num9;
-			num5 = num9;
-			num4 = num9;
-			num3 = num9;
+			float gray = 0.3f;
+			col2_b = gray;
+			col2_g = gray;
+			col2_r = gray;
+			col_b = gray;
+			col_g = gray;
+			col_r = gray;
 		}
 		else
 		{
@@ -331,15 +331,15 @@ public partial class gameSystem
 		}
 		// The first two colour arguments come from rgb_alpha and alpha. The last two come from
 		// rgb_alpha2 and alpha2, which gives a two-tone gradient.
-		Color color = new Color(num3, num4, num5, a);
-		Color color2 = new Color(d, num6, num2, num);
+		Color color = new Color(col_r, col_g, col_b, a);
+		Color color2 = new Color(col2_r, col2_g, col2_b, col2_a);
 		// Zoom arrives as a percentage here. For example, 150 draws at 1.5×.
 		this.drawImage(no, x, y, cutx, cuty, sizex, sizey, (float)zoomx / 100f, (float)zoomy / 100f, turn, sizex / 2, sizey / 2, color, color, color2, color2, flg, this.shared_data.sprite_hanten_flg);
 	}
 
-	private void IdrawImageNumCut(int num, int x, int y, int px, int py, int sx, int sy)
+	private void IdrawImageNumCut(int img_no, int x, int y, int px, int py, int sx, int sy)
 	{
-		float num2 = 1f;
+		float zoom = 1f;
 		if (this.draw_pos_bai_flg != 0)
 		{
 			x *= 2;
@@ -354,32 +354,32 @@ public partial class gameSystem
 		}
 		x += this.shared_data.sys_2d_ofs_x;
 		y += this.shared_data.sys_2d_ofs_y;
-		int num3 = 0;
-		int height = 0;
+		int cen_x = 0;
+		int cen_y = 0;
 		// The low two bits of trans_mode give quarter turns. The pivot is the cut centre only when
 		// rotating, and 0,0 otherwise.
 		int rotation = this.gameLibWork.trans_mode & 3;
 		if (rotation != 0)
 		{
 			rotation *= 90;
-			num3 = sx / 2;
-			height = sy / 2;
+			cen_x = sx / 2;
+			cen_y = sy / 2;
 		}
-		if (this.shared_data.all_img[num] != -1)
+		if (this.shared_data.all_img[img_no] != -1)
 		{
 			Color tl = Color.white;
 			if (this.chr_draw_scale_half_flg != 0)
 			{
-				num2 = 0.5f;
+				zoom = 0.5f;
 			}
-			this.drawImage(this.shared_data.all_img[num], x, y, px, py, sx, sy, num2, num2, rotation, num3, height, tl, tl, tl, tl, 0, this.shared_data.sprite_hanten_flg);
+			this.drawImage(this.shared_data.all_img[img_no], x, y, px, py, sx, sy, zoom, zoom, rotation, cen_x, cen_y, tl, tl, tl, tl, 0, this.shared_data.sprite_hanten_flg);
 		}
 	}
 
-	private void java__drawImageNum(int num, int x, int y)
+	private void java__drawImageNum(int img_no, int x, int y)
 	{
 		// The whole image, with its top-left corner at x, y.
-		this.IdrawImageNumCut(num, x, y, 0, 0, this.Iget_image_width(num), this.Iget_image_height(num));
+		this.IdrawImageNumCut(img_no, x, y, 0, 0, this.Iget_image_width(img_no), this.Iget_image_height(img_no));
 	}
 
 	private void java_image_ptn_set_file(gameSystem.GameLib app, string file, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int cen_flg)
@@ -390,34 +390,34 @@ public partial class gameSystem
         try
 		{
 			this.Iimage_free(imgIdx);
-			int num;
-			byte[] array = sysFile.fread_buff(file, out num, gameSystem.japan, 0);
-			if (num > 0)
+			int read_size;
+			byte[] img_buf = sysFile.fread_buff(file, out read_size, gameSystem.japan, 0);
+			if (read_size > 0)
 			{
 				if (pal != 120)
 				{
 					// D3 only pads and never truncates. For example, pal 1 gives "set_10000".
 					string path = string.Format("set_{0:D3}", 9999 + pal);
-					byte[] array2 = sysFile.fread_buff(path, out num, gameSystem.japan, 0);
-					if (num > 0)
+					byte[] pal_buf = sysFile.fread_buff(path, out read_size, gameSystem.japan, 0);
+					if (read_size > 0)
 					{
 						// The second file's bytes overwrite the image data starting at byte 41.
 						// Any exception in this method is swallowed.
-						for (int i = 0; i < num; i++)
+						for (int i = 0; i < read_size; i++)
 						{
-							array[41 + i] = array2[i];
+							img_buf[41 + i] = pal_buf[i];
 						}
 					}
 				}
-				this.shared_data.all_img[imgIdx] = this.makeTexture(imgIdx, array, 1);
+				this.shared_data.all_img[imgIdx] = this.makeTexture(imgIdx, img_buf, 1);
 				if (this.shared_data.all_img[imgIdx] != -1 && ptnTbl != null)
 				{
 					if (ptnIdx != -1 && ptnIdx < 3097)
 					{
-						int num2 = ptnIdx;
-						int num3 = ptnIdx * 4;
-						int num4 = ptnTbl.Length;
-						for (int i = 0; i < num4; i++)
+						int idx_pos = ptnIdx;
+						int ptn_pos = ptnIdx * 4;
+						int ptn_len = ptnTbl.Length;
+						for (int i = 0; i < ptn_len; i++)
 						{
 							// With cen_flg, ptnTbl is read in groups of 6: four cut values (x, y,
 							// w, h), then two centre values stored halved. Without it, the groups
@@ -427,11 +427,11 @@ public partial class gameSystem
 							{
 								if (i % 6 == 0)
 								{
-									app.all_idx[num2++] = (sbyte)imgIdx;
+									app.all_idx[idx_pos++] = (sbyte)imgIdx;
 								}
 								if (i % 6 < 4)
 								{
-									app.all_ptn[num3++] = (short)ptnTbl[i];
+									app.all_ptn[ptn_pos++] = (short)ptnTbl[i];
 								}
 								else
 								{
@@ -442,9 +442,9 @@ public partial class gameSystem
 							{
 								if (i % 4 == 0)
 								{
-									app.all_idx[num2++] = (sbyte)imgIdx;
+									app.all_idx[idx_pos++] = (sbyte)imgIdx;
 								}
-								app.all_ptn[num3++] = (short)ptnTbl[i];
+								app.all_ptn[ptn_pos++] = (short)ptnTbl[i];
 							}
 						}
 					}
@@ -490,20 +490,20 @@ public partial class gameSystem
 			{
 				if (ptnIdx != -1 && ptnIdx < 3097)
 				{
-					int num = ptnIdx;
-					int num2 = ptnIdx * 4;
-					int num3 = ptnTbl.Length;
-					for (int i = 0; i < num3; i++)
+					int idx_pos = ptnIdx;
+					int ptn_pos = ptnIdx * 4;
+					int ptn_len = ptnTbl.Length;
+					for (int i = 0; i < ptn_len; i++)
 					{
 						if (cen_flg != 0)
 						{
 							if (i % 6 == 0)
 							{
-								app.all_idx[num++] = (sbyte)imgIdx;
+								app.all_idx[idx_pos++] = (sbyte)imgIdx;
 							}
 							if (i % 6 < 4)
 							{
-								app.all_ptn[num2++] = (short)ptnTbl[i];
+								app.all_ptn[ptn_pos++] = (short)ptnTbl[i];
 							}
 							else
 							{
@@ -514,9 +514,9 @@ public partial class gameSystem
 						{
 							if (i % 4 == 0)
 							{
-								app.all_idx[num++] = (sbyte)imgIdx;
+								app.all_idx[idx_pos++] = (sbyte)imgIdx;
 							}
-							app.all_ptn[num2++] = (short)ptnTbl[i];
+							app.all_ptn[ptn_pos++] = (short)ptnTbl[i];
 						}
 					}
 				}
@@ -534,34 +534,34 @@ public partial class gameSystem
 
 	public string get_bgm_bundle_name()
 	{
-		string arg = "data" + string.Format("{0:D2}", 0) + ".bin";
-		string text;
+		string bin_name = "data" + string.Format("{0:D2}", 0) + ".bin";
+		string dir_path;
 		// The path and file name are joined without a separator, so sdcard_path and mem_path must
 		// already end with one.
 		if (this.storage_mode == 1)
 		{
-			text = this.sdcard_path;
+			dir_path = this.sdcard_path;
 		}
 		else
 		{
-			text = this.mem_path;
+			dir_path = this.mem_path;
 		}
-		return text + arg;
+		return dir_path + bin_name;
 	}
 
 	public string get_bvoice_bundle_name()
 	{
-		string arg = "data" + string.Format("{0:D2}", 2) + ".bin";
-		string text;
+		string bin_name = "data" + string.Format("{0:D2}", 2) + ".bin";
+		string dir_path;
 		if (this.storage_mode == 1)
 		{
-			text = this.sdcard_path;
+			dir_path = this.sdcard_path;
 		}
 		else
 		{
-			text = this.mem_path;
+			dir_path = this.mem_path;
 		}
-		return text + arg;
+		return dir_path + bin_name;
 	}
 
 	private void vib_set()
@@ -588,19 +588,19 @@ public partial class gameSystem
 
 	private string StrKeta(gameSystem.GameLib app, string str, int keta)
 	{
-		int num = 0;
+		int left_align = 0;
 		// keta of 10 or more means left-aligned (padding on the right) with width keta % 10. For
 		// example, ("ab", 5) gives "   ab" and ("ab", 15) gives "ab   ". Longer strings are
 		// returned unchanged.
 		if (keta >= 10)
 		{
-			num = 1;
+			left_align = 1;
 			keta %= 10;
 		}
 		int length = str.Length;
 		for (int i = length; i < keta; i++)
 		{
-			if (num != 0)
+			if (left_align != 0)
 			{
 				str += " ";
 			}
@@ -614,14 +614,14 @@ public partial class gameSystem
 
 	private string NumKeta(gameSystem.GameLib app, int num, int keta)
 	{
-		int num2 = 0;
+		int left_align = 0;
 		if (keta >= 10)
 		{
-			num2 = 1;
+			left_align = 1;
 			keta %= 10;
 		}
-		string text;
-		if (num2 == 0)
+		string num_str;
+		if (left_align == 0)
 		{
 			// Right-aligned: the leading character of num + num_keta_tbl[keta] is dropped, except
 			// when keta is 0. A negative number loses one width digit to the '-' that replaces
@@ -630,15 +630,15 @@ public partial class gameSystem
 			{
 				num *= -1;
 				keta--;
-				text = string.Empty + (num + gameSystem.num_keta_tbl[keta]);
-				text = "-" + text.Substring(1);
+				num_str = string.Empty + (num + gameSystem.num_keta_tbl[keta]);
+				num_str = "-" + num_str.Substring(1);
 			}
 			else
 			{
-				text = string.Empty + (num + gameSystem.num_keta_tbl[keta]);
+				num_str = string.Empty + (num + gameSystem.num_keta_tbl[keta]);
 				if (keta != 0)
 				{
-					text = text.Substring(1);
+					num_str = num_str.Substring(1);
 				}
 			}
 		}
@@ -648,10 +648,10 @@ public partial class gameSystem
 			{
 				keta--;
 			}
-			text = this.nums + num;
-			text = text.Substring(9 - keta);
+			num_str = this.nums + num;
+			num_str = num_str.Substring(9 - keta);
 		}
-		return text;
+		return num_str;
 	}
 
 	// joyCnt, the keys that move a cursor: those pressed this frame (pad keys and touch areas
@@ -689,22 +689,22 @@ public partial class gameSystem
 
 	public void image_set_tbl(int idx)
 	{
-		string value;
+		string tex_name;
 		if (gameSystem.japan)
 		{
-			value = this.texture_tbl[idx];
+			tex_name = this.texture_tbl[idx];
 		}
 		else
 		{
-			value = this.e_texture_tbl[idx];
+			tex_name = this.e_texture_tbl[idx];
 		}
 		if (idx == 17)
 		{
-			value += "1";
+			tex_name += "1";
 		}
         // The texture slot is 80 + idx. sys_tex_font[idx] holds the handle returned by
         // makeTexture_png.
-        this.shared_data.sys_tex_font[idx] = this.makeTexture_png(80 + idx, value, 1);
+        this.shared_data.sys_tex_font[idx] = this.makeTexture_png(80 + idx, tex_name, 1);
     }
 
 	private void app_image_load()
@@ -861,7 +861,7 @@ public partial class gameSystem
 
 	private void drawRectPolyAng(int x, int y, int z, int w, int h, int color, int flg, int ang)
 	{
-		int[] array = new int[]
+		int[] corner_pos = new int[]
 		{
 			x,
 			y,
@@ -884,31 +884,31 @@ public partial class gameSystem
 			{
 				ang += 360;
 			}
-			this.e_pos[0] = array[0];
-			this.e_pos[1] = array[1];
+			this.e_pos[0] = corner_pos[0];
+			this.e_pos[1] = corner_pos[1];
 			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), this.e_pos);
-			array[0] = this.e_pos[0];
-			array[1] = this.e_pos[1];
-			this.e_pos[0] = array[2];
-			this.e_pos[1] = array[3];
+			corner_pos[0] = this.e_pos[0];
+			corner_pos[1] = this.e_pos[1];
+			this.e_pos[0] = corner_pos[2];
+			this.e_pos[1] = corner_pos[3];
 			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), this.e_pos);
-			array[2] = this.e_pos[0];
-			array[3] = this.e_pos[1];
-			this.e_pos[0] = array[4];
-			this.e_pos[1] = array[5];
+			corner_pos[2] = this.e_pos[0];
+			corner_pos[3] = this.e_pos[1];
+			this.e_pos[0] = corner_pos[4];
+			this.e_pos[1] = corner_pos[5];
 			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), this.e_pos);
-			array[4] = this.e_pos[0];
-			array[5] = this.e_pos[1];
-			this.e_pos[0] = array[6];
-			this.e_pos[1] = array[7];
+			corner_pos[4] = this.e_pos[0];
+			corner_pos[5] = this.e_pos[1];
+			this.e_pos[0] = corner_pos[6];
+			this.e_pos[1] = corner_pos[7];
 			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), this.e_pos);
-			array[6] = this.e_pos[0];
-			array[7] = this.e_pos[1];
+			corner_pos[6] = this.e_pos[0];
+			corner_pos[7] = this.e_pos[1];
 		}
-		this.drawLinePoly(array[0], array[1], array[2], array[3], z, color, flg);
-		this.drawLinePoly(array[2], array[3], array[4], array[5], z, color, flg);
-		this.drawLinePoly(array[4], array[5], array[6], array[7], z, color, flg);
-		this.drawLinePoly(array[6], array[7], array[0], array[1], z, color, flg);
+		this.drawLinePoly(corner_pos[0], corner_pos[1], corner_pos[2], corner_pos[3], z, color, flg);
+		this.drawLinePoly(corner_pos[2], corner_pos[3], corner_pos[4], corner_pos[5], z, color, flg);
+		this.drawLinePoly(corner_pos[4], corner_pos[5], corner_pos[6], corner_pos[7], z, color, flg);
+		this.drawLinePoly(corner_pos[6], corner_pos[7], corner_pos[0], corner_pos[1], z, color, flg);
 	}
 
 	private void fillCircleHalf(int rx, int ry, int cen_x, int cen_y, int z, int color, int fast_angle, int angle_max)
@@ -962,18 +962,18 @@ public partial class gameSystem
 		{
 			rh = h;
 		}
-		int num = rw / 2;
-		int num2 = rh / 2;
+		int rad_x = rw / 2;
+		int rad_y = rh / 2;
 		// Example: w=100, h=40, rw=rh=20 gives radius 10. That produces a top strip at x+10 that
 		// is 80×10, a middle band 100×20, a bottom strip at y+30, and four quarter arcs for the
 		// corners.
-		this.fillRectPoly(x + num, y, z, w - rw, num2, color, flg);
-		this.fillRectPoly(x, y + num2, z, w, h - rh, color, flg);
-		this.fillRectPoly(x + num, y + h - num2, z, w - rw, num2, color, flg);
-		this.fillCirclePoly(num, num2, x + num, y + num2, z, color, 180, 269, flg);
-		this.fillCirclePoly(num, num2, x + w - num, y + num2, z, color, 270, 359, flg);
-		this.fillCirclePoly(num, num2, x + w - num, y + h - num2 - 1, z, color, 0, 89, flg);
-		this.fillCirclePoly(num, num2, x + num, y + h - num2 - 1, z, color, 90, 179, flg);
+		this.fillRectPoly(x + rad_x, y, z, w - rw, rad_y, color, flg);
+		this.fillRectPoly(x, y + rad_y, z, w, h - rh, color, flg);
+		this.fillRectPoly(x + rad_x, y + h - rad_y, z, w - rw, rad_y, color, flg);
+		this.fillCirclePoly(rad_x, rad_y, x + rad_x, y + rad_y, z, color, 180, 269, flg);
+		this.fillCirclePoly(rad_x, rad_y, x + w - rad_x, y + rad_y, z, color, 270, 359, flg);
+		this.fillCirclePoly(rad_x, rad_y, x + w - rad_x, y + h - rad_y - 1, z, color, 0, 89, flg);
+		this.fillCirclePoly(rad_x, rad_y, x + rad_x, y + h - rad_y - 1, z, color, 90, 179, flg);
 	}
 
 	private void drawRoundRectHalf(int w, int h, int rw, int rh, int x, int y, int z, int color)
@@ -991,16 +991,16 @@ public partial class gameSystem
 		{
 			rh = h;
 		}
-		int num = rw / 2;
-		int num2 = rh / 2;
-		this.drawLinePoly(x + num, y, x + w - num, y, z, color, flg);
-		this.drawLinePoly(x + w, y + num2, x + w, y + h - num2, z, color, flg);
-		this.drawLinePoly(x + w - num, y + h, x + num, y + h, z, color, flg);
-		this.drawLinePoly(x, y + h - num2, x, y + num2, z, color, flg);
-		this.drawCirclePoly(num, num2, x + num, y + num2, z, color, 180, 269, flg);
-		this.drawCirclePoly(num, num2, x + w - num, y + num2, z, color, 270, 359, flg);
-		this.drawCirclePoly(num, num2, x + w - num, y + h - num2 - 1, z, color, 0, 89, flg);
-		this.drawCirclePoly(num, num2, x + num, y + h - num2 - 1, z, color, 90, 179, flg);
+		int rad_x = rw / 2;
+		int rad_y = rh / 2;
+		this.drawLinePoly(x + rad_x, y, x + w - rad_x, y, z, color, flg);
+		this.drawLinePoly(x + w, y + rad_y, x + w, y + h - rad_y, z, color, flg);
+		this.drawLinePoly(x + w - rad_x, y + h, x + rad_x, y + h, z, color, flg);
+		this.drawLinePoly(x, y + h - rad_y, x, y + rad_y, z, color, flg);
+		this.drawCirclePoly(rad_x, rad_y, x + rad_x, y + rad_y, z, color, 180, 269, flg);
+		this.drawCirclePoly(rad_x, rad_y, x + w - rad_x, y + rad_y, z, color, 270, 359, flg);
+		this.drawCirclePoly(rad_x, rad_y, x + w - rad_x, y + h - rad_y - 1, z, color, 0, 89, flg);
+		this.drawCirclePoly(rad_x, rad_y, x + rad_x, y + h - rad_y - 1, z, color, 90, 179, flg);
 	}
 
 	private void drawLineHalf(int x, int y, int x2, int y2, int z, int color)
@@ -1095,34 +1095,34 @@ public partial class gameSystem
 	/// </summary>
 	public void sjis_tbl_set()
 	{
-		int num = 0;
-		int num2;
-		byte[] array = sysFile.fread_buff("sjis", out num2, true, 0);
+		int want_char = 0;
+		int file_size;
+		byte[] file_buf = sysFile.fread_buff("sjis", out file_size, true, 0);
 		StringBuilder stringBuilder = new StringBuilder();
-		int num3 = 0;
+		int sjis_code = 0;
 		char c = '\0';
 		// Runs once per process: sjis_set_flg is set before parsing starts.
-		if (gameSystem.sjis_set_flg == 0 && num2 > 0)
+		if (gameSystem.sjis_set_flg == 0 && file_size > 0)
 		{
 			gameSystem.sjis_set_flg = 1;
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < file_size; i++)
 			{
-				if (array[i] != 9 && array[i] != 13 && array[i] != 10)
+				if (file_buf[i] != 9 && file_buf[i] != 13 && file_buf[i] != 10)
 				{
-                    stringBuilder.Append((char)array[i]);
+                    stringBuilder.Append((char)file_buf[i]);
 				}
 				else if (stringBuilder.Length > 0)
 				{
-					if (num == 0)
+					if (want_char == 0)
 					{
-						num3 = Convert.ToInt32(stringBuilder.ToString(), 16);
-						num = 1;
+						sjis_code = Convert.ToInt32(stringBuilder.ToString(), 16);
+						want_char = 1;
 					}
 					else
 					{
 						c = (char)Convert.ToInt32(stringBuilder.ToString(), 16);
-						this.uni.Add(num3, c);
-						num = 0;
+						this.uni.Add(sjis_code, c);
+						want_char = 0;
 					}
 					stringBuilder.Length = 0;
 				}
@@ -1132,7 +1132,7 @@ public partial class gameSystem
 			if (stringBuilder.Length > 0)
 			{
 				c = (char)Convert.ToInt32(stringBuilder.ToString(), 16);
-				this.uni.Add(num3, c);
+				this.uni.Add(sjis_code, c);
 			}
 		}
 	}
@@ -1142,22 +1142,22 @@ public partial class gameSystem
 		StringBuilder stringBuilder = new StringBuilder();
 		for (int i = 0; i < length && start + i < buff.Length; i++)
 		{
-			byte b = (byte)buff[start + i];
+			byte lead_byte = (byte)buff[start + i];
 			// Bytes 0x80–0x9F and 0xE0–0xFF start a two-byte code, keyed as lead << 8 | trail. Any
 			// other byte is looked up alone. Codes missing from the table are dropped.
-			if (b >= 128 && (b < 160 || b >= 224))
+			if (lead_byte >= 128 && (lead_byte < 160 || lead_byte >= 224))
 			{
-				byte b2 = (byte)buff[start + i + 1];
+				byte trail_byte = (byte)buff[start + i + 1];
 				i++;
-				int key = (int)b << 8 | (int)b2;
+				int key = (int)lead_byte << 8 | (int)trail_byte;
 				if (this.uni.ContainsKey(key))
 				{
-					char value = (char)this.uni[key];
-					stringBuilder.Append(value);
+					char uni_char = (char)this.uni[key];
+					stringBuilder.Append(uni_char);
 				}
 				continue;
 			}
-			int key2 = (int)b;
+			int key2 = (int)lead_byte;
 			if (this.uni.ContainsKey(key2))
 			{
 				stringBuilder.Append(this.uni[key2]);
@@ -1168,8 +1168,8 @@ public partial class gameSystem
 
 	private void draw_end_dialog(gameSystem.GameLib app)
 	{
-		bool flag = false;
-		int num = 205;
+		bool csr_moved = false;
+		int win_y = 205;
 		if (app.game_end_flg == 2)
 		{
 			this.news_window_release();
@@ -1198,22 +1198,22 @@ public partial class gameSystem
 				{
 					if (gameSystem.japan)
 					{
-						this.drawStringCenter("ゲームを終了しますか？", 480, num + 22);
+						this.drawStringCenter("ゲームを終了しますか？", 480, win_y + 22);
 					}
 					else
 					{
-						this.drawStringCenter("End game?", 480, num + 22);
+						this.drawStringCenter("End game?", 480, win_y + 22);
 					}
 				}
 				else
 				{
 					if (gameSystem.japan)
 					{
-						this.drawStringCenter("タイトルに戻りますか？", 480, num + 22);
+						this.drawStringCenter("タイトルに戻りますか？", 480, win_y + 22);
 					}
 					else
 					{
-						this.drawStringCenter("Return to title?", 480, num + 22);
+						this.drawStringCenter("Return to title?", 480, win_y + 22);
 					}
 					this.__setColor(app, 16728878);
 					this.drawStringCenter("ご利用端末や端末内環境によって、アプリの起動や中断からのゲーム再開時、", 480, 550);
@@ -1221,21 +1221,21 @@ public partial class gameSystem
 				}
 				for (int i = 0; i < 2; i++)
 				{
-					int num2 = 0;
-					int num3 = 16;
+					int col_num = 0;
+					int win_mode = 16;
 					this.__setColor(app, 2892051);
 					// The highlight shows only while sys_save[31] is non-zero. Selection still
 					// works without it.
 					if (i == (int)app.end_idx && app.sys_save[31] != 0)
 					{
-						num2 = 0;
-						num3 |= 16384;
+						col_num = 0;
+						win_mode |= 16384;
 						this.__setColor(app, 16776960);
 					}
 					this.sys_key_req_num_tag(i, 1);
 					// Button x = 8 + 191 + (1 - i) * 336, so i = 0 sits at 535 and i = 1 at 199.
 					// Both are 110 wide, and each label is centred at x + 55.
-					this.window_draw(app, (int)(8 + this.sel_btn_pos_tbl[0, 0] + (1 - i) * this.sel_btn_pos_tbl[0, 2]), 328, (int)this.sel_btn_pos_tbl[0, 1], 70, num3, num2, 100);
+					this.window_draw(app, (int)(8 + this.sel_btn_pos_tbl[0, 0] + (1 - i) * this.sel_btn_pos_tbl[0, 2]), 328, (int)this.sel_btn_pos_tbl[0, 1], 70, win_mode, col_num, 100);
 					this.drawString_sub(app, gameSystem.ask_str[1 - i], (int)(8 + this.sel_btn_pos_tbl[0, 0] + (1 - i) * this.sel_btn_pos_tbl[0, 2] + (int)this.sel_btn_pos_tbl[0, 1] / 2), 352, 9);
 					this.sys_key_req(14 + i, (int)(8 + this.sel_btn_pos_tbl[0, 0] + (1 - i) * this.sel_btn_pos_tbl[0, 2]), 328, (int)this.sel_btn_pos_tbl[0, 1], 70, 1, 2);
 				}
@@ -1249,17 +1249,17 @@ public partial class gameSystem
 							app.end_idx = (byte)sc_key_idx;
 							this.icade_key_csr_set((int)app.end_idx);
 							// When touch_mode is 0, a press that moves the cursor plays the move
-							// sound and sets flag, so the same press cannot also confirm. With any
+							// sound and sets csr_moved, so the same press cannot also confirm. With any
 							// other touch_mode, one press both moves and confirms.
 							if ((int)this.touch_mode == 0)
 							{
 								this.snd_req_sub(app, 24, 1);
-								flag = true;
+								csr_moved = true;
 							}
 						}
 						if ((int)app.end_idx == sc_key_idx)
 						{
-							if (!flag)
+							if (!csr_moved)
 							{
 								this.snd_req_sub(app, 25, 1);
 								// Button index 0 is the confirming choice. Index 1 cancels.
