@@ -43,10 +43,10 @@ public partial class gameSystem {
 	private void fillRect_halfRGB(int x, int y, int w, int h, int rgb, int alpha, int blend) {
 		// rgb is packed 0xRRGGBB; 0xFF8000 gives (1, 0.502, 0). Alpha here is 0 to 255, while
 		// fillRect_half and fill_gradation take 0 to 100.
-		float num = (float)(rgb >> 16 & 255) / 255f;
-		float num2 = (float)(rgb >> 8 & 255) / 255f;
-		float num3 = (float)(rgb & 255) / 255f;
-		Color dst = new Color(num, num2, num3, (float)alpha / 255f);
+		float col_r = (float)(rgb >> 16 & 255) / 255f;
+		float col_g = (float)(rgb >> 8 & 255) / 255f;
+		float col_b = (float)(rgb & 255) / 255f;
+		Color dst = new Color(col_r, col_g, col_b, (float)alpha / 255f);
 		int flg = 0;
 		// Additive blending is passed on as flag 16.
 		if (blend == Glb.Def.SPR_BLEND_ADD) {
@@ -135,27 +135,27 @@ public partial class gameSystem {
 	/// 0.
 	/// </summary>
 	private int drawString_sub(string str, int x, int y, bool write_flg, int moji_max) {
-		string text = string.Empty;
-		int num = 0;
+		string draw_str = string.Empty;
+		int moji_cnt = 0;
 		Color col = this.req_col2;
 		if (str == null) {
 			return 0;
 		}
 		for (int i = 0; i < str.Length; i++) {
 			char c = str[i];
-			if (num < moji_max) {
-				text += c;
-				num++;
+			if (moji_cnt < moji_max) {
+				draw_str += c;
+				moji_cnt++;
 			}
-			if (num >= moji_max) {
+			if (moji_cnt >= moji_max) {
 				break;
 			}
 		}
-		if (text != string.Empty) {
+		if (draw_str != string.Empty) {
 			if (write_flg) {
-				this.drawString_wt(text, x, y);
+				this.drawString_wt(draw_str, x, y);
 			}
-			x += this.str_getWidth(text);
+			x += this.str_getWidth(draw_str);
 		}
 		this.req_col2 = col;
 		return x;
@@ -201,33 +201,33 @@ public partial class gameSystem {
 	/// been requested.
 	/// </summary>
 	private void draw_dynamic_str_tex(int tno, float x, float y, float sx, float sy, Color col, int flg, CharacterInfo cinfo, int font_idx) {
-		float x2 = 0f;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		float y3 = 0f;
+		float right_x = 0f;
+		float vert_x = 0f;
+		float vert_y = 0f;
+		float glyph_w = 0f;
+		float bottom_y = 0f;
 		float x3 = 0f;
 		float y2 = 0.5f;
-		num = cinfo.vert.x;
-		num2 = cinfo.vert.y;
-		num3 = (float)cinfo.width;
-		y3 = 28f;
+		vert_x = cinfo.vert.x;
+		vert_y = cinfo.vert.y;
+		glyph_w = (float)cinfo.width;
+		bottom_y = 28f;
 		x -= this.draw_pofs;
 		y -= this.draw_pofs;
-		num3 += this.draw_pofs;
-		y3 += this.draw_pofs;
+		glyph_w += this.draw_pofs;
+		bottom_y += this.draw_pofs;
 		Rect uv = cinfo.uv;
 		Rect vert = cinfo.vert;
 		bool flipped = cinfo.flipped;
 		x += vert.x * sx;
 		y -= vert.y * sy;
-		x2 = x + vert.width * sx;
-		y3 = y - vert.height * sy;
+		right_x = x + vert.width * sx;
+		bottom_y = y - vert.height * sy;
 		FontStrReqPos fontStrReqPos = new FontStrReqPos();
 		fontStrReqPos.x = x;
 		fontStrReqPos.y = y;
-		fontStrReqPos.r = x2;
-		fontStrReqPos.b = y3;
+		fontStrReqPos.r = right_x;
+		fontStrReqPos.b = bottom_y;
 		fontStrReqPos.col = col;
 		fontStrReqPos.flg = flg;
 		// Only a single character is kept; dynamic_font_pos_recalc reads str[0].
@@ -251,92 +251,92 @@ public partial class gameSystem {
 	/// </summary>
 	private void dynamic_font_pos_recalc() {
 		if (this.font_render_flg == 0) {
-			foreach (FontStrReqPos current in this.font_str_req_dict.Values) {
-				this.tex_font_res[current.font_idx].RequestCharactersInTexture(current.str);
+			foreach (FontStrReqPos font_req in this.font_str_req_dict.Values) {
+				this.tex_font_res[font_req.font_idx].RequestCharactersInTexture(font_req.str);
 			}
 		}
-		foreach (int current2 in this.font_str_req_dict.Keys) {
-			FontStrReqPos fontStrReqPos = this.font_str_req_dict[current2];
+		foreach (int req_idx in this.font_str_req_dict.Keys) {
+			FontStrReqPos fontStrReqPos = this.font_str_req_dict[req_idx];
 			CharacterInfo cinfo;
 			if (this.tex_font_res[fontStrReqPos.font_idx].GetCharacterInfo(fontStrReqPos.str[0], out cinfo)) {
 				Rect uv = cinfo.uv;
-				float num = 0.5f;
-				float num2 = 0f;
-				float num3 = 0f;
-				float num4 = 0f;
-				float num5 = 0f;
+				float half_px = 0.5f;
+				float trim_b = 0f;
+				float trim_r = 0f;
+				float trim_l = 0f;
+				float trim_t = 0f;
 				// Each edge is clamped to the clip rectangle captured at request time, and the
-				// trimmed pixel amounts (num4 left, num5 top, num3 right, num2 bottom) are kept so
+				// trimmed pixel amounts (trim_l left, trim_t top, trim_r right, trim_b bottom) are kept so
 				// the UVs can be trimmed by the same share.
 				if ((float)fontStrReqPos.x < (float)fontStrReqPos.cx) {
-					num4 = (float)fontStrReqPos.cx - (float)fontStrReqPos.x;
+					trim_l = (float)fontStrReqPos.cx - (float)fontStrReqPos.x;
 					fontStrReqPos.x = fontStrReqPos.cx;
 				}
 				if ((float)fontStrReqPos.y < (float)fontStrReqPos.cy) {
-					num5 = (float)fontStrReqPos.cy - (float)fontStrReqPos.y;
+					trim_t = (float)fontStrReqPos.cy - (float)fontStrReqPos.y;
 					fontStrReqPos.y = fontStrReqPos.cy;
 				}
 				if (fontStrReqPos.r > fontStrReqPos.cx + fontStrReqPos.cw) {
-					num3 = (float)fontStrReqPos.r - ((float)fontStrReqPos.cx + (float)fontStrReqPos.cw);
+					trim_r = (float)fontStrReqPos.r - ((float)fontStrReqPos.cx + (float)fontStrReqPos.cw);
 					fontStrReqPos.r = fontStrReqPos.cx + fontStrReqPos.cw;
 				}
 				if (fontStrReqPos.b > fontStrReqPos.cy + fontStrReqPos.ch) {
-					num2 = (float)fontStrReqPos.b - ((float)fontStrReqPos.cy + (float)fontStrReqPos.ch);
+					trim_b = (float)fontStrReqPos.b - ((float)fontStrReqPos.cy + (float)fontStrReqPos.ch);
 					fontStrReqPos.b = fontStrReqPos.cy + fontStrReqPos.ch;
 				}
 				// The atlas for font N sits in tex_tbl at slot 299 + N, so font_idx 1 uses slot
 				// 300.
-				int num6 = 299 + fontStrReqPos.font_idx;
-				this.req_tno[current2] = num6;
-				// The bottom edge is extended by num (0.5 px), and the UV is extended by the
+				int atlas_tno = 299 + fontStrReqPos.font_idx;
+				this.req_tno[req_idx] = atlas_tno;
+				// The bottom edge is extended by half_px (0.5 px), and the UV is extended by the
 				// matching half texel; on a 512-texel atlas that is 0.5 / 512, about 0.001.
-				this.set_vert(this.req_vert[current2], (float)fontStrReqPos.x, (float)fontStrReqPos.y, (float)fontStrReqPos.r, (float)fontStrReqPos.y, (float)fontStrReqPos.r, (float)fontStrReqPos.b + num, (float)fontStrReqPos.x, (float)fontStrReqPos.b + num);
+				this.set_vert(this.req_vert[req_idx], (float)fontStrReqPos.x, (float)fontStrReqPos.y, (float)fontStrReqPos.r, (float)fontStrReqPos.y, (float)fontStrReqPos.r, (float)fontStrReqPos.b + half_px, (float)fontStrReqPos.x, (float)fontStrReqPos.b + half_px);
 				// A flipped glyph is stored rotated in the atlas, so horizontal trims are divided
 				// by the texture height and vertical trims by its width, the reverse of the
 				// unflipped case.
 				if (cinfo.flipped) {
-					num /= (float)this.tex_tbl[num6].width;
-					if (num4 != 0f) {
-						num4 /= (float)this.tex_tbl[num6].height;
+					half_px /= (float)this.tex_tbl[atlas_tno].width;
+					if (trim_l != 0f) {
+						trim_l /= (float)this.tex_tbl[atlas_tno].height;
 					}
-					if (num5 != 0f) {
-						num5 /= (float)this.tex_tbl[num6].width;
+					if (trim_t != 0f) {
+						trim_t /= (float)this.tex_tbl[atlas_tno].width;
 					}
-					if (num3 != 0f) {
-						num3 /= (float)this.tex_tbl[num6].height;
+					if (trim_r != 0f) {
+						trim_r /= (float)this.tex_tbl[atlas_tno].height;
 					}
-					if (num2 != 0f) {
-						num2 /= (float)this.tex_tbl[num6].width;
+					if (trim_b != 0f) {
+						trim_b /= (float)this.tex_tbl[atlas_tno].width;
 					}
-					this.req_uv[current2][0] = new Vector2(uv.x + uv.width - num5, uv.y - num4);
-					this.req_uv[current2][1] = new Vector2(uv.x + uv.width - num5, uv.y + uv.height + num3);
-					this.req_uv[current2][2] = new Vector2(uv.x - num + num2, uv.y + uv.height + num3);
-					this.req_uv[current2][3] = new Vector2(uv.x - num + num2, uv.y - num4);
+					this.req_uv[req_idx][0] = new Vector2(uv.x + uv.width - trim_t, uv.y - trim_l);
+					this.req_uv[req_idx][1] = new Vector2(uv.x + uv.width - trim_t, uv.y + uv.height + trim_r);
+					this.req_uv[req_idx][2] = new Vector2(uv.x - half_px + trim_b, uv.y + uv.height + trim_r);
+					this.req_uv[req_idx][3] = new Vector2(uv.x - half_px + trim_b, uv.y - trim_l);
 				} else {
-					num /= (float)this.tex_tbl[num6].height;
-					if (num4 != 0f) {
-						num4 /= (float)this.tex_tbl[num6].width;
+					half_px /= (float)this.tex_tbl[atlas_tno].height;
+					if (trim_l != 0f) {
+						trim_l /= (float)this.tex_tbl[atlas_tno].width;
 					}
-					if (num5 != 0f) {
-						num5 /= (float)this.tex_tbl[num6].height;
+					if (trim_t != 0f) {
+						trim_t /= (float)this.tex_tbl[atlas_tno].height;
 					}
-					if (num3 != 0f) {
-						num3 /= (float)this.tex_tbl[num6].width;
+					if (trim_r != 0f) {
+						trim_r /= (float)this.tex_tbl[atlas_tno].width;
 					}
-					if (num2 != 0f) {
-						num2 /= (float)this.tex_tbl[num6].height;
+					if (trim_b != 0f) {
+						trim_b /= (float)this.tex_tbl[atlas_tno].height;
 					}
-					this.req_uv[current2][0] = new Vector2(uv.x + num4, uv.y + uv.height + num5);
-					this.req_uv[current2][1] = new Vector2(uv.x + uv.width - num3, uv.y + uv.height + num5);
-					this.req_uv[current2][2] = new Vector2(uv.x + uv.width - num3, uv.y + num - num2);
-					this.req_uv[current2][3] = new Vector2(uv.x + num4, uv.y + num - num2);
+					this.req_uv[req_idx][0] = new Vector2(uv.x + trim_l, uv.y + uv.height + trim_t);
+					this.req_uv[req_idx][1] = new Vector2(uv.x + uv.width - trim_r, uv.y + uv.height + trim_t);
+					this.req_uv[req_idx][2] = new Vector2(uv.x + uv.width - trim_r, uv.y + half_px - trim_b);
+					this.req_uv[req_idx][3] = new Vector2(uv.x + trim_l, uv.y + half_px - trim_b);
 				}
 				for (int i = 0; i < 4; i++) {
-					this.req_col[current2][i] = fontStrReqPos.col;
+					this.req_col[req_idx][i] = fontStrReqPos.col;
 				}
-				this.req_vcnt[current2] = 4;
+				this.req_vcnt[req_idx] = 4;
 				// Bit 0 marks a glyph quad; the fill paths store the caller's flags unchanged.
-				this.req_flg[current2] = (fontStrReqPos.flg | 1);
+				this.req_flg[req_idx] = (fontStrReqPos.flg | 1);
 			}
 		}
 		// Every pending glyph is turned into a quad exactly once; the keys are the req_cnt slots
@@ -403,23 +403,23 @@ public partial class gameSystem {
 	private void drawLine(Vector3 ver0, Vector3 ver1, Color col0, Color col1, float h) {
 		ver0 = this.gcam.GetComponent<Camera>().WorldToViewportPoint(ver0);
 		ver1 = this.gcam.GetComponent<Camera>().WorldToViewportPoint(ver1);
-		float num = ver0.x * (float)this.screen_width;
-		float num2 = (1f - ver0.y) * (float)this.screen_height;
-		float num3 = ver1.x * (float)this.screen_width;
-		float num4 = (1f - ver1.y) * (float)this.screen_height;
-		num -= 0.5f;
-		num3 -= 0.5f;
-		num2 -= h / 2f;
-		num4 -= h / 2f;
+		float start_x = ver0.x * (float)this.screen_width;
+		float start_y = (1f - ver0.y) * (float)this.screen_height;
+		float end_x = ver1.x * (float)this.screen_width;
+		float end_y = (1f - ver1.y) * (float)this.screen_height;
+		start_x -= 0.5f;
+		end_x -= 0.5f;
+		start_y -= h / 2f;
+		end_y -= h / 2f;
 		// One pixel is added so both end pixels are covered; a 3-4-5 line gives a quad 6 long.
-		float num5 = (float)Math.Sqrt((double)((num3 - num) * (num3 - num) + (num4 - num2) * (num4 - num2))) + 1f;
-		float num6 = num + num5;
-		float num7 = num2 + h;
+		float line_len = (float)Math.Sqrt((double)((end_x - start_x) * (end_x - start_x) + (end_y - start_y) * (end_y - start_y))) + 1f;
+		float quad_r = start_x + line_len;
+		float quad_b = start_y + h;
 		// Dividing by pi/180 gives degrees, measured with screen y pointing down.
-		float a = (float)(Math.Atan2((double)(num2 - num4), (double)(num3 - num)) / 0.017453292519943295);
-		this.set_vert(this.req_vert[this.req_cnt], num, num2, num6, num2, num6, num7, num, num7);
-		if (a != 0f) {
-			this.roll_vert(this.req_vert[this.req_cnt], a, num + 0.5f, num2 + h / 2f);
+		float ang = (float)(Math.Atan2((double)(start_y - end_y), (double)(end_x - start_x)) / 0.017453292519943295);
+		this.set_vert(this.req_vert[this.req_cnt], start_x, start_y, quad_r, start_y, quad_r, quad_b, start_x, quad_b);
+		if (ang != 0f) {
+			this.roll_vert(this.req_vert[this.req_cnt], ang, start_x + 0.5f, start_y + h / 2f);
 		}
 		// Viewport z is the distance from the camera, so corners 0 and 3 keep the start depth and
 		// corners 1 and 2 keep the end depth.
@@ -439,7 +439,7 @@ public partial class gameSystem {
 	/// to g3d_req_cnt, so objects draw in request order.
 	/// </summary>
 	private void g3d_req(GameObject gobj, int layer = -1, int idx = -1) {
-		int num = this.cam_layer;
+		int use_layer = this.cam_layer;
 		// When the same idx was already requested on the same layer at the same count, the
 		// hierarchy walk is skipped but the counter still advances, so later objects keep the same
 		// queue numbers.
@@ -452,21 +452,21 @@ public partial class gameSystem {
 			Glb.Wk.game_system.cobj_req_layer[idx] = layer;
 		}
 		if (layer != -1) {
-			num = layer;
+			use_layer = layer;
 		}
 		if (gobj != null) {
-			gobj.layer = num;
+			gobj.layer = use_layer;
 			Transform[] componentsInChildren = gobj.GetComponentsInChildren<Transform>();
 			int i = 0;
-			int num2 = componentsInChildren.Length;
-			while (i < num2) {
-				componentsInChildren[i].gameObject.layer = num;
+			int child_cnt = componentsInChildren.Length;
+			while (i < child_cnt) {
+				componentsInChildren[i].gameObject.layer = use_layer;
 				i++;
 			}
 			Renderer[] componentsInChildren2 = gobj.GetComponentsInChildren<Renderer>();
 			i = 0;
-			num2 = componentsInChildren2.Length;
-			while (i < num2) {
+			child_cnt = componentsInChildren2.Length;
+			while (i < child_cnt) {
 				for (int j = 0; j < componentsInChildren2[i].materials.Length; j++) {
 					// Reading Renderer.materials gives this renderer its own material instances,
 					// so the queue change does not reach other objects sharing the material.
@@ -483,15 +483,15 @@ public partial class gameSystem {
 			gobj.layer = KEY_DIR_6;
 			Transform[] componentsInChildren = gobj.GetComponentsInChildren<Transform>();
 			int i = 0;
-			int num = componentsInChildren.Length;
-			while (i < num) {
+			int child_cnt = componentsInChildren.Length;
+			while (i < child_cnt) {
 				componentsInChildren[i].gameObject.layer = KEY_DIR_6;
 				i++;
 			}
 			Renderer[] componentsInChildren2 = gobj.GetComponentsInChildren<Renderer>();
 			i = 0;
-			num = componentsInChildren2.Length;
-			while (i < num) {
+			child_cnt = componentsInChildren2.Length;
+			while (i < child_cnt) {
 				for (int j = 0; j < componentsInChildren2[i].materials.Length; j++) {
 					componentsInChildren2[i].materials[j].renderQueue = 200;
 				}
@@ -509,7 +509,7 @@ public partial class gameSystem {
 	/// rest use 9 + (chr_idx - btl_ply_max), so with btl_ply_max 3, chr_idx 4 maps to object 10.
 	/// </summary>
 	private void g3d_col_set_chr_sub(GameLib app, int chr_idx, float r, float g, float b, float a, int max_ofs, int hako_idx, string ren_name) {
-		float num = a;
+		float new_alpha = a;
 		int gobj_idx;
 		if (chr_idx < app.btl_ply_max + max_ofs) {
 			gobj_idx = app.scr_hensu[269 + chr_idx];
@@ -543,65 +543,65 @@ public partial class gameSystem {
 			if (max_ofs == 0) {
 				// Hiding happens on alpha 0, and showing only on the step from a stored alpha of 0
 				// to nonzero; btl_chr_alpha_now keeps the last value so that step fires just once.
-				if (num == 0f) {
+				if (new_alpha == 0f) {
 					if (GSYS.cobj_data_obj[gobj_idx] != null) {
 						Renderer[] componentsInChildren = GSYS.cobj_data_obj[gobj_idx].GetComponentsInChildren<Renderer>();
 						for (int i = 0; i < componentsInChildren.Length; i++) {
 							for (int j = 0; j < componentsInChildren[i].materials.Length; j++) {
 								if (componentsInChildren[i].materials[j].HasProperty("_OverColor")) {
 									Color color = componentsInChildren[i].materials[j].GetColor("_OverColor");
-									color.a = num;
+									color.a = new_alpha;
 									componentsInChildren[i].materials[j].SetColor("_OverColor", color);
 								}
 							}
 						}
-						int num2;
+						int shadow_idx;
 						if (chr_idx < app.btl_ply_max + max_ofs) {
-							num2 = 131 + app.scr_hensu[269 + chr_idx];
+							shadow_idx = 131 + app.scr_hensu[269 + chr_idx];
 						} else {
-							num2 = 139 + chr_idx - app.btl_ply_max;
+							shadow_idx = 139 + chr_idx - app.btl_ply_max;
 						}
-						if (GSYS.cobj_data_obj[num2] != null) {
-							GSYS.cobj_data_obj[num2].active = false;
+						if (GSYS.cobj_data_obj[shadow_idx] != null) {
+							GSYS.cobj_data_obj[shadow_idx].active = false;
 						}
 						if (app.limit_efe_obj_id[chr_idx] != null) {
 							app.limit_efe_obj_id[chr_idx].active = false;
 						}
 					}
-				} else if (app.btl_chr_alpha_now[chr_idx] == 0f && num != 0f && GSYS.cobj_data_obj[gobj_idx] != null) {
+				} else if (app.btl_chr_alpha_now[chr_idx] == 0f && new_alpha != 0f && GSYS.cobj_data_obj[gobj_idx] != null) {
 					Renderer[] componentsInChildren = GSYS.cobj_data_obj[gobj_idx].GetComponentsInChildren<Renderer>();
 					for (int i = 0; i < componentsInChildren.Length; i++) {
 						for (int j = 0; j < componentsInChildren[i].materials.Length; j++) {
 							if (componentsInChildren[i].materials[j].HasProperty("_OverColor")) {
 								Color color = componentsInChildren[i].materials[j].GetColor("_OverColor");
-								color.a = num;
+								color.a = new_alpha;
 								componentsInChildren[i].materials[j].SetColor("_OverColor", color);
 							}
 						}
 					}
-					int num2;
+					int shadow_idx;
 					if (chr_idx < app.btl_ply_max + max_ofs) {
-						num2 = 131 + app.scr_hensu[269 + chr_idx];
+						shadow_idx = 131 + app.scr_hensu[269 + chr_idx];
 					} else {
-						num2 = 139 + chr_idx - app.btl_ply_max;
+						shadow_idx = 139 + chr_idx - app.btl_ply_max;
 					}
-					if (GSYS.cobj_data_obj[num2] != null) {
-						GSYS.cobj_data_obj[num2].active = true;
+					if (GSYS.cobj_data_obj[shadow_idx] != null) {
+						GSYS.cobj_data_obj[shadow_idx].active = true;
 					}
 					if (app.limit_efe_obj_id[chr_idx] != null) {
 						app.limit_efe_obj_id[chr_idx].active = true;
 					}
 				}
-				app.btl_chr_alpha_now[chr_idx] = num;
+				app.btl_chr_alpha_now[chr_idx] = new_alpha;
 			}
 		} else if (hako_idx != -1 && max_ofs == 0) {
-			if (num == 0f) {
+			if (new_alpha == 0f) {
 				if (GSYS.cobj_data_obj[gobj_idx] != null) {
 					Vector3 position = GSYS.cobj_data_obj[gobj_idx].transform.position;
 					position.y = -7f;
 					GSYS.cobj_data_obj[gobj_idx].transform.position = position;
 				}
-			} else if (app.btl_chr_alpha_now[hako_idx] == 0f && num != 0f && GSYS.cobj_data_obj[gobj_idx] != null) {
+			} else if (app.btl_chr_alpha_now[hako_idx] == 0f && new_alpha != 0f && GSYS.cobj_data_obj[gobj_idx] != null) {
 				Vector3 position = GSYS.cobj_data_obj[gobj_idx].transform.position;
 				position.y = this.emy_pos_get(app, hako_idx, app.btl_chr_area[hako_idx] - 5, 1);
 				GSYS.cobj_data_obj[gobj_idx].transform.position = position;
@@ -617,11 +617,11 @@ public partial class gameSystem {
 		if (obj != null) {
 			Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
 			int i = 0;
-			int num = componentsInChildren.Length;
-			while (i < num) {
+			int ren_cnt = componentsInChildren.Length;
+			while (i < ren_cnt) {
 				int j = 0;
-				int num2 = componentsInChildren[i].materials.Length;
-				while (j < num2) {
+				int mat_cnt = componentsInChildren[i].materials.Length;
+				while (j < mat_cnt) {
 					componentsInChildren[i].materials[j].color = col;
 					j++;
 				}
@@ -638,13 +638,13 @@ public partial class gameSystem {
 		if (obj != null) {
 			Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
 			int i = 0;
-			int num = componentsInChildren.Length;
-			while (i < num) {
+			int ren_cnt = componentsInChildren.Length;
+			while (i < ren_cnt) {
 				// Only renderers whose name matches ren_name exactly are recolored.
 				if (ren_name == componentsInChildren[i].name) {
 					int j = 0;
-					int num2 = componentsInChildren[i].materials.Length;
-					while (j < num2) {
+					int mat_cnt = componentsInChildren[i].materials.Length;
+					while (j < mat_cnt) {
 						componentsInChildren[i].materials[j].color = col;
 						j++;
 					}
@@ -667,17 +667,17 @@ public partial class gameSystem {
 	private void M_animate2(int cobj_num) {
 		// The frame is start + elapsed; it is held at the end frame only when the stop flag is
 		// nonzero.
-		int num = (int)(this.cobj_ani_tim[cobj_num] + this.cobj_ani_st[cobj_num]);
+		int ani_frame = (int)(this.cobj_ani_tim[cobj_num] + this.cobj_ani_st[cobj_num]);
 		if ((int)(this.cobj_ani_st[cobj_num] + this.cobj_ani_tim[cobj_num]) >= (int)this.cobj_ani_ed[cobj_num] && this.cobj_ani_stop[cobj_num] != 0) {
-			num = (int)this.cobj_ani_ed[cobj_num];
+			ani_frame = (int)this.cobj_ani_ed[cobj_num];
 		}
-		this.M_animate2_sub(cobj_num, num, this.cobj_ani_loop_flg[cobj_num]);
+		this.M_animate2_sub(cobj_num, ani_frame, this.cobj_ani_loop_flg[cobj_num]);
 	}
 
 	private void M_animate2_sub(int cobj_num, int time, bool loop) {
 		// 30 frames per second, so frame 45 is 1.5 s.
-		float time2 = (float)time / 30f;
-		this.g3d_animation(GSYS.cobj_data_obj[cobj_num], time2, loop);
+		float time_sec = (float)time / 30f;
+		this.g3d_animation(GSYS.cobj_data_obj[cobj_num], time_sec, loop);
 	}
 
 	private void draw3d_start_sub(int x, int y, int w, int h, float c_near, float c_far) {
@@ -711,20 +711,20 @@ public partial class gameSystem {
 	/// </summary>
 	private Vector3 shake_cam_chk(Vector3 cam_vec) {
 		if (this.cam_shake_flg) {
-			int num = this.cam_shake_time / 2 & 3;
-			if (num == 0) {
+			int shake_phase = this.cam_shake_time / 2 & 3;
+			if (shake_phase == 0) {
 				cam_vec.y += 0.1f;
-			} else if (num == 2) {
+			} else if (shake_phase == 2) {
 				cam_vec.x += 0.2f;
 				cam_vec.y -= 0.1f;
 			}
 			this.cam_shake_time++;
 		} else if (this.cam_shake_time2 != 0) {
-			int num = this.cam_shake_time2 & 2;
-			if (num == 0) {
+			int shake_phase = this.cam_shake_time2 & 2;
+			if (shake_phase == 0) {
 				cam_vec.y += 0.01f;
 				cam_vec.x += 0.01f;
-			} else if (num == 2) {
+			} else if (shake_phase == 2) {
 				cam_vec.x -= 0.01f;
 				cam_vec.y -= 0.01f;
 			}
@@ -739,19 +739,19 @@ public partial class gameSystem {
 	/// 0.75 &gt; 0.5625, so the width becomes 0.75 and x 0.125.
 	/// </summary>
 	private void cam_aspect_chk() {
-		float num = (float)this.screen_height / (float)this.screen_width;
+		float screen_aspect = (float)this.screen_height / (float)this.screen_width;
 		this.gcam.GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, 1f);
-		float num2 = (float)this.gcam.GetComponent<Camera>().pixelHeight / (float)this.gcam.GetComponent<Camera>().pixelWidth;
-		float num4;
-		float num3;
-		if (num > num2) {
-			num3 = num2 / num;
-			num4 = (1f - num3) * 0.5f;
-			this.gcam.GetComponent<Camera>().rect = new Rect(num4, 0f, num3, 1f);
+		float win_aspect = (float)this.gcam.GetComponent<Camera>().pixelHeight / (float)this.gcam.GetComponent<Camera>().pixelWidth;
+		float fit_ofs;
+		float fit_size;
+		if (screen_aspect > win_aspect) {
+			fit_size = win_aspect / screen_aspect;
+			fit_ofs = (1f - fit_size) * 0.5f;
+			this.gcam.GetComponent<Camera>().rect = new Rect(fit_ofs, 0f, fit_size, 1f);
 		} else {
-			num3 = num / num2;
-			num4 = (1f - num3) * 0.5f;
-			this.gcam.GetComponent<Camera>().rect = new Rect(0f, num4, 1f, num3);
+			fit_size = screen_aspect / win_aspect;
+			fit_ofs = (1f - fit_size) * 0.5f;
+			this.gcam.GetComponent<Camera>().rect = new Rect(0f, fit_ofs, 1f, fit_size);
 		}
 	}
 
