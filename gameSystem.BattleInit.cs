@@ -563,9 +563,9 @@ public partial class gameSystem
 		return 0;
 	}
 
-	private void fusion_gage_add(gameSystem.GameLib app, int num)
+	private void fusion_gage_add(gameSystem.GameLib app, int add_val)
 	{
-		int gage = app.scr_hensu[279] + num;
+		int gage = app.scr_hensu[279] + add_val;
 		app.scr_hensu[279] = (short)((gage > 1000) ? 1000 : gage);
 	}
 
@@ -577,9 +577,9 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_chr_make(gameSystem.GameLib app, int chr_flg, int hpmax, int hp, int spmax, int sp, int str, int str2, int def, int vit, int mnd, int mdef, int agl, int img, int ptn, int stat, int size, int area, int lv, int flg)
 	{
-		int num = app.btl_chr_max;
-		int num2 = 0;
-		int num3 = 0;
+		int slot_idx = app.btl_chr_max;
+		int group_cnt = 0;
+		int que_time = 0;
 		int num4 = -1;
 		if (chr_flg == 0)
 		{
@@ -591,7 +591,7 @@ public partial class gameSystem
 		}
 		else if (chr_flg == 2)
 		{
-			num = 11;
+			slot_idx = 11;
 		}
 		if (agl <= 0)
 		{
@@ -674,11 +674,11 @@ public partial class gameSystem
 			}
 			// Random starting action-queue time: enemies use srnd % 2 and everyone else uses srnd
 			// % 3. It is stored only outside the tutorial (btl_tut_flg == 0).
-			num3 = this.srnd(app) % 2;
+			que_time = this.srnd(app) % 2;
 		}
 		else
 		{
-			num3 = this.srnd(app) % 3;
+			que_time = this.srnd(app) % 3;
 		}
 		switch (num4)
 		{
@@ -719,15 +719,15 @@ public partial class gameSystem
 			{
 				if (app.scr_flg[140] == 2)
 				{
-                    num2 = 0;
+                    group_cnt = 0;
 					for (int i = 0; i < 4; i++)
 					{
 						if (app.now_monster_group_tbl[i] >= 0)
 						{
-							num2++;
+							group_cnt++;
 						}
 					}
-					if (!app.btl_esc_flg && num2 == 1)
+					if (!app.btl_esc_flg && group_cnt == 1)
 					{
 						str = str * 135 / 100;
 						mnd = mnd * 126 / 100;
@@ -808,129 +808,129 @@ public partial class gameSystem
 		}
 		if (app.btl_tut_flg == 0)
 		{
-			app.btl_act_que_time_cnt[num] = num3;
+			app.btl_act_que_time_cnt[slot_idx] = que_time;
 		}
-		app.btl_chr_ptn[num] = ptn;
-		app.btl_chr_hp_max[num] = hpmax;
-		app.btl_chr_hp[num] = hp;
-		app.btl_chr_hp_write[num] = hp;
-		app.btl_chr_sp_max[num] = spmax;
-		app.btl_chr_sp[num] = sp;
-		app.btl_chr_sp_write[num] = sp;
-		app.btl_chr_str[num] = (short)str;
-		app.btl_chr_str2[num] = (short)str2;
-		app.btl_chr_def[num] = (short)def;
-		app.btl_chr_vit[num] = (short)vit;
-		app.btl_chr_mnd[num] = (short)mnd;
-		app.btl_chr_mdef[num] = (short)mdef;
-		app.btl_chr_agl[num] = (short)agl;
+		app.btl_chr_ptn[slot_idx] = ptn;
+		app.btl_chr_hp_max[slot_idx] = hpmax;
+		app.btl_chr_hp[slot_idx] = hp;
+		app.btl_chr_hp_write[slot_idx] = hp;
+		app.btl_chr_sp_max[slot_idx] = spmax;
+		app.btl_chr_sp[slot_idx] = sp;
+		app.btl_chr_sp_write[slot_idx] = sp;
+		app.btl_chr_str[slot_idx] = (short)str;
+		app.btl_chr_str2[slot_idx] = (short)str2;
+		app.btl_chr_def[slot_idx] = (short)def;
+		app.btl_chr_vit[slot_idx] = (short)vit;
+		app.btl_chr_mnd[slot_idx] = (short)mnd;
+		app.btl_chr_mdef[slot_idx] = (short)mdef;
+		app.btl_chr_agl[slot_idx] = (short)agl;
 		// The _keep copies are taken after scaling and capping, so they hold the battle-start
 		// values.
-		app.btl_chr_str_keep[num] = app.btl_chr_str[num];
-		app.btl_chr_def_keep[num] = app.btl_chr_def[num];
-		app.btl_chr_mnd_keep[num] = app.btl_chr_mnd[num];
-		app.btl_chr_mdef_keep[num] = app.btl_chr_mdef[num];
-		app.btl_chr_agl_keep[num] = app.btl_chr_agl[num];
-		app.btl_chr_size[num] = (short)size;
-		app.btl_chr_area[num] = (short)area;
-		app.btl_chr_lv[num] = (sbyte)lv;
+		app.btl_chr_str_keep[slot_idx] = app.btl_chr_str[slot_idx];
+		app.btl_chr_def_keep[slot_idx] = app.btl_chr_def[slot_idx];
+		app.btl_chr_mnd_keep[slot_idx] = app.btl_chr_mnd[slot_idx];
+		app.btl_chr_mdef_keep[slot_idx] = app.btl_chr_mdef[slot_idx];
+		app.btl_chr_agl_keep[slot_idx] = app.btl_chr_agl[slot_idx];
+		app.btl_chr_size[slot_idx] = (short)size;
+		app.btl_chr_area[slot_idx] = (short)area;
+		app.btl_chr_lv[slot_idx] = (sbyte)lv;
 		// Keep the stat assignment after this call, so that whatever btl_chr_clear writes for the
 		// slot does not replace the passed stat.
-		this.btl_chr_clear(app, num);
-		app.btl_chr_stat[num] = stat;
+		this.btl_chr_clear(app, slot_idx);
+		app.btl_chr_stat[slot_idx] = stat;
 		if (chr_flg == 0)
 		{
 			// For players, set status bits load their remaining counters from scr_hensu. The index
-			// comes from the party member stored at scr_hensu[269 + num], so player slots 0 to 3
+			// comes from the party member stored at scr_hensu[269 + slot_idx], so player slots 0 to 3
 			// must line up with that order.
-			if ((app.btl_chr_stat[num] & 512) != 0)
+			if ((app.btl_chr_stat[slot_idx] & 512) != 0)
 			{
-				this.stat_counter_set(app, num, 1, 5, 8);
-				app.btl_chr_stat_counter[num][1] = (sbyte)app.scr_hensu[832 + app.scr_hensu[269 + num]];
+				this.stat_counter_set(app, slot_idx, 1, 5, 8);
+				app.btl_chr_stat_counter[slot_idx][1] = (sbyte)app.scr_hensu[832 + app.scr_hensu[269 + slot_idx]];
 			}
-			if ((app.btl_chr_stat[num] & 1024) != 0)
+			if ((app.btl_chr_stat[slot_idx] & 1024) != 0)
 			{
-				this.stat_counter_set(app, num, 2, 5, 8);
-				app.btl_chr_stat_counter[num][2] = (sbyte)app.scr_hensu[824 + app.scr_hensu[269 + num]];
+				this.stat_counter_set(app, slot_idx, 2, 5, 8);
+				app.btl_chr_stat_counter[slot_idx][2] = (sbyte)app.scr_hensu[824 + app.scr_hensu[269 + slot_idx]];
 			}
-			if ((app.btl_chr_stat[num] & 32768) != 0)
+			if ((app.btl_chr_stat[slot_idx] & 32768) != 0)
 			{
-				this.stat_counter_set(app, num, 38, 5, 8);
-				app.btl_chr_stat_counter[num][38] = (sbyte)app.scr_hensu[1021 + app.scr_hensu[269 + num]];
+				this.stat_counter_set(app, slot_idx, 38, 5, 8);
+				app.btl_chr_stat_counter[slot_idx][38] = (sbyte)app.scr_hensu[1021 + app.scr_hensu[269 + slot_idx]];
 			}
-			if ((app.btl_chr_stat[num] & 16384) != 0)
+			if ((app.btl_chr_stat[slot_idx] & 16384) != 0)
 			{
-				app.btl_chr_flg2[num] |= 4;
-				this.stat_counter_set(app, num, 31, 5, 5);
-				app.btl_chr_stat_counter[num][31] = (sbyte)app.scr_hensu[1029 + app.scr_hensu[269 + num]];
+				app.btl_chr_flg2[slot_idx] |= 4;
+				this.stat_counter_set(app, slot_idx, 31, 5, 5);
+				app.btl_chr_stat_counter[slot_idx][31] = (sbyte)app.scr_hensu[1029 + app.scr_hensu[269 + slot_idx]];
 			}
 		}
 		// img packs the image number in its low byte and the colour number in the next byte: img
 		// 786 (0x0312) gives img_no 18 and col_no 3. A negative img gives img_no -1 and is stored
 		// directly as the image index.
-		app.btl_chr_img_no[num] = (short)((img >= 0) ? (img & 255) : -1);
-		app.btl_chr_col_no[num] = (short)(img >> 8 & 255);
+		app.btl_chr_img_no[slot_idx] = (short)((img >= 0) ? (img & 255) : -1);
+		app.btl_chr_col_no[slot_idx] = (short)(img >> 8 & 255);
 		if (img < 0)
 		{
-			app.btl_chr_img_idx[num] = (short)img;
+			app.btl_chr_img_idx[slot_idx] = (short)img;
 		}
 		else if (app.btl_short_cut_num < 16)
 		{
-			app.btl_chr_img_idx[num] = this.btl_chr_img_set(app, img, 0, num);
+			app.btl_chr_img_idx[slot_idx] = this.btl_chr_img_set(app, img, 0, slot_idx);
 			// Pattern base: image index 23 maps to pattern 1432, and 24 maps to 1433.
-			app.btl_chr_ptn[num] = 1432 + (int)(app.btl_chr_img_idx[num] - 23);
-			this.btl_emy_model_set(app, num, area, flg);
+			app.btl_chr_ptn[slot_idx] = 1432 + (int)(app.btl_chr_img_idx[slot_idx] - 23);
+			this.btl_emy_model_set(app, slot_idx, area, flg);
 		}
-		int num5 = area;
+		int pos_idx = area;
 		if (chr_flg == 1)
 		{
 			// Enemy size tables are indexed by img_no, so an enemy needs img >= 0.
-			app.btl_chr_width[num] = this.btl_mon_size_tbl[(int)app.btl_chr_img_no[num]][0];
-			app.btl_chr_height[num] = this.btl_mon_size_tbl[(int)app.btl_chr_img_no[num]][1];
-			app.btl_chr_pos_ofsz[num] = 0f;
-			if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 1 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 3)
+			app.btl_chr_width[slot_idx] = this.btl_mon_size_tbl[(int)app.btl_chr_img_no[slot_idx]][0];
+			app.btl_chr_height[slot_idx] = this.btl_mon_size_tbl[(int)app.btl_chr_img_no[slot_idx]][1];
+			app.btl_chr_pos_ofsz[slot_idx] = 0f;
+			if (this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 1 || this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 3)
 			{
 				// Larger models read another block of the position table. With model size 1 or 3,
 				// area 6 reads entry 15 (area + 9). Sizes 2, 4 and 6 add 18, size 8 adds 36, and
 				// other sizes keep the area.
-				num5 = num5 - 5 + 14;
+				pos_idx = pos_idx - 5 + 14;
 			}
-			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 4 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 6 || this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 2)
+			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 4 || this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 6 || this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 2)
 			{
-				num5 = num5 - 5 + 23;
+				pos_idx = pos_idx - 5 + 23;
 			}
-			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[num]] == 8)
+			else if (this.btl_mon_model_size[(int)app.btl_chr_img_no[slot_idx]] == 8)
 			{
-				num5 = num5 - 5 + 41;
+				pos_idx = pos_idx - 5 + 41;
 			}
 		}
 		else
 		{
-			app.btl_chr_width[num] = 70;
-			app.btl_chr_height[num] = 220;
-			app.btl_chr_pos_ofsz[num] = 0f;
+			app.btl_chr_width[slot_idx] = 70;
+			app.btl_chr_height[slot_idx] = 220;
+			app.btl_chr_pos_ofsz[slot_idx] = 0f;
 			if (chr_flg == 0)
 			{
-				app.btl_chr_bp_write[num] = app.scr_hensu[800 + app.scr_hensu[269 + num]];
+				app.btl_chr_bp_write[slot_idx] = app.scr_hensu[800 + app.scr_hensu[269 + slot_idx]];
 			}
 		}
 		if (chr_flg == 0)
 		{
-			app.btl_chr_down_x[num] = this.btl_chr_cen_pos_tbl[num5][0];
+			app.btl_chr_down_x[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][0];
 			// Players use the fixed height 220, so the bottom sits 110 below the centre.
-			app.btl_chr_down_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[num5][1] + (app.btl_chr_height[num] >> 1));
-			app.btl_chr_cen_x[num] = this.btl_chr_cen_pos_tbl[num5][0];
-			app.btl_chr_cen_y[num] = this.btl_chr_cen_pos_tbl[num5][1];
+			app.btl_chr_down_y[slot_idx] = (short)((int)this.btl_chr_cen_pos_tbl[pos_idx][1] + (app.btl_chr_height[slot_idx] >> 1));
+			app.btl_chr_cen_x[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][0];
+			app.btl_chr_cen_y[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][1];
 		}
 		else if (chr_flg == 1)
 		{
-			app.btl_chr_down_x[num] = this.btl_chr_cen_pos_tbl[num5][0];
+			app.btl_chr_down_x[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][0];
 			// The enemy's half height is scaled by emy_draw_rate_get as a percentage. Height 200
 			// at rate 150 puts the bottom 150 below the centre and the top 150 above it.
-			app.btl_chr_down_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[num5][1] + (app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
-			app.btl_chr_top_y[num] = (short)((int)this.btl_chr_cen_pos_tbl[num5][1] - (app.btl_chr_height[num] >> 1) * this.emy_draw_rate_get(app, num) / 100);
-			app.btl_chr_cen_x[num] = this.btl_chr_cen_pos_tbl[num5][0];
-			app.btl_chr_cen_y[num] = this.btl_chr_cen_pos_tbl[num5][1];
+			app.btl_chr_down_y[slot_idx] = (short)((int)this.btl_chr_cen_pos_tbl[pos_idx][1] + (app.btl_chr_height[slot_idx] >> 1) * this.emy_draw_rate_get(app, slot_idx) / 100);
+			app.btl_chr_top_y[slot_idx] = (short)((int)this.btl_chr_cen_pos_tbl[pos_idx][1] - (app.btl_chr_height[slot_idx] >> 1) * this.emy_draw_rate_get(app, slot_idx) / 100);
+			app.btl_chr_cen_x[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][0];
+			app.btl_chr_cen_y[slot_idx] = this.btl_chr_cen_pos_tbl[pos_idx][1];
 		}
 		if (chr_flg != 2)
 		{
@@ -945,19 +945,19 @@ public partial class gameSystem
 	/// </summary>
 	private int btl_boss_tex_chg_emy_chk(gameSystem.GameLib app, int img_no, int col_no)
 	{
-		int num = 0;
-		int num2 = this.boss_tex_chg_monster.Length;
-		for (int i = 0; i < num2; i++)
+		int ret = 0;
+		int tbl_len = this.boss_tex_chg_monster.Length;
+		for (int i = 0; i < tbl_len; i++)
 		{
-			int num4 = (this.boss_tex_chg_monster[i] >= 0) ? (this.boss_tex_chg_monster[i] & 255) : -1;
-			int num3 = this.boss_tex_chg_monster[i] >> 8 & 255;
-			if (num4 == img_no && num3 == col_no)
+			int tbl_img = (this.boss_tex_chg_monster[i] >= 0) ? (this.boss_tex_chg_monster[i] & 255) : -1;
+			int tbl_col = this.boss_tex_chg_monster[i] >> 8 & 255;
+			if (tbl_img == img_no && tbl_col == col_no)
 			{
-				num = 1;
+				ret = 1;
 				break;
 			}
 		}
-		return num;
+		return ret;
 	}
 
 	/// <summary>
@@ -967,18 +967,18 @@ public partial class gameSystem
 	/// </summary>
 	private int btl_kachin_tex_chg_emy_chk(gameSystem.GameLib app, int img_no, int col_no)
 	{
-		int num = 0;
-		int num2 = this.kachin_tex_chg_monster.Length / 2;
-		for (int i = 0; i < num2; i++)
+		int ret = 0;
+		int pair_cnt = this.kachin_tex_chg_monster.Length / 2;
+		for (int i = 0; i < pair_cnt; i++)
 		{
-			int num4 = (this.kachin_tex_chg_monster[i * 2] >= 0) ? (this.kachin_tex_chg_monster[i * 2] & 255) : -1;
-			int num3 = this.kachin_tex_chg_monster[i * 2] >> 8 & 255;
-			if (num4 == img_no && num3 == col_no)
+			int tbl_img = (this.kachin_tex_chg_monster[i * 2] >= 0) ? (this.kachin_tex_chg_monster[i * 2] & 255) : -1;
+			int tbl_col = this.kachin_tex_chg_monster[i * 2] >> 8 & 255;
+			if (tbl_img == img_no && tbl_col == col_no)
 			{
-				num = (int)this.kachin_tex_chg_monster[i * 2 + 1];
+				ret = (int)this.kachin_tex_chg_monster[i * 2 + 1];
 				break;
 			}
 		}
-		return num;
+		return ret;
 	}
 }
