@@ -107,17 +107,17 @@ public partial class gameSystem : MonoBehaviour
 		}
 		if (mode != 1)
 		{
-			int num = app.now_def_cam_type;
-			// btl_default_cam_type_get returns 0 here, so num2 != num holds only when
+			int old_cam_type = app.now_def_cam_type;
+			// btl_default_cam_type_get returns 0 here, so def_cam_type != old_cam_type holds only when
 			// now_def_cam_type is nonzero.
-			int num2 = this.btl_default_cam_type_get(app, 1);
+			int def_cam_type = this.btl_default_cam_type_get(app, 1);
 			if (app.btl_efe_cam_roll_flg)
 			{
-				this.btl_chr_rotate_req_set(app, gameSystem.KEY_DIR_8, new Vector3(this.btl_cam_dat[num2, 3], this.btl_cam_dat[num2, 4], this.btl_cam_dat[num2, 5]), 8, 0);
+				this.btl_chr_rotate_req_set(app, gameSystem.KEY_DIR_8, new Vector3(this.btl_cam_dat[def_cam_type, 3], this.btl_cam_dat[def_cam_type, 4], this.btl_cam_dat[def_cam_type, 5]), 8, 0);
 				// The roll flag is cleared after one rotate-back request, so later resets use the
 				// normal camera path.
 				app.btl_efe_cam_roll_flg = false;
-				app.btl_gcam_type = num2;
+				app.btl_gcam_type = def_cam_type;
 			}
 			else
 			{
@@ -127,24 +127,24 @@ public partial class gameSystem : MonoBehaviour
 				{
 					this.btl_cam_anime_ini_state_reset(app);
 				}
-				if (mode == 2 && num2 != num)
+				if (mode == 2 && def_cam_type != old_cam_type)
 				{
 					if (app.btl_no_big_flg)
 					{
-						this.set_3d_camera(app, num2, 1, 0, 0, new Vector3?(new Vector3(this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 0], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 1], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 2])));
+						this.set_3d_camera(app, def_cam_type, 1, 0, 0, new Vector3?(new Vector3(this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 0], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 1], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 2])));
 					}
 					else
 					{
-						this.set_3d_camera(app, num2, 1, 0, 0, null);
+						this.set_3d_camera(app, def_cam_type, 1, 0, 0, null);
 					}
 				}
 				else if (app.btl_no_big_flg)
 				{
-					this.set_3d_camera(app, num2, 0, 0, 0, new Vector3?(new Vector3(this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 0], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 1], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 2])));
+					this.set_3d_camera(app, def_cam_type, 0, 0, 0, new Vector3?(new Vector3(this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 0], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 1], this.mon_size_camera_ofs[app.btl_no_big_boss_idx, 2])));
 				}
 				else
 				{
-					this.set_3d_camera(app, num2, 0, 0, 0, null);
+					this.set_3d_camera(app, def_cam_type, 0, 0, 0, null);
 				}
 			}
 		}
@@ -163,8 +163,8 @@ public partial class gameSystem : MonoBehaviour
 	/// </summary>
 	private void skl_item_act_set(GameLib app, int mode, byte top_target_flg, int skl_tag, int wait)
 	{
-		int num;
-		int[] array = new int[] { gameSystem.KEY_DIR_ANA_ALL, gameSystem.KEY_DIR_ANA_ALL2, -1, gameSystem.KEY_DIR_ANA_ALL3, gameSystem.KEY_DIR_ANA_ALL4, -1 };
+		int cam_base;
+		int[] area_cam_tbl = new int[] { gameSystem.KEY_DIR_ANA_ALL, gameSystem.KEY_DIR_ANA_ALL2, -1, gameSystem.KEY_DIR_ANA_ALL3, gameSystem.KEY_DIR_ANA_ALL4, -1 };
 		if (mode != 0)
 		{
 			if (mode != 1)
@@ -381,24 +381,24 @@ public partial class gameSystem : MonoBehaviour
 						// The camera base depends on party size: 1→62, 2→60, 3→57, else
 						// KEY_DIR_31. The actor index is added, so with 2 players actor 1 gets
 						// camera 61.
-						num = this.player_num_get(app);
-						if (num == 1)
+						cam_base = this.player_num_get(app);
+						if (cam_base == 1)
 						{
-							num = 62;
+							cam_base = 62;
 						}
-						else if (num == 2)
+						else if (cam_base == 2)
 						{
-							num = 60;
+							cam_base = 60;
 						}
-						else if (num == 3)
+						else if (cam_base == 3)
 						{
-							num = 57;
+							cam_base = 57;
 						}
 						else
 						{
-							num = gameSystem.KEY_DIR_31;
+							cam_base = gameSystem.KEY_DIR_31;
 						}
-						this.set_3d_camera(app, num + (int)app.btl_act_que_tbl[0], 0, 0, 0, null);
+						this.set_3d_camera(app, cam_base + (int)app.btl_act_que_tbl[0], 0, 0, 0, null);
 					}
 				}
 			}
@@ -408,16 +408,16 @@ public partial class gameSystem : MonoBehaviour
 				{
 					if (app.btl_no_big_flg3)
 					{
-						// The array is indexed by area - 5, so the actor's area must be 5 to 10.
-						this.set_3d_camera(app, array[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
+						// The area_cam_tbl is indexed by area - 5, so the actor's area must be 5 to 10.
+						this.set_3d_camera(app, area_cam_tbl[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
 					}
 					else if (app.btl_no_big_flg2)
 					{
-						this.set_3d_camera(app, array[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
+						this.set_3d_camera(app, area_cam_tbl[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
 					}
 					else
 					{
-						this.set_3d_camera(app, array[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
+						this.set_3d_camera(app, area_cam_tbl[app.btl_chr_area[(int)app.btl_act_que_tbl[0]] - 5], 0, 0, 0, null);
 					}
 				}
 			}
@@ -472,13 +472,13 @@ public partial class gameSystem : MonoBehaviour
 	}
 	private void btl_chart_draw(GameLib app)
 	{
-		int num = 0;
-		int num2 = 100 - 0x14 * app.btl_chart_draw_cnt;
+		int ptr_ofy = 0;
+		int zoom_per = 100 - 0x14 * app.btl_chart_draw_cnt;
 		// Overlay scale grows 20% per frame as the counter runs down from 5: 0%, 20%, … 100%. At
 		// counter 2 the scale is 60, so the image is 614x307, centred on (480, 250).
-		int num3 = 0x400 * num2 / 100;
-		int num4 = 0x200 * num2 / 100;
-		this.SprReq(this.shared_data.all_img[30], 480 - num3 / 2, 320 - num4 / 2 - 70, -1, -1, -1, -1, 0, 0, num2, num2, 0, -1, 0);
+		int img_w = 0x400 * zoom_per / 100;
+		int img_h = 0x200 * zoom_per / 100;
+		this.SprReq(this.shared_data.all_img[30], 480 - img_w / 2, 320 - img_h / 2 - 70, -1, -1, -1, -1, 0, 0, zoom_per, zoom_per, 0, -1, 0);
 		// Input is ignored until the grow-in finishes at counter 0. The key handler below runs
 		// only on later frames.
 		if (app.btl_chart_draw_cnt != 0)
@@ -489,12 +489,12 @@ public partial class gameSystem : MonoBehaviour
 		{
 			if (app.btl_chart_idx == 6)
 			{
-				num = -72;
+				ptr_ofy = -72;
 			}
 			this.sys_key_req(14, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
 			// The pointer bobs 0-4 pixels as sysTim/4 % 5 cycles every 20 ticks. Chart 6 draws it
 			// 72 higher.
-			this.draw_ptn(app, 77, 480 + num3 / 2 - 88, 320 + num4 / 2 - 70 + 80 + num + app.sysTim / 4 % 5);
+			this.draw_ptn(app, 77, 480 + img_w / 2 - 88, 320 + img_h / 2 - 70 + 80 + ptr_ofy + app.sysTim / 4 % 5);
 			// A press matching this joyTrg mask closes the chart: the image is freed and the saved
 			// phase restored.
 			if ((app.joyTrg & 17408L) != 0L)
@@ -514,63 +514,63 @@ public partial class gameSystem : MonoBehaviour
 	/// </summary>
 	private int emy_zenmetu_chk(GameLib app)
 	{
-		int num = 0;
-		short num2 = 0;
-		short num4 = 0;
+		int ret = 0;
+		short living_emy = 0;
+		short death_cnt = 0;
 		for (int i = 0; i < app.btl_chr_max; i++)
 		{
 			// This death count includes players as well as enemies.
 			if (app.btl_chr_hp[i] <= 0)
 			{
-				num4 += 1;
+				death_cnt += 1;
 			}
 		}
 		for (int i = app.btl_ply_max; i < app.btl_chr_max; i++)
 		{
 			if (app.btl_chr_hp[i] > 0)
 			{
-				num2 += 1;
+				living_emy += 1;
 			}
 		}
 		// Reports a change only when the living-enemy count differs from the last stored count.
 		// Calling this twice with no new deaths returns 0 the second time.
-		if (app.btl_mst_max != num2)
+		if (app.btl_mst_max != living_emy)
 		{
-			app.btl_mst_max = num2;
-			if (app.btl_chr_death != num4)
+			app.btl_mst_max = living_emy;
+			if (app.btl_chr_death != death_cnt)
 			{
-				app.btl_chr_death = num4;
+				app.btl_chr_death = death_cnt;
 			}
-			num = 1;
+			ret = 1;
 		}
-		if (num != 0)
+		if (ret != 0)
 		{
 			// A change is not reported when the living enemies number no more than takara_num.
 			if (app.btl_mst_max - app.takara_num <= 0)
 			{
-				num = 0;
+				ret = 0;
 			}
 		}
-		return num;
+		return ret;
 	}
 	private int get_fast_chr_idx(GameLib app, int idx_mode, int chk_mode)
 	{
-		int num = -1;
-		int num2 = 0;
-		int num3 = 5;
+		int chr_idx = -1;
+		int area_start = 0;
+		int area_end = 5;
 		// idx_mode 0 scans areas 0-4 and any other value scans 5 to KEY_DIR_4-1. Returns -1 when
 		// no area holds a usable character.
 		if (idx_mode != 0)
 		{
-			num2 = 5;
-			num3 = gameSystem.KEY_DIR_4;
+			area_start = 5;
+			area_end = gameSystem.KEY_DIR_4;
 		}
 		if (chk_mode == 0)
 		{
-			for (int i = num2; i < num3; i++)
+			for (int i = area_start; i < area_end; i++)
 			{
-				num = this.area_chr_idx_get(app, i);
-				if (num != -1)
+				chr_idx = this.area_chr_idx_get(app, i);
+				if (chr_idx != -1)
 				{
 					break;
 				}
@@ -580,23 +580,23 @@ public partial class gameSystem : MonoBehaviour
 		{
 			// The back-to-front scan also rejects characters that btl_atk_chk or the skill range
 			// in column 3 rules out. Command 3 skips these rejections.
-			for (int i = num3 - 1; i >= num2; i--)
+			for (int i = area_end - 1; i >= area_start; i--)
 			{
-				num = this.area_chr_idx_get(app, i);
-				if (num != -1 && app.btl_com_dat != 3)
+				chr_idx = this.area_chr_idx_get(app, i);
+				if (chr_idx != -1 && app.btl_com_dat != 3)
 				{
-					if ((app.btl_com_dat == 1 || this.skill_data_tbl[app.skillIdxSta][3] == 5) && this.btl_atk_chk(app, num) == 0 || app.btl_com_dat != 1 && app.btl_chr_size[num] != 2 && (this.skill_data_tbl[app.skillIdxSta][3] == 4 || this.skill_data_tbl[app.skillIdxSta][3] == 6) && app.btl_chr_pos[num] != 0)
+					if ((app.btl_com_dat == 1 || this.skill_data_tbl[app.skillIdxSta][3] == 5) && this.btl_atk_chk(app, chr_idx) == 0 || app.btl_com_dat != 1 && app.btl_chr_size[chr_idx] != 2 && (this.skill_data_tbl[app.skillIdxSta][3] == 4 || this.skill_data_tbl[app.skillIdxSta][3] == 6) && app.btl_chr_pos[chr_idx] != 0)
 					{
-						num = -1;
+						chr_idx = -1;
 					}
 				}
-				if (num != -1)
+				if (chr_idx != -1)
 				{
 					break;
 				}
 			}
 		}
-		return num;
+		return chr_idx;
 	}
 	private int btl_default_cam_type_get(GameLib app, int mode)
 	{
@@ -823,32 +823,32 @@ public partial class gameSystem : MonoBehaviour
 		{
 			if (app.scr_hensu[269 + i] != -1)
 			{
-				short num = app.scr_hensu[269 + i];
-				int num2 = (int)num;
-				int num3 = (int)num;
+				short chr_no = app.scr_hensu[269 + i];
+				int model_no = (int)chr_no;
+				int cobj_idx = (int)chr_no;
 				// On a retry the models already loaded are reused. Only animator speed and
 				// rotation are reset.
 				if (app.btl_retry_flg == 0)
 				{
 					if (mode == 0)
 					{
-						GSYS.fbx_data_read(num3, "cha/cha0" + num2, "fbx");
-						foreach (Animator animator in GSYS.cobj_data_obj[num3].GetComponentsInChildren<Animator>())
+						GSYS.fbx_data_read(cobj_idx, "cha/cha0" + model_no, "fbx");
+						foreach (Animator animator in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
 						{
 							animator.speed = gameSystem.spd_base * this.ply_speed;
 						}
-						this.btl_animation_gobj_set(num3);
+						this.btl_animation_gobj_set(cobj_idx);
 					}
 				}
 				else
 				{
-					foreach (Animator animator2 in GSYS.cobj_data_obj[num3].GetComponentsInChildren<Animator>())
+					foreach (Animator animator2 in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
 					{
 						animator2.speed = gameSystem.spd_base * this.ply_speed;
 					}
-					if (GSYS.cobj_data_obj[num3] != null)
+					if (GSYS.cobj_data_obj[cobj_idx] != null)
 					{
-						GSYS.cobj_data_obj[num3].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+						GSYS.cobj_data_obj[cobj_idx].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
 					}
 				}
 				if (mode == 0)
@@ -868,10 +868,10 @@ public partial class gameSystem : MonoBehaviour
 					// Slots 4 and 5 receive g3d_del_req and are never positioned by row.
 					if (i >= 4)
 					{
-						if (GSYS.cobj_data_obj[num3] != null)
+						if (GSYS.cobj_data_obj[cobj_idx] != null)
 						{
-							this.g3d_del_req(GSYS.cobj_data_obj[num3]);
-							foreach (Animator animator3 in GSYS.cobj_data_obj[num3].GetComponentsInChildren<Animator>())
+							this.g3d_del_req(GSYS.cobj_data_obj[cobj_idx]);
+							foreach (Animator animator3 in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
 							{
 								animator3.cullingMode = AnimatorCullingMode.AlwaysAnimate;
 							}
@@ -882,11 +882,11 @@ public partial class gameSystem : MonoBehaviour
 						app.btl_chr_alpha_now[i] = 1f;
 						if (app.btl_retry_flg != 0)
 						{
-							this.chr_btl_animation_all_stop(app, num3, -1);
+							this.chr_btl_animation_all_stop(app, cobj_idx, -1);
 						}
-						if (GSYS.cobj_data_obj[num3] != null)
+						if (GSYS.cobj_data_obj[cobj_idx] != null)
 						{
-							foreach (Animator animator4 in GSYS.cobj_data_obj[num3].GetComponentsInChildren<Animator>())
+							foreach (Animator animator4 in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
 							{
 								animator4.cullingMode = AnimatorCullingMode.AlwaysAnimate;
 							}
