@@ -22,33 +22,33 @@ public partial class gameSystem
 		{
 			if (skill_data_tbl[app.skillIdxSta][9] == 85)
 			{
-				int num;
+				int ref_val;
 				if (ref_dam != 0)
 				{
 					// Reflects 10% of the damage, taking the passed value if nonzero and otherwise
 					// btl_damage_point. For example, 250 gives 25, which is then drawn as -25 on
 					// the actor.
-					num = ref_dam * 10 / 100;
+					ref_val = ref_dam * 10 / 100;
 				}
 				else
 				{
-					num = app.btl_damage_point * 10 / 100;
+					ref_val = app.btl_damage_point * 10 / 100;
 				}
 				if (app.btl_act_que_tbl[0] >= app.btl_ply_max)
 				{
-					if (num > 0)
+					if (ref_val > 0)
 					{
-						num *= -1;
+						ref_val *= -1;
 					}
-					dam_draw_req_sub(app, app.btl_act_que_tbl[0], num, 3, 8);
+					dam_draw_req_sub(app, app.btl_act_que_tbl[0], ref_val, 3, 8);
 				}
 				else
 				{
-					if (num > 0)
+					if (ref_val > 0)
 					{
-						num *= -1;
+						ref_val *= -1;
 					}
-					dam_draw_req_sub(app, app.btl_act_que_tbl[0], num, 3, 8);
+					dam_draw_req_sub(app, app.btl_act_que_tbl[0], ref_val, 3, 8);
 				}
 				app.dam_ref_flg = true;
 			}
@@ -68,24 +68,24 @@ public partial class gameSystem
 
 	Vector3 tag_pos_vec_get(GameLib app, int idx)
 	{
-		int[] array = new int[3];
-		array[0] = app.efe_pos[0];
-		array[1] = app.efe_pos[1];
-		array[2] = app.efe_pos[2];
+		int[] save_pos = new int[3];
+		save_pos[0] = app.efe_pos[0];
+		save_pos[1] = app.efe_pos[1];
+		save_pos[2] = app.efe_pos[2];
 		// efe_pos_set overwrites app.efe_pos, so the caller's position is saved before it and
 		// restored after it.
 		efe_pos_set(app, idx, 0);
 		// Positions are stored in hundredths, so 150 becomes 1.5f.
 		Vector3 result = new Vector3((float)app.efe_pos[0] / 100f, (float)app.efe_pos[1] / 100f, (float)app.efe_pos[2] / 100f);
-		app.efe_pos[0] = array[0];
-		app.efe_pos[1] = array[1];
-		app.efe_pos[2] = array[2];
+		app.efe_pos[0] = save_pos[0];
+		app.efe_pos[1] = save_pos[1];
+		app.efe_pos[2] = save_pos[2];
 		return result;
 	}
 
 	int skl_atk_num_get(GameLib app, int skl_no, int hp, int sp, int mode, int chr_idx)
 	{
-		int num = skill_data_tbl[skl_no][11];
+		int atk_num = skill_data_tbl[skl_no][11];
 		if (skill_data_tbl[skl_no][8] == 123 || skill_data_tbl[skl_no][9] == 123 || skill_data_tbl[skl_no][8] == 117)
 		{
 			// Mode 0 rolls the extra hits, mode 1 keeps the base, and other modes take the
@@ -94,35 +94,35 @@ public partial class gameSystem
 			{
 				if (skill_data_tbl[skl_no][13] == 99)
 				{
-					num = 3 + srnd(app) % 3;
+					atk_num = 3 + srnd(app) % 3;
 				}
 				else
 				{
-					num += srnd(app) % (int)(skill_data_tbl[skl_no][13] + 1);
+					atk_num += srnd(app) % (int)(skill_data_tbl[skl_no][13] + 1);
 				}
 			}
 			else if (mode == 1)
 			{
 				if (skill_data_tbl[skl_no][13] == 99)
 				{
-					num = 3;
+					atk_num = 3;
 				}
 			}
 			else if (skill_data_tbl[skl_no][13] == 99)
 			{
-				num = 5;
+				atk_num = 5;
 			}
 			else
 			{
-				num += skill_data_tbl[skl_no][13];
+				atk_num += skill_data_tbl[skl_no][13];
 			}
 			if (skill_data_tbl[skl_no][8] == 117)
 			{
-				num += app.scr_hensu[738 + app.scr_hensu[269 + chr_idx]] / 2;
+				atk_num += app.scr_hensu[738 + app.scr_hensu[269 + chr_idx]] / 2;
 				// Column 12 caps the count for type 117.
-				if (num > (int)skill_data_tbl[skl_no][12])
+				if (atk_num > (int)skill_data_tbl[skl_no][12])
 				{
-					num = skill_data_tbl[skl_no][12];
+					atk_num = skill_data_tbl[skl_no][12];
 				}
 			}
 		}
@@ -132,64 +132,64 @@ public partial class gameSystem
 			{
 				// Type 175 takes digits of hp. For example, hp 1234 with column 11 set to 1 gives
 				// 3.
-				num = hp % 10;
+				atk_num = hp % 10;
 			}
 			else if (skill_data_tbl[skl_no][11] == 1)
 			{
-				num = hp % 100 / 10;
+				atk_num = hp % 100 / 10;
 			}
 			else if (skill_data_tbl[skl_no][11] == 2)
 			{
-				num = hp % 100 / 10 * 15;
+				atk_num = hp % 100 / 10 * 15;
 			}
 			else if (skill_data_tbl[skl_no][11] == 3)
 			{
-				num = hp % 100 / 10 * 20;
+				atk_num = hp % 100 / 10 * 20;
 			}
 			else if (skill_data_tbl[skl_no][11] == 4)
 			{
-				num = hp % 100 / 10 + skill_data_tbl[skl_no][13];
+				atk_num = hp % 100 / 10 + skill_data_tbl[skl_no][13];
 			}
 			else if (skill_data_tbl[skl_no][11] == 5)
 			{
-				num = hp % 100 / 10;
+				atk_num = hp % 100 / 10;
 			}
 			else if (skill_data_tbl[skl_no][11] == 6)
 			{
-				num = hp % 10 * 2;
+				atk_num = hp % 10 * 2;
 			}
 			else if (skill_data_tbl[skl_no][11] == 7)
 			{
-				num = hp % 100 / 10 * 6;
+				atk_num = hp % 100 / 10 * 6;
 			}
 			else if (skill_data_tbl[skl_no][11] == 8)
 			{
-				num = hp % 1000 / 100 * 10;
+				atk_num = hp % 1000 / 100 * 10;
 			}
 			else
 			{
-				num = hp % 1000 / 100 * 2;
+				atk_num = hp % 1000 / 100 * 2;
 			}
-			if (num <= 0)
+			if (atk_num <= 0)
 			{
-				num = 1;
+				atk_num = 1;
 			}
 		}
 		else if (skill_data_tbl[skl_no][8] == 191)
 		{
-			num = sp % 100 / 10;
+			atk_num = sp % 100 / 10;
 		}
 		// A count of 0 is raised to 1.
-		if (num == 0)
+		if (atk_num == 0)
 		{
-			num = 1;
+			atk_num = 1;
 		}
-		return num;
+		return atk_num;
 	}
 
 	int btl_status_rnd_get(GameLib app, int idx, int status_idx, int rnd)
 	{
-		int num;
+		int kouka_per;
 		// A chance of 200 skips every reduction, but the actor boost and the zeroing checks below
 		// still apply.
 		if (rnd != 200)
@@ -288,91 +288,91 @@ public partial class gameSystem
 		}
 		else if (rnd != 200)
 		{
-			num = soubi_kouka_chk(app, idx, 70);
-			if (num != 0)
+			kouka_per = soubi_kouka_chk(app, idx, 70);
+			if (kouka_per != 0)
 			{
-				rnd -= rnd * num / 100;
+				rnd -= rnd * kouka_per / 100;
 			}
 			if (status_idx == 9)
 			{
-				num = soubi_kouka_chk(app, idx, 140);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 140);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 11)
 			{
-				num = soubi_kouka_chk(app, idx, 141);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 141);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 10)
 			{
-				num = soubi_kouka_chk(app, idx, 142);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 142);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 13)
 			{
-				num = soubi_kouka_chk(app, idx, 143);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 143);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 15)
 			{
-				num = soubi_kouka_chk(app, idx, 144);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 144);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 16)
 			{
-				num = soubi_kouka_chk(app, idx, 175);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 175);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 17)
 			{
-				num = soubi_kouka_chk(app, idx, 176);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 176);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 18)
 			{
-				num = soubi_kouka_chk(app, idx, 177);
-				if (num != 0)
+				kouka_per = soubi_kouka_chk(app, idx, 177);
+				if (kouka_per != 0)
 				{
-					rnd -= rnd * num / 100;
+					rnd -= rnd * kouka_per / 100;
 				}
 			}
 			if (status_idx == 19 || status_idx == 8)
 			{
-				int num2 = soubi_kouka_chk(app, idx, 52);
-				if (num2 != 0)
+				int stat_guard = soubi_kouka_chk(app, idx, 52);
+				if (stat_guard != 0)
 				{
 					rnd = 0;
 				}
 			}
 		}
-		num = soubi_kouka_chk(app, app.btl_act_que_tbl[0], 49);
-		if (num != 0)
+		kouka_per = soubi_kouka_chk(app, app.btl_act_que_tbl[0], 49);
+		if (kouka_per != 0)
 		{
-			rnd += rnd * num / 100;
+			rnd += rnd * kouka_per / 100;
 		}
-		int num3 = soubi_kouka_chk(app, idx, 60);
-		if (num3 != 0)
+		int all_guard = soubi_kouka_chk(app, idx, 60);
+		if (all_guard != 0)
 		{
 			rnd = 0;
 		}
@@ -407,24 +407,24 @@ public partial class gameSystem
 
 	int drop_item_efe_no_get(GameLib app, int item_no, int rare)
 	{
-		int[] array = new int[9] { 16, 400, 405, 17, 401, 404, 18, 402, 405 };
-		int num = 0;
+		int[] efe_tbl = new int[9] { 16, 400, 405, 17, 401, 404, 18, 402, 405 };
+		int kind_col = 0;
 		if (item_no >= 100 && item_no < 300)
 		{
-			num = 1;
+			kind_col = 1;
 		}
 		else if (item_no >= 300 && item_no < 400)
 		{
-			num = 2;
+			kind_col = 2;
 		}
 		// rare selects a row of three (0 to 2). For example, rare 1 with item 150 gives index 4,
 		// which is 401.
-		int num2 = array[3 * rare + num];
-		if (num == 0 && item_no == 97)
+		int efe_no = efe_tbl[3 * rare + kind_col];
+		if (kind_col == 0 && item_no == 97)
 		{
-			num2 = 18;
+			efe_no = 18;
 		}
-		return num2;
+		return efe_no;
 	}
 
 	/// <summary>
