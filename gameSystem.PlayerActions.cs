@@ -271,7 +271,7 @@ public partial class gameSystem
 					speed = 2;
 					break;
 				case 7:
-					speed = 3;
+					speed = 2;
 					break;
 			}
 			app.gchr_x[chr_idx] = app.gchr_object_x[chr_idx] = (short)((int)app.gchr_object_x[chr_idx] + app.gchr_spd_x[chr_idx]);
