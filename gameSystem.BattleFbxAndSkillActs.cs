@@ -842,12 +842,12 @@ public partial class gameSystem : MonoBehaviour
 				}
 				else
 				{
-					foreach (Animator animator2 in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
-					{
-						animator2.speed = gameSystem.spd_base * this.ply_speed;
-					}
 					if (GSYS.cobj_data_obj[cobj_idx] != null)
 					{
+						foreach (Animator animator2 in GSYS.cobj_data_obj[cobj_idx].GetComponentsInChildren<Animator>())
+						{
+							animator2.speed = gameSystem.spd_base * this.ply_speed;
+						}
 						GSYS.cobj_data_obj[cobj_idx].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
 					}
 				}
