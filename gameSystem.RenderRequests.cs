@@ -273,9 +273,9 @@ public partial class gameSystem
 		m.Clear();
 
 		// Mode 0 packs a sort key per request: bit 25 marks translucent, bit 24 marks textured,
-		// the texture number sits from bit 8 and the request index in the low 12 bits. Ascending
+		// the texture number sits from bit 12 and the request index in the low 12 bits. Ascending
 		// order draws opaque before translucent and groups equal textures. Example: translucent
-		// textured request 5 on texture 3 gives 0x03000305.
+		// textured request 5 on texture 3 gives 0x03003005.
 		int[] sort = new int[1];
 		if( mode == 0 ){
 			sort = new int[ this.req_cnt ];
@@ -299,7 +299,7 @@ public partial class gameSystem
 
 				if( t_tex == 1 ){
 					t_data |= 0x01000000;
-					t_data |= (int)this.req_tno[i]<<8;
+					t_data |= (int)this.req_tno[i]<<12;
 				}
 				t_data |= i<<0;
 
