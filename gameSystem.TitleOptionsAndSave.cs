@@ -1700,7 +1700,7 @@ public partial class gameSystem
         int temp_cx = 0, temp_cy = 0;
         int xx;
         int yy, pad_no;
-        int[] tbl = new int[] { 500, 553, 554, 555, 556,  };
+        int[] tbl = new int[] { 500, 553, 554, 555, 556, 557, 558,  };
         if (app.key_pad_chg_draw != 0)
         {
             xx = 10 - screen_ofx;
