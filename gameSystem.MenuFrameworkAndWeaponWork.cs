@@ -1053,7 +1053,7 @@ public partial class gameSystem
 		
 		if (hyoujyou_no_tbl[hyoujyou, 1] > 0)
 		{
-			hyoujyou2_no = ptn_no + face_ptn_ofs_tbl[15 + hyoujyou_no_tbl[hyoujyou, 1] - 1];
+			hyoujyou2_no = ptn_no + face_ptn_ofs_tbl[12 + hyoujyou_no_tbl[hyoujyou, 1] - 1];
 		}
 		
 		if (hyoujyou_no >= 0)
