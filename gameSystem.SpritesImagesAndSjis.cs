@@ -27,7 +27,7 @@ public partial class gameSystem
 
 	private Hashtable uni = new Hashtable();
 
-	public string nums = "123456789";
+	public string nums = "         ";
 	// 10 to the power of each width 1-9, added to pad a number with zeros; width 0 adds nothing
 	private static int[] num_keta_tbl = new int[]{ 0, 10, 100, 1000, 10000, 100000, 1000000, 10000000, 100000000, 1000000000 };
 
