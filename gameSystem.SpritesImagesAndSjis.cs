@@ -1028,7 +1028,7 @@ public partial class gameSystem
 		}
 		x += (float)this.shared_data.sys_2d_ofs_x;
 		y += (float)this.shared_data.sys_2d_ofs_y;
-		this.drawRect(x, y, w, h);
+		this.drawRect(x, y, w, h, this.req_col2);
 	}
 
 	private short get_s_data_buff(byte[] buff, int pos)
