@@ -146,6 +146,11 @@ public partial class gameSystem
                     if (www.error == null && !time_out_flg)
                     {
                         down_file_write(path + local_fname, www.bytes);
+                    }
+                    // A part that could not be written (flag 3) fails the download as one not
+                    // fetched, so its counter is not saved past it.
+                    if (www.error == null && !time_out_flg && data_download_end_flg != 3)
+                    {
                         split++;
                         // Progress is saved after every part, so a restarted download resumes at
                         // the next part. For example, 9004 means parts 001 to 004 are on disk.

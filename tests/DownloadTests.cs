@@ -47,6 +47,21 @@ public class DownloadTests
 		Assert.Equal(Enumerable.Range(1, 10).Select(i => (byte)i), File.ReadAllBytes(Path.Combine(saves, "data00.bin")));
 	}
 
+	// A part that can't be written (a folder stands in its place) fails the download: the counter
+	// stays at the four parts written before it, so the next try fetches that part again.
+	[Fact]
+	public void APartThatCannotBeWrittenIsNotCountedAsFetched() => Isolated.Run(typeof(DownloadTests), nameof(Unwritten));
+
+	static void Unwritten()
+	{
+		string saves = Folder();
+		Directory.CreateDirectory(Path.Combine(saves, "data00_005.dat"));
+		using (DownloadServer server = new DownloadServer(Served("[START]\n[END]\n", 1), FreePort())) {
+			Assert.Equal(7, Boot(server.url, saves).Game.gameLibWork.gamPha);
+		}
+		Assert.Equal(9004, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(saves, "savedata0")), 33));
+	}
+
 	// Joined parts that do not match the downloaded hash are not taken: the counter stays and the
 	// title opens after the retries.
 	[Fact]
