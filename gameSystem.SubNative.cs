@@ -460,7 +460,8 @@ public partial class gameSystem
             for (i = 0; i < file_data.Length; i++)
             {
                 // The Def.KEY_DIR_2 bound keeps data[i] in range, because the caller passes
-                // exactly that many bytes. The value 9999 marks a mismatch.
+                // exactly that many bytes. The value 9999 marks a mismatch, and an i left below
+                // the bound a shorter file.
                 if (i >= Def.KEY_DIR_2 || file_data[i] != data[i])
                 {
                     i = 9999;
@@ -468,7 +469,7 @@ public partial class gameSystem
                 }
             }
             data_download_end_flg = 1;
-            if (i == 9999)
+            if (i == 9999 || i < Def.KEY_DIR_2)
             {
                 File.WriteAllBytes(path, data);
             }
